@@ -1,0 +1,7 @@
+using UnityEngine;
+/// <summary>
+/// Holds no members; it is only a MonoBehaviour shell.
+/// </summary>
+public class Enums : MonoBehaviour
+{
+}

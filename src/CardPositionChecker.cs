@@ -80,6 +80,15 @@ public class CardPositionChecker : MonoBehaviour
     /// </summary>
     public bool is11CardInHandFlag = true;
 
+    /// <summary>
+    /// The slots this script snaps the hand to, so the table lays the hand out on the same places:
+    /// ten-card positions and rotations, then the eleven-card ones.
+    /// </summary>
+    public List<Vector3>[] GetLayouts()
+    {
+        return new List<Vector3>[] { cardPositions, cardRotations, cardPositions11, cardRotations11 };
+    }
+
     private void Update()
     {
         if (MonoSingleton<UltimateController>.Instance == null)

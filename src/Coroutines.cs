@@ -127,7 +127,7 @@ public static class Coroutines
             float diffY = end.y - start.y;
             float diffZ = end.z - start.z;
 
-            Vector3 returnVec = new Vector3(Easing2.Calculate(easeType, totalTime / time, start.x, diffX, dValue),
+            Vector3 returnVec = new Vector3(Easing.Calculate(easeType, totalTime / time, start.x, diffX, dValue),
                                             Easing.Calculate(easeType, totalTime / time, start.y, diffY, dValue) + f(totalTime / time),
                                             Easing.Calculate(easeType, totalTime / time, start.z, diffZ, dValue));
 

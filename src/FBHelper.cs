@@ -6,7 +6,6 @@ using Facebook.MiniJSON;
 using Facebook.Unity;
 using GameSparks.Api;
 using GameSparks.Core;
-using GameSparks.Platforms;
 using GameSparks.RT;
 using GameSparks.Api.Messages;
 using GameSparks.Api.Requests;
@@ -309,7 +308,7 @@ public class FBHelper : MonoSingleton<FBHelper>
 
     public void Share()
     {
-        FB.ShareLink(contentURL: null, contentTitle: ("I got 400 coins in GIN RUMMY"), contentDescription: ("You should play"), photoURL: new Uri(""), callback: OnShare);
+        FB.ShareLink(contentURL: null, contentTitle: ("I got 400 coins in GIN RUMMY"), contentDescription: ("You should play"), photoURL: null, callback: OnShare);
     }
     private void OnShare(IShareResult result)
     {

@@ -364,7 +364,7 @@ public class GSHelper : MonoSingleton<GSHelper>
     /// Players are grouped by room and score; the cancel request in CancelMatchmaking must use the
     /// same short code, skill and match group to withdraw from the same search.
     /// </summary>
-    public void FindPlayers(int roomId, int score, int bet, long jackpot, bool isTest = false)
+    public void FindPlayers(int roomId, int score, int bet, long jackpot = 0, bool isTest = false)
     {
         const string shortCode = "SEARCH_RT_MATCH_2";
 
@@ -427,7 +427,7 @@ public class GSHelper : MonoSingleton<GSHelper>
     /// Mirrors FindPlayers with the cancel action; roomId and score have to match the original
     /// search to build the same match group.
     /// </summary>
-    public void CancelMatchmaking(int roomId, int score, int bet, float jackpot, bool isTest = false)
+    public void CancelMatchmaking(int roomId, int score, int bet, float jackpot = 0, bool isTest = false)
     {
         const string shortCode = "SEARCH_RT_MATCH_2";
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GameSparks.RT;
-using DG.Tweening;
 
 public partial class InGameController : MonoBehaviour
 {

@@ -2,14 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using GameSparks.Core;
-using GameSparks.RT;
-using GameSparks.Api.Messages;
 using GameSparks.Api.Requests;
 using UnityEngine.UI;
-using DG.Tweening;
-using UnityEngine.Networking;
 
 public partial class InGameController : MonoBehaviour
 {
@@ -78,6 +72,7 @@ public partial class InGameController : MonoBehaviour
         {
             emoji = new EmoticonManager();
             emoji.senderId = emojiText.senderId;
+            emoji.displayMs = emojiText.displayMs;
         }
 
         // Nothing shows when the player has turned emoticons off in settings.

@@ -1,4 +1,3 @@
-using GameSparks.Api.Messages;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;

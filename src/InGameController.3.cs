@@ -1,14 +1,6 @@
-using System;
-using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using GameSparks.RT;
 using UnityEngine.UI;
-using DG.Tweening;
-using GameSparks.Core;
-using GameSparks.Api.Requests;
-using UnityEngine.Purchasing;
-using Facebook.Unity;
 
 public partial class InGameController : MonoBehaviour
 {

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using DG.Tweening;
-using Facebook.Unity;
-using UnityEngine.Networking;
 
 
 public partial class InGameController : MonoBehaviour

@@ -1,32 +1,9 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using DG.Tweening;
 
 public partial class InGameController : MonoBehaviour {
 
-    public SoundManager soundManager;
-    public List<GameObject> CardArrayShuffle;
-    public Animator MiddleButtonAnim;
-    public GameObject cardBack;
-    public GameObject cardLeftText;
-    [Space (30)]
-    [Header ("		Enemy")]
-    [Space (10)]
-    public GameObject enemy;
-    private List<List<GameObject>> enemySets;
-    public int enemyScore;
-    private gameEnds noServerEndResult;
-    private CardInfoNoServer cardToBeDiscarded;
-    public bool noServerTie;
-    public int cheatPossibility;
-    private int _roundCount = 0;
-
-
-    //      ENEMY
-    private List<GameObject> repMEnemyCards;
     /// <summary>
     /// Splits the enemy hand into melds and returns how many cards are left over as deadwood. This
     /// is a card count, not points. Sets of three or more equal value2 are taken first and their

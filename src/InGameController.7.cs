@@ -1,14 +1,7 @@
-using System;
 using System.Collections.Generic;
-using GameSparks.Api.Messages;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
-using DG.Tweening;
-using Facebook.Unity;
 
 public partial class InGameController : MonoBehaviour
 {
@@ -16,7 +9,7 @@ public partial class InGameController : MonoBehaviour
     /// Builds the end-of-round request and sends it. knocker 0 means the player and 1 means the
     /// bot. Results other than Knock, Gin or Tie send nothing.
     /// </summary>
-    void NoServerGameEnd(int knocker)
+    void NoServerGameEnd(int knocker = -1)
     {
         if (noServerEndResult == gameEnds.Knock || noServerEndResult == gameEnds.Gin)
         {

@@ -1,9 +1,6 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Collections.Generic;
-using DG.Tweening;
 using System.Collections;
-using System.Linq;
 
 public partial class InGameController : MonoBehaviour
 {
@@ -870,7 +867,7 @@ public partial class InGameController : MonoBehaviour
         }
     }
 
-    IEnumerator MoveRotateDelete(int index, GameObject go, Vector3 pos, Vector3 angle,bool flag = false)
+    IEnumerator MoveRotateDelete(int index, GameObject go, Vector3 pos, Vector3 angle,bool network = false)
     {
 
         if (go.tag != "DontTouch")
@@ -946,7 +943,7 @@ public partial class InGameController : MonoBehaviour
             MakeEnemyDraw(false, false);
         }
 
-        if (flag)
+        if (network)
         {
             NoMoreWaitServer(true);
         }

@@ -2,19 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine;
-using System.Security.Cryptography;
-using DG.Tweening;
-using GameSparks.Api.Messages;
 using GameSparks.Api.Responses;
-using GameSparks.Core;
-using EasyMobile;
-using UnityEngine.SocialPlatforms;
-using Facebook.Unity;
-using MEC;
-using GameSparks.Api.Requests;
-using OneSignalPush.MiniJSON;
-using UnityEngine.SceneManagement;
-using Framework;
 
 public partial class InGameController : MonoBehaviour
 {

@@ -1263,7 +1263,7 @@ public class Listener : MonoSingleton<Listener> {
             if (isValid == 1) {
                 PacketManager103 packetManager = new PacketManager103();
 
-                EndGame2 endGamePacket = FSerializer.FromJson<EndGame2>(packet.Data.GetString(2));
+                PacketManager103 endGamePacket = FSerializer.FromJson<PacketManager103>(packet.Data.GetString(2));
                 List<Rounds> incRounds = FSerializer.FromJson<List<Rounds>>(packet.Data.GetString(3));
                 EndGame4 incEndGamef = FSerializer.FromJson<EndGame4>(packet.Data.GetString(4));
 
@@ -1521,7 +1521,7 @@ public class Listener : MonoSingleton<Listener> {
                 if (isValid == 1) {
                     PacketManager103 packetManager = new PacketManager103();
 
-                    EndGame2 endGamePacket = FSerializer.FromJson<EndGame2>(packet.Data.GetString(14));
+                    PacketManager103 endGamePacket = FSerializer.FromJson<PacketManager103>(packet.Data.GetString(14));
                     List<Rounds> incRoundss = FSerializer.FromJson<List<Rounds>>(packet.Data.GetString(15));
                     EndGame4 incEndGamef = FSerializer.FromJson<EndGame4>(packet.Data.GetString(16));
 

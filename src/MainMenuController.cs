@@ -1956,7 +1956,7 @@ public class MainMenuController : MonoBehaviour
 	private class RoomUnlock
 	{
 		public bool result;
-		public List<RoomItem> rooms;
+		public List<Room> rooms;
 	}
 
 	public void RateUs(int id)

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LormeTix.Bingo;
-using LormeTix.Bingo.UI;
-using Stores;
 using DG.Tweening;
 using GameSparks.Api.Messages;
 using UnityEngine.SceneManagement;

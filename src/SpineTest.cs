@@ -9,7 +9,7 @@ public class SpineTest : MonoBehaviour
 
     private SkeletonAnimation skeletonAnimation;
     private SkeletonGraphic skeletonGraphic;
-    public AnimationState spineAnimationState;
+    public Spine.AnimationState spineAnimationState;
     public Skeleton skeleton;
     private float _animTime;
     public bool StopAnim = true;

@@ -7,7 +7,6 @@ using GameSparks.RT;
 using System.IO;
 using FullSerializer;
 using System;
-using UnityEngine.Analytics;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
 using GameSparks.Core;

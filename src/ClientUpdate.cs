@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ClientUpdate
+{
+    public bool updateRequired;
+    public string gameVersion;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class FriendRequest
+{
+    public string senderId;
+    public string senderName;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class GiftHelper
+{
+    public Gifts gift;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SettingsHelper
+{
+    public Settings settings;
+}

@@ -1,0 +1,62 @@
+// Stand-in for the Facebook SDK's FB entry point (SDK not in the repository): Init succeeds at
+// once, but sign-in is never granted: login answers with an error and IsLoggedIn stays false,
+// and the Graph API, app requests and sharing answer "not logged in".
+using System;
+using System.Collections.Generic;
+
+namespace Facebook.Unity
+{
+	public static class FB
+	{
+		public static bool IsInitialized { get; private set; }
+
+		public static bool IsLoggedIn
+		{
+			get { return AccessToken.CurrentAccessToken != null; }
+		}
+
+		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
+		{
+			IsInitialized = true;
+			if (onInitComplete != null)
+				onInitComplete();
+		}
+
+		public static void ActivateApp()
+		{
+		}
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+		{
+			Answer(callback, "Sign-in is not available");
+		}
+
+		public static void LogOut()
+		{
+		}
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
+		{
+			Answer(callback, "Not logged in");
+		}
+
+		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
+			IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",
+			FacebookDelegate<IAppRequestResult> callback = null)
+		{
+			Answer(callback, "Not logged in");
+		}
+
+		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "",
+			Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
+		{
+			Answer(callback, "Not logged in");
+		}
+
+		static void Answer<T>(FacebookDelegate<T> callback, string error) where T : IResult
+		{
+			if (callback != null)
+				callback((T)(IResult)new ErrorResult(error));
+		}
+	}
+}

@@ -1,0 +1,169 @@
+// Stand-in for the engine's player loop (engine not in the repository): the host side that a start
+// program or a test drives. It registers scenes, loads them, runs frames on simulated time and
+// fills the Inspector references that no scene file fills.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	/// <summary>One object of a registered scene: its name ("Parent/Child" makes a hierarchy) and its scripts.</summary>
+	public sealed class SceneObject
+	{
+		public readonly string objectName;
+		public readonly Type[] components;
+		public SceneObject(string objectName, params Type[] components) { this.objectName = objectName; this.components = components; }
+	}
+
+	public static class EngineHost
+	{
+		/// <summary>Simulated seconds per frame.</summary>
+		public static float FrameStep = 1f / 30f;
+		/// <summary>Every Debug line of this run ("Log: ...", "Warning: ...", "Error: ...", "Exception: ...").</summary>
+		public static readonly List<string> Logged = new List<string>();
+		/// <summary>When true, Debug lines are not printed to the console.</summary>
+		public static bool Quiet;
+		/// <summary>Application.persistentDataPath; defaults to GAME_DATA_PATH or a folder under the user's home.</summary>
+		public static string DataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+		/// <summary>When set (e.g. http://127.0.0.1:8080), replaces the scheme and host of every web request.</summary>
+		public static string WebHost = Environment.GetEnvironmentVariable("GAME_WEB_HOST");
+		/// <summary>What Application.internetReachability answers.</summary>
+		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+		public static void RegisterScene(int buildIndex, string name, params SceneObject[] objects)
+		{
+			Engine.scenes[buildIndex] = new KeyValuePair<string, SceneObject[]>(name, objects);
+		}
+
+		public static void LoadScene(int buildIndex) { Engine.RequestLoad(buildIndex, false); }
+
+		/// <summary>
+		/// One frame: Start for new scripts, FixedUpdate, Update, invokes, coroutines, LateUpdate,
+		/// end-of-frame coroutines, then destruction and scene loads.
+		/// </summary>
+		public static void Step()
+		{
+			Engine.inFrame = true;
+			try
+			{
+				Time.frames++;
+				Time.scaledTime += Time.deltaTime;
+				Time.realTime += FrameStep;
+				Engine.RunStarts();
+				Engine.CallAll(m => m.FixedUpdate);
+				Scheduler.Resume(Phase.Fixed);
+				Engine.RunStarts();
+				Engine.CallAll(m => m.Update);
+				Scheduler.RunInvokes();
+				Scheduler.Resume(Phase.Update);
+				Engine.CallAll(m => m.LateUpdate);
+				Scheduler.Resume(Phase.EndOfFrame);
+				Engine.ProcessDestroys();
+				Engine.ProcessLoads();
+				Engine.ProcessDestroys();
+			}
+			finally { Engine.inFrame = false; }
+		}
+
+		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
+
+		/// <summary>Runs frames until cond holds (checked before each frame); false if maxFrames pass first.</summary>
+		public static bool RunUntil(Func<bool> cond, int maxFrames)
+		{
+			for (int i = 0; i < maxFrames; i++)
+			{
+				if (cond()) return true;
+				Step();
+			}
+			return cond();
+		}
+
+		/// <summary>For tests: every object goes (DontDestroyOnLoad ones too), coroutines and invokes stop, time is back to 0.</summary>
+		public static void Reset()
+		{
+			Engine.Clear();
+			Scheduler.Clear();
+			Resources.Clear();
+			Time.frames = 0; Time.scaledTime = 0f; Time.realTime = 0f; Time.timeScale = 1f;
+			Random.rng = new System.Random(0);
+		}
+
+		/// <summary>
+		/// Fills the game's Inspector fields that are null, as a scene file would have: a reference to
+		/// a game script present in the scene points at it, other references get a blank placeholder
+		/// (a blank object named after the field, with the component the field's type names; a blank
+		/// asset), null arrays and lists become empty, null strings "", null [Serializable] classes new.
+		/// The placeholders' own scripts are filled the same way before their Awake.
+		/// </summary>
+		public static void FillInspector(Component c)
+		{
+			int first = Engine.objects.Count;
+			Engine.deferAwake++;
+			try
+			{
+				Fill(c, 0);
+				for (int i = first; i < Engine.objects.Count; i++)
+					foreach (Component p in Engine.objects[i].components.ToArray()) Fill(p, 0);
+			}
+			finally { Engine.deferAwake--; }
+			foreach (GameObject g in Engine.objects.Skip(first).ToArray()) Engine.Refresh(g);
+		}
+
+		static void Fill(object target, int depth)
+		{
+			foreach (FieldInfo f in Cloner.SerializedFields(target.GetType()))
+			{
+				if (Cloner.IsEngineType(f.DeclaringType)) continue;
+				object v = f.GetValue(target);
+				if (v is Object o ? Object.Alive(o) : v != null)
+				{
+					if (depth < 7 && Cloner.IsPlainSerializable(f.FieldType)) Fill(v, depth + 1);
+					continue;
+				}
+				object blank = Blank(f.FieldType, f.Name, depth);
+				if (blank != null) f.SetValue(target, blank);
+			}
+		}
+
+		static object Blank(Type t, string name, int depth)
+		{
+			if (t == typeof(string)) return "";
+			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+			if (t == typeof(GameObject)) return Placeholder(name);
+			if (typeof(Component).IsAssignableFrom(t))
+			{
+				if (t.IsAbstract) return null;
+				if (!Cloner.IsEngineType(t))
+				{
+					Object found = Engine.objects.Where(g => !g.destroyed).SelectMany(g => g.components).FirstOrDefault(t.IsInstanceOfType);
+					if (found != null) return found;
+				}
+				return Placeholder(name).AddComponent(t);
+			}
+			if (typeof(Object).IsAssignableFrom(t))
+			{
+				if (t.IsAbstract) return null;
+				var asset = (Object)Cloner.New(t);
+				asset.name = name;
+				return asset;
+			}
+			if (depth < 7 && Cloner.IsPlainSerializable(t))
+			{
+				object inst = Cloner.New(t);
+				Fill(inst, depth + 1);
+				return inst;
+			}
+			return null;
+		}
+
+		static GameObject Placeholder(string name)
+		{
+			var go = new GameObject(name);
+			Engine.MakeRectTransform(go);
+			return go;
+		}
+	}
+}

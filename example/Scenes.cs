@@ -22,9 +22,11 @@ public static class Scenes
 		EngineHost.RegisterScene(2, "MainMenu",
 			new SceneObject("Controller", typeof(MainMenuController), typeof(SocialController), typeof(ProfileMenuController),
 				typeof(BankController), typeof(Purchaser), typeof(InboxController)),
-			new SceneObject("Sound", typeof(SoundManager)));
+			new SceneObject("Sound", typeof(SoundManager)),
+			new SceneObject("Main Camera", typeof(Camera)));
 		EngineHost.RegisterScene(3, "Table",
 			new SceneObject("Controller", typeof(InGameController), typeof(InGameCountdown), typeof(CardPositionChecker)),
-			new SceneObject("Sound", typeof(SoundManager)));
+			new SceneObject("Sound", typeof(SoundManager)),
+			new SceneObject("Main Camera", typeof(Camera)));
 	}
 }

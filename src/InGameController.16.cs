@@ -49,7 +49,7 @@ public partial class InGameController : MonoBehaviour
     /// CardArray index of a server card, in the order OhNo fills it: blocks of 13 per suit, Ace
     /// first. For example karo 3 (suit 2, rank 3) is 13 + 2 = 15.
     /// </summary>
-    int ServerCardToIndex(CardInfo card)
+    public int ServerCardToIndex(CardInfo card)
     {
         return (card.suit - 1) * 13 + card.rank - 1;
     }

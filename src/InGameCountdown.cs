@@ -1,3 +1,4 @@
+using GameSparks.Api.Responses;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

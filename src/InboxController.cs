@@ -14,11 +14,11 @@ public class InboxController : MonoBehaviour
 
 	public GameObject inboxMenu;
 	[Header ("\tMessages")]
-	public GameObject messagesContent;
-	public GameObject messageBase, inboxEmptyText;
+	public GameObject messagesContent, inboxEmptyText;
+	public InboxItem messageBase;
 	[Header ("\tSend Gift")]
 	public GameObject sendGiftContent;
-	public GameObject sendGiftFriendCard;
+	public InboxFriendItem sendGiftFriendCard;
 	[Header ("")]
 	public GameObject inboxLight;
 	public Text messageCountText;
@@ -106,7 +106,7 @@ public class InboxController : MonoBehaviour
 	/// button. Either button answers the message and fills the list again without it.
 	/// </summary>
 	void InsertMessage(string senderName, float gold, Action accept, Action reject){
-		InboxItem inboxItem = (Instantiate (messageBase) as GameObject).GetComponent<InboxItem> ();
+		InboxItem inboxItem = Instantiate (messageBase);
 		Utilities.InsertName (senderName, inboxItem.Name);
 		inboxItem.Gold.SetActive (gold >= 0);
 		if (gold >= 0) {
@@ -152,7 +152,7 @@ public class InboxController : MonoBehaviour
 		friends.AddRange (MonoSingleton<UltimateController>.Instance.friendsClass.socials);
 		for (int i = 0; i < friends.Count; i++) {
 			Friends friend = friends [i];
-			InboxFriendItem friendItem = (Instantiate (sendGiftFriendCard) as GameObject).GetComponent<InboxFriendItem> ();
+			InboxFriendItem friendItem = Instantiate (sendGiftFriendCard);
 			friendItem.SendGiftObj.SetActive (true);
 			friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + friend.frameId, typeof(Sprite));
 			friendItem.Charm.sprite = (Sprite)Resources.Load ("Profile/Charms/" + friend.charmId, typeof(Sprite));

@@ -1,5 +1,5 @@
-using System;
 using UnityEngine;
+using System;
 
 /// <summary>
 /// Both fields start null, so a saved container written before they are assigned stores no profile

@@ -1,5 +1,4 @@
 using UnityEngine;
-
 public class RTPlayerInfo
 {
     public string displayName;

@@ -1,5 +1,4 @@
 using UnityEngine;
-
 /// <summary>
 /// Exposes animTime through MonoSingleton&lt;TestSingleton&gt;.Instance.
 /// </summary>

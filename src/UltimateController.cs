@@ -1,3 +1,6 @@
+using FullSerializer;
+using UnityEngine.Events;
+using UnityEngine.Purchasing;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -5,10 +8,7 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using GameSparks.RT;
 using System.IO;
-using FullSerializer;
 using System;
-using UnityEngine.Events;
-using UnityEngine.Purchasing;
 using GameSparks.Core;
 using Facebook.Unity;
 

@@ -37,13 +37,6 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !predicate(); } }
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
 	public class WaitForSecondsRealtime : CustomYieldInstruction
 	{
 		readonly float seconds;
@@ -167,7 +160,6 @@ namespace UnityEngine
 			invokes.Add(new Invocation { owner = owner, method = method, time = Time.scaledTime + time, repeat = repeat });
 		}
 		public static void CancelInvoke(MonoBehaviour owner, string method) { invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method)); }
-		public static bool IsInvoking(MonoBehaviour owner, string method) { return invokes.Exists(i => i.owner == (object)owner && i.method == method); }
 
 		/// <summary>Calls the invokes that are due; each repeating one is called once a frame at most.</summary>
 		internal static void RunInvokes()

@@ -5,20 +5,17 @@ using System;
 
 namespace UnityEngine
 {
-	public enum LogType { Error, Assert, Warning, Log, Exception }
-
 	public static class Debug
 	{
 		public static void Log(object message) { Write("Log", message); }
-		public static void Log(object message, Object context) { Write("Log", message); }
 		public static void LogWarning(object message) { Write("Warning", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning", message); }
 		public static void LogError(object message) { Write("Error", message); }
-		public static void LogError(object message, Object context) { Write("Error", message); }
 		public static void LogException(Exception exception)
 		{
 			Write("Exception", exception.GetType().Name + ": " + exception.Message);
-			if (!EngineHost.Quiet) Console.WriteLine(exception.StackTrace);
+			if (EngineHost.Quiet || exception.StackTrace == null) return;
+			foreach (string line in exception.StackTrace.Split('\n'))
+				if (!line.Contains("System.Reflection") && !line.Contains("InvokeStub_")) Console.WriteLine(line.TrimEnd());
 		}
 
 		static void Write(string kind, object message)

@@ -147,8 +147,9 @@ namespace UnityEngine
 			{
 				b.isOn = false;
 				Messages.Call(b, b.messages.OnDisable);
-				if (!active && b is MonoBehaviour mb) Scheduler.Forget(mb, false);
 			}
+			// Deactivating the object stops its scripts' coroutines (disabling a script does not).
+			if (!active && b is MonoBehaviour mb) Scheduler.Forget(mb, false);
 		}
 
 		internal static void RunStarts()
@@ -218,14 +219,8 @@ namespace UnityEngine
 
 		// ---- scenes ----
 		internal static readonly Dictionary<int, KeyValuePair<string, SceneObject[]>> scenes = new Dictionary<int, KeyValuePair<string, SceneObject[]>>();
-		internal static Scene activeScene = new Scene(-1, "");
+		internal static Scene activeScene = new Scene(-1);
 		static readonly List<KeyValuePair<int, AsyncOperation>> pendingLoads = new List<KeyValuePair<int, AsyncOperation>>();
-
-		internal static int SceneIndex(string name)
-		{
-			foreach (var s in scenes) if (s.Value.Key == name) return s.Key;
-			return -1;
-		}
 
 		/// <summary>Asks for a scene: it loads at the end of the frame (at once when asked between frames).</summary>
 		internal static AsyncOperation RequestLoad(int index, bool async)
@@ -264,42 +259,25 @@ namespace UnityEngine
 			objects.RemoveAll(g => g.destroyed);
 			behaviours.RemoveAll(b => b.destroyed);
 			KeyValuePair<string, SceneObject[]> scene = scenes[index];
-			activeScene = new Scene(index, scene.Key);
+			activeScene = new Scene(index);
 			int first = objects.Count;
 			deferAwake++;
 			try
 			{
-				var byPath = new Dictionary<string, GameObject>();
-				foreach (SceneObject so in scene.Value)
-				{
-					GameObject go = null;
-					string path = "";
-					foreach (string part in so.objectName.Split('/'))
-					{
-						string parentPath = path;
-						path = path.Length == 0 ? part : path + "/" + part;
-						if (!byPath.TryGetValue(path, out go))
-						{
-							byPath[path] = go = new GameObject(part);
-							if (parentPath.Length > 0) go.transform.SetParent(byPath[parentPath].transform, false);
-						}
-					}
-					foreach (Type t in so.components) go.AddComponent(t);
-				}
+				foreach (SceneObject so in scene.Value) new GameObject(so.objectName, so.components);
 				for (int i = first; i < objects.Count; i++)
 					foreach (Component c in objects[i].components.ToArray()) EngineHost.FillInspector(c);
 			}
 			finally { deferAwake--; }
 			foreach (GameObject g in objects.Skip(first).ToArray())
 				foreach (Behaviour b in g.components.OfType<Behaviour>().ToArray()) Refresh(b);
-			SceneManager.RaiseLoaded(activeScene);
 		}
 
 		internal static void Clear()
 		{
 			foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
 			objects.Clear(); behaviours.Clear(); startQueue.Clear(); destroyQueue.Clear(); delayed.Clear(); pendingLoads.Clear();
-			activeScene = new Scene(-1, "");
+			activeScene = new Scene(-1);
 			deferAwake = 0; inFrame = false;
 		}
 	}

@@ -9,7 +9,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	/// <summary>One object of a registered scene: its name ("Parent/Child" makes a hierarchy) and its scripts.</summary>
+	/// <summary>One object of a registered scene: its name and its scripts.</summary>
 	public sealed class SceneObject
 	{
 		public readonly string objectName;
@@ -140,6 +140,8 @@ namespace UnityEngine
 				{
 					Object found = Engine.objects.Where(g => !g.destroyed).SelectMany(g => g.components).FirstOrDefault(t.IsInstanceOfType);
 					if (found != null) return found;
+					// A scene's own script cannot be referenced from another scene: it stays empty until found.
+					if (Engine.scenes.Values.Any(s => s.Value.Any(o => o.components.Contains(t)))) return null;
 				}
 				return Placeholder(name).AddComponent(t);
 			}

@@ -30,7 +30,7 @@ namespace UnityEngine
 		public bool CompareTag(string tag) { return objectTag == tag; }
 
 		public bool activeSelf { get { return active; } }
-		public bool activeInHierarchy
+		internal bool activeInHierarchy
 		{
 			get { return active && !isAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
@@ -45,7 +45,7 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type) { return Engine.AddComponent(this, type); }
 
-		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c)); }
+		internal Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c)); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
 		public static GameObject Find(string name) { return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }

@@ -20,10 +20,10 @@ namespace UnityEngine
 
 		internal static bool IsEngineType(Type t) { return t.Assembly == engine; }
 
-		/// <summary>A class the serializer stores by value: [Serializable], not a collection, not the runtime's own.</summary>
+		/// <summary>A class the serializer stores by value: [Serializable] (or an event), not a collection, not the runtime's own.</summary>
 		internal static bool IsPlainSerializable(Type t)
 		{
-			return t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+			return t.IsClass && (t.IsDefined(typeof(SerializableAttribute), false) || typeof(Events.UnityEventBase).IsAssignableFrom(t)) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
 				&& !typeof(IEnumerable).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly && !t.IsAbstract;
 		}
 
@@ -41,7 +41,7 @@ namespace UnityEngine
 			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral) continue;
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.IsLiteral) continue;
 					if (IsEngineType(t) || f.IsPublic || f.IsDefined(typeof(SerializeField), false)) list.Add(f);
 				}
 			return fieldCache[type] = list.ToArray();

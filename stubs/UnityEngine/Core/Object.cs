@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Object (engine not in the repository): the base of every engine object.
 // Destroyed objects compare equal to null; Instantiate copies objects the way the engine's
-// serializer does (see Cloner in EngineHost.cs).
+// serializer does (see Instantiate.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,8 +30,7 @@ namespace UnityEngine
 		public override int GetHashCode() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
+		public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{

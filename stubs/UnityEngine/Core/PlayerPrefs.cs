@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.PlayerPrefs (engine not in the repository): string preferences kept
-// as JSON in playerprefs.json under Application.persistentDataPath, written when set and on Save().
+// Stand-in for UnityEngine.PlayerPrefs (engine not in the repository): the preferences are a JSON
+// object of strings in playerprefs.json under Application.persistentDataPath. The scripts only read
+// them, so nothing here writes the file.
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -8,32 +9,12 @@ namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, string> prefs;
-		static string loadedFrom;
-
-		static string File { get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); } }
-
-		static Dictionary<string, string> Prefs
+		public static string GetString(string key)
 		{
-			get
-			{
-				string file = File;
-				if (prefs == null || loadedFrom != file)
-				{
-					loadedFrom = file;
-					prefs = System.IO.File.Exists(file)
-						? JsonConvert.DeserializeObject<Dictionary<string, string>>(System.IO.File.ReadAllText(file)) ?? new Dictionary<string, string>()
-						: new Dictionary<string, string>();
-				}
-				return prefs;
-			}
+			string file = Path.Combine(Application.persistentDataPath, "playerprefs.json");
+			if (!File.Exists(file)) return "";
+			var prefs = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file));
+			return prefs != null && prefs.TryGetValue(key, out string v) ? v : "";
 		}
-
-		public static string GetString(string key, string defaultValue = "")
-		{
-			return Prefs.TryGetValue(key, out string v) ? v : defaultValue;
-		}
-		public static void SetString(string key, string value) { Prefs[key] = value; Save(); }
-		public static void Save() { System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(Prefs)); }
 	}
 }

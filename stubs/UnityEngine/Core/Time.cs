@@ -10,9 +10,8 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static float time { get { return scaledTime; } }
 		public static float deltaTime { get { return EngineHost.FrameStep * timeScale; } }
-		public static float unscaledDeltaTime { get { return EngineHost.FrameStep; } }
 		public static float fixedDeltaTime { get { return EngineHost.FrameStep; } }
-		public static float realtimeSinceStartup { get { return realTime; } }
+		internal static float realtimeSinceStartup { get { return realTime; } }
 		public static int frameCount { get { return frames; } }
 	}
 }

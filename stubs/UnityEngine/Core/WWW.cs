@@ -28,7 +28,6 @@ namespace UnityEngine
 		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			try
 			{
 				string target = Redirect(url);
@@ -52,10 +51,7 @@ namespace UnityEngine
 			return EngineHost.WebHost.TrimEnd('/') + u.PathAndQuery;
 		}
 
-		public string url { get; }
-		public bool isDone { get { return true; } }
 		public string error { get; }
-		public byte[] bytes { get { return data; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(data); } }
 		public override bool keepWaiting { get { return false; } }
 

@@ -1,18 +1,47 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using UnityEngine;
 
 /// <summary>
 /// The start: registers the scenes, loads scene 0 and runs frames on simulated time, printing what the game logs.
-/// Usage: dotnet run --project example [frames]
+/// Unless GAME_WEB_HOST says otherwise, the scripts' web requests (the connectivity probe) go to a small answerer
+/// on this machine. Usage: dotnet run --project example [frames]
 /// </summary>
 public static class Program
 {
 	public static void Main(string[] args)
 	{
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
+		if (string.IsNullOrEmpty(EngineHost.WebHost))
+			EngineHost.WebHost = AnswerOnThisMachine();
 		Scenes.Register();
 		EngineHost.LoadScene(0);
 		EngineHost.Run(frames);
 		Console.WriteLine("Scene after " + frames + " frames: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+	}
+
+	static string AnswerOnThisMachine()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		string host = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		var listener = new HttpListener();
+		listener.Prefixes.Add(host + "/");
+		listener.Start();
+		listener.BeginGetContext(Answer, listener);
+		return host;
+	}
+
+	static void Answer(IAsyncResult result)
+	{
+		var listener = (HttpListener)result.AsyncState;
+		HttpListenerContext context = listener.EndGetContext(result);
+		listener.BeginGetContext(Answer, listener);
+		byte[] body = Encoding.UTF8.GetBytes("ok");
+		context.Response.OutputStream.Write(body, 0, body.Length);
+		context.Response.Close();
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GameSparks.RT;
+using DG.Tweening;
 
 public partial class InGameController : MonoBehaviour
 {

@@ -1,7 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using GameSparks.Api.Responses;
 using GameSparks.RT;
+using GameSparks.Core;
+using System;
 
 public partial class InGameController : MonoBehaviour {
 

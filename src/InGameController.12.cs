@@ -1,7 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using DG.Tweening;
+using GameSparks.Core;
+using GameSparks.Api.Responses;
+using GameSparks.Api.Messages;
 using GameSparks.RT;
+using UnityEngine.Purchasing;
 
 public partial class InGameController : MonoBehaviour 
 {

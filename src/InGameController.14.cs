@@ -2,7 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GameSparks.RT;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using System.IO.Compression;
 
 /// <summary>
 /// This script contains the code for main gameplay. Here we sync players, handle turns, sync discards and draw,

@@ -2,7 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using GameSparks.Core;
+using GameSparks.RT;
+using GameSparks.Api.Messages;
+using GameSparks.Api.Requests;
 using UnityEngine.UI;
+using DG.Tweening;
 
 public partial class InGameController : MonoBehaviour
 {

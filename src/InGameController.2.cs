@@ -1,3 +1,4 @@
+using GameSparks.Api.Messages;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;

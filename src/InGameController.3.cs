@@ -1,6 +1,14 @@
+using System;
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
+using GameSparks.RT;
 using UnityEngine.UI;
+using DG.Tweening;
+using GameSparks.Core;
+using GameSparks.Api.Requests;
+using UnityEngine.Purchasing;
+using Facebook.Unity;
 
 public partial class InGameController : MonoBehaviour
 {

@@ -1,6 +1,14 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using Firebase.Messaging;
+using Facebook.Unity;
+using DG.Tweening;
+using Facebook.MiniJSON;
+using GameSparks.RT;
 using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public partial class InGameController : MonoBehaviour

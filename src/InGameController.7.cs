@@ -1,7 +1,14 @@
+using System;
 using System.Collections.Generic;
+using GameSparks.Api.Messages;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
+using DG.Tweening;
+using Facebook.Unity;
 
 public partial class InGameController : MonoBehaviour
 {

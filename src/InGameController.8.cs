@@ -1,7 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
+using System.Linq;
 using GameSparks.RT;
+using GameSparks.Core;
+using DG.Tweening;
 using System.Collections;
+using System;
 
 public partial class InGameController : MonoBehaviour
 {

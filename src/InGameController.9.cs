@@ -1,6 +1,9 @@
 using UnityEngine;
+using UnityEngine.UI;
 using System.Collections.Generic;
+using DG.Tweening;
 using System.Collections;
+using System.Linq;
 
 public partial class InGameController : MonoBehaviour
 {

@@ -2,7 +2,14 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine;
+using System.Security.Cryptography;
+using DG.Tweening;
+using GameSparks.Api.Messages;
 using GameSparks.Api.Responses;
+using GameSparks.Core;
+using Facebook.Unity;
+using GameSparks.Api.Requests;
+using UnityEngine.SceneManagement;
 
 public partial class InGameController : MonoBehaviour
 {

@@ -1,7 +1,7 @@
-using GameSparks.Api.Responses;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using GameSparks.Api.Responses;
 using UnityEngine.SceneManagement;
 /// <summary>
 /// Counts down after a dropped connection during a match; when it runs out the match is abandoned

@@ -210,9 +210,9 @@ public partial class InGameController : MonoBehaviour
     public void InitializePlayersNoServer()
     {
         Debug.Log("initialize ns");
-        // A new player reaches the table before the backend has sent the game; NewUserInitHelper
-        // deals once it has.
-        if (UltimateController.Instance.singlePlayerClass == null || UltimateController.Instance.singlePlayerClass.bot == null)
+        // A new player reaches the table before the backend has sent the game (no score to play to
+        // yet); NewUserInitHelper deals once it has.
+        if (UltimateController.Instance.singlePlayerClass == null || string.IsNullOrEmpty(UltimateController.Instance.singlePlayerClass.score))
         {
             Debug.Log("initialize ns -- no game yet");
             return;

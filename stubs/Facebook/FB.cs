@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK's FB entry point (SDK not in the repository): Init succeeds at
-// once, but sign-in is never granted: login answers with an error and IsLoggedIn stays false,
+// once, but sign-in is never granted: login answers with an error on the next frame and IsLoggedIn stays false,
 // and the Graph API, app requests and sharing answer "not logged in".
 using System;
 using System.Collections.Generic;
@@ -28,7 +28,16 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
-			Answer(callback, "Sign-in is not available");
+			// As the SDK's sign-in dialog does, the answer comes on a later frame, not within the call.
+			var dialog = new UnityEngine.GameObject("Facebook sign-in dialog").AddComponent<SignInDialog>();
+			UnityEngine.Object.DontDestroyOnLoad(dialog.gameObject);
+			dialog.answer = () => Answer(callback, "Sign-in is not available");
+		}
+
+		sealed class SignInDialog : UnityEngine.MonoBehaviour
+		{
+			internal Action answer;
+			void Update() { Destroy(gameObject); answer(); }
 		}
 
 		public static void LogOut()

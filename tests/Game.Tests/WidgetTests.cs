@@ -1,0 +1,280 @@
+using System.Collections.Generic;
+using System.Linq;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+using Xunit;
+
+/// <summary>The widgets and effects of the screens, run through their own components on the frame loop.</summary>
+public class WidgetTests : GameTest
+{
+	static void AssertNoException() { Assert.False(Logged("Exception:"), string.Join("\n", EngineHost.Logged.Where(l => l.Contains("Exception:")))); }
+
+	// A table scroller as the menu's prefab holds it: a ScrollRect whose content has 8 children 100 apart;
+	// the snap keeps children 5..2 as pages 0..3 (x 500, 400, 300, 200).
+	static (HorizontalScrollSnap, Transform) Scroller()
+	{
+		var view = new GameObject("Tables").AddComponent<RectTransform>().gameObject;
+		var content = new GameObject("Content").AddComponent<RectTransform>();
+		content.SetParent(view.transform);
+		for (int i = 0; i < 8; i++)
+		{
+			var child = new GameObject("Table" + i).AddComponent<RectTransform>();
+			child.SetParent(content);
+			child.localPosition = new Vector3(i * 100, 0, 0);
+		}
+		view.AddComponent<ScrollRect>().content = content;
+		var snap = view.AddComponent<HorizontalScrollSnap>();
+		EngineHost.Step();
+		return (snap, content);
+	}
+
+	static void Drag(HorizontalScrollSnap snap, Transform content, float fingerFrom, float fingerTo, float contentTo)
+	{
+		Input.touches = new[] { new Touch { position = new Vector2(fingerFrom, 0) } };
+		snap.OnBeginDrag(new PointerEventData());
+		snap.OnDrag(new PointerEventData());
+		Input.touches = new[] { new Touch { position = new Vector2(fingerTo, 0) } };
+		content.localPosition = new Vector3(contentTo, 0, 0);
+		snap.OnDrag(new PointerEventData());
+		EngineHost.Run(3);
+		snap.OnEndDrag(new PointerEventData());
+		EngineHost.Run(60);
+	}
+
+	[Fact]
+	public void HorizontalScrollSnapSnapsToTheNearestPageAfterADrag()
+	{
+		var (snap, content) = Scroller();
+		Drag(snap, content, 500, 480, 330);
+		Assert.Equal(300f, content.localPosition.x, 2);
+		Assert.Equal(2, snap.CurrentPage);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void HorizontalScrollSnapFastSwipeGoesOnePageFromWhereTheDragBegan()
+	{
+		var (snap, content) = Scroller();
+		Drag(snap, content, 500, 480, 300);
+		// a swipe of 150 px (between 100 and 200) within 30 frames: one page on, though 295 is nearest to page 2
+		Drag(snap, content, 500, 350, 295);
+		Assert.Equal(1, snap.CurrentPage);
+		Assert.Equal(400f, content.localPosition.x, 2);
+		// a longer swipe is a plain drag again: nearest page
+		Drag(snap, content, 500, 250, 310);
+		Assert.Equal(2, snap.CurrentPage);
+		Assert.Equal(300f, content.localPosition.x, 2);
+	}
+
+	[Fact]
+	public void ThreeDotsCyclesItsDotsAndStopsOnDisable()
+	{
+		var dots = new GameObject("Searching").AddComponent<ThreeDots>();
+		Text text = dots.text1 = dots.gameObject.AddComponent<Text>();
+		var seen = new List<string>();
+		for (int i = 0; i < 150; i++)
+		{
+			EngineHost.Step();
+			if (seen.Count == 0 || seen[seen.Count - 1] != text.text) seen.Add(text.text);
+		}
+		Assert.Equal(new[] { "", ".", "..", "...", ".", "..", "...", ".", "..", "..." }, seen.Take(10));
+		dots.enabled = false;
+		string stopped = text.text;
+		EngineHost.Run(60);
+		Assert.Equal(stopped, text.text);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void SideMenuSelectItemShowsTheChosenItemSelectedAndTheOthersNot()
+	{
+		var menu = new GameObject("SideMenu").AddComponent<SideMenu>();
+		menu.Items = new List<SideMenuItem>();
+		for (int i = 0; i < 4; i++)
+		{
+			var item = new GameObject("Tab" + i).AddComponent<SideMenuItem>();
+			item.transform.SetParent(menu.transform);
+			item.Selected = new GameObject("Selected");
+			item.NotSelected = new GameObject("NotSelected");
+			item.Selected.SetActive(i == 0);
+			item.NotSelected.SetActive(i != 0);
+			menu.Items.Add(item);
+		}
+		menu.SelectItem(2);
+		menu.SelectItem(3);
+		for (int i = 0; i < 4; i++)
+		{
+			Assert.Equal(i == 3, menu.Items[i].Selected.activeSelf);
+			Assert.Equal(i != 3, menu.Items[i].NotSelected.activeSelf);
+		}
+		Assert.Equal(3, menu.Items[3].transform.GetSiblingIndex());
+		// closing the menu goes back to the first tab
+		menu.gameObject.SetActive(false);
+		Assert.True(menu.Items[0].Selected.activeSelf);
+		Assert.False(menu.Items[3].Selected.activeSelf);
+	}
+
+	[Fact]
+	public void AnimatorEventPopUpHidesOnEverySecondCall()
+	{
+		var popUp = new GameObject("PopUp");
+		var events = popUp.AddComponent<AnimatorEventPopUp>();
+		events.DisableObject();
+		Assert.True(popUp.activeSelf);
+		events.DisableObject();
+		Assert.False(popUp.activeSelf);
+		popUp.SetActive(true);
+		events.DisableObject();
+		Assert.True(popUp.activeSelf);
+		events.DisableObject();
+		Assert.False(popUp.activeSelf);
+	}
+
+	[Fact]
+	public void DenemeHeldKeyMovesTheBodyWithDOTweenToItsTarget()
+	{
+		var deneme = new GameObject("Deneme").AddComponent<Deneme>();
+		deneme.bod = new GameObject("Ball").AddComponent<Rigidbody>();
+		Input.SetKey(KeyCode.Q, true);
+		EngineHost.Step();
+		Input.SetKey(KeyCode.Q, false);
+		EngineHost.Run(10);
+		Assert.InRange(deneme.bod.transform.position.x, 0.5f, 9.5f);
+		EngineHost.Run(30);
+		Assert.Equal(new Vector3(10f, 0f, 0f), deneme.bod.transform.position);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void ShineRotateSpinsClockwiseByItsSpeedEachFrame()
+	{
+		var shine = new GameObject("Shine").AddComponent<ShineRotate>();
+		EngineHost.Run(20);
+		Assert.Equal(350f, shine.transform.eulerAngles.z, 2);
+	}
+
+	[Fact]
+	public void EffectPingPongsTheImageColourAndSlidesInALoop()
+	{
+		var go = new GameObject("Sparkle");
+		var image = go.AddComponent<Image>();
+		var effect = go.AddComponent<Effect>();
+		effect.speedMin = effect.speedMax = 1f;
+		effect.waitDurationMin = effect.waitDurationMax = 1f;
+		effect.Slide = true;
+		go.transform.localPosition = new Vector3(0, -68, 0);
+		EngineHost.Run(15);
+		Assert.Equal(0.5f, image.color.a, 2);
+		// 5 units a second down, and from -70 back up to 70
+		Assert.InRange(go.transform.localPosition.y, 69f, 70f);
+		EngineHost.Run(15);
+		Assert.Equal(1f, image.color.a, 2);
+		EngineHost.Run(15);
+		Assert.Equal(0.5f, image.color.a, 2);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void SpineObjectPlaysAnAnimationByNameAfterItsDelay()
+	{
+		var go = new GameObject("Win");
+		var graphic = go.AddComponent<SkeletonGraphic>();
+		var spine = go.AddComponent<SpineObject>();
+		EngineHost.Step();
+		spine.PlayAnimWithName("win", 0.5f);
+		EngineHost.Run(10);
+		Assert.Null(graphic.AnimationState.GetCurrent(0));
+		EngineHost.Run(10);
+		Assert.Equal("win", graphic.AnimationState.GetCurrent(0).Animation.Name);
+		Assert.False(graphic.AnimationState.GetCurrent(0).Loop);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void LevelUpCoinMoverFliesTheCoinToItsTargetInThirtyStepsThenStartsOver()
+	{
+		var coin = new GameObject("Coin").AddComponent<RectTransform>();
+		coin.sizeDelta = new Vector2(70, 70);
+		var mover = coin.gameObject.AddComponent<LevelUpCoinMover>();
+		mover.newPos = new Vector3(90, -60, 0);
+		mover.startTimeMin = mover.startTimeMax = 1f;
+		EngineHost.Run(25);
+		Assert.Equal(Vector3.zero, coin.localPosition);
+		var path = new List<Vector3>();
+		for (int i = 0; i < 60 && (path.Count == 0 || coin.localPosition != Vector3.zero); i++)
+		{
+			EngineHost.Step();
+			if (coin.localPosition != Vector3.zero) path.Add(coin.localPosition);
+		}
+		// 29 steps of (3, -2) are seen; the 30th reaches the target and puts the coin back at the origin, at 70x70
+		Assert.Equal(29, path.Count);
+		Assert.Equal(87f, path[28].x, 2);
+		Assert.Equal(-58f, path[28].y, 2);
+		Assert.Equal(Vector3.zero, coin.localPosition);
+		Assert.Equal(new Vector2(70, 70), coin.sizeDelta);
+		// and it takes off again after its delay
+		EngineHost.Run(40);
+		Assert.NotEqual(Vector3.zero, coin.localPosition);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void AnimatorEventReportsTheEndOfTheAnimationOnEverySecondCallAndTogglesTheOverview()
+	{
+		var events = new GameObject("CreateRoom").AddComponent<AnimatorEvent>();
+		EngineHost.FillInspector(events);
+		events.overviewMenu.SetActive(false);
+		int finished = 0;
+		AnimatorEvent.animFinish += () => finished++;
+		events.AnimFinished();
+		Assert.Equal(0, finished);
+		events.AnimFinished();
+		Assert.Equal(1, finished);
+		events.OverviewOpen();
+		Assert.True(events.overviewMenu.activeSelf);
+		events.OverviewOpen();
+		Assert.False(events.overviewMenu.activeSelf);
+	}
+
+	[Fact]
+	public void AnimatorEventOnProfilePlaysTheTitleEffectATenthOfASecondAfterTheAvatar()
+	{
+		var events = new GameObject("Profile").AddComponent<AnimatorEventOnProfile>();
+		EngineHost.FillInspector(events);
+		events.AvatarEffect();
+		EngineHost.Step();
+		Assert.Empty(events.titleAnim.played);
+		EngineHost.Run(3);
+		Assert.Equal(new[] { "CreateRoomTitleEffect" }, events.titleAnim.played);
+	}
+
+	[Fact]
+	public void AnimatorEventOppoProfilePlaysTheReverseClipsOnEverySecondEventAndFreesTheButtons()
+	{
+		var events = new GameObject("OppoProfile").AddComponent<AnimatorEventOppoProfile>();
+		EngineHost.FillInspector(events);
+		events.oppoStatsBg.interactable = events.oppoProfileButton.interactable = false;
+		events.OppoStatAnim();
+		EngineHost.Step();
+		Assert.Empty(events.oppoStatAnimPart1Reverse.played);
+		events.OppoStatAnim();
+		EngineHost.Step();
+		Assert.Equal(new[] { "OppoStatAnimPart1Reverse" }, events.oppoStatAnimPart1Reverse.played);
+		Assert.Equal(new[] { "OppoStatAnimPart2Reverse" }, events.oppoStatAnimPart2Reverse.played);
+		events.AvtivateBgButton();
+		Assert.True(events.oppoStatsBg.interactable && events.oppoProfileButton.interactable);
+	}
+
+	[Fact]
+	public void AnimatorEventInboxMessagesDestroysTheMessageAtTheEndOfTheFrame()
+	{
+		var message = new GameObject("Message");
+		message.AddComponent<AnimatorEventInboxMessages>().DestroyObject();
+		Assert.True(message != null);
+		EngineHost.Step();
+		Assert.True(message == null);
+	}
+}

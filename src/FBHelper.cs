@@ -55,10 +55,7 @@ public class FBHelper : MonoSingleton<FBHelper>
         if (!FB.IsInitialized)
         {
             Debug.Log("Initializing Facebook...");
-            // The method is called right away and returns null, so FB.Init gets no completion
-            // callback; the method itself calls back into FacebookLogin while the SDK is not
-            // ready.
-            FB.Init(ConnectGameSparksToGameSparks(onFacebookLogin));
+            FB.Init(() => ConnectGameSparksToGameSparks(onFacebookLogin));
         }
         else
         {
@@ -151,7 +148,7 @@ public class FBHelper : MonoSingleton<FBHelper>
                         // Seconds since the saved single-player state, e.g. saved at 12:00:05 and
                         // now 12:00:17 gives 12.
                         MonoSingleton<UltimateController>.Instance.resumeGameTimeLeft = (int)(System.DateTime.Now - MonoSingleton<UltimateController>.Instance.checkTime).TotalSeconds;
-                        MonoSingleton<UltimateController>.Instance.bet = MonoSingleton<UltimateController>.Instance.noServerData.bet;
+                        MonoSingleton<UltimateController>.Instance.bet = FSerializer.FromJson<NoServerSaveData>(MonoSingleton<UltimateController>.Instance.dataNoServerDataString).bet;
 
 
                         // Resume is offered only within 20 seconds of the save; otherwise the

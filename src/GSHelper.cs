@@ -277,7 +277,7 @@ public class GSHelper : MonoSingleton<GSHelper>
                         // resumeGameTimeLeft holds the seconds elapsed since the saved time, e.g.
                         // saved at 12:00:00 and resumed at 12:00:15 gives 15.
                         MonoSingleton<UltimateController>.Instance.resumeGameTimeLeft = (int) ((DateTime.Now - MonoSingleton<UltimateController>.Instance.checkTime).TotalSeconds);
-                        MonoSingleton<UltimateController>.Instance.bet = MonoSingleton<UltimateController>.Instance.noServerData.bet;
+                        MonoSingleton<UltimateController>.Instance.bet = FSerializer.FromJson<NoServerSaveData>(MonoSingleton<UltimateController>.Instance.dataNoServerDataString).bet;
 
                         MonoSingleton<UltimateController>.Instance.noServerGame = true;
 

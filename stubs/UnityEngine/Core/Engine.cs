@@ -267,6 +267,7 @@ namespace UnityEngine
 				foreach (SceneObject so in scene.Value) new GameObject(so.objectName, so.components);
 				for (int i = first; i < objects.Count; i++)
 					foreach (Component c in objects[i].components.ToArray()) EngineHost.FillInspector(c);
+				EngineHost.SceneFilled?.Invoke(index);
 			}
 			finally { deferAwake--; }
 			foreach (GameObject g in objects.Skip(first).ToArray())

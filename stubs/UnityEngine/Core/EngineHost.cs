@@ -40,6 +40,12 @@ namespace UnityEngine
 		public static void LoadScene(int buildIndex) { Engine.RequestLoad(buildIndex, false); }
 
 		/// <summary>
+		/// Called when a scene's objects are made and their Inspector fields filled, before their Awake: the host gives
+		/// them what the scene file and its prefabs hold beyond blank placeholders (children, components, lists).
+		/// </summary>
+		public static Action<int> SceneFilled;
+
+		/// <summary>
 		/// One frame: Start for new scripts, FixedUpdate, Update, invokes, coroutines, LateUpdate,
 		/// end-of-frame coroutines, then destruction and scene loads.
 		/// </summary>
@@ -84,6 +90,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Engine.Clear();
+			SceneFilled = null;
 			Scheduler.Clear();
 			Resources.Clear();
 			Time.frames = 0; Time.scaledTime = 0f; Time.realTime = 0f; Time.timeScale = 1f;

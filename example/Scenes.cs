@@ -21,7 +21,7 @@ public static class Scenes
 			new SceneObject("Controller", typeof(FullLoginScript), typeof(Loader)));
 		EngineHost.RegisterScene(2, "MainMenu",
 			new SceneObject("Controller", typeof(MainMenuController), typeof(SocialController), typeof(ProfileMenuController),
-				typeof(BankController), typeof(Purchaser), typeof(InboxController)),
+				typeof(BankController), typeof(Purchaser), typeof(InboxController)) { tag = "MainMenuController" },
 			new SceneObject("Sound", typeof(SoundManager)),
 			new SceneObject("Main Camera", typeof(Camera)));
 		EngineHost.RegisterScene(3, "Table",

@@ -25,10 +25,8 @@ public abstract class GameTest : IDisposable
 		EngineHost.DataPath = dataPath;
 		EngineHost.WebHost = null;
 		EngineHost.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		foreach (Type t in typeof(UltimateController).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral)
-					f.SetValue(null, null);
+		foreach (var field in startValues)
+			field.Key.SetValue(null, field.Value);
 		foreach (Type t in typeof(UltimateController).Assembly.GetTypes().Where(t => !t.IsAbstract && IsSingleton(t)))
 		{
 			Type s = typeof(MonoSingleton<>).MakeGenericType(t);
@@ -38,6 +36,13 @@ public abstract class GameTest : IDisposable
 		Scenes.Register();
 		lock (EngineHost.Logged) EngineHost.Logged.Clear();
 	}
+
+	/// <summary>The game's static fields as a fresh start has them (taken before the first test runs any script).</summary>
+	static readonly System.Collections.Generic.Dictionary<FieldInfo, object> startValues = typeof(UltimateController).Assembly.GetTypes()
+		.Where(t => !t.IsGenericTypeDefinition)
+		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+		.Where(f => !f.IsInitOnly && !f.IsLiteral)
+		.ToDictionary(f => f, f => f.GetValue(null));
 
 	static bool IsSingleton(Type t)
 	{

@@ -264,7 +264,7 @@ namespace UnityEngine
 			deferAwake++;
 			try
 			{
-				foreach (SceneObject so in scene.Value) new GameObject(so.objectName, so.components);
+				foreach (SceneObject so in scene.Value) new GameObject(so.objectName, so.components).tag = so.tag;
 				for (int i = first; i < objects.Count; i++)
 					foreach (Component c in objects[i].components.ToArray()) EngineHost.FillInspector(c);
 				EngineHost.SceneFilled?.Invoke(index);

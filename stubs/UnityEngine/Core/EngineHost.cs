@@ -14,6 +14,8 @@ namespace UnityEngine
 	{
 		public readonly string objectName;
 		public readonly Type[] components;
+		/// <summary>The object's tag in the scene file.</summary>
+		public string tag = "Untagged";
 		public SceneObject(string objectName, params Type[] components) { this.objectName = objectName; this.components = components; }
 	}
 

@@ -572,6 +572,11 @@ public class MainMenuController : MonoBehaviour
 		DailyGiftCollect("Ads");
 	}
 
+	void ProfileInfoRetry()
+	{
+		GetProfileInfo();
+	}
+
 	public void WatchEarnButtonPressed()
 	{
 		// When no videos remain, this shows the wait time from the last server value instead of
@@ -2137,12 +2142,12 @@ public class MainMenuController : MonoBehaviour
 						{
 							MonoSingleton<UltimateController>.Instance.leaderboardDaily.Add(leaderboardMultipleDataClass.me_LB_DAILY_MOST_EARNING);
 						}
-						else
+					}
+					else
+					{
+						if(leaderboardMultipleDataClass.guest_LB_DAILY_MOST_EARNING != null)
 						{
-							if(leaderboardMultipleDataClass.guest_LB_DAILY_MOST_EARNING != null)
-							{
-								InsertLeaderboardGuestEntry(leaderboardMultipleDataClass.guest_LB_DAILY_MOST_EARNING, 3);
-							}
+							InsertLeaderboardGuestEntry(leaderboardMultipleDataClass.guest_LB_DAILY_MOST_EARNING, 3);
 						}
 					}
 
@@ -2195,9 +2200,9 @@ public class MainMenuController : MonoBehaviour
                 // requests share.
                 if(requestLimit <= 10)
 				{
-					// Invoke calls GetProfileInfo with its default arguments, so a retry runs as a
-					// button action with isBank false.
-					Invoke("GetProfileInfo", (float)UnityEngine.Random.Range(0, 2));
+					// Invoke calls only methods without parameters, so the retry goes through
+					// ProfileInfoRetry: GetProfileInfo with its defaults, a button action with isBank false.
+					Invoke("ProfileInfoRetry", (float)UnityEngine.Random.Range(0, 2));
 				}
 				requestLimit++;
             }

@@ -138,6 +138,19 @@ public class SocialTests : MenuSceneTest
 	}
 
 	[Fact]
+	public void GuestsOwnEntryTakesItsPlaceOnTheAllTimeAndDailyBoards()
+	{
+		string guest = Entry(0, "me1", "Me", 400);
+		answer = (key, d) => key == "LB_GET_ENTRIES_MULTIPLE" && d.JSON.Contains("\"social\":0")
+			? "{\"scriptData\":{\"entries_LB_ALLTIME_MOST_WEALTH\":[" + Entry(1, "p1", "Bob", 500) + "],\"guest_LB_ALLTIME_MOST_WEALTH\":" + guest.Replace("9000", "9500")
+				+ ",\"entries_LB_DAILY_MOST_EARNING\":[" + Entry(1, "p1", "Bob", 500) + "," + Entry(2, "p2", "Cy", 300) + "],\"guest_LB_DAILY_MOST_EARNING\":" + guest + "}}" : null;
+		OpenMenu();
+		Assert.False(UC.isFacebookLoggedIn);
+		Assert.Equal(new[] { "me1" }, UC.leaderboardAllTime.Select(e => e.playerId));
+		Assert.Equal(new[] { "p1", "me1" }, UC.leaderboardDaily.Select(e => e.playerId));
+	}
+
+	[Fact]
 	public void FriendRequestReceivedIsAcceptedOrRejectedThroughItsPopUp()
 	{
 		OpenMenu();

@@ -109,32 +109,45 @@ public static class TableFixture
 	}
 
 	/// <summary>
-	/// Loads scene 3 (outside a frame: at once, Awake and OnEnable run) and gives its objects what the scene file and
-	/// prefabs hold; Start runs in the next frame.
+	/// From now on every load of scene 3 gives its objects, before their Awake, what the scene file and the prefabs
+	/// hold beyond blank placeholders: the 52 cards in CardArray, deckBase's child, the skip button's children, and
+	/// the Text/Button/Image/Animator/TextMesh/Canvas components the table reads.
 	/// </summary>
+	public static void TableScene()
+	{
+		EngineHost.SceneFilled = index =>
+		{
+			if (index != 3) return;
+			InGameController t = UnityEngine.Object.FindObjectOfType<InGameController>();
+			t.CardArray = Deck();
+			new GameObject("deckItem").transform.SetParent(t.deckBase.transform);
+			Transform skip = Child(t.skipButton.transform, typeof(Button));
+			for (int i = 0; i < 4; i++) Child(skip, typeof(CanvasGroup));
+			t.canvasScreenSpace.AddComponent<Canvas>();
+			t.cardLeftText.AddComponent<TextMesh>();
+			t.LineMe.AddComponent<SpriteRenderer>();
+			t.LineEnemy.AddComponent<SpriteRenderer>();
+			foreach (GameObject g in new[] { t.scorePlayer, t.scoreEnemy, t.PlayerNameText, t.PlayerGoldText, t.EnemyNameText, t.EnemyGoldText,
+				t.oppoStatsGold, t.oppoStatsName, t.oppoStatsLevel, t.setText, t.setTextEnemy, t.deadwoodText, t.deadwoodTextEnemy })
+				g.AddComponent<Text>();
+			foreach (GameObject g in new[] { t.emojiButton, t.endScreenemojiButton, t.oppoStatsAddFriend, t.oppoStatsRemoveFriend,
+				t.knockButton, t.ginButton, t.sortButton, t.passButton })
+				g.AddComponent<Button>();
+			foreach (GameObject g in new[] { t.MyTimer, t.EnemyTimer, t.oppoStatsAvatar, t.oppoStatsFrame, t.oppoStatsCharm }) g.AddComponent<Image>();
+			foreach (GameObject g in new[] { t.deckBase, t.disconnectPopUp, t.GameEndErrorPopUp, t.endScreenRounds, t.endScreenCanvas2, t.emojiEnemyEndGame,
+				t.emojiEnemyEndGame2, t.emojiPlayerEndGame2, t.emojiPlayerEndGame })
+				g.AddComponent<Animator>();
+			for (int i = 0; i < 6; i++) t.settingObjects.Add(new GameObject("setting" + i));
+			t.oppoStats = Enumerable.Range(0, 6).Select(i => new GameObject("stat" + i).AddComponent<Text>()).ToArray();
+		};
+	}
+
+	/// <summary>Loads scene 3 (outside a frame: at once, with TableScene's objects); Start runs in the next frame.</summary>
 	public static InGameController LoadTable()
 	{
+		TableScene();
 		EngineHost.LoadScene(3);
-		InGameController t = UnityEngine.Object.FindObjectOfType<InGameController>();
-		t.CardArray = Deck();
-		new GameObject("deckItem").transform.SetParent(t.deckBase.transform);
-		Transform skip = Child(t.skipButton.transform, typeof(Button));
-		for (int i = 0; i < 4; i++) Child(skip, typeof(CanvasGroup));
-		t.canvasScreenSpace.AddComponent<Canvas>();
-		t.cardLeftText.AddComponent<TextMesh>();
-		foreach (GameObject g in new[] { t.scorePlayer, t.scoreEnemy, t.PlayerNameText, t.PlayerGoldText, t.EnemyNameText, t.EnemyGoldText,
-			t.oppoStatsGold, t.oppoStatsName, t.oppoStatsLevel })
-			g.AddComponent<Text>();
-		foreach (GameObject g in new[] { t.emojiButton, t.endScreenemojiButton, t.oppoStatsAddFriend, t.oppoStatsRemoveFriend,
-			t.knockButton, t.ginButton, t.sortButton, t.passButton })
-			g.AddComponent<Button>();
-		foreach (GameObject g in new[] { t.MyTimer, t.EnemyTimer, t.oppoStatsAvatar }) g.AddComponent<Image>();
-		t.oppoStatsFrame.AddComponent<Image>();
-		t.oppoStatsCharm.AddComponent<Image>();
-		foreach (GameObject g in new[] { t.disconnectPopUp, t.GameEndErrorPopUp }) g.AddComponent<Animator>();
-		for (int i = 0; i < 6; i++) t.settingObjects.Add(new GameObject("setting" + i));
-		t.oppoStats = Enumerable.Range(0, 6).Select(i => new GameObject("stat" + i).AddComponent<Text>()).ToArray();
-		return t;
+		return UnityEngine.Object.FindObjectOfType<InGameController>();
 	}
 
 	static Transform Child(Transform parent, Type component)
@@ -144,13 +157,19 @@ public static class TableFixture
 		return g.transform;
 	}
 
+	/// <summary>The game the backend makes against its bot (SinglePlayer), to play to 50 points for a bet of 10.</summary>
+	public static string SinglePlayerJson(int cheatPercent = 0)
+	{
+		return @"{""roomId"":""1"",""score"":""50"",""bet"":10,""initialJackpot"":0,
+			""player"":{""playerId"":""p1"",""peerId"":1,""displayName"":""Me"",""level"":1,""gold"":1000,""statistics"":{}},
+			""bot"":{""playerId"":""bot"",""peerId"":2,""displayName"":""Bot"",""level"":3,""gold"":5000,""cheatPercent"":" + cheatPercent + @",""statistics"":{}}}";
+	}
+
 	/// <summary>The SINGLE_PLAYER_FOUND script message: the game the backend made against its bot.</summary>
 	public static GSData SinglePlayerFound(int cheatPercent = 0)
 	{
-		return GSServerStandIn.Data(@"{""@class"":"".ScriptMessage"",""data"":{""action"":""SINGLE_PLAYER_FOUND"",""content"":{""singlePlayerInfo"":{
-			""roomId"":""1"",""score"":""50"",""bet"":10,""initialJackpot"":0,
-			""player"":{""playerId"":""p1"",""peerId"":1,""displayName"":""Me"",""level"":1,""gold"":1000,""statistics"":{}},
-			""bot"":{""playerId"":""bot"",""peerId"":2,""displayName"":""Bot"",""level"":3,""gold"":5000,""cheatPercent"":" + cheatPercent + @",""statistics"":{}}}}}}");
+		return GSServerStandIn.Data(@"{""@class"":"".ScriptMessage"",""data"":{""action"":""SINGLE_PLAYER_FOUND"",""content"":{""singlePlayerInfo"":"
+			+ SinglePlayerJson(cheatPercent) + "}}}");
 	}
 
 	/// <summary>A request's attribute, as RequestClass sets it on the LogEventRequest.</summary>
@@ -173,7 +192,7 @@ public static class TableFixture
 		uc.isNewPlayer = true;
 		uc.newPlayerLock = true;
 		InGameController t = LoadTable();
-		EngineHost.RunUntil(() => uc.myCards.Count == 10 && uc.enemyCard.Count == 10, 300);
+		EngineHost.RunUntil(() => uc.myCards.Count == 10 && uc.enemyCard.Count + uc.discards.Count == 11, 300);
 		return t;
 	}
 
@@ -181,5 +200,108 @@ public static class TableFixture
 	public static void Mouse(Component target, string message)
 	{
 		target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, null);
+	}
+
+	public static CardSaveInfo Saved(string card)
+	{
+		Cards c = Prefab(card).GetComponent<Cards>();
+		return new CardSaveInfo(c.value, c.cardId, c.sortValue, c.value2, c.suit);
+	}
+
+	/// <summary>
+	/// A game against the computer as UltimateController.Save keeps it: the hands, the pile (last = top) and the
+	/// deck still to deal, in state gameState.
+	/// </summary>
+	public static NoServerSaveData Save(int gameState, string[] mine, string[] computer, string[] pile, string[] deck)
+	{
+		var dealt = mine.Concat(computer).Concat(pile).ToList();
+		return new NoServerSaveData
+		{
+			gameState = gameState,
+			myCards = mine.Select(Saved).ToList(),
+			enemyCard = computer.Select(Saved).ToList(),
+			discards = pile.Select(Saved).ToList(),
+			CardArrayShuffle = dealt.Concat(deck).Select(Saved).ToList(),
+			cardArrayIndex = dealt.Count,
+			cardLeftNumber = deck.Length,
+			cardSortingOrder = 3 + 3 * pile.Length,
+			bet = 10,
+			singlePlayerClass = FSerializer.FromJson<SinglePlayer>(SinglePlayerJson()),
+			packet103 = new PacketManager103()
+		};
+	}
+
+	/// <summary>Writes playerInfo.dat as UltimateController.Save leaves it when the game is left mid-game.</summary>
+	public static void WriteSave(NoServerSaveData save)
+	{
+		System.IO.Directory.CreateDirectory(Application.persistentDataPath);
+		string json = "{\"resumeGame\":true,\"time\":" + "\"" + DateTime.Now.ToString("o") + "\"," + "\"noServerDataString\":" + FSerializer.ToJson(FSerializer.ToJson(save)) + "}";
+		System.IO.File.WriteAllText(Application.persistentDataPath + "/playerInfo.dat", json);
+	}
+
+	/// <summary>
+	/// The start after a game was left: the managers load playerInfo.dat, the device login finds the saved game
+	/// (noServerCountinue), and the menu takes the player straight back to the table, where it resumes.
+	/// </summary>
+	public static InGameController ResumeSavedGame(Func<string, GSData, string> other = null)
+	{
+		GSServerStandIn.Handler = (type, req) =>
+		{
+			string a = other?.Invoke(type, req);
+			if (a == null && type == "DeviceAuthenticationRequest") a = "{\"userId\":\"p1\",\"scriptData\":{\"extra\":{\"appRateBonus\":0}}}";
+			return GSServerStandIn.Data(a ?? "{\"scriptData\":{}}");
+		};
+		UltimateController uc = StartManagers();
+		MonoSingleton<GSHelper>.Instance.DeviceLogin(() => { });
+		EngineHost.RunUntil(() => uc.noServerCountinue, 30);
+		InGameController t = LoadTable();
+		EngineHost.Step();
+		return t;
+	}
+
+	/// <summary>A saved game, resumed: see Save and ResumeSavedGame.</summary>
+	public static InGameController ResumedGame(int gameState, string[] mine, string[] computer, string[] pile, string[] deck, Func<string, GSData, string> other = null)
+	{
+		WriteSave(Save(gameState, mine, computer, pile, deck));
+		return ResumeSavedGame(other);
+	}
+
+	/// <summary>The player drags a hand card to a point of the table (world units) and lets it go.</summary>
+	public static void DragTo(GameObject card, Vector3 world)
+	{
+		Cards c = card.GetComponent<Cards>();
+		Mouse(c, "OnMouseDown");
+		Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+		Mouse(c, "OnMouseDrag");
+		Mouse(c, "OnMouseUp");
+	}
+
+	/// <summary>
+	/// The app is closed and started again on this machine: every object, coroutine, static event and singleton goes
+	/// (as GameTest does before each test); the data folder, and so playerInfo.dat, stays.
+	/// </summary>
+	public static void NextStart()
+	{
+		EngineHost.Reset();
+		GSServerStandIn.Reset();
+		foreach (Type t in typeof(UltimateController).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral)
+					f.SetValue(null, null);
+		foreach (Type t in typeof(UltimateController).Assembly.GetTypes().Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType
+			&& t.BaseType.GetGenericTypeDefinition() == typeof(MonoSingleton<>)))
+		{
+			Type m = typeof(MonoSingleton<>).MakeGenericType(t);
+			m.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			m.GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		}
+		Scenes.Register();
+	}
+
+	/// <summary>Runs frames until the hand's cards have reached their slots and can be touched again.</summary>
+	public static void Settle()
+	{
+		UltimateController uc = MonoSingleton<UltimateController>.Instance;
+		EngineHost.RunUntil(() => uc.myCards.All(c => c.tag == "OnHand"), 120);
 	}
 }

@@ -1,0 +1,66 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The table's rules: card identity, the hand's score, the two sorts of the sort button.</summary>
+public class TableTests : GameTest
+{
+	static UltimateController Uc => UltimateController.Instance;
+	static string[] Hand() => Uc.myCards.Select(TableFixture.Name).ToArray();
+
+	static readonly string[] Computer = { "karo 1", "karo 2", "karo 3", "karo 4", "kupa 9", "kupa 10", "sinek 9", "maça 2", "maça 3", "maça 10" };
+
+	[Fact]
+	public void ServerCardToIndexAndClientCardToServerCardAgreeForAll52Cards()
+	{
+		GameSparks.Core.GSServerStandIn.Handler = (type, req) => null;
+		TableFixture.StartManagers();
+		InGameController table = TableFixture.LoadTable();
+		for (int i = 0; i < 52; i++)
+		{
+			CardInfo server = table.ClientCardToServerCard(table.CardArray[i].GetComponent<Cards>());
+			Assert.Equal(i, table.ServerCardToIndex(server));
+			Assert.Equal(i / 13 + 1, server.suit);
+			Assert.Equal(i % 13 + 1, server.rank);
+		}
+	}
+
+	/// <summary>
+	/// A card dragged to another slot of the hand is laid out there and the hand is scored again: the 7s make a set
+	/// rather than completing the kupa run, sinek A-3 is a run, and the deadwood less the card to throw is the score.
+	/// </summary>
+	[Fact]
+	public void ACardDraggedWithinTheHandIsScoredWithRunsSetsAndDeadwood()
+	{
+		string[] mine = { "kupa 5", "kupa 6", "kupa 7", "karo 7", "maça 7", "sinek 1", "sinek 2", "sinek 3", "maça 13", "karo 12", "sinek 9" };
+		TableFixture.ResumedGame(3, mine, Computer, new[] { "sinek 10" }, new[] { "kupa 1", "kupa 2" });
+
+		GameObject nine = Uc.myCards[10];
+		TableFixture.DragTo(nine, new Vector3(-4.5f, -3.5f, 0f));
+
+		Assert.Equal("sinek 9", Hand()[1]);
+		Assert.Equal(11, Uc.myCards.Count);
+		Assert.Equal(3, Uc.gameState);
+		// deadwood kupa 5 + kupa 6 + K + Q + 9 = 40, less the king thrown away
+		Assert.Equal(30, Uc.score);
+		Assert.Equal(new[] { "kupa 5", "kupa 6", "karo 12", "maça 13", "sinek 9" }.OrderBy(n => n), Uc.deadwoods.Select(TableFixture.Name).OrderBy(n => n));
+		Assert.False(Logged("Exception:"));
+	}
+
+	[Theory]
+	[InlineData("sets", new[] { "kupa 5", "kupa 6", "kupa 7", "karo 7", "maça 7", "sinek 1", "sinek 2", "sinek 3", "maça 13", "karo 12" },
+		new[] { "kupa 7", "karo 7", "maça 7" })]
+	[InlineData("runs", new[] { "kupa 11", "kupa 12", "kupa 13", "karo 11", "maça 11", "sinek 1", "sinek 2", "sinek 3", "karo 2", "maça 4" },
+		new[] { "kupa 11", "kupa 12", "kupa 13" })]
+	public void TheSortButtonKeepsTheGroupingWithLessDeadwood(string winner, string[] mine, string[] firstMeld)
+	{
+		TableFixture.ResumedGame(2, mine, Computer, new[] { "sinek 10" }, new[] { "kupa 1", "kupa 2" });
+
+		Uc.myCards.Reverse();
+		Object.FindObjectOfType<InGameController>().SortButtonPressed();
+
+		Assert.Equal(10, Uc.myCards.Count);
+		Assert.False(Logged("Exception:"));
+		Assert.True(firstMeld.OrderBy(n => n).SequenceEqual(Hand().Take(3).OrderBy(n => n)), winner + ": " + string.Join(", ", Hand()));
+	}
+}

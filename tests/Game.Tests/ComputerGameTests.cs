@@ -31,13 +31,13 @@ public class ComputerGameTests : GameTest
 	InGameController.NoServerRequestDataEndGame EndRequest(string action) =>
 		FSerializer.FromJson<InGameController.NoServerRequestDataEndGame>(requests.Last(r => r.Key == action).Value);
 
-	/// <summary>The backend's answer to the end of a hand: the round's winner and score, both hands as laid out.</summary>
+	/// <summary>The backend's answer to the end of a hand: the round's winner (the knocker) and score, both hands as laid out.</summary>
 	static string EndAnswer(string result, int winner, int score)
 	{
 		const string hand = @"{""peerId"":PEER,""handBeforeLayoff"":{""sets"":[],""deadwoods"":[]},""handAfterLayoff"":{""sets"":[],""deadwoods"":[]}}";
 		string rounds = result == "Tie" ? "" : @",""rounds"":[{""winner"":" + winner + @",""score"":" + score + @",""endResult"":""" + result + @"""}]";
 		return @"{""scriptData"":{""gameCompleted"":false,""endState"":{""winner"":" + winner + @",""endResult"":""" + result + @""",""knocker"":"
-			+ hand.Replace("PEER", "1") + @",""other"":" + hand.Replace("PEER", "2") + @"},""singlePlayerInfo"":"
+			+ hand.Replace("PEER", winner == 1 ? "1" : "2") + @",""other"":" + hand.Replace("PEER", winner == 1 ? "2" : "1") + @"},""singlePlayerInfo"":"
 			+ TableFixture.SinglePlayerJson().Replace(@"""initialJackpot"":0", @"""initialJackpot"":0" + rounds) + "}}";
 	}
 
@@ -58,6 +58,24 @@ public class ComputerGameTests : GameTest
 		Assert.Equal(31, Uc.cardLeftNumber);
 		Assert.Equal(21, Uc.myCards.Concat(Uc.enemyCard).Concat(Uc.discards).Select(TableFixture.Name).Distinct().Count());
 		Assert.Contains(requests, r => r.Key == "StartGame");
+		Assert.False(Logged("Exception:"));
+	}
+
+	[Fact]
+	public void WhenBothPassTheFaceUpCardTheComputerStartsFromTheDeck()
+	{
+		InGameController table = TableFixture.NewPlayerGame(Backend());
+		// The computer had the first say and declined the face-up card: the player's pass phase.
+		Assert.True(EngineHost.RunUntil(() => Uc.gameState == 1, 300));
+		GameObject faceUp = Uc.discards.Single();
+
+		table.PassButtonPressed();
+		Assert.Equal(4, Uc.gameState);
+		Assert.True(EngineHost.RunUntil(() => Uc.gameState == 2, 300));
+		Assert.Equal(30, Uc.cardLeftNumber);
+		Assert.Equal(10, Uc.enemyCard.Count);
+		Assert.Same(faceUp, Uc.discards[0]);
+		Assert.Equal(2, Uc.discards.Count);
 		Assert.False(Logged("Exception:"));
 	}
 
@@ -92,6 +110,22 @@ public class ComputerGameTests : GameTest
 	}
 
 	[Fact]
+	public void WhenThePlayersTimeRunsOutTheGameDrawsAndDiscardsForHimAndTheComputerGoesOn()
+	{
+		InGameController table = TableFixture.ResumedGame(2, Mine, Computer, new[] { "sinek 10" },
+			new[] { "sinek 4", "kupa 1", "kupa 2", "kupa 3", "kupa 4", "sinek 6" }, Backend());
+
+		Assert.True(EngineHost.RunUntil(() => Uc.gameState == 10, 2000));
+		Assert.Equal(1, table.timeoutCount);
+		Assert.True(EngineHost.RunUntil(() => Uc.gameState == 4, 100));
+		Assert.Equal(10, Uc.myCards.Count);
+		Assert.Equal(5, Uc.cardLeftNumber);
+		Assert.Equal(2, Uc.discards.Count);
+		Assert.True(EngineHost.RunUntil(() => Uc.gameState == 2, 300));
+		Assert.False(Logged("Exception:"));
+	}
+
+	[Fact]
 	public void AKnockEndsTheHandWithBothHandsSentAndTheBackendsScoresShown()
 	{
 		string[] mine = { "sinek 1", "sinek 2", "sinek 3", "karo 5", "kupa 5", "maça 5", "kupa 7", "kupa 8", "kupa 9", "maça 13" };
@@ -115,6 +149,45 @@ public class ComputerGameTests : GameTest
 		Assert.Equal(0, Uc.oppoEndScore);
 		EngineHost.Run(30);
 		Assert.False(Logged("Exception:"));
+	}
+
+	[Fact]
+	public void TheComputerGoesGinOnceItsHandIsMelded()
+	{
+		string[] mine = { "sinek 1", "sinek 2", "sinek 3", "kupa 5", "maça 5", "sinek 5", "karo 9", "maça 12", "maça 13", "sinek 8" };
+		string[] computer = { "karo 1", "karo 2", "karo 3", "karo 4", "kupa 7", "kupa 8", "kupa 9", "maça 2", "maça 3", "sinek 13" };
+		// The player draws and throws sinek Q, karo K, sinek J, kupa A; the computer draws karo 5, kupa 10, kupa 6, maça A.
+		string[] deck = { "sinek 12", "karo 5", "karo 13", "kupa 10", "sinek 11", "kupa 6", "kupa 1", "maça 1", "kupa 2", "maça 4", "sinek 4", "maça 9" };
+		InGameController table = TableFixture.ResumedGame(2, mine, computer, new[] { "sinek 10" }, deck, Backend(EndAnswer("Gin", 2, 20)));
+		for (int turn = 0; turn < 5 && Uc.gameState == 2; turn++)
+		{
+			TableFixture.Mouse(table.PileNewCard, "OnMouseDown");
+			TableFixture.Settle();
+			TableFixture.DragTo(Uc.myCards[10], new Vector3(4.65f, 1.31f, 0f));
+			EngineHost.RunUntil(() => Uc.gameState != 4, 300);
+		}
+		// Its fourth turn (no finish before the third) melds every card but the one it throws: gin.
+		Assert.Equal(6, Uc.gameState);
+		Assert.True(EngineHost.RunUntil(() => Uc.isGameEnd, 300));
+		Assert.Equal(2, EndRequest("EndGame").knockerPeerId);
+		Assert.Equal(11, EndRequest("EndGame").players[1].handCards.Count);
+		Assert.Equal(20, Uc.oppoEndScore);
+	}
+
+	[Fact]
+	public void AKnockTheBackendRefusesAsAlreadyCompletedEndsOnTheErrorPopUp()
+	{
+		string[] mine = { "sinek 1", "sinek 2", "sinek 3", "karo 5", "kupa 5", "maça 5", "kupa 7", "kupa 8", "kupa 9", "maça 13" };
+		InGameController table = TableFixture.ResumedGame(2, mine, Computer, new[] { "sinek 10" }, new[] { "karo 12", "kupa 1" },
+			Backend(@"{""error"":{""error"":""SinglePlayer gameCompleted 2""}}"));
+
+		TableFixture.Mouse(table.PileNewCard, "OnMouseDown");
+		table.KnockButtonPressed();
+		Assert.True(EngineHost.RunUntil(() => table.GameEndErrorPopUp.activeSelf, 300));
+		Assert.Equal(-1, Uc.gameState);
+		Assert.True(Uc.packet103.gameCompleted);
+		Assert.False(Uc.isGameEnd);
+		Assert.Contains("PopUpCome", table.GameEndErrorPopUp.GetComponent<Animator>().played);
 	}
 
 	[Fact]

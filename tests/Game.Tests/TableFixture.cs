@@ -138,6 +138,10 @@ public static class TableFixture
 				t.emojiEnemyEndGame2, t.emojiPlayerEndGame2, t.emojiPlayerEndGame })
 				g.AddComponent<Animator>();
 			for (int i = 0; i < 6; i++) t.settingObjects.Add(new GameObject("setting" + i));
+			t.GameEndErrorPopUp.SetActive(false);
+			t.notifPopUp.AddComponent<Animator>();
+			Child(t.notifPopUp.transform, typeof(Text));
+			Child(t.notifPopUp.transform, typeof(Text));
 			t.oppoStats = Enumerable.Range(0, 6).Select(i => new GameObject("stat" + i).AddComponent<Text>()).ToArray();
 		};
 	}
@@ -277,26 +281,17 @@ public static class TableFixture
 	}
 
 	/// <summary>
-	/// The app is closed and started again on this machine: every object, coroutine, static event and singleton goes
-	/// (as GameTest does before each test); the data folder, and so playerInfo.dat, stays.
+	/// The app is closed and started again on this machine: everything goes as before each test (GameTest's fresh
+	/// start), except the data folder, and so playerInfo.dat, which stays.
 	/// </summary>
 	public static void NextStart()
 	{
-		EngineHost.Reset();
-		GSServerStandIn.Reset();
-		foreach (Type t in typeof(UltimateController).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral)
-					f.SetValue(null, null);
-		foreach (Type t in typeof(UltimateController).Assembly.GetTypes().Where(t => !t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType
-			&& t.BaseType.GetGenericTypeDefinition() == typeof(MonoSingleton<>)))
-		{
-			Type m = typeof(MonoSingleton<>).MakeGenericType(t);
-			m.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			m.GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		}
-		Scenes.Register();
+		string data = EngineHost.DataPath;
+		new Restart();
+		EngineHost.DataPath = data;
 	}
+
+	sealed class Restart : GameTest { }
 
 	/// <summary>Runs frames until the hand's cards have reached their slots and can be touched again.</summary>
 	public static void Settle()

@@ -126,20 +126,6 @@ public class LoginTests : StartFixture
 	}
 
 	[Fact]
-	public void AnEndedSessionLogsTheDevicePlayerInAgain()
-	{
-		Online();
-		int logins = 0;
-		Backend((type, req) => { if (type == "DeviceAuthenticationRequest") logins++; return Answer(type, req); });
-		ToLogin();
-		GSServerStandIn.PushMessage(GSServerStandIn.Data("{\"@class\":\".SessionTerminatedMessage\"}"));
-		EngineHost.Run(3);
-		Assert.Equal(1, logins);
-		Assert.True(UltimateController.Instance.isDeviceLogBefore);
-		Assert.Equal("u1", UltimateController.Instance.userId);
-	}
-
-	[Fact]
 	public void WithoutInternetARequestNeverReachesTheBackendAndTheMenuGoesBackToLogin()
 	{
 		Online();

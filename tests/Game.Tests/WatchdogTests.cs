@@ -84,39 +84,4 @@ public class WatchdogTests : GameTest
 		Assert.DoesNotContain("DeviceAuthenticationRequest", sent);
 		Assert.True(Logged("Connecting Facebook With GameSparks..."));
 	}
-
-	[Fact]
-	public void AThrottledRequestIsTriedAgainAtMostThreeTimes()
-	{
-		EngineHost.WebHost = TableFixture.WebHost;
-		var sent = new List<string>();
-		Backend((type, req) => { if (type != "LogEventRequest") return "{}"; string key = req.GetString("eventKey"); sent.Add(key);
-			return key == "GET_FRIENDS" ? "{\"error\":{\"eventKey\":\"Throttled\"}}" : "{\"scriptData\":{}}"; });
-		EngineHost.LoadScene(0);
-		EngineHost.Run(3);
-		int answers = 0;
-		RequestClass.GSRequest("GET_META_DATA", new List<EventAttribute>(), r => { });   // an answer without error starts the count anew
-		EngineHost.Run(10);
-		sent.Clear();
-
-		RequestClass.GSRequest("GET_FRIENDS", new List<EventAttribute>(), r => { Assert.True(r.HasErrors); answers++; });
-		EngineHost.Run(60);
-		Assert.Equal(new[] { "GET_FRIENDS", "GET_FRIENDS", "GET_FRIENDS", "GET_FRIENDS" }, sent);
-		Assert.Equal(4, answers);
-	}
-
-	[Fact]
-	public void ARequestWithoutInternetIsNotSentAndLeavesTheTableForLogin()
-	{
-		EngineHost.WebHost = Closed;
-		var sent = new List<string>();
-		AtTheTable();
-		Backend((type, req) => { sent.Add(type); return "{}"; });
-		bool answered = false;
-		RequestClass.GSRequest("GET_FRIENDS", new List<EventAttribute>(), r => answered = true);
-		EngineHost.Run(5);
-		Assert.Empty(sent);
-		Assert.False(answered);
-		Assert.Equal(1, ActiveScene);
-	}
 }

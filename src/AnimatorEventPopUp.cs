@@ -1,6 +1,6 @@
+using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using UnityEngine;
 
 public class AnimatorEventPopUp : MonoBehaviour
 {

@@ -1,7 +1,7 @@
-using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
+using UnityEngine.EventSystems;
 using System;
 using System.Collections.Generic;
 

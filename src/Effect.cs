@@ -1,8 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Messages;
 using GameSparks.Core;
-using UnityEngine;
-using UnityEngine.UI;
 
 public class Effect : MonoBehaviour
 {

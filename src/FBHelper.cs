@@ -1,19 +1,19 @@
-using GameSparks.Api;
-using GameSparks.Platforms;
-using GameSparks.RT;
-using GameSparks.Api.Messages;
-using Firebase.Messaging;
-using GameSparks.Api.Responses;
-using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Facebook.MiniJSON;
 using Facebook.Unity;
+using GameSparks.Api;
 using GameSparks.Core;
+using GameSparks.Platforms;
+using GameSparks.RT;
+using GameSparks.Api.Messages;
 using GameSparks.Api.Requests;
+using Firebase.Messaging;
+using GameSparks.Api.Responses;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// Links Facebook sign-in to the GameSparks backend and handles sharing, invites, profile pictures

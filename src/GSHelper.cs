@@ -1,10 +1,8 @@
-using GameSparks.Api;
-using DG.Tweening;
-using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using GameSparks.Api;
 using GameSparks.Api.Messages;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
@@ -12,6 +10,8 @@ using GameSparks.Core;
 using GameSparks.RT;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using DG.Tweening;
+using UnityEngine.UI;
 
 public class GSHelper : MonoSingleton<GSHelper>
 {

@@ -1,6 +1,6 @@
-using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// Row prefab for one received gold transfer; fields are wired in the Inspector and filled by

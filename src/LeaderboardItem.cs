@@ -1,6 +1,6 @@
-using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// Row prefab for a leaderboard entry; fields are assigned in the Inspector.

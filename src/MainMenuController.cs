@@ -1,10 +1,10 @@
-using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using UnityEngine.UI;
 using UnityEngine;
+using DG.Tweening;
 using GameSparks.Core;
 using GameSparks.Api.Messages;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,6 @@
-using UnityEngine;
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// Holds everything saved for the player in one object; a resumable match is kept in

@@ -1,5 +1,5 @@
-using UnityEngine;
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Both fields start null, so a saved container written before they are assigned stores no profile

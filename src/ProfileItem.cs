@@ -1,6 +1,6 @@
-using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// Holds the Inspector-wired visuals of one player profile card.

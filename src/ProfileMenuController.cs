@@ -1,9 +1,9 @@
-using DG.Tweening;
-using GameSparks.Api.Messages;
-using UnityEngine.SceneManagement;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using DG.Tweening;
+using GameSparks.Api.Messages;
+using UnityEngine.SceneManagement;
 
 
 /// <summary>

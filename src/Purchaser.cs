@@ -1,10 +1,10 @@
-using DG.Tweening;
-using GameSparks.Api.Requests;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System.Linq;
+using DG.Tweening;
+using GameSparks.Api.Requests;
 using UnityEngine.SceneManagement;
 
 /// <summary>

@@ -1,6 +1,6 @@
+using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine;
 
 /// <summary>
 /// Two alternative visuals for a side menu entry.

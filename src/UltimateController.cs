@@ -1,6 +1,3 @@
-using FullSerializer;
-using UnityEngine.Events;
-using UnityEngine.Purchasing;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,7 +5,10 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using GameSparks.RT;
 using System.IO;
+using FullSerializer;
 using System;
+using UnityEngine.Events;
+using UnityEngine.Purchasing;
 using GameSparks.Core;
 using Facebook.Unity;
 

@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 
 /// <summary>
@@ -22,7 +23,8 @@ public static class Program
 		Console.WriteLine("Scene after " + frames + " frames: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
 	}
 
-	static string AnswerOnThisMachine()
+	/// <summary>A small answerer on this machine for the scripts' web requests: every request gets "ok".</summary>
+	public static string AnswerOnThisMachine()
 	{
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
@@ -31,17 +33,16 @@ public static class Program
 		var listener = new HttpListener();
 		listener.Prefixes.Add(host + "/");
 		listener.Start();
-		listener.BeginGetContext(Answer, listener);
-		return host;
-	}
-
-	static void Answer(IAsyncResult result)
-	{
-		var listener = (HttpListener)result.AsyncState;
-		HttpListenerContext context = listener.EndGetContext(result);
-		listener.BeginGetContext(Answer, listener);
 		byte[] body = Encoding.UTF8.GetBytes("ok");
-		context.Response.OutputStream.Write(body, 0, body.Length);
-		context.Response.Close();
+		new Thread(() =>
+		{
+			while (true)
+			{
+				HttpListenerContext context = listener.GetContext();
+				context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.Close();
+			}
+		}) { IsBackground = true }.Start();
+		return host;
 	}
 }

@@ -62,6 +62,10 @@ public abstract class GameTest : IDisposable
 		lock (EngineHost.Logged) return EngineHost.Logged.Any(l => l.Contains(fragment));
 	}
 
+	static string localWeb;
+	/// <summary>The start's answerer on this machine for the scripts' web requests (the connectivity probe).</summary>
+	public static string LocalWeb => localWeb ??= Program.AnswerOnThisMachine();
+
 	protected static int ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
 
 	public void Dispose()

@@ -13,7 +13,6 @@ using Xunit;
 /// <summary>Main menu (scene 2): tables, create room, matchmaking, daily bonus, side menu, settings, help; rewarded video; sounds.</summary>
 public class MainMenuTests : GameTest
 {
-	static string webHost;
 	protected readonly List<GSData> requests = new List<GSData>();
 	protected readonly Dictionary<string, string> answers = new Dictionary<string, string>
 	{
@@ -31,16 +30,7 @@ public class MainMenuTests : GameTest
 	public MainMenuTests()
 	{
 		// the connectivity probe of every request (http://google.com) is answered here
-		if (webHost == null)
-		{
-			var port = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-			port.Start(); webHost = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port; port.Stop();
-			var web = new HttpListener();
-			web.Prefixes.Add(webHost + "/");
-			web.Start();
-			new Thread(() => { while (true) { var c = web.GetContext(); c.Response.StatusCode = 200; c.Response.Close(); } }) { IsBackground = true }.Start();
-		}
-		EngineHost.WebHost = webHost;
+		EngineHost.WebHost = LocalWeb;
 		// the ad SDK's singleton outlives a test: drop the handlers of earlier tests' menus
 		foreach (FieldInfo f in typeof(GoogleMobileAds.Api.RewardBasedVideoAd).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
 			f.SetValue(GoogleMobileAds.Api.RewardBasedVideoAd.Instance, null);

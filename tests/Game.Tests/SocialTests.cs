@@ -19,14 +19,13 @@ public abstract class MenuSceneTest : GameTest
 	protected Func<string, GSData, string> answer = (key, d) => null;
 	protected string friends = "[{\"playerId\":\"f1\",\"displayName\":\"Ann Lee\",\"level\":4}]";
 	protected long myGold = 2000;
-	static string webHost;
 
 	protected MainMenuController Menu => GameObject.Find("Controller").GetComponent<MainMenuController>();
 	protected static UltimateController UC => MonoSingleton<UltimateController>.Instance;
 
 	protected void OpenMenu()
 	{
-		EngineHost.WebHost = webHost ??= StartWeb();
+		EngineHost.WebHost = LocalWeb;
 		Backend((type, d) =>
 		{
 			if (type == "DeviceAuthenticationRequest") return "{\"userId\":\"me1\",\"displayName\":\"Me\",\"scriptData\":{\"extra\":{\"appRateBonus\":100}}}";
@@ -95,15 +94,6 @@ public abstract class MenuSceneTest : GameTest
 	protected static string PopupText(GameObject p) => p.transform.GetChild(1).GetChild(2).GetComponent<Text>().text;
 
 	protected static bool NoException() { lock (EngineHost.Logged) return !EngineHost.Logged.Any(l => l.StartsWith("Exception")); }
-
-	/// <summary>Answers every web request of the scripts (the connectivity probe) with 200, on this machine.</summary>
-	static string StartWeb()
-	{
-		var probe = new TcpListener(IPAddress.Loopback, 0); probe.Start(); int port = ((IPEndPoint)probe.LocalEndpoint).Port; probe.Stop();
-		var web = new HttpListener(); web.Prefixes.Add("http://127.0.0.1:" + port + "/"); web.Start();
-		System.Threading.Tasks.Task.Run(() => { while (true) { var c = web.GetContext(); c.Response.StatusCode = 200; c.Response.Close(); } });
-		return "http://127.0.0.1:" + port;
-	}
 }
 
 public class SocialTests : MenuSceneTest

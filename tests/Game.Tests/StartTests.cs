@@ -7,24 +7,10 @@ using Xunit;
 /// <summary>The start's shared fixture: a local address for the connectivity probe and the backend's answers to a device player.</summary>
 public abstract class StartFixture : GameTest
 {
-	static string web;
-
 	/// <summary>Answers the scripts' connectivity probe from this machine.</summary>
 	protected static void Online()
 	{
-		if (web == null)
-		{
-			var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			string address = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
-			free.Stop();
-			var listener = new HttpListener();
-			listener.Prefixes.Add(address + "/");
-			listener.Start();
-			Task.Run(async () => { while (true) (await listener.GetContextAsync()).Response.Close(); });
-			web = address;
-		}
-		EngineHost.WebHost = web;
+		EngineHost.WebHost = LocalWeb;
 	}
 
 	/// <summary>The backend's answers to a device player: login, player info, friends, rooms.</summary>

@@ -19,35 +19,9 @@ public static class TableFixture
 {
 	public static readonly string[] Suits = { "sinek", "karo", "kupa", "maça" };
 
-	static string webHost;
 
 	/// <summary>The connectivity probe of RequestClass (http://google.com) answered on this machine.</summary>
-	public static string WebHost
-	{
-		get
-		{
-			if (webHost != null) return webHost;
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			string host = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			var listener = new HttpListener();
-			listener.Prefixes.Add(host + "/");
-			listener.Start();
-			listener.BeginGetContext(Answer, listener);
-			return webHost = host;
-		}
-	}
-
-	static void Answer(IAsyncResult result)
-	{
-		var listener = (HttpListener)result.AsyncState;
-		HttpListenerContext context = listener.EndGetContext(result);
-		listener.BeginGetContext(Answer, listener);
-		byte[] body = Encoding.UTF8.GetBytes("ok");
-		context.Response.OutputStream.Write(body, 0, body.Length);
-		context.Response.Close();
-	}
+	public static string WebHost => GameTest.LocalWeb;
 
 	/// <summary>One card prefab (an asset, never live): Cards values, a BoxCollider2D, seven child renderers.</summary>
 	public static GameObject CardPrefab(int suit, int rank)

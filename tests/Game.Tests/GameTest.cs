@@ -23,7 +23,7 @@ public abstract class GameTest : IDisposable
 		GSServerStandIn.Reset();
 		Input.Clear();
 		EngineHost.DataPath = dataPath;
-		EngineHost.WebHost = null;
+		EngineHost.WebHost = "http://127.0.0.1:9"; // the scripts' web requests stay on this machine: nothing answers here
 		EngineHost.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		foreach (var field in startValues)
 			field.Key.SetValue(null, field.Value);

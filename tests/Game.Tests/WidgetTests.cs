@@ -277,4 +277,37 @@ public class WidgetTests : GameTest
 		EngineHost.Step();
 		Assert.True(message == null);
 	}
+
+	[Fact]
+	public void TestCodeSpaceMovesTheBallsToTenTheSecondOnAnArcAndRunsTheTimer()
+	{
+		var test = new GameObject("Test").AddComponent<TestCode>();
+		EngineHost.FillInspector(test);
+		Input.SetKey(KeyCode.Space, true);
+		EngineHost.Run(15);
+		Assert.True(test.ball2.transform.position.y > test.ball3.transform.position.y + 1f);
+		EngineHost.Run(30);
+		foreach (GameObject ball in new[] { test.ball, test.ball2, test.ball3 })
+			Assert.Equal(new Vector3(10, 0, 0), ball.transform.position);
+		Assert.True(float.Parse(test.timer.text, System.Globalization.CultureInfo.InvariantCulture) > 1f);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void SpineTestLoopsItsAnimationAndAClickEmptiesTheTrackThenQueuesItAgain()
+	{
+		var go = new GameObject("Spine");
+		var graphic = go.AddComponent<SkeletonGraphic>();
+		graphic.SkeletonData.Animations.Add(new Spine.Animation("play_default", 2f));
+		go.AddComponent<SpineTest>();
+		EngineHost.Step();
+		Assert.Equal("play_default", graphic.AnimationState.GetCurrent(0).Animation.Name);
+		Assert.True(graphic.AnimationState.GetCurrent(0).Loop);
+		Input.PressMouseButton(0);
+		EngineHost.Step();
+		Assert.NotEqual("play_default", graphic.AnimationState.GetCurrent(0).Animation.Name);
+		EngineHost.Run(160);
+		Assert.Equal("play_default", graphic.AnimationState.GetCurrent(0).Animation.Name);
+		AssertNoException();
+	}
 }

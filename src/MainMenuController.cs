@@ -577,6 +577,13 @@ public class MainMenuController : MonoBehaviour
 		GetProfileInfo();
 	}
 
+	string sendGiftRetryId;
+
+	void SendGiftRetry()
+	{
+		SendGift(sendGiftRetryId);
+	}
+
 	public void WatchEarnButtonPressed()
 	{
 		// When no videos remain, this shows the wait time from the last server value instead of
@@ -3131,13 +3138,15 @@ public class MainMenuController : MonoBehaviour
             if (response.HasErrors)
             {
 				// A throttled error is retried after a random 0–1 s delay, as long as requestLimit
-				// is at most 10. Invoke calls SendGift with no arguments.
+				// is at most 10. Invoke calls only methods without parameters, so the retry goes
+				// through SendGiftRetry with the same receiver.
 				if (response.Errors.JSON.Contains("Throttled") && requestLimit <= 10)
                 {
                     googleAnalytics.LogEvent(new EventHitBuilder().SetEventCategory("Error").SetEventAction("RequestLimit"));
 
                     Debug.Log("Request Limit");
-					Invoke("SendGift", (float)UnityEngine.Random.Range(0, 2));
+					sendGiftRetryId = userId;
+					Invoke("SendGiftRetry", (float)UnityEngine.Random.Range(0, 2));
 					requestLimit++;
 					return;
                 }

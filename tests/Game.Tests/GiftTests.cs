@@ -175,4 +175,17 @@ public class GiftTests : MenuSceneTest
 		Assert.Contains("PopUpCome", popup.played);
 		Assert.True(NoException());
 	}
+
+	[Fact]
+	public void AThrottledGiftIsSentAgainToTheSameFriend()
+	{
+		int tries = 0;
+		answer = (key, d) => key == "SEND_GIFT" && ++tries == 1 ? "{\"error\":{\"error\":\"Throttled\"}}" : null;
+		OpenMenu();
+		Menu.SendGift("f1");
+		EngineHost.Run(90);
+		// RequestClass sends the throttled request once more, and the menu's own retry sends it again
+		Assert.Equal(3, tries);
+		Assert.Equal(3, sent.Count(s => s.Contains("SEND_GIFT") && s.Contains("\"receiverId\":\"f1\"")));
+	}
 }

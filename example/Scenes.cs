@@ -1,9 +1,16 @@
 using System;
+using System.Linq;
+using QUAREVAN.UI;
+using Spine.Unity;
 using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// The engine's part of the start: which scripts each scene (0 splash, 1 login, 2 main menu, 3 table)
-/// puts on which named object. The scene files themselves are engine assets and are not in the repository.
+/// puts on which named object, and what the scene files and prefabs hold that no placeholder rule gives:
+/// the lengths of the lists the scripts index, the objects that start inactive, the widgets' objects,
+/// the card prefabs. The scene files themselves are engine assets and are not in the repository.
 /// </summary>
 public static class Scenes
 {
@@ -22,11 +29,149 @@ public static class Scenes
 		EngineHost.RegisterScene(2, "MainMenu",
 			new SceneObject("Controller", typeof(MainMenuController), typeof(SocialController), typeof(ProfileMenuController),
 				typeof(BankController), typeof(Purchaser), typeof(InboxController)) { tag = "MainMenuController" },
+			new SceneObject("Tables", typeof(ScrollRect), typeof(UI_InfiniteScroll)),
+			new SceneObject("SocialMenuTabs", typeof(SideMenu)),
+			new SceneObject("ProfileMenuPages", typeof(ScrollRect), typeof(HorizontalScrollSnap)) { },
 			new SceneObject("Sound", typeof(SoundManager)),
 			new SceneObject("Main Camera", typeof(Camera)));
 		EngineHost.RegisterScene(3, "Table",
 			new SceneObject("Controller", typeof(InGameController), typeof(InGameCountdown), typeof(CardPositionChecker)),
 			new SceneObject("Sound", typeof(SoundManager)),
 			new SceneObject("Main Camera", typeof(Camera)));
+		EngineHost.SceneFilled = Fill;
+	}
+
+	/// <summary>What the scene file and its prefabs hold, given to the scene's objects before their Awake.</summary>
+	static void Fill(int scene)
+	{
+		if (scene == 0)
+		{
+			SplashManager s = Find<SplashManager>();
+			Inactive(s.minorUpdatePopUp, s.majorUpdatePopUp, s.connectionPopUp, s.privacyPopUp);
+		}
+		else if (scene == 1)
+		{
+			FullLoginScript l = Find<FullLoginScript>();
+			Inactive(l.minorUpdatePopUp, l.majorUpdatePopUp, l.banPopUp, l.connectionPopUp, l.privacyPopUp, l.loading);
+			l.dummyLoginButton.AddComponent<TestLogin>();
+		}
+		else if (scene == 2)
+			MainMenu();
+		else if (scene == 3)
+			Table();
+	}
+
+	static void MainMenu()
+	{
+		MainMenuController m = Find<MainMenuController>();
+		m.dailyBonusDays = Items<DailyBonusItem>("day", 7);
+		foreach (DailyBonusItem day in m.dailyBonusDays) Inactive(day.Selected, day.Completed);
+		m.dailBonusBonuses = Objects("bonus", 7);
+		m.allSettings = Objects("setting", 9);
+		m.showcases = Objects("showcase", 3).ToList();
+		m.showcaseFrames = Objects("showcaseFrame", 3).ToList();
+		m.helpFAQs = Objects("faq", 6).ToList();
+		m.helpFAQBools = new bool[6].ToList();
+		m.toBeDeactivated = Objects("lobbyHidden", 1);
+		m.toBeActivated = Objects("lobbyShown", 3);
+		Inactive(m.dailyBonus, m.profileMenu, m.storeMenu, m.settingsMenu, m.helpMenu, m.createRoom, m.noMoneyPopUp, m.continueGamePopUp,
+			m.profileMenuSavePopUp, m.profileMenuSaveSuccessPopUp, m.levelUpPopUp, m.sendGiftPopUp, m.transactionSentPopUp, m.giftTransactionCamePopUp,
+			m.challengeRequestPopUp, m.friendRequestPopUp, m.connectionErrorPopUp, m.connectionPopUp, m.unlockItemPopUp, m.feedBackPopUp,
+			m.errorPopUp, m.tutor, m.unlockTablePopUp, m.rateUsPopUp, m.WatchEarnTutor, m.WatchEarnError, m.GoldPopUp, m.smallLoading,
+			m.minorUpdatePopUp, m.majorUpdatePopUp);
+
+		// The table carousel: play now, the three tables and the social table, each with its Spine animations.
+		UI_InfiniteScroll scroll = Find<UI_InfiniteScroll>();
+		scroll.TableItems = new[] { Items<TableItem>("playNow", 1)[0], m.table1, m.table2, m.table3, Items<TableItem>("social", 1)[0] };
+		Transform content = EngineHost.Placeholder("content").transform;
+		scroll.GetComponent<ScrollRect>().content = (RectTransform)content;
+		foreach (TableItem table in scroll.TableItems)
+		{
+			table.transform.SetParent(content, false);
+			table.Anim.transform.SetParent(table.transform, false);
+			foreach (string name in new[] { "animation_01", "animation_02", "animation_03", "animation_04" })
+				table.Anim.GetComponent<SkeletonGraphic>().SkeletonData.Animations.Add(new Spine.Animation(name, 1f));
+			table.LockScreen.SetActive(false);
+		}
+
+		SocialController social = Find<SocialController>();
+		social.socialMenuFriendsTopStats = Items<Text>("friendStat", 8).ToList();
+		social.toBeDeactivatedChallenge = Objects("challengeHidden", 1);
+		social.toBeActivatedChallenge = Objects("challengeShown", 3);
+		Inactive(social.socialMenu, social.socialMenuFriendStatsMenu, social.friendOfflinePopup);
+		SideMenu tabs = Find<SideMenu>();
+		tabs.Items = Items<SideMenuItem>("tab", 4).ToList();
+		foreach (SideMenuItem tab in tabs.Items) { tab.transform.SetParent(tabs.transform, false); tab.Selected.SetActive(false); }
+
+		ProfileMenuController p = Find<ProfileMenuController>();
+		p.Frames = Items<ProfileMenuItem>("frame", 10).ToList();
+		p.Charms = Items<ProfileMenuItem>("charm", 10).ToList();
+		p.Emojis = Items<ProfileMenuItem>("emoji", 10).ToList();
+		p.CardFronts = Items<ProfileMenuItem>("cardFront", 10).ToList();
+		p.CardBacks = Items<ProfileMenuItem>("cardBack", 10).ToList();
+		p.Bakcgrounds = Items<ProfileMenuItem>("background", 10).ToList();
+		Inactive(p.PreviewPopup);
+		HorizontalScrollSnap pages = Find<HorizontalScrollSnap>();
+		pages.profile = true;
+		pages.GetComponent<ScrollRect>().content = (RectTransform)EngineHost.Placeholder("pages").transform;
+		for (int i = 0; i < 6; i++) EngineHost.Placeholder("page" + i, pages.GetComponent<ScrollRect>().content);
+
+		Inactive(Find<BankController>().bankMenu, Find<InboxController>().inboxMenu);
+		Purchaser store = Find<Purchaser>();
+		Inactive(store.verifyPopUp, store.fbPopUp, store.successPopUp);
+	}
+
+	static void Table()
+	{
+		InGameController t = Find<InGameController>();
+		for (int v = 5; v >= 1; v--) t.CardArray = Deck("v" + v);
+		EngineHost.Placeholder("deckItem", t.deckBase.transform);
+		t.settingObjects = Objects("setting", 6).ToList();
+		t.oppoStats = Items<Text>("oppoStat", 6);
+		Inactive(t.EndGameScreen, t.gameIsSynching, t.findingPlayersPopUp, t.levelUpPopUp, t.loadingScreen, t.disconnectPopUp, t.notifPopUp,
+			t.endScreenCanvas2, t.endScreenCanvasWinner, t.endScreenRounds, t.GameEndErrorPopUp, t.ExitPopUp, t.emojiPlayer, t.emojiEnemy,
+			t.textEmojiPlayer, t.textEmojiEnemy);
+	}
+
+	/// <summary>
+	/// The 52 card prefabs of a card face, as OhNo loads them from Resources (cards_v1/sinekAce_v1 ...): the Cards values,
+	/// a collider, and seven drawn children, the last three the set marks, hidden.
+	/// </summary>
+	static System.Collections.Generic.List<GameObject> Deck(string version)
+	{
+		string[] suits = { "sinek", "karo", "kupa", "maça" };
+		string[] ranks = { "Ace", "2", "3", "4", "5", "6", "7", "8", "9", "10", "Joker", "Queen", "King" };
+		var deck = new System.Collections.Generic.List<GameObject>();
+		for (int s = 1; s <= 4; s++)
+			for (int r = 1; r <= 13; r++)
+			{
+				string path = "cards_" + version + "/" + suits[s - 1].Replace('ç', 'c') + ranks[r - 1] + "_" + version;
+				var card = (GameObject)Resources.Load(path, typeof(GameObject));
+				deck.Add(card);
+				if (card.transform.childCount > 0) continue;
+				Cards c = card.AddComponent<Cards>();
+				c.suit = suits[s - 1];
+				c.value = Math.Min(r, 10);
+				c.value2 = r;
+				c.sortValue = r * 10 + s;
+				c.cardId = (s - 1) * 13 + r;
+				card.AddComponent<BoxCollider2D>();
+				for (int i = 0; i < 7; i++) card.transform.GetChild(i).GetComponent<SpriteRenderer>().gameObject.SetActive(i < 4);
+			}
+		return deck;
+	}
+
+	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	static void Inactive(params GameObject[] objects) { foreach (GameObject g in objects) g.SetActive(false); }
+
+	static GameObject[] Objects(string name, int count)
+	{
+		return Enumerable.Range(0, count).Select(i => EngineHost.Placeholder(name + i)).ToArray();
+	}
+
+	static T[] Items<T>(string name, int count) where T : Component
+	{
+		return Objects(name, count).Select(g => g.GetComponent<T>()).ToArray();
 	}
 }

@@ -101,7 +101,7 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Fills the game's Inspector fields that are null, as a scene file would have: a reference to
-		/// a game script present in the scene points at it, other references get a blank placeholder
+		/// a game script that a scene registers points at it, other references get a placeholder of their own
 		/// (a blank object named after the field, with the component the field's type names; a blank
 		/// asset), null arrays and lists become empty, null strings "", null [Serializable] classes new.
 		/// The placeholders' own scripts are filled the same way before their Awake.
@@ -145,13 +145,10 @@ namespace UnityEngine
 			if (typeof(Component).IsAssignableFrom(t))
 			{
 				if (t.IsAbstract) return null;
-				if (!Cloner.IsEngineType(t))
-				{
-					Object found = Engine.objects.Where(g => !g.destroyed).SelectMany(g => g.components).FirstOrDefault(t.IsInstanceOfType);
-					if (found != null) return found;
-					// A scene's own script cannot be referenced from another scene: it stays empty until found.
-					if (Engine.scenes.Values.Any(s => s.Value.Any(o => o.components.Contains(t)))) return null;
-				}
+				// A reference to a script that a scene registers points at it (empty until that scene is up);
+				// any other reference gets a placeholder of its own.
+				if (!Cloner.IsEngineType(t) && Engine.scenes.Values.Any(s => s.Value.Any(o => o.components.Any(t.IsAssignableFrom))))
+					return Engine.objects.Where(g => !g.destroyed).SelectMany(g => g.components).FirstOrDefault(t.IsInstanceOfType);
 				return Placeholder(name).AddComponent(t);
 			}
 			if (typeof(Object).IsAssignableFrom(t))
@@ -170,11 +167,33 @@ namespace UnityEngine
 			return null;
 		}
 
-		static GameObject Placeholder(string name)
+		/// <summary>
+		/// A blank object standing for a scene object or prefab whose content is unknown: asked for a concrete
+		/// component it lacks, it gives a blank one (its Inspector fields filled); asked for a child past its children,
+		/// it gives blank ones; its copies and those children are placeholders too. A child of an asset is an asset.
+		/// </summary>
+		public static GameObject Placeholder(string name, Transform parent = null)
 		{
-			var go = new GameObject(name);
+			bool asset = Engine.makingAsset;
+			Engine.makingAsset = asset || parent != null && parent.gameObject.isAsset;
+			GameObject go;
+			try { go = new GameObject(name) { placeholder = true }; }
+			finally { Engine.makingAsset = asset; }
 			Engine.MakeRectTransform(go);
+			if (parent != null) go.transform.SetParent(parent, false);
 			return go;
+		}
+
+		/// <summary>Adds a blank component to a placeholder, with its Inspector fields filled, then wakes it.</summary>
+		internal static Component AddBlank(GameObject go, Type t)
+		{
+			Component c;
+			Engine.deferAwake++;
+			try { c = go.AddComponent(t); }
+			finally { Engine.deferAwake--; }
+			if (!Cloner.IsEngineType(t)) FillInspector(c);
+			Engine.Refresh(go);
+			return c;
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.GameObject (engine not in the repository): a named, tagged object that
-// holds components, exactly one of them its Transform, and can be switched active or inactive.
+// holds components, exactly one of them its Transform, and can be switched active or inactive. A
+// placeholder (EngineHost.Placeholder) gives a blank component of a type it lacks when asked for it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +12,7 @@ namespace UnityEngine
 		[NonSerialized] internal readonly List<Component> components = new List<Component>();
 		[NonSerialized] internal bool persistent;   // DontDestroyOnLoad (looked at on the root)
 		[NonSerialized] internal bool isAsset;      // a loaded resource / template: never live, never updated
+		[NonSerialized] internal bool placeholder;  // stands for a scene object or prefab whose content is unknown
 		internal bool active = true;
 		string objectTag = "Untagged";
 
@@ -46,7 +48,13 @@ namespace UnityEngine
 		public Component AddComponent(Type type) { return Engine.AddComponent(this, type); }
 
 		internal Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c)); }
-		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		/// <summary>A placeholder lacking a concrete component type gives a blank one (see EngineHost.Placeholder).</summary>
+		public T GetComponent<T>()
+		{
+			Component c = GetComponent(typeof(T));
+			if (c == null && placeholder && typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract) c = EngineHost.AddBlank(this, typeof(T));
+			return (T)(object)c;
+		}
 
 		public static GameObject Find(string name) { return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
 		public static GameObject FindGameObjectWithTag(string tag)

@@ -2,7 +2,7 @@
 // object with its children and components the way the engine's serializer does. The game's scripts
 // keep their public and [SerializeField] fields (arrays, lists and [Serializable] classes copied,
 // references into the copied hierarchy pointing at the copies); engine components keep all fields
-// except [NonSerialized] ones.
+// except [NonSerialized] ones. Copies of placeholders are placeholders.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -79,6 +79,7 @@ namespace UnityEngine
 		{
 			var d = new GameObject(s.name) { tag = s.tag };
 			d.active = s.activeSelf;
+			d.placeholder = s.placeholder;
 			if (s.transform is RectTransform) Engine.MakeRectTransform(d);
 			map[s] = d;
 			foreach (Component c in s.components)

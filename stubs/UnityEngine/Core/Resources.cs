@@ -22,8 +22,7 @@ namespace UnityEngine
 				Engine.makingAsset = true;
 				try
 				{
-					var go = new GameObject(name);
-					Engine.MakeRectTransform(go);
+					GameObject go = EngineHost.Placeholder(name);
 					asset = systemTypeInstance == typeof(GameObject) ? go : go.AddComponent(systemTypeInstance);
 				}
 				finally { Engine.makingAsset = false; }

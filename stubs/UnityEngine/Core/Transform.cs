@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Transform and UnityEngine.RectTransform (engine not in the repository):
 // parent, children in sibling order, and local position/rotation/scale stored as values; the world
 // values are composed from the parents (world = parent world + parent rotation * (parent scale * local)).
+// A placeholder's transform gives blank children past its own.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,7 +18,12 @@ namespace UnityEngine
 
 		public Transform parent { get { return parentTransform; } }
 		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
+		/// <summary>A placeholder asked for a child past its children gives blank placeholder children.</summary>
+		public Transform GetChild(int index)
+		{
+			while (gameObject.placeholder && index >= children.Count) EngineHost.Placeholder("child" + children.Count, this);
+			return children[index];
+		}
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }

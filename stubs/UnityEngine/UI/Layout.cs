@@ -6,6 +6,7 @@ namespace UnityEngine.UI
 {
 	public class Scrollbar : Selectable { }
 
+	[RequireComponent(typeof(RectTransform))]
 	public class ScrollRect : Behaviour
 	{
 		public class ScrollRectEvent : UnityEvent<Vector2> { }

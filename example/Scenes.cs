@@ -31,7 +31,7 @@ public static class Scenes
 				typeof(BankController), typeof(Purchaser), typeof(InboxController)) { tag = "MainMenuController" },
 			new SceneObject("Tables", typeof(ScrollRect), typeof(UI_InfiniteScroll)),
 			new SceneObject("SocialMenuTabs", typeof(SideMenu)),
-			new SceneObject("ProfileMenuPages", typeof(ScrollRect), typeof(HorizontalScrollSnap)) { },
+			new SceneObject("ProfileMenuPages", typeof(ScrollRect), typeof(HorizontalScrollSnap)),
 			new SceneObject("Sound", typeof(SoundManager)),
 			new SceneObject("Main Camera", typeof(Camera)));
 		EngineHost.RegisterScene(3, "Table",
@@ -47,12 +47,13 @@ public static class Scenes
 		if (scene == 0)
 		{
 			SplashManager s = Find<SplashManager>();
-			Inactive(s.minorUpdatePopUp, s.majorUpdatePopUp, s.connectionPopUp, s.privacyPopUp);
+			PopUps(s.minorUpdatePopUp, s.majorUpdatePopUp, s.connectionPopUp, s.privacyPopUp);
 		}
 		else if (scene == 1)
 		{
 			FullLoginScript l = Find<FullLoginScript>();
-			Inactive(l.minorUpdatePopUp, l.majorUpdatePopUp, l.banPopUp, l.connectionPopUp, l.privacyPopUp, l.loading);
+			PopUps(l.minorUpdatePopUp, l.majorUpdatePopUp, l.banPopUp, l.connectionPopUp, l.privacyPopUp);
+			Inactive(l.loading);
 			l.dummyLoginButton.AddComponent<TestLogin>();
 		}
 		else if (scene == 2)
@@ -74,11 +75,16 @@ public static class Scenes
 		m.helpFAQBools = new bool[6].ToList();
 		m.toBeDeactivated = Objects("lobbyHidden", 1);
 		m.toBeActivated = Objects("lobbyShown", 3);
-		Inactive(m.dailyBonus, m.profileMenu, m.storeMenu, m.settingsMenu, m.helpMenu, m.createRoom, m.noMoneyPopUp, m.continueGamePopUp,
-			m.profileMenuSavePopUp, m.profileMenuSaveSuccessPopUp, m.levelUpPopUp, m.sendGiftPopUp, m.transactionSentPopUp, m.giftTransactionCamePopUp,
-			m.challengeRequestPopUp, m.friendRequestPopUp, m.connectionErrorPopUp, m.connectionPopUp, m.unlockItemPopUp, m.feedBackPopUp,
-			m.errorPopUp, m.tutor, m.unlockTablePopUp, m.rateUsPopUp, m.WatchEarnTutor, m.WatchEarnError, m.GoldPopUp, m.smallLoading,
-			m.minorUpdatePopUp, m.majorUpdatePopUp);
+		Inactive(m.dailyBonus, m.profileMenu, m.storeMenu, m.settingsMenu, m.helpMenu, m.createRoom, m.tutor, m.WatchEarnTutor, m.smallLoading);
+		PopUps(m.noMoneyPopUp, m.continueGamePopUp, m.profileMenuSavePopUp, m.profileMenuSaveSuccessPopUp, m.levelUpPopUp, m.sendGiftPopUp,
+			m.transactionSentPopUp, m.giftTransactionCamePopUp, m.challengeRequestPopUp, m.friendRequestPopUp, m.connectionErrorPopUp, m.connectionPopUp,
+			m.unlockItemPopUp, m.feedBackPopUp, m.errorPopUp, m.unlockTablePopUp, m.rateUsPopUp, m.WatchEarnError, m.GoldPopUp, m.minorUpdatePopUp,
+			m.majorUpdatePopUp);
+		// the objects whose animations call the animator event scripts
+		m.canvas.GetComponent<AnimatorEvent>();
+		m.profileMenu.GetComponent<AnimatorEventOnProfile>();
+		m.settingsMenu.GetComponent<AnimatorEventAccountSettings>();
+		Find<InboxController>().messageBase.gameObject.GetComponent<AnimatorEventInboxMessages>();
 
 		// The table carousel: play now, the three tables and the social table, each with its Spine animations.
 		UI_InfiniteScroll scroll = Find<UI_InfiniteScroll>();
@@ -98,7 +104,8 @@ public static class Scenes
 		social.socialMenuFriendsTopStats = Items<Text>("friendStat", 8).ToList();
 		social.toBeDeactivatedChallenge = Objects("challengeHidden", 1);
 		social.toBeActivatedChallenge = Objects("challengeShown", 3);
-		Inactive(social.socialMenu, social.socialMenuFriendStatsMenu, social.friendOfflinePopup);
+		Inactive(social.socialMenu, social.socialMenuFriendStatsMenu);
+		PopUps(social.friendOfflinePopup);
 		SideMenu tabs = Find<SideMenu>();
 		tabs.Items = Items<SideMenuItem>("tab", 4).ToList();
 		foreach (SideMenuItem tab in tabs.Items) { tab.transform.SetParent(tabs.transform, false); tab.Selected.SetActive(false); }
@@ -110,7 +117,7 @@ public static class Scenes
 		p.CardFronts = Items<ProfileMenuItem>("cardFront", 10).ToList();
 		p.CardBacks = Items<ProfileMenuItem>("cardBack", 10).ToList();
 		p.Bakcgrounds = Items<ProfileMenuItem>("background", 10).ToList();
-		Inactive(p.PreviewPopup);
+		PopUps(p.PreviewPopup);
 		HorizontalScrollSnap pages = Find<HorizontalScrollSnap>();
 		pages.profile = true;
 		pages.GetComponent<ScrollRect>().content = (RectTransform)EngineHost.Placeholder("pages").transform;
@@ -118,7 +125,7 @@ public static class Scenes
 
 		Inactive(Find<BankController>().bankMenu, Find<InboxController>().inboxMenu);
 		Purchaser store = Find<Purchaser>();
-		Inactive(store.verifyPopUp, store.fbPopUp, store.successPopUp);
+		PopUps(store.verifyPopUp, store.fbPopUp, store.successPopUp);
 	}
 
 	static void Table()
@@ -128,9 +135,13 @@ public static class Scenes
 		EngineHost.Placeholder("deckItem", t.deckBase.transform);
 		t.settingObjects = Objects("setting", 6).ToList();
 		t.oppoStats = Items<Text>("oppoStat", 6);
-		Inactive(t.EndGameScreen, t.gameIsSynching, t.findingPlayersPopUp, t.levelUpPopUp, t.loadingScreen, t.disconnectPopUp, t.notifPopUp,
-			t.endScreenCanvas2, t.endScreenCanvasWinner, t.endScreenRounds, t.GameEndErrorPopUp, t.ExitPopUp, t.emojiPlayer, t.emojiEnemy,
-			t.textEmojiPlayer, t.textEmojiEnemy);
+		Inactive(t.EndGameScreen, t.gameIsSynching, t.loadingScreen, t.notifPopUp, t.endScreenCanvas2, t.endScreenCanvasWinner, t.endScreenRounds,
+			t.emojiPlayer, t.emojiEnemy, t.textEmojiPlayer, t.textEmojiEnemy);
+		PopUps(t.findingPlayersPopUp, t.levelUpPopUp, t.disconnectPopUp, t.GameEndErrorPopUp, t.ExitPopUp);
+		t.notifPopUp.GetComponent<AnimatorEvent>().notifAnim = t.notifPopUp.GetComponent<Animator>();
+		AnimatorEventOppoProfile oppo = t.oppoStatsBg.GetComponent<AnimatorEventOppoProfile>();
+		oppo.oppoStatsBg = t.oppoStatsBg;
+		oppo.oppoProfileButton = t.oppoProfileButton;
 	}
 
 	/// <summary>
@@ -164,6 +175,13 @@ public static class Scenes
 	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
 	static void Inactive(params GameObject[] objects) { foreach (GameObject g in objects) g.SetActive(false); }
+
+	/// <summary>Pop-ups start hidden; their closing animation's event hides them again (AnimatorEventPopUp).</summary>
+	static void PopUps(params GameObject[] popUps)
+	{
+		Inactive(popUps);
+		foreach (GameObject g in popUps) g.GetComponent<AnimatorEventPopUp>();
+	}
 
 	static GameObject[] Objects(string name, int count)
 	{

@@ -7,7 +7,7 @@ using GameSparks.RT;
 /// value (points, 10 for a figure), value2 (rank, Ace 1 to King 13), sortValue (hand order) and
 /// the server's cardId. basePos and baseRotation are the hand slot the card goes back to. A hand
 /// card is dragged to another slot, or out of the hand, which discards it; the top card of the
-/// pile is taken by touching it.
+/// pile, or the face-up card of the deal, is taken by touching it.
 /// </summary>
 public class Cards : MonoBehaviour
 {
@@ -62,7 +62,7 @@ public class Cards : MonoBehaviour
         if (ultimateController == null || ultimateController.holdingCard || notTouchable || !GetComponent<Collider2D>().enabled)
             return;
 
-        if (tag == "OnPile")
+        if (tag == "OnPile" || tag == "FirstCard")
         {
             TakeFromPile();
         }

@@ -207,6 +207,9 @@ public class Listener : MonoSingleton<Listener> {
             else if (SceneManager.GetActiveScene().buildIndex == 3) {
                 // In the game scene only a notification is shown. showLevelUp marks that the full
                 // level-up screen is still owed.
+                if (inGameController == null)
+                    inGameController = GameObject.Find("Controller").GetComponent<InGameController>();
+
                 inGameController.notifPopUp.transform.GetChild(1).GetComponent<Text>().text = "Level Up!";
                 inGameController.notifPopUp.GetComponent<Animator>().Play("Open");
                 UltimateController.Instance.showLevelUp = true;

@@ -1,5 +1,6 @@
-// Stand-in for the Facebook SDK's result interfaces and delegates (SDK not in the repository):
-// every answer of the stand-in is an ErrorResult carrying the error text and {"error": ...} raw.
+// Stand-in for the Facebook SDK's result interfaces and delegates (SDK not in the repository): every answer
+// of the stand-in is a StandInResult holding the raw result text (the handler's answer, or {"error": ...}
+// when refused) and reading Error, Cancelled, PostId and, for a picture, a blank Texture from it.
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -31,18 +32,31 @@ namespace Facebook.Unity
 		string PostId { get; }
 	}
 
-	class ErrorResult : ILoginResult, IGraphResult, IAppRequestResult, IShareResult
+	class StandInResult : ILoginResult, IGraphResult, IAppRequestResult, IShareResult
 	{
-		public ErrorResult(string error)
+		/// <summary>raw: the handler's answer; null: refused with refusal as the error.</summary>
+		public StandInResult(string raw, string refusal, bool picture)
 		{
-			Error = error;
-			RawResult = new JObject { ["error"] = error }.ToString(Newtonsoft.Json.Formatting.None);
+			RawResult = raw ?? new JObject { ["error"] = refusal }.ToString(Newtonsoft.Json.Formatting.None);
+			JObject fields = JToken.Parse(RawResult) as JObject ?? new JObject();
+			JToken error = fields["error"];
+			if (error is JObject)
+				Error = (string)error["message"] ?? error.ToString(Newtonsoft.Json.Formatting.None);
+			else if (error is JValue && error.Type != JTokenType.Null)
+				Error = (string)error;
+			JToken cancelled = fields["cancelled"];
+			Cancelled = cancelled != null && (cancelled.Type == JTokenType.Boolean ? (bool)cancelled : (string)cancelled == "true");
+			PostId = (string)(fields["postId"] ?? fields["post_id"]);
+			Token = (string)fields["access_token"];
+			if (picture && Error == null && !Cancelled)
+				Texture = new Texture2D(1, 1);
 		}
 
 		public string Error { get; private set; }
-		public bool Cancelled { get { return false; } }
+		public bool Cancelled { get; private set; }
 		public string RawResult { get; private set; }
-		public Texture2D Texture { get { return null; } }
-		public string PostId { get { return null; } }
+		public Texture2D Texture { get; private set; }
+		public string PostId { get; private set; }
+		internal string Token { get; private set; }
 	}
 }

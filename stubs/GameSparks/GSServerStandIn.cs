@@ -20,7 +20,8 @@
 //     PushPlayerDisconnect(peerId) reach every connected session.
 //   Timing: every answer, message, availability change and realtime callback is queued and delivered, in order,
 //     by a hidden object's Update in the frame after the one it was queued in (the handler itself runs then, just
-//     before its callback). Callbacks' exceptions are logged and the rest go on.
+//     before its callback). What the handler pushes while it answers arrives before that answer, as a server
+//     script's message does. Callbacks' exceptions are logged and the rest go on.
 //   Reset(): forgets handlers, queue, sessions, listeners, GS.GameSparksAvailable subscribers and the SDK start
 //     and authentication (for tests, next to EngineHost.Reset).
 //   Data(string json): a GSData from JSON, for answers and messages. Packets: RTData.Get().SetInt(i, v).SetString(j, s).
@@ -37,6 +38,7 @@ namespace GameSparks.Core
 		static Func<string, GSData, GSData> handler;
 		static readonly Queue<KeyValuePair<int, Action>> queue = new Queue<KeyValuePair<int, Action>>();
 		static GSStandInRunner runner;
+		static List<Action> pushedWhileAnswering;
 		internal static bool Initialised;
 		internal static readonly List<GameSparksRTUnity> Sessions = new List<GameSparksRTUnity>();
 
@@ -108,9 +110,21 @@ namespace GameSparks.Core
 			if (GS.GameSparksAvailable != null) GS.GameSparksAvailable(available);
 		}
 
+		/// <summary>What the handler pushes while it answers is delivered at once, before the answer's callback.</summary>
 		internal static GSData Answer(string requestType, GSData request)
 		{
-			GSData answer = GS.Available ? handler(requestType, request) : null;
+			GSData answer = null;
+			if (GS.Available)
+			{
+				pushedWhileAnswering = new List<Action>();
+				try { answer = handler(requestType, request); }
+				finally
+				{
+					List<Action> pushed = pushedWhileAnswering;
+					pushedWhileAnswering = null;
+					foreach (Action job in pushed) Run(job);
+				}
+			}
 			return answer ?? Data("{\"error\":{\"error\":\"timeout\"}}");
 		}
 
@@ -129,6 +143,7 @@ namespace GameSparks.Core
 
 		internal static void Enqueue(Action job)
 		{
+			if (pushedWhileAnswering != null) { pushedWhileAnswering.Add(job); return; }
 			if (runner == null)
 			{
 				var go = new GameObject("GameSparks stand-in");
@@ -141,11 +156,13 @@ namespace GameSparks.Core
 		internal static void Pump()
 		{
 			while (queue.Count > 0 && queue.Peek().Key != Time.frameCount)
-			{
-				Action job = queue.Dequeue().Value;
-				try { job(); }
-				catch (Exception e) { Debug.LogException(e); }
-			}
+				Run(queue.Dequeue().Value);
+		}
+
+		static void Run(Action job)
+		{
+			try { job(); }
+			catch (Exception e) { Debug.LogException(e); }
 		}
 	}
 

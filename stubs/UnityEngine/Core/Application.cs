@@ -1,8 +1,7 @@
-// Stand-in for UnityEngine.Application (engine not in the repository): the data folder and the
-// connectivity come from EngineHost settings; OpenURL only logs the address.
+// Stand-in for UnityEngine.Application (engine not in the repository): the data folder, the connectivity
+// and the platform (Android, which the game is built for) come from EngineHost settings; OpenURL only logs the address.
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
@@ -25,14 +24,7 @@ namespace UnityEngine
 
 		public static NetworkReachability internetReachability { get { return EngineHost.Reachability; } }
 
-		public static RuntimePlatform platform
-		{
-			get
-			{
-				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) return RuntimePlatform.WindowsPlayer;
-				return RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-			}
-		}
+		public static RuntimePlatform platform { get { return EngineHost.Platform; } }
 
 		public static string version { get { return "1.0"; } }
 		public static int targetFrameRate { get; set; } = -1;

@@ -33,6 +33,8 @@ namespace UnityEngine
 		public static string WebHost = Environment.GetEnvironmentVariable("GAME_WEB_HOST");
 		/// <summary>What Application.internetReachability answers.</summary>
 		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		/// <summary>What Application.platform answers: the phone platform the game is built for.</summary>
+		public static RuntimePlatform Platform = RuntimePlatform.Android;
 
 		public static void RegisterScene(int buildIndex, string name, params SceneObject[] objects)
 		{

@@ -80,6 +80,8 @@ public static class Scenes
 			m.transactionSentPopUp, m.giftTransactionCamePopUp, m.challengeRequestPopUp, m.friendRequestPopUp, m.connectionErrorPopUp, m.connectionPopUp,
 			m.unlockItemPopUp, m.feedBackPopUp, m.errorPopUp, m.unlockTablePopUp, m.rateUsPopUp, m.WatchEarnError, m.GoldPopUp, m.minorUpdatePopUp,
 			m.majorUpdatePopUp);
+		// the level-up pop-up: the level's text is the first child of its animation
+		m.levelUpLevelText.transform.SetParent(EngineHost.Placeholder("levelUpLevel", m.levelUpPopUp.transform).GetComponent<LevelUpAnimation>().transform, false);
 		// the objects whose animations call the animator event scripts
 		m.canvas.GetComponent<AnimatorEvent>();
 		m.profileMenu.GetComponent<AnimatorEventOnProfile>();
@@ -123,7 +125,12 @@ public static class Scenes
 		pages.GetComponent<ScrollRect>().content = (RectTransform)EngineHost.Placeholder("pages").transform;
 		for (int i = 0; i < 6; i++) EngineHost.Placeholder("page" + i, pages.GetComponent<ScrollRect>().content);
 
-		Inactive(Find<BankController>().bankMenu, Find<InboxController>().inboxMenu);
+		BankController bank = Find<BankController>();
+		Inactive(bank.bankMenu, Find<InboxController>().inboxMenu);
+		// the bank's friend card: the name at child 1, the picture at 2/0/0
+		InboxFriendItem card = bank.sendGoldFriendCard.GetComponent<InboxFriendItem>();
+		card.Name.transform.SetSiblingIndex(1);
+		card.Avatar.transform.SetParent(card.transform.GetChild(2).GetChild(0), false);
 		Purchaser store = Find<Purchaser>();
 		PopUps(store.verifyPopUp, store.fbPopUp, store.successPopUp);
 	}
@@ -138,6 +145,9 @@ public static class Scenes
 		Inactive(t.EndGameScreen, t.gameIsSynching, t.loadingScreen, t.notifPopUp, t.endScreenCanvas2, t.endScreenCanvasWinner, t.endScreenRounds,
 			t.emojiPlayer, t.emojiEnemy, t.textEmojiPlayer, t.textEmojiEnemy);
 		PopUps(t.findingPlayersPopUp, t.levelUpPopUp, t.disconnectPopUp, t.GameEndErrorPopUp, t.ExitPopUp);
+		// where the hand's score flies to on the end screen
+		EngineHost.Placeholder("scoreMark", t.endScreenPlayerScoreText.transform).transform.position = new Vector3(3f, -2f, 0f);
+		EngineHost.Placeholder("scoreMark", t.endScreenEnemyScoreText.transform).transform.position = new Vector3(3f, 2f, 0f);
 		t.notifPopUp.GetComponent<AnimatorEvent>().notifAnim = t.notifPopUp.GetComponent<Animator>();
 		AnimatorEventOppoProfile oppo = t.oppoStatsBg.GetComponent<AnimatorEventOppoProfile>();
 		oppo.oppoStatsBg = t.oppoStatsBg;

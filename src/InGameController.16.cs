@@ -298,7 +298,7 @@ public partial class InGameController : MonoBehaviour
 
     /// <summary>
     /// Starts the game the backend has just made for a player already at the table: the search
-    /// pop-up closes, the cards are dealt and the backend is told the game started.
+    /// pop-up closes and the cards are dealt (Start has told the backend the game started).
     /// </summary>
     void NewUserInitHelper()
     {
@@ -308,19 +308,6 @@ public partial class InGameController : MonoBehaviour
         UltimateController.Instance.noServerCountinue = false;
         InitializePlayersNoServer();
         UltimateController.Instance.inGameBugflag = true;
-
-        List<EventAttribute> eventAttributes = new List<EventAttribute>();
-        EventAttribute eventAttribute = new EventAttribute();
-        eventAttribute.key = "requestAction";
-        eventAttribute.value = "StartGame";
-        eventAttributes.Add(eventAttribute);
-        eventAttribute = new EventAttribute();
-        eventAttribute.key = "requestData";
-        eventAttribute.value = string.Empty;
-        eventAttributes.Add(eventAttribute);
-        RequestClass.GSRequest("SINGLE_PLAYER_REQUEST_2", eventAttributes, (response) =>
-        {
-        });
     }
 
     /// <summary>

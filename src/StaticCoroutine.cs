@@ -13,6 +13,8 @@ public class StaticCoroutine : MonoBehaviour
         if (instance == null)
         {
             GameObject go = new GameObject("StaticCoroutine");
+            // Requests started in the frame of a scene load go on in the next scene.
+            DontDestroyOnLoad(go);
             go.AddComponent<StaticCoroutine>();
             instance = go.GetComponent<StaticCoroutine>();
         }

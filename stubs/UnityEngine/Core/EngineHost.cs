@@ -106,7 +106,8 @@ namespace UnityEngine
 		/// a game script that a scene registers points at it, other references get a placeholder of their own
 		/// (a blank object named after the field, with the component the field's type names; a blank
 		/// asset), null arrays and lists become empty, null strings "", null [Serializable] classes new.
-		/// The placeholders' own scripts are filled the same way before their Awake.
+		/// The placeholders' own scripts are filled the same way before their Awake. The placeholders for the fields
+		/// of a script on a placeholder are its children, as a prefab's parts are, so that its copies have their own.
 		/// </summary>
 		public static void FillInspector(Component c)
 		{
@@ -114,15 +115,15 @@ namespace UnityEngine
 			Engine.deferAwake++;
 			try
 			{
-				Fill(c, 0);
+				Fill(c, 0, c.gameObject.placeholder ? c.transform : null);
 				for (int i = first; i < Engine.objects.Count; i++)
-					foreach (Component p in Engine.objects[i].components.ToArray()) Fill(p, 0);
+					foreach (Component p in Engine.objects[i].components.ToArray()) Fill(p, 0, Engine.objects[i].transform);
 			}
 			finally { Engine.deferAwake--; }
 			foreach (GameObject g in Engine.objects.Skip(first).ToArray()) Engine.Refresh(g);
 		}
 
-		static void Fill(object target, int depth)
+		static void Fill(object target, int depth, Transform parent)
 		{
 			foreach (FieldInfo f in Cloner.SerializedFields(target.GetType()))
 			{
@@ -130,20 +131,20 @@ namespace UnityEngine
 				object v = f.GetValue(target);
 				if (v is Object o ? Object.Alive(o) : v != null)
 				{
-					if (depth < 7 && Cloner.IsPlainSerializable(f.FieldType)) Fill(v, depth + 1);
+					if (depth < 7 && Cloner.IsPlainSerializable(f.FieldType)) Fill(v, depth + 1, parent);
 					continue;
 				}
-				object blank = Blank(f.FieldType, f.Name, depth);
+				object blank = Blank(f.FieldType, f.Name, depth, parent);
 				if (blank != null) f.SetValue(target, blank);
 			}
 		}
 
-		static object Blank(Type t, string name, int depth)
+		static object Blank(Type t, string name, int depth, Transform parent)
 		{
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
-			if (t == typeof(GameObject)) return Placeholder(name);
+			if (t == typeof(GameObject)) return Placeholder(name, parent);
 			if (typeof(Component).IsAssignableFrom(t))
 			{
 				if (t.IsAbstract) return null;
@@ -151,7 +152,7 @@ namespace UnityEngine
 				// any other reference gets a placeholder of its own.
 				if (!Cloner.IsEngineType(t) && Engine.scenes.Values.Any(s => s.Value.Any(o => o.components.Any(t.IsAssignableFrom))))
 					return Engine.objects.Where(g => !g.destroyed).SelectMany(g => g.components).FirstOrDefault(t.IsInstanceOfType);
-				return Placeholder(name).AddComponent(t);
+				return Placeholder(name, parent).AddComponent(t);
 			}
 			if (typeof(Object).IsAssignableFrom(t))
 			{
@@ -163,7 +164,7 @@ namespace UnityEngine
 			if (depth < 7 && Cloner.IsPlainSerializable(t))
 			{
 				object inst = Cloner.New(t);
-				Fill(inst, depth + 1);
+				Fill(inst, depth + 1, parent);
 				return inst;
 			}
 			return null;

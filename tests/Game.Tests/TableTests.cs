@@ -3,19 +3,19 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The table's rules: card identity, the hand's score, the two sorts of the sort button.</summary>
-public class TableTests : GameTest
+public class TableTests : TableFixture
 {
-	static UltimateController Uc => UltimateController.Instance;
-	static string[] Hand() => Uc.myCards.Select(TableFixture.Name).ToArray();
+	static string[] Hand() => Uc.myCards.Select(Name).ToArray();
 
-	static readonly string[] Computer = { "karo 1", "karo 2", "karo 3", "karo 4", "kupa 9", "kupa 10", "sinek 9", "maça 2", "maça 3", "maça 10" };
+	static readonly string[] Computer = { "karo 3", "karo 4", "karo 5", "karo 6", "kupa 8", "kupa 9", "kupa 10", "maça 8", "maça 9", "maça 10" };
 
+	/// <summary>The 52 cards the start registers for the table map to the server's cards (suit, rank) and back.</summary>
 	[Fact]
 	public void ServerCardToIndexAndClientCardToServerCardAgreeForAll52Cards()
 	{
-		GameSparks.Core.GSServerStandIn.Handler = (type, req) => null;
-		TableFixture.StartManagers();
-		InGameController table = TableFixture.LoadTable();
+		PlayerBackend();
+		InGameController table = PlayNow();
+		Assert.Equal(52, table.CardArray.Count);
 		for (int i = 0; i < 52; i++)
 		{
 			CardInfo server = table.ClientCardToServerCard(table.CardArray[i].GetComponent<Cards>());
@@ -33,18 +33,17 @@ public class TableTests : GameTest
 	public void ACardDraggedWithinTheHandIsScoredWithRunsSetsAndDeadwood()
 	{
 		string[] mine = { "kupa 5", "kupa 6", "kupa 7", "karo 7", "maça 7", "sinek 1", "sinek 2", "sinek 3", "maça 13", "karo 12", "sinek 9" };
-		TableFixture.ResumedGame(3, mine, Computer, new[] { "sinek 10" }, new[] { "kupa 1", "kupa 2" });
+		ResumedGame(3, mine, Computer, new[] { "sinek 10" }, new[] { "kupa 1", "kupa 2" });
 
-		GameObject nine = Uc.myCards[10];
-		TableFixture.DragTo(nine, new Vector3(-4.5f, -3.5f, 0f));
+		DragTo(Uc.myCards[10], new Vector3(-4.5f, -3.5f, 0f));
 
 		Assert.Equal("sinek 9", Hand()[1]);
 		Assert.Equal(11, Uc.myCards.Count);
 		Assert.Equal(3, Uc.gameState);
 		// deadwood kupa 5 + kupa 6 + K + Q + 9 = 40, less the king thrown away
 		Assert.Equal(30, Uc.score);
-		Assert.Equal(new[] { "kupa 5", "kupa 6", "karo 12", "maça 13", "sinek 9" }.OrderBy(n => n), Uc.deadwoods.Select(TableFixture.Name).OrderBy(n => n));
-		Assert.False(Logged("Exception:"));
+		Assert.Equal(new[] { "kupa 5", "kupa 6", "karo 12", "maça 13", "sinek 9" }.OrderBy(n => n), Uc.deadwoods.Select(Name).OrderBy(n => n));
+		Assert.False(ExceptionLogged());
 	}
 
 	[Theory]
@@ -54,13 +53,12 @@ public class TableTests : GameTest
 		new[] { "kupa 11", "kupa 12", "kupa 13" })]
 	public void TheSortButtonKeepsTheGroupingWithLessDeadwood(string winner, string[] mine, string[] firstMeld)
 	{
-		TableFixture.ResumedGame(2, mine, Computer, new[] { "sinek 10" }, new[] { "kupa 1", "kupa 2" });
+		InGameController table = ResumedGame(2, mine.Reverse().ToArray(), Computer, new[] { "sinek 10" }, new[] { "kupa 1", "kupa 2" });
 
-		Uc.myCards.Reverse();
-		Object.FindObjectOfType<InGameController>().SortButtonPressed();
+		table.SortButtonPressed();
 
 		Assert.Equal(10, Uc.myCards.Count);
-		Assert.False(Logged("Exception:"));
+		Assert.False(ExceptionLogged());
 		Assert.True(firstMeld.OrderBy(n => n).SequenceEqual(Hand().Take(3).OrderBy(n => n)), winner + ": " + string.Join(", ", Hand()));
 	}
 }

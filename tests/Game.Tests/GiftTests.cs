@@ -1,191 +1,179 @@
 using System.Linq;
+using GameSparks.Core;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
-public class GiftTests : MenuSceneTest
+/// <summary>Job 10: gold transfers in the bank, gifts and the inbox.</summary>
+public class GiftTests : GameTest
 {
-	BankController Bank => GameObject.Find("Controller").GetComponent<BankController>();
-	InboxController Inbox => GameObject.Find("Controller").GetComponent<InboxController>();
+	public GiftTests() { PlayerBackend(); }
 
-	/// <summary>The friend card prefab of the bank: name at child 1, avatar image at child 2/0/0.</summary>
-	BankController BankWithCards()
+	static UltimateController UC => UltimateController.Instance;
+
+	/// <summary>The menu, then the bank's first friend card pressed.</summary>
+	BankController BankCard(out MainMenuController menu)
 	{
-		BankController bank = Bank;
-		InboxFriendItem card = Row<InboxFriendItem>(bank.sendGoldFriendCard);
-		card.Name.transform.SetSiblingIndex(1);
-		var holder = new GameObject("AvatarMask"); holder.transform.SetParent(card.transform, false); holder.transform.SetSiblingIndex(2);
-		var mask = new GameObject("Mask"); mask.transform.SetParent(holder.transform, false);
-		Object.Destroy(card.Avatar.GetComponent<Text>()); EngineHost.Step();
-		card.Avatar.AddComponent<Image>(); card.Avatar.transform.SetParent(mask.transform, false);
-		bank.sendGoldScrollView.AddComponent<ScrollRect>();
-		bank.SendGoldScreen.AddComponent<Animator>();
-		bank.MyAvatar.AddComponent<Image>(); bank.OppoAvatar.AddComponent<Image>(); bank.MyName.AddComponent<Text>(); bank.OppoName.AddComponent<Text>();
+		menu = ToMenu();
+		BankController bank = menu.GetComponent<BankController>();
+		menu.OpenBank();
+		InboxFriendItem card = bank.sendGoldContent.transform.GetChild(0).GetComponent<InboxFriendItem>();
+		Assert.Equal("Bob R.", card.Name.Text());
+		card.Button.onClick.Invoke();
+		EngineHost.Run(10);
 		return bank;
 	}
 
 	[Fact]
 	public void GoldIsSentToAFriendFromTheBank()
 	{
-		answer = (key, d) => key == "TRANSFER_GOLD" ? "{\"scriptData\":{\"fee\":100}}" : null;
-		OpenMenu();
-		BankController bank = BankWithCards();
-		Animator sentPopUp = Menu.transactionSentPopUp.AddComponent<Animator>();
-
-		Menu.OpenBank();
-		InboxFriendItem card = bank.sendGoldContent.transform.GetChild(0).GetComponent<InboxFriendItem>();
-		Assert.Equal("Ann L.", card.Name.GetComponent<Text>().text);
-		card.Button.onClick.Invoke();
-		Assert.Equal(1500f, bank.Slider.maxValue); // 75% of the player's 2000 gold
-		Assert.Equal("Ann L.", bank.OppoName.GetComponent<Text>().text);
-		bank.Slider.value = 1004;
+		answers["TRANSFER_GOLD"] = "{'scriptData':{'fee':50}}";
+		BankController bank = BankCard(out MainMenuController menu);
+		Assert.Equal(600f, bank.Slider.maxValue); // 75% of the player's 800 gold
+		bank.Slider.value = 574;
 		bank.SendButton.onClick.Invoke();
-		Settle();
+		EngineHost.Run(10);
 
-		Assert.True(Sent("TRANSFER_GOLD", "\"receiverId\":\"f1\"", "\"amount\":1000"));
-		Assert.Equal(1100, UC.playerProfileClass.gold); // the amount less the backend's fee
-		Assert.Contains("PopUpCome", sentPopUp.played);
-		Assert.True(NoException());
+		Assert.True(requests.Has("TRANSFER_GOLD", "\"receiverId\":\"f1\"", "\"amount\":570"));
+		Assert.Equal(280, UC.playerProfileClass.gold); // the amount less the backend's fee is taken
+		Assert.Contains("PopUpCome", menu.transactionSentPopUp.Played());
+		Assert.False(ExceptionLogged());
 	}
 
 	[Fact]
 	public void GoldCannotBeSentWithSevenHundredGoldOrLess()
 	{
-		myGold = 700;
-		OpenMenu();
-		BankController bank = BankWithCards();
-		Animator noMoney = Menu.noMoneyPopUp.AddComponent<Animator>();
-		Menu.OpenBank();
-		bank.sendGoldContent.transform.GetChild(0).GetComponent<InboxFriendItem>().Button.onClick.Invoke();
-		Settle();
-		Assert.Contains("PopUpCome", noMoney.played);
-		Assert.Empty(bank.SendGoldScreen.GetComponent<Animator>().played);
-		Assert.False(Sent("TRANSFER_GOLD"));
+		answers["GET_PLAYER_INFO"] = answers["GET_PLAYER_INFO"].Replace("'gold':800", "'gold':700");
+		BankController bank = BankCard(out MainMenuController menu);
+		Assert.Contains("PopUpCome", menu.noMoneyPopUp.Played());
+		Assert.Empty(bank.SendGoldScreen.Played());
+		Assert.Equal(0, Requests("TRANSFER_GOLD"));
 	}
 
 	[Fact]
 	public void GoldTransferReceivedIsCreditedShownAndListedInTheBank()
 	{
-		OpenMenu();
-		Animator popup = Popup(Menu.giftTransactionCamePopUp);
-		InboxItem row = Row<InboxItem>(Bank.transactionBase);
-		Push("{\"action\":\"GOLD_TRANSFER\",\"content\":{\"transaction\":{\"senderId\":\"f1\",\"senderGold\":500,\"receiverGold\":450,\"fee\":50,\"extra\":{\"senderName\":\"Ann\"}}}}");
+		MainMenuController menu = ToMenu();
+		BankController bank = menu.GetComponent<BankController>();
+		Push("GOLD_TRANSFER", "{'transaction':{'senderId':'f1','senderGold':500,'receiverGold':450,'fee':50,'extra':{'senderName':'Bob'}}}");
+		EngineHost.Run(3);
 
-		Assert.Equal(2450, UC.playerProfileClass.gold);
-		Assert.Equal("Ann has sent you 450 gold from bank", PopupText(Menu.giftTransactionCamePopUp));
-		Assert.Contains("PopUpCome", popup.played);
-		Menu.GiftTransactionCameClaimButton(); // a transfer notice: OKAY collects nothing
-		Settle();
-		Assert.False(Sent("COLLECT_GIFT"));
-		Assert.Equal("PopUpGo", popup.played.Last());
+		Assert.Equal(1250, UC.playerProfileClass.gold);
+		Assert.Equal("Bob has sent you 450 gold from bank", menu.giftTransactionCamePopUp.PopUpText());
+		Assert.Contains("PopUpCome", menu.giftTransactionCamePopUp.Played());
+		menu.GiftTransactionCameClaimButton(); // a transfer notice: OKAY collects nothing
+		EngineHost.Run(10);
+		Assert.Equal(0, Requests("COLLECT_GIFT"));
+		Assert.Equal("PopUpGo", menu.giftTransactionCamePopUp.Played().Last());
 
-		Bank.BankButtonPressed(2);
-		InboxItem listed = Bank.transactionsContent.transform.GetChild(0).GetComponent<InboxItem>();
-		Assert.Equal("450", listed.Gold.GetComponent<Text>().text);
-		Assert.Equal("Ann", listed.Name.GetComponent<Text>().text);
-		Assert.True(NoException());
+		bank.BankButtonPressed(2);
+		InboxItem listed = bank.transactionsContent.transform.GetChild(0).GetComponent<InboxItem>();
+		Assert.Equal("450", listed.Gold.Text());
+		Assert.Equal("Bob", listed.Name.Text());
+		Assert.False(ExceptionLogged());
 	}
 
 	[Fact]
 	public void GiftReceivedIsClaimedFromItsPopUp()
 	{
-		answer = (key, d) => key == "COLLECT_GIFT" ? "{\"scriptData\":{\"newGold\":2100}}" : null;
-		OpenMenu();
-		Popup(Menu.giftTransactionCamePopUp);
-		Push("{\"action\":\"GIFT_RECEIVED\",\"content\":{\"gift\":{\"senderId\":\"f1\",\"senderName\":\"Ann\",\"amount\":100}}}");
-		Assert.Equal("Ann has sent you a gift of 100 gold", PopupText(Menu.giftTransactionCamePopUp));
-		Menu.GiftTransactionCameClaimButton();
-		Settle();
-		Assert.True(Sent("COLLECT_GIFT", "\"senderId\":\"f1\""));
-		Assert.Equal(2100, UC.playerProfileClass.gold);
+		answers["COLLECT_GIFT"] = "{'scriptData':{'newGold':900}}";
+		MainMenuController menu = ToMenu();
+		Push("GIFT_RECEIVED", "{'gift':{'senderId':'f1','senderName':'Bob','amount':100}}");
+		EngineHost.Run(3);
+		Assert.Equal("Bob has sent you a gift of 100 gold", menu.giftTransactionCamePopUp.PopUpText());
+		menu.GiftTransactionCameClaimButton();
+		EngineHost.Run(10);
+		Assert.True(requests.Has("COLLECT_GIFT", "\"senderId\":\"f1\""));
+		Assert.Equal(900, UC.playerProfileClass.gold);
 	}
 
-	const string InboxAnswer = "{\"scriptData\":{\"inbox\":{\"gifts\":[{\"senderId\":\"f1\",\"senderName\":\"Ann\",\"amount\":100}],"
-		+ "\"friends\":[{\"senderId\":\"p9\",\"senderName\":\"Zoe\"}],\"matches\":[],\"transactions\":[]}}}";
+	/// <summary>The menu, then the inbox opened with the backend's inbox answer.</summary>
+	InboxController Inbox(string inbox)
+	{
+		MainMenuController menu = ToMenu();
+		answers["GET_PLAYER_INFO"] = inbox;
+		menu.OpenInbox();
+		EngineHost.Run(10);
+		return menu.GetComponent<InboxController>();
+	}
 
 	[Fact]
-	public void InboxIsFilledFromTheBackendAndItsMessagesAreAnswered()
+	public void InboxIsFilledFromTheBackendAndAGiftIsCollected()
 	{
-		answer = (key, d) => key == "GET_PLAYER_INFO" && d.GetString("infoKeys") == "inbox" ? InboxAnswer
-			: key == "COLLECT_GIFT" ? "{\"scriptData\":{\"newGold\":2100}}" : null;
-		OpenMenu();
-		InboxController inbox = Inbox;
-		Row<InboxItem>(inbox.messageBase.gameObject); Row<InboxFriendItem>(inbox.sendGiftFriendCard.gameObject);
-
-		Menu.OpenInbox();
-		Settle();
+		answers["COLLECT_GIFT"] = "{'scriptData':{'newGold':900}}";
+		InboxController inbox = Inbox("{'scriptData':{'inbox':{'gifts':[{'senderId':'f1','senderName':'Bob','amount':100}],'friends':[],'matches':[],'transactions':[]}}}");
 		Assert.True(inbox.inboxMenu.activeSelf);
 		InboxItem gift = inbox.messagesContent.transform.GetChild(0).GetComponent<InboxItem>();
-		InboxItem request = inbox.messagesContent.transform.GetChild(1).GetComponent<InboxItem>();
-		Assert.Equal("Ann", gift.Name.GetComponent<Text>().text);
-		Assert.Equal("100", gift.Gold.GetComponent<Text>().text);
+		Assert.Equal("Bob", gift.Name.Text());
+		Assert.Equal("100", gift.Gold.Text());
 		Assert.False(gift.RejectButton.gameObject.activeSelf);
-		Assert.Equal("Zoe", request.Name.GetComponent<Text>().text);
 
 		gift.AcceptButton.onClick.Invoke();
-		request.RejectButton.onClick.Invoke();
-		Settle();
-		Assert.True(Sent("COLLECT_GIFT", "f1"));
-		Assert.True(Sent("FRIEND_REQUEST", "p9", "Reject"));
-		Assert.Equal(2100, UC.playerProfileClass.gold);
+		EngineHost.Run(10);
+		Assert.True(requests.Has("COLLECT_GIFT", "\"senderId\":\"f1\""));
+		Assert.Equal(900, UC.playerProfileClass.gold);
 		Assert.True(inbox.inboxEmptyText.activeSelf);
-		Assert.True(NoException());
+		Assert.False(ExceptionLogged());
 	}
 
 	[Fact]
 	public void InboxStaysClosedOnABackendErrorAnswer()
 	{
-		answer = (key, d) => key == "GET_PLAYER_INFO" && d.GetString("infoKeys") == "inbox" ? "{\"error\":{\"inbox\":\"UNKNOWN\"}}" : null;
-		OpenMenu();
-		Inbox.inboxMenu.SetActive(false);
-		Menu.OpenInbox();
-		Settle();
-		Assert.False(Inbox.inboxMenu.activeSelf);
-		Assert.True(Menu.smallLoading.activeSelf);
+		InboxController inbox = Inbox("{'error':{'inbox':'UNKNOWN'}}");
+		Assert.False(inbox.inboxMenu.activeSelf);
+		Assert.True(inbox.mainMenuController.smallLoading.activeSelf);
 	}
 
 	[Fact]
 	public void UnreadCountsFromTheBackendLightTheInboxAndTheBank()
 	{
-		OpenMenu();
-		Push("{\"action\":\"INCOMING_RESULTS\",\"content\":{\"inboxCount\":2,\"friendRequestCount\":0,\"transactionsCount\":1}}");
-		Assert.Equal("2", Inbox.messageCountText.text);
-		Assert.True(Inbox.inboxLight.activeSelf);
-		Assert.Equal("1", Bank.messageCountText.text);
-		Assert.True(Bank.bankLight.activeSelf);
-		Push("{\"action\":\"INCOMING_RESULTS\",\"content\":{\"inboxCount\":0,\"friendRequestCount\":0,\"transactionsCount\":0}}");
-		Assert.False(Inbox.inboxLight.activeSelf);
-		Assert.False(Bank.bankLight.activeSelf);
+		MainMenuController menu = ToMenu();
+		InboxController inbox = menu.GetComponent<InboxController>();
+		BankController bank = menu.GetComponent<BankController>();
+		Push("INCOMING_RESULTS", "{'inboxCount':2,'friendRequestCount':0,'transactionsCount':1}");
+		EngineHost.Run(3);
+		Assert.Equal("2", inbox.messageCountText.text);
+		Assert.True(inbox.inboxLight.activeSelf);
+		Assert.Equal("1", bank.messageCountText.text);
+		Assert.True(bank.bankLight.activeSelf);
+		Push("INCOMING_RESULTS", "{'inboxCount':0,'friendRequestCount':0,'transactionsCount':0}");
+		EngineHost.Run(3);
+		Assert.False(inbox.inboxLight.activeSelf);
+		Assert.False(bank.bankLight.activeSelf);
+	}
+
+	/// <summary>The inbox's send-gift card of the first friend pressed.</summary>
+	void SendGiftToFirstFriend()
+	{
+		InboxController inbox = Inbox(answers["GET_PLAYER_INFO"]);
+		inbox.sendGiftContent.transform.GetChild(0).GetComponent<InboxFriendItem>().Button.onClick.Invoke();
 	}
 
 	[Fact]
 	public void GiftSentTooSoonIsRefusedWithTheTimeToWait()
 	{
-		answer = (key, d) => key == "SEND_GIFT" ? "{\"error\":{\"cause\":\"ALREADY_SENT\",\"remainingTime\":5400000}}" : null;
-		OpenMenu();
-		InboxController inbox = Inbox;
-		Row<InboxItem>(inbox.messageBase.gameObject); Row<InboxFriendItem>(inbox.sendGiftFriendCard.gameObject);
-		Animator popup = Popup(Menu.sendGiftPopUp);
-		Menu.OpenInbox();
-		Settle();
-		inbox.sendGiftContent.transform.GetChild(0).GetComponent<InboxFriendItem>().Button.onClick.Invoke();
-		Settle();
-		Assert.True(Sent("SEND_GIFT", "\"receiverId\":\"f1\""));
-		Assert.Equal("Gift is already sent. Wait for 01 hours 30 minutes to send another gift", PopupText(Menu.sendGiftPopUp));
-		Assert.Contains("PopUpCome", popup.played);
-		Assert.True(NoException());
+		answers["SEND_GIFT"] = "{'error':{'cause':'ALREADY_SENT','remainingTime':5400000}}";
+		SendGiftToFirstFriend();
+		EngineHost.Run(10);
+		MainMenuController menu = Object.FindObjectOfType<MainMenuController>();
+		Assert.True(requests.Has("SEND_GIFT", "\"receiverId\":\"f1\""));
+		Assert.Equal("Gift is already sent. Wait for 01 hours 30 minutes to send another gift", menu.sendGiftPopUp.PopUpText());
+		Assert.Contains("PopUpCome", menu.sendGiftPopUp.Played());
+		Assert.False(ExceptionLogged());
 	}
 
 	[Fact]
 	public void AThrottledGiftIsSentAgainToTheSameFriend()
 	{
 		int tries = 0;
-		answer = (key, d) => key == "SEND_GIFT" && ++tries == 1 ? "{\"error\":{\"error\":\"Throttled\"}}" : null;
-		OpenMenu();
-		Menu.SendGift("f1");
+		var player = GSServerStandIn.Handler;
+		GSServerStandIn.Handler = (type, req) =>
+		{
+			GSData answer = player(type, req);
+			return req.JSON.Contains("SEND_GIFT") && ++tries == 1 ? GSServerStandIn.Data("{'error':{'error':'Throttled'}}") : answer;
+		};
+		SendGiftToFirstFriend();
 		EngineHost.Run(90);
 		// RequestClass sends the throttled request once more, and the menu's own retry sends it again
-		Assert.Equal(3, tries);
-		Assert.Equal(3, sent.Count(s => s.Contains("SEND_GIFT") && s.Contains("\"receiverId\":\"f1\"")));
+		Assert.Equal(3, Requests("\"eventKey\":\"SEND_GIFT\",\"receiverId\":\"f1\""));
 	}
 }

@@ -293,5 +293,6 @@ public class ComputerGameTests : TableFixture
 		Assert.Equal("500", menu.levelUpRewardText.GetComponent<Text>().text);
 		// The backend is told the game was left (its request goes out after the table's scene is gone).
 		Assert.True(EngineHost.RunUntil(() => Requests("\"requestAction\":\"LeaveGame\"") == 1, 60));
+		Assert.False(ExceptionLogged());
 	}
 }

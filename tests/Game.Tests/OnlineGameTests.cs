@@ -267,6 +267,8 @@ public class OnlineGameTests : TableFixture
 		Assert.Equal("4", table.enemyDetailedScores.transform.GetChild(0).GetChild(0).GetComponent<Text>().text);
 		Assert.Equal(" / 50", table.endScreenPlayerScoreText2.text);
 		Seconds(4);
+		Assert.Equal("0 ", table.endScreenPlayerScoreText.text);   // the hand's score has flown to the totals
+		Assert.Equal("9 ", table.endScreenEnemyScoreText.text);
 		Assert.Contains("ROUND", table.nextRoundText.text);
 		Assert.Equal("9 / 50", table.RoundEnemyText.text);   // the rounds
 		Transform row = table.roundScrollContent.transform.GetChild(0);

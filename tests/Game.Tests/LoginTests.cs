@@ -1,46 +1,48 @@
-using System;
-using System.Collections.Generic;
-using GameSparks.Core;
+using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
+/// <summary>Jobs 2 and 3: the login scene's guest and Facebook buttons, the update pop-ups, and the player loaded after login.</summary>
 public class LoginTests : StartFixture
 {
 	[Fact]
-	public void DeviceLoginLoadsThePlayerIntoUltimateController()
+	public void AGuestReachesTheMenuWithThePlayersDataAndEachTablesRoom()
 	{
-		Online();
-		Backend(Answer);
+		PlayerBackend();
 		FullLoginScript login = ToLogin();
-		UltimateController.Instance.isPrivacyShowed = true;
+		Assert.False(login.connectionPopUp.activeSelf);
 		login.DeviceLogin();
-		Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 20));
-		// what the menu's prefabs hold beyond the placeholders, on the player-info path
-		var menu = GameObject.Find("Controller").GetComponent<MainMenuController>();
-		menu.accountSettingsName.AddComponent<Text>();
-		menu.accountSettingFrame.AddComponent<Image>();
-		menu.createRoomItem.MyGoldText.AddComponent<Text>();
-		menu.table3.LockPrice.AddComponent<Text>();
-		menu.settingsMenu.SetActive(false);
-		EngineHost.Run(60);
+		Assert.True(EngineHost.RunUntil(() => login.privacyPopUp.activeSelf, 60));
+		Assert.Equal(1, ActiveScene);
+		login.LoadAfterPrivacy();
+		Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 60));
+		EngineHost.Run(300);
+		Assert.False(ExceptionLogged());
 
 		UltimateController u = UltimateController.Instance;
-		Assert.Equal("Guest 1", u.playerProfileClass.displayName);
-		Assert.Equal(1200, u.playerProfileClass.gold);
-		Assert.True(u.settingsClass.vibration);
-		Assert.Equal(2, u.inventoryClass.rooms[0].roomId);
-		Assert.Equal(7, u.statisticsClass.wins);
-		Assert.Equal("Ann", u.friendsClass.ingames[0].displayName);
-		Assert.Equal(new[] { 1, 2, 3 }, u.roomClass.ConvertAll(r => r.roomId));
+		Assert.Equal("p1", u.userId);
+		Assert.True(u.isDeviceLogBefore);
 		Assert.Equal(500, u.rateBonus);
+		Assert.Equal(800, u.playerProfileClass.gold);
+		Assert.True(u.settingsClass.vibration);
+		Assert.Equal(7, u.statisticsClass.wins);
+		Assert.Equal("Bob Ray", u.friendsClass.ingames[0].displayName);
+		Assert.Equal(new[] { 1, 2, 3 }, u.roomClass.ConvertAll(r => r.roomId));
+
+		var menu = Object.FindObjectOfType<MainMenuController>();
+		Assert.Equal("Ann L.", menu.nameText.text);
+		Assert.Equal(new[] { "10", "200", "2 K" }, new[] { menu.table1, menu.table2, menu.table3 }.Select(t => t.MinBet.text));
+		Assert.Equal("- 1 K", menu.table2.MaxBet.text);
+		Assert.False(menu.table1.LockScreen.activeSelf);
+		Assert.True(menu.table2.LockScreen.activeSelf);
+		Assert.Equal("Unlock at Lvl 10", menu.table3.UnlockText.text);
+		Assert.Equal("5 K", menu.table3.LockPrice.GetComponent<UnityEngine.UI.Text>().text);
 	}
 
 	[Fact]
 	public void FacebookLoginRefusedStaysOnTheLoginScreen()
 	{
-		Online();
-		Backend(Answer);
+		PlayerBackend();
 		FullLoginScript login = ToLogin();
 		login.FacebookLogin();
 		EngineHost.Run(10);
@@ -51,94 +53,43 @@ public class LoginTests : StartFixture
 	}
 
 	[Fact]
-	public void AMinorUpdateHoldsTheLoginUntilContinueAndTheUpdateButtonRecordsTheVersion()
+	public void TheTestLoginButtonLogsInAsTheDeviceAndSearchesATestMatch()
 	{
-		Online();
-		Backend(Answer);
+		PlayerBackend();
 		FullLoginScript login = ToLogin();
-		UltimateController.Instance.isPrivacyShowed = true;
-		GSServerStandIn.PushMessage(GSServerStandIn.Data("{\"@class\":\".ScriptMessage\",\"data\":{\"action\":\"CLIENT_UPDATE\",\"content\":{\"updateRequired\":false,\"gameVersion\":\"1.1\"}}}"));
-		EngineHost.Step();
-		Assert.True(login.minorUpdatePopUp.activeSelf);
-
-		login.DeviceLogin();
+		login.dummyLoginButton.GetComponent<TestLogin>().DeviceLogin();
 		EngineHost.Run(10);
+		Assert.Equal(1, Requests("DeviceAuthenticationRequest"));
+		Assert.Contains("\"matchGroup\":\"0_50\"", Assert.Single(requests, r => r.StartsWith("MatchmakingRequest")));
+		Assert.True(Logged("Device login successful"));
 		Assert.Equal(1, ActiveScene);
+	}
+
+	/// <summary>Issue 14.4: the backend's update message comes with the login's answer; a major update holds the login for good.</summary>
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void AnUpdatePushedWithTheLoginsAnswerHoldsTheLogin(bool required)
+	{
+		PushWithTheLogin("CLIENT_UPDATE", "{'updateRequired':" + (required ? "true" : "false") + ",'gameVersion':'2.0'}");
+		FullLoginScript login = ToLogin();
+		login.DeviceLogin();
+		Assert.False(EngineHost.RunUntil(() => login.privacyPopUp.activeSelf || ActiveScene != 1, 120)); // no privacy to accept
 		Assert.True(UltimateController.Instance.isDeviceLoggedIn);
+		Assert.Equal(required, login.majorUpdatePopUp.activeSelf);
+		Assert.Equal(!required, login.minorUpdatePopUp.activeSelf);
+		Assert.False(login.loading.activeSelf);
 
 		login.UpdateButtonPressed();
-		Assert.Equal("1.1", UltimateController.Instance.currentVersion);
+		Assert.Equal("2.0", UltimateController.Instance.currentVersion);
 		Assert.True(Logged("OpenURL: market://"));
-
-		login.MinorUpdateContinue();
-		Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 10));
-		Assert.False(ExceptionLogged());
-	}
-
-	[Fact]
-	public void ARequestReachesTheBackendWithItsKeyAndAttributesAndTheAnswerReachesTheCallback()
-	{
-		Online();
-		GSData seen = null;
-		Backend((type, req) => { if (type == "LogEventRequest") seen = req; return "{\"scriptData\":{\"ok\":1}}"; });
-		ToLogin();
-		var attributes = new List<EventAttribute> { new EventAttribute { key = "infoKeys", value = "time" }, new EventAttribute { key = "gold", valueLong = 50 } };
-		string answer = null;
-		RequestClass.GSRequest("GET_PLAYER_INFO", attributes, r => answer = r.ScriptData.JSON);
-		EngineHost.Run(5);
-		Assert.Equal("{\"eventKey\":\"GET_PLAYER_INFO\",\"infoKeys\":\"time\",\"gold\":50}", seen.JSON);
-		Assert.Equal("{\"ok\":1}", answer);
-	}
-
-	[Fact]
-	public void ANotAuthAnswerLogsInAgainAndRetries()
-	{
-		Online();
-		var sent = new List<string>();
-		Backend((type, req) =>
+		if (!required)
 		{
-			sent.Add(type);
-			if (type == "LogEventRequest" && sent.FindAll(t => t == "LogEventRequest").Count == 1) return "{\"error\":{\"authentication\":\"NOTAUTH\"}}";
-			return Answer(type, req);
-		});
-		ToLogin();
-		sent.Clear();
-		var answers = new List<bool>();
-		RequestClass.GSRequest("GET_FRIENDS", new List<EventAttribute>(), r => answers.Add(r.HasErrors));
-		EngineHost.Run(10);
-		Assert.Equal(new[] { "LogEventRequest", "DeviceAuthenticationRequest", "LogEventRequest" }, sent);
-		Assert.Equal(new[] { true, false }, answers);
-		Assert.True(UltimateController.Instance.isDeviceLoggedIn);
-	}
-
-	[Fact]
-	public void AThrottledRequestIsRetriedAtMostThreeTimes()
-	{
-		Online();
-		int sent = 0;
-		Backend((type, req) => { if (type == "LogEventRequest") sent++; return "{\"error\":{\"error\":\"Throttled\"}}"; });
-		ToLogin();
-		int answers = 0;
-		RequestClass.GSRequest("GET_FRIENDS", new List<EventAttribute>(), r => answers++);
-		EngineHost.Run(40);
-		Assert.Equal(1 + 3, sent);
-		Assert.Equal(4, answers);
-	}
-
-	[Fact]
-	public void WithoutInternetARequestNeverReachesTheBackendAndTheMenuGoesBackToLogin()
-	{
-		Online();
-		int sent = 0;
-		Backend((type, req) => { if (type == "LogEventRequest") sent++; return Answer(type, req); });
-		ToLogin();
-		GameObject.Find("Controller").GetComponent<Loader>().LoadMainMenu();
-		Assert.Equal(2, ActiveScene);
-		EngineHost.WebHost = "http://127.0.0.1:1";
-		bool answered = false;
-		RequestClass.GSRequest("GET_FRIENDS", new List<EventAttribute>(), r => answered = true);
-		Assert.True(EngineHost.RunUntil(() => ActiveScene == 1, 10));
-		Assert.False(answered);
-		Assert.Equal(0, sent);
+			login.MinorUpdateContinue();
+			Assert.True(EngineHost.RunUntil(() => login.privacyPopUp.activeSelf, 10));
+			login.LoadAfterPrivacy();
+			Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 10));
+		}
+		Assert.False(ExceptionLogged());
 	}
 }

@@ -1,172 +1,140 @@
-using System.Net;
-using System.Threading.Tasks;
+using Facebook.Unity;
 using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The start's shared fixture: a local address for the connectivity probe and the backend's answers to a device player.</summary>
+/// <summary>The start's shared fixture: backend answers changed or pushed with, a Facebook player, a fresh start on the same data.</summary>
 public abstract class StartFixture : GameTest
 {
-	/// <summary>Answers the scripts' connectivity probe from this machine.</summary>
-	protected static void Online()
+	/// <summary>The player's backend, pushing a script message while it answers the login request, as its login script does.</summary>
+	protected void PushWithTheLogin(string action, string content, string login = "DeviceAuthenticationRequest")
 	{
-		EngineHost.WebHost = LocalWeb;
+		PlayerBackend();
+		var player = GSServerStandIn.Handler;
+		GSServerStandIn.Handler = (type, req) => { if (type == login) Push(action, content); return player(type, req); };
 	}
 
-	/// <summary>The backend's answers to a device player: login, player info, friends, rooms.</summary>
-	protected static string Answer(string type, GSData req)
+	/// <summary>The player's backend, answering the first `times` requests of the key (event key or type) with the error.</summary>
+	protected void Failing(string key, int times, string error)
 	{
-		if (type == "DeviceAuthenticationRequest")
-			return "{\"userId\":\"u1\",\"displayName\":\"Guest 1\",\"scriptData\":{\"extra\":{\"appRateBonus\":500}}}";
-		switch (req.GetString("eventKey"))
-		{
-			case "GET_PLAYER_INFO":
-				return "{\"scriptData\":{\"profile\":{\"playerId\":\"u1\",\"displayName\":\"Guest 1\",\"level\":3,\"gold\":1200},"
-					+ "\"settings\":{\"sounds\":true,\"vibration\":true},\"inventory\":{\"items\":[],\"rooms\":[{\"roomId\":2}]},"
-					+ "\"status\":{},\"inbox\":{\"transactions\":[]},\"statistics\":{\"wins\":7,\"loses\":3},\"rewardedVideo\":{}}}";
-			case "GET_FRIENDS":
-				return "{\"scriptData\":{\"ingames\":[{\"playerId\":\"f1\",\"displayName\":\"Ann\"}],\"socials\":[]}}";
-			case "GET_META_DATA":
-				return "{\"scriptData\":{\"rooms\":[{\"roomId\":2,\"unlockLevel\":5},{\"roomId\":1,\"unlockLevel\":1},{\"roomId\":3,\"unlockLevel\":10}],\"items\":[],\"dialogs\":[]}}";
-		}
-		return "{\"scriptData\":{\"products\":[]}}";
+		PlayerBackend();
+		var player = GSServerStandIn.Handler;
+		GSServerStandIn.Handler = (type, req) => { GSData a = player(type, req); return (req.GetString("eventKey") ?? type) == key && times-- > 0 ? GSServerStandIn.Data("{'error':" + error + "}") : a; };
 	}
 
-	/// <summary>Starts the game at the splash and runs until the login scene is up, its pop-ups holding their Animators.</summary>
-	protected static FullLoginScript ToLogin()
+	/// <summary>Facebook signs the player in (answers every other call with nothing).</summary>
+	protected static void FacebookSignsIn()
 	{
-		EngineHost.LoadScene(0);
-		Assert.True(EngineHost.RunUntil(() => ActiveScene == 1, 100));
-		var login = GameObject.Find("Controller").GetComponent<FullLoginScript>();
-		foreach (GameObject popUp in new[] { login.connectionPopUp, login.privacyPopUp, login.minorUpdatePopUp, login.majorUpdatePopUp })
-		{
-			popUp.AddComponent<Animator>();
-			popUp.SetActive(false);
-		}
-		EngineHost.Step();
-		return login;
+		FacebookStandIn.Handler = (call, argument) => call == "LogInWithReadPermissions" ? "{\"access_token\":\"t1\"}" : "{}";
 	}
 
-	/// <summary>A fresh start of the game on the same data folder (what the engine and the test base reset).</summary>
+	/// <summary>From scene 0: the login scene's Facebook button, signed in, privacy accepted, the menu up.</summary>
+	protected void FacebookPlayerAtTheMenu()
+	{
+		FacebookSignsIn();
+		answers["FacebookConnectRequest"] = answers["DeviceAuthenticationRequest"];
+		if (GSServerStandIn.Handler == null) PlayerBackend();
+		FullLoginScript login = ToLogin();
+		login.FacebookLogin();
+		Assert.True(EngineHost.RunUntil(() => login.privacyPopUp.activeSelf, 60));
+		login.LoadAfterPrivacy();
+		Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 60));
+		EngineHost.Run(30);
+	}
+
+	/// <summary>The game put to the background (it saves), then a fresh start on the same data folder with the player's backend.</summary>
 	protected void Restart()
 	{
+		UltimateController.Instance.OnApplicationPause(true);
 		string folder = dataPath;
 		_ = new Fresh();
 		EngineHost.DataPath = folder;
+		EngineHost.WebHost = LocalWeb;
+		PlayerBackend();
 	}
 
 	sealed class Fresh : GameTest { }
-
-	protected StartFixture()
-	{
-		// RequestClass's retry counter is shared by all requests and kept in a static field, which the test base does not clear.
-		typeof(RequestClass).GetField("_eventSendCount", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 0);
-	}
-
-	protected static bool ExceptionLogged()
-	{
-		lock (EngineHost.Logged) return EngineHost.Logged.Exists(l => l.StartsWith("Exception"));
-	}
 }
 
+/// <summary>Job 1: the start: splash, hint, connectivity, auto login, update and privacy pop-ups, on to login or menu.</summary>
 public class StartTests : StartFixture
 {
 	[Fact]
-	public void SplashShowsAHintAndGoesToLoginWhenTheBackendIsDown()
+	public void TheReadmesStartGoesOnToTheLoginSceneWithNoException()
 	{
-		EngineHost.LoadScene(0);
-		var splash = GameObject.Find("Controller").GetComponent<SplashManager>();
-		EngineHost.Step();
-		Assert.StartsWith("Hint: ", splash.hintText.text);
-
-		FullLoginScript login = ToLogin();
+		EngineHost.WebHost = LocalWeb; // the start's answerer, as Main sets it
+		Program.Main(new[] { "600" });
+		Assert.Equal(1, ActiveScene);
 		Assert.True(Logged("GameSparks Not Connected..."));
-		Assert.True(login.connectionPopUp.activeSelf);
-		Assert.Contains("PopUpCome", login.connectionPopUp.GetComponent<Animator>().played);
+		GameObject popUp = Object.FindObjectOfType<FullLoginScript>().connectionPopUp;
+		Assert.True(popUp.activeSelf);
+		Assert.Contains("PopUpCome", popUp.GetComponent<Animator>().played);
 		Assert.False(ExceptionLogged());
 	}
 
 	[Fact]
-	public void SplashGoesOnToTheMainMenuAfterADeviceLoginAnsweredByTheBackend()
+	public void AReturningFacebookPlayerLogsInFromTheSplashStraightToTheMenu()
 	{
-		Online();
-		Backend(Answer);
-		FullLoginScript login = ToLogin();
-		Assert.False(login.connectionPopUp.activeSelf);
-
-		login.DeviceLogin();
-		EngineHost.Run(5);
-		Assert.True(login.privacyPopUp.activeSelf);
-		Assert.False(ExceptionLogged());
-		login.LoadAfterPrivacy();
-		Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 10));
-		Assert.Equal("u1", UltimateController.Instance.userId);
-		Assert.True(UltimateController.Instance.isDeviceLogBefore);
-	}
-
-	[Fact]
-	public void ClientUpdateMessageShowsTheMinorOrTheMajorUpdatePopUp()
-	{
-		Online();
-		Backend(Answer);
-		EngineHost.LoadScene(0);
-		var splash = GameObject.Find("Controller").GetComponent<SplashManager>();
-		splash.minorUpdatePopUp.AddComponent<Animator>();
-		splash.majorUpdatePopUp.AddComponent<Animator>();
-		splash.minorUpdatePopUp.SetActive(false);
-		splash.majorUpdatePopUp.SetActive(false);
-
-		GSServerStandIn.PushMessage(GSServerStandIn.Data("{\"@class\":\".ScriptMessage\",\"data\":{\"action\":\"CLIENT_UPDATE\",\"content\":{\"updateRequired\":false,\"gameVersion\":\"1.1\"}}}"));
-		EngineHost.Step();
-		Assert.True(splash.minorUpdatePopUp.activeSelf);
-		Assert.False(splash.majorUpdatePopUp.activeSelf);
-		Assert.True(UltimateController.Instance.waitForScene);
-		Assert.False(UltimateController.Instance.LoginSafe);
-
-		GSServerStandIn.PushMessage(GSServerStandIn.Data("{\"@class\":\".ScriptMessage\",\"data\":{\"action\":\"CLIENT_UPDATE\",\"content\":{\"updateRequired\":true,\"gameVersion\":\"2.0\"}}}"));
-		EngineHost.Step();
-		Assert.Contains("PopUpCome", splash.majorUpdatePopUp.GetComponent<Animator>().played);
-		Assert.Equal("2.0", UltimateController.Instance.clientUpdateClass.gameVersion);
-		Assert.False(ExceptionLogged());
-	}
-
-	[Fact]
-	public void AReturningFacebookPlayerIsSentToFacebookLoginWhichIsRefused()
-	{
-		Online();
-		Backend(Answer);
-		EngineHost.LoadScene(0);
-		UltimateController.Instance.isFacebookLogBefore = true;
-		UltimateController.Instance.OnApplicationPause(true);
-
+		FacebookPlayerAtTheMenu();
 		Restart();
-		Online();
-		Backend(Answer);
+		FacebookSignsIn();
+		EngineHost.LoadScene(0);
+		Assert.True(EngineHost.RunUntil(() => ActiveScene != 0, 120));
+		Assert.Equal(2, ActiveScene);
+		Assert.Equal(2, Requests("FacebookConnectRequest"));
+		Assert.True(UltimateController.Instance.isFacebookLoggedIn);
+		Assert.False(ExceptionLogged());
+	}
+
+	[Fact]
+	public void AReturningFacebookPlayerWhoseSignInIsRefusedStaysAtTheSplash()
+	{
+		FacebookPlayerAtTheMenu();
+		Restart();
 		EngineHost.LoadScene(0);
 		Assert.True(UltimateController.Instance.isFacebookLogBefore);
-		EngineHost.Run(30);
+		EngineHost.Run(60);
 		Assert.True(Logged("Facebook Login Failed"));
 		Assert.False(UltimateController.Instance.isFacebookLoggedIn);
 		Assert.Equal(0, ActiveScene);
 		Assert.False(ExceptionLogged());
 	}
 
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void AnUpdatePushedWithTheSplashsFacebookLoginHoldsItThereUntilContinue(bool required)
+	{
+		FacebookPlayerAtTheMenu();
+		Restart();
+		PushWithTheLogin("CLIENT_UPDATE", "{'updateRequired':" + (required ? "true" : "false") + ",'gameVersion':'2.0'}", "FacebookConnectRequest");
+		FacebookSignsIn();
+		EngineHost.LoadScene(0);
+		var splash = Object.FindObjectOfType<SplashManager>();
+		EngineHost.Run(90);
+		Assert.Equal(0, ActiveScene);
+		Assert.Equal(!required, splash.minorUpdatePopUp.activeSelf);
+		Assert.Equal(required, splash.majorUpdatePopUp.activeSelf);
+		Assert.Contains("PopUpCome", (required ? splash.majorUpdatePopUp : splash.minorUpdatePopUp).GetComponent<Animator>().played);
+		Assert.False(UltimateController.Instance.LoginSafe);
+		splash.UpdateButtonPressed();
+		Assert.Equal("2.0", UltimateController.Instance.currentVersion);
+		Assert.True(Logged("OpenURL: market://"));
+		if (!required)
+		{
+			splash.MinorUpdateContinue();
+			Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 10));
+		}
+		Assert.False(ExceptionLogged());
+	}
+
 	[Fact]
 	public void SavedSettingsLoadOnTheNextStartAndTheLoginSkipsThePrivacyPopUp()
 	{
-		Online();
-		Backend(Answer);
-		FullLoginScript login = ToLogin();
-		login.DeviceLogin();
-		EngineHost.Run(5);
-		login.LoadAfterPrivacy();
-		EngineHost.Run(2);
-		UltimateController.Instance.OnApplicationPause(true);
-
+		PlayerBackend();
+		ToMenu();
 		Restart();
-		Online();
-		Backend(Answer);
-		login = ToLogin();
+		FullLoginScript login = ToLogin();
 		Assert.True(UltimateController.Instance.isPrivacyShowed);
 		Assert.True(UltimateController.Instance.isDeviceLogBefore);
 		login.DeviceLogin();
@@ -175,16 +143,16 @@ public class StartTests : StartFixture
 	}
 
 	[Fact]
-	public void WithoutInternetTheSplashAsksToConnectAndGoesOnOnceConnected()
+	public void WithoutInternetTheSplashShowsAHintAsksToConnectAndGoesOnOnceConnected()
 	{
-		Online();
+		EngineHost.WebHost = LocalWeb;
 		EngineHost.Reachability = NetworkReachability.NotReachable;
-		Backend(Answer);
+		PlayerBackend();
 		EngineHost.LoadScene(0);
-		var splash = GameObject.Find("Controller").GetComponent<SplashManager>();
-		splash.connectionPopUp.AddComponent<Animator>();
-		splash.connectionPopUp.SetActive(false);
+		var splash = Object.FindObjectOfType<SplashManager>();
+		Animator popUp = splash.connectionPopUp.GetComponent<Animator>();
 		EngineHost.Run(10);
+		Assert.StartsWith("Hint: ", splash.hintText.text);
 		Assert.True(splash.connectionPopUp.activeSelf);
 		splash.ConnectNowButtonPressed();
 		Assert.True(Logged("still no internet"));
@@ -193,6 +161,6 @@ public class StartTests : StartFixture
 		EngineHost.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		splash.ConnectNowButtonPressed();
 		Assert.True(EngineHost.RunUntil(() => ActiveScene == 1, 5));
-		Assert.Contains("PopUpGo", splash.connectionPopUp.GetComponent<Animator>().played);
+		Assert.Equal(new[] { "PopUpCome", "PopUpGo" }, popUp.played);
 	}
 }

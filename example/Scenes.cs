@@ -111,6 +111,7 @@ public static class Scenes
 		SideMenu tabs = Find<SideMenu>();
 		tabs.Items = Items<SideMenuItem>("tab", 4).ToList();
 		foreach (SideMenuItem tab in tabs.Items) { tab.transform.SetParent(tabs.transform, false); tab.Selected.SetActive(false); }
+		tabs.transform.SetParent(social.socialMenu.transform, false);
 
 		ProfileMenuController p = Find<ProfileMenuController>();
 		p.Frames = Items<ProfileMenuItem>("frame", 10).ToList();

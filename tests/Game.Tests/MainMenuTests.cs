@@ -199,9 +199,9 @@ public class MainMenuTests : StartFixture
 	public void PlayWithFriendsSelectsTheFriendsTabAndATabPressSelectsItsOwn()
 	{
 		MainMenuController menu = Menu();
-		var side = Object.FindObjectOfType<SideMenu>();
 		menu.SocialBonusButtonPressed();
 		EngineHost.Run(10);
+		var side = Object.FindObjectOfType<SideMenu>();   // the social menu's tabs, shown with it
 		Assert.Equal(new[] { false, false, false, true }, side.Items.Select(i => i.Selected.activeSelf));
 		Assert.False(side.Items[3].NotSelected.activeSelf);
 		side.SelectItem(1);
@@ -209,6 +209,9 @@ public class MainMenuTests : StartFixture
 		Assert.False(side.Items[3].Selected.activeSelf);
 		Assert.True(side.Items[3].NotSelected.activeSelf);
 		Assert.Equal(3, side.Items[1].transform.GetSiblingIndex());
+		Object.FindObjectOfType<SocialController>().SocialMenuBackButtonPressed();
+		Assert.True(side.Items[0].Selected.activeSelf);   // closing the menu goes back to the first tab
+		Assert.False(side.Items[1].Selected.activeSelf);
 	}
 
 	[Fact]

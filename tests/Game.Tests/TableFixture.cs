@@ -13,9 +13,6 @@ public abstract class TableFixture : GameTest
 {
 	public static readonly string[] Suits = { "sinek", "karo", "kupa", "maça" };
 
-	/// <summary>The connectivity probe answered on this machine (GameTest.LocalWeb).</summary>
-	public static string WebHost => LocalWeb;
-
 	protected static UltimateController Uc => UltimateController.Instance;
 
 	/// <summary>A card by its Cards values, as the tests name it: "karo 7".</summary>

@@ -21,7 +21,7 @@ namespace UnityEngine
 		/// <summary>A placeholder asked for a child past its children gives blank placeholder children.</summary>
 		public Transform GetChild(int index)
 		{
-			while (gameObject.placeholder && index >= children.Count) EngineHost.Placeholder("child" + children.Count, this);
+			while (gameObject.placeholder && !gameObject.destroyed && index >= children.Count) EngineHost.Placeholder("child" + children.Count, this);
 			return children[index];
 		}
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }

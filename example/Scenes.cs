@@ -124,7 +124,7 @@ public static class Scenes
 		HorizontalScrollSnap pages = Find<HorizontalScrollSnap>();
 		pages.profile = true;
 		pages.GetComponent<ScrollRect>().content = (RectTransform)EngineHost.Placeholder("pages").transform;
-		for (int i = 0; i < 6; i++) EngineHost.Placeholder("page" + i, pages.GetComponent<ScrollRect>().content);
+		for (int i = 0; i < 8; i++) EngineHost.Placeholder("page" + i, pages.GetComponent<ScrollRect>().content).transform.localPosition = new Vector3(i * 100, 0, 0);
 
 		BankController bank = Find<BankController>();
 		Inactive(bank.bankMenu, Find<InboxController>().inboxMenu);

@@ -112,6 +112,9 @@ public class GiftTests : GameTest
 		Assert.True(requests.Has("COLLECT_GIFT", "\"senderId\":\"f1\""));
 		Assert.Equal(900, UC.playerProfileClass.gold);
 		Assert.True(inbox.inboxEmptyText.activeSelf);
+		gift.GetComponent<AnimatorEventInboxMessages>().DestroyObject();   // the row's closing animation ends
+		EngineHost.Step();
+		Assert.True(gift == null);
 		Assert.False(ExceptionLogged());
 	}
 

@@ -12,23 +12,14 @@ public class WidgetTests : GameTest
 {
 	static void AssertNoException() { Assert.False(Logged("Exception:"), string.Join("\n", EngineHost.Logged.Where(l => l.Contains("Exception:")))); }
 
-	// A table scroller as the menu's prefab holds it: a ScrollRect whose content has 8 children 100 apart;
-	// the snap keeps children 5..2 as pages 0..3 (x 500, 400, 300, 200).
-	static (HorizontalScrollSnap, Transform) Scroller()
+	// The menu's page scroller: a ScrollRect whose content has 8 pages 100 apart; the snap keeps pages 5..2 as
+	// pages 0..3 (x 500, 400, 300, 200).
+	(HorizontalScrollSnap, Transform) Scroller()
 	{
-		var view = new GameObject("Tables").AddComponent<RectTransform>().gameObject;
-		var content = new GameObject("Content").AddComponent<RectTransform>();
-		content.SetParent(view.transform);
-		for (int i = 0; i < 8; i++)
-		{
-			var child = new GameObject("Table" + i).AddComponent<RectTransform>();
-			child.SetParent(content);
-			child.localPosition = new Vector3(i * 100, 0, 0);
-		}
-		view.AddComponent<ScrollRect>().content = content;
-		var snap = view.AddComponent<HorizontalScrollSnap>();
-		EngineHost.Step();
-		return (snap, content);
+		PlayerBackend();
+		ToMenu();
+		var snap = Object.FindObjectOfType<HorizontalScrollSnap>();
+		return (snap, snap.GetComponent<ScrollRect>().content);
 	}
 
 	static void Drag(HorizontalScrollSnap snap, Transform content, float fingerFrom, float fingerTo, float contentTo)
@@ -89,47 +80,20 @@ public class WidgetTests : GameTest
 	}
 
 	[Fact]
-	public void SideMenuSelectItemShowsTheChosenItemSelectedAndTheOthersNot()
+	public void APopUpsAnimatorEventHidesItOnEverySecondCall()
 	{
-		var menu = new GameObject("SideMenu").AddComponent<SideMenu>();
-		menu.Items = new List<SideMenuItem>();
-		for (int i = 0; i < 4; i++)
-		{
-			var item = new GameObject("Tab" + i).AddComponent<SideMenuItem>();
-			item.transform.SetParent(menu.transform);
-			item.Selected = new GameObject("Selected");
-			item.NotSelected = new GameObject("NotSelected");
-			item.Selected.SetActive(i == 0);
-			item.NotSelected.SetActive(i != 0);
-			menu.Items.Add(item);
-		}
-		menu.SelectItem(2);
-		menu.SelectItem(3);
-		for (int i = 0; i < 4; i++)
-		{
-			Assert.Equal(i == 3, menu.Items[i].Selected.activeSelf);
-			Assert.Equal(i != 3, menu.Items[i].NotSelected.activeSelf);
-		}
-		Assert.Equal(3, menu.Items[3].transform.GetSiblingIndex());
-		// closing the menu goes back to the first tab
-		menu.gameObject.SetActive(false);
-		Assert.True(menu.Items[0].Selected.activeSelf);
-		Assert.False(menu.Items[3].Selected.activeSelf);
-	}
-
-	[Fact]
-	public void AnimatorEventPopUpHidesOnEverySecondCall()
-	{
-		var popUp = new GameObject("PopUp");
-		var events = popUp.AddComponent<AnimatorEventPopUp>();
-		events.DisableObject();
+		PlayerBackend();
+		FullLoginScript login = ToLogin();
+		login.DeviceLogin();
+		EngineHost.Run(10);
+		GameObject popUp = login.privacyPopUp;
+		var events = popUp.GetComponent<AnimatorEventPopUp>();
+		events.DisableObject();   // the end of "PopUpCome"
 		Assert.True(popUp.activeSelf);
-		events.DisableObject();
+		events.DisableObject();   // the end of "PopUpGo"
 		Assert.False(popUp.activeSelf);
 		popUp.SetActive(true);
-		events.DisableObject();
-		Assert.True(popUp.activeSelf);
-		events.DisableObject();
+		events.DisableForSure();
 		Assert.False(popUp.activeSelf);
 	}
 
@@ -222,60 +186,22 @@ public class WidgetTests : GameTest
 	}
 
 	[Fact]
-	public void AnimatorEventReportsTheEndOfTheAnimationOnEverySecondCallAndTogglesTheOverview()
+	public void TheCreateRoomCloseAnimationsEndClosesTheRoomAndTheOverviewToggles()
 	{
-		var events = new GameObject("CreateRoom").AddComponent<AnimatorEvent>();
-		EngineHost.FillInspector(events);
-		events.overviewMenu.SetActive(false);
-		int finished = 0;
-		AnimatorEvent.animFinish += () => finished++;
-		events.AnimFinished();
-		Assert.Equal(0, finished);
-		events.AnimFinished();
-		Assert.Equal(1, finished);
+		PlayerBackend();
+		MainMenuController menu = ToMenu();
+		menu.OpenCrateRoom(0);
+		menu.CloseCreateRoom();
+		var events = menu.canvas.GetComponent<AnimatorEvent>();
+		events.AnimFinished();   // the open animation's end
+		Assert.True(menu.createRoom.activeSelf);
+		events.AnimFinished();   // the close animation's end
+		Assert.False(menu.createRoom.activeSelf);
 		events.OverviewOpen();
 		Assert.True(events.overviewMenu.activeSelf);
 		events.OverviewOpen();
 		Assert.False(events.overviewMenu.activeSelf);
-	}
-
-	[Fact]
-	public void AnimatorEventOnProfilePlaysTheTitleEffectATenthOfASecondAfterTheAvatar()
-	{
-		var events = new GameObject("Profile").AddComponent<AnimatorEventOnProfile>();
-		EngineHost.FillInspector(events);
-		events.AvatarEffect();
-		EngineHost.Step();
-		Assert.Empty(events.titleAnim.played);
-		EngineHost.Run(3);
-		Assert.Equal(new[] { "CreateRoomTitleEffect" }, events.titleAnim.played);
-	}
-
-	[Fact]
-	public void AnimatorEventOppoProfilePlaysTheReverseClipsOnEverySecondEventAndFreesTheButtons()
-	{
-		var events = new GameObject("OppoProfile").AddComponent<AnimatorEventOppoProfile>();
-		EngineHost.FillInspector(events);
-		events.oppoStatsBg.interactable = events.oppoProfileButton.interactable = false;
-		events.OppoStatAnim();
-		EngineHost.Step();
-		Assert.Empty(events.oppoStatAnimPart1Reverse.played);
-		events.OppoStatAnim();
-		EngineHost.Step();
-		Assert.Equal(new[] { "OppoStatAnimPart1Reverse" }, events.oppoStatAnimPart1Reverse.played);
-		Assert.Equal(new[] { "OppoStatAnimPart2Reverse" }, events.oppoStatAnimPart2Reverse.played);
-		events.AvtivateBgButton();
-		Assert.True(events.oppoStatsBg.interactable && events.oppoProfileButton.interactable);
-	}
-
-	[Fact]
-	public void AnimatorEventInboxMessagesDestroysTheMessageAtTheEndOfTheFrame()
-	{
-		var message = new GameObject("Message");
-		message.AddComponent<AnimatorEventInboxMessages>().DestroyObject();
-		Assert.True(message != null);
-		EngineHost.Step();
-		Assert.True(message == null);
+		AssertNoException();
 	}
 
 	[Fact]

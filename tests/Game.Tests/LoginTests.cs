@@ -40,19 +40,6 @@ public class LoginTests : StartFixture
 	}
 
 	[Fact]
-	public void FacebookLoginRefusedStaysOnTheLoginScreen()
-	{
-		PlayerBackend();
-		FullLoginScript login = ToLogin();
-		login.FacebookLogin();
-		EngineHost.Run(10);
-		Assert.Equal(1, ActiveScene);
-		Assert.False(login.loading.activeSelf);
-		Assert.False(UltimateController.Instance.isFacebookLoggedIn);
-		Assert.False(ExceptionLogged());
-	}
-
-	[Fact]
 	public void TheTestLoginButtonLogsInAsTheDeviceAndSearchesATestMatch()
 	{
 		PlayerBackend();

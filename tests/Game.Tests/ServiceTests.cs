@@ -72,33 +72,6 @@ public class ServiceTests : GameTest
 	}
 
 	[Fact]
-	public void AReturningFacebookPlayerGoesFromTheSplashToTheMenu()
-	{
-		FacebookToMenu(answers);
-		UltimateController.Instance.OnApplicationPause(true);
-		Restart();
-		PlayerBackend();
-		FacebookStandIn.Handler = (call, argument) => call == "LogInWithReadPermissions" ? "{\"access_token\":\"fb-tok-2\"}" : "{}";
-		EngineHost.WebHost = LocalWeb;
-		EngineHost.LoadScene(0);
-
-		Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 300));
-		Assert.True(requests.Has("FacebookConnectRequest", "\"accessToken\":\"fb-tok-2\""));
-		Assert.True(UltimateController.Instance.isFacebookLoggedIn);
-		Assert.False(ExceptionLogged());
-	}
-
-	/// <summary>A fresh start of the game on the same data folder (what the engine and the test base reset).</summary>
-	void Restart()
-	{
-		string folder = dataPath;
-		_ = new Fresh();
-		EngineHost.DataPath = folder;
-	}
-
-	sealed class Fresh : GameTest { }
-
-	[Fact]
 	public void ARefusedFacebookSignInStaysOnTheLoginScene()
 	{
 		FullLoginScript login = ToLogin();

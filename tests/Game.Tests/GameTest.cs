@@ -134,6 +134,31 @@ public abstract class GameTest : IDisposable
 		return UnityEngine.Object.FindObjectOfType<MainMenuController>();
 	}
 
+	/// <summary>Facebook signs the player in with the token "fb-tok" (every other call is answered with nothing).</summary>
+	protected static void FacebookSignsIn()
+	{
+		Facebook.Unity.FacebookStandIn.Handler = (call, argument) => call == "LogInWithReadPermissions" ? "{\"access_token\":\"fb-tok\"}" : "{}";
+	}
+
+	/// <summary>
+	/// From scene 0: the login scene's Facebook button, signed in, the backend's Facebook login answered as its device
+	/// login, privacy accepted, the menu up. onLoginScene runs when the login scene is up.
+	/// </summary>
+	protected MainMenuController FacebookToMenu(Action onLoginScene = null)
+	{
+		FacebookSignsIn();
+		answers["FacebookConnectRequest"] = answers["DeviceAuthenticationRequest"];
+		if (GSServerStandIn.Handler == null) PlayerBackend();
+		FullLoginScript login = ToLogin();
+		onLoginScene?.Invoke();
+		login.FacebookLogin();
+		Assert.True(EngineHost.RunUntil(() => login.privacyPopUp.activeSelf, 60));
+		login.LoadAfterPrivacy();
+		Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 60));
+		EngineHost.Run(30);
+		return UnityEngine.Object.FindObjectOfType<MainMenuController>();
+	}
+
 	/// <summary>A new player's "Play now" from the menu: the table, the backend's game against its bot and the deal.</summary>
 	protected static InGameController PlayNow()
 	{

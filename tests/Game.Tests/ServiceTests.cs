@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Facebook.Unity;
 using Firebase.Messaging;
 using UnityEngine;
@@ -13,54 +10,15 @@ public class ServiceTests : GameTest
 {
 	public ServiceTests() { PlayerBackend(); }
 
-	/// <summary>
-	/// The Facebook button on the login scene, the sign-in answered with the token "fb-tok" and the backend's
-	/// Facebook login as its device login; privacy accepted; the menu up, its pictures from PictureWeb.
-	/// </summary>
-	internal static MainMenuController FacebookToMenu(Dictionary<string, string> answers, Action onLoginScene = null)
-	{
-		answers["FacebookConnectRequest"] = answers["DeviceAuthenticationRequest"];
-		FacebookStandIn.Handler = (call, argument) => call == "LogInWithReadPermissions" ? "{\"access_token\":\"fb-tok\"}" : "{}";
-		FullLoginScript login = ToLogin();
-		EngineHost.WebHost = PictureWeb;
-		onLoginScene?.Invoke();
-		login.FacebookLogin();
-		Assert.True(EngineHost.RunUntil(() => login.privacyPopUp.activeSelf, 60));
-		login.LoadAfterPrivacy();
-		Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 60));
-		EngineHost.Run(100);
-		return UnityEngine.Object.FindObjectOfType<MainMenuController>();
-	}
-
-	static string pictureWeb;
-	/// <summary>A web host on this machine that answers every request with a 2x1 PNG picture.</summary>
-	static string PictureWeb => pictureWeb ??= Serve(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAAAAADRSSBWAAAAC0lEQVR4nGP4/x8AAwAB//wl3FEAAAAASUVORK5CYII="));
-
-	static string Serve(byte[] body)
-	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		string host = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		var listener = new HttpListener();
-		listener.Prefixes.Add(host + "/");
-		listener.Start();
-		new Thread(() =>
-		{
-			while (true)
-			{
-				HttpListenerContext c = listener.GetContext();
-				c.Response.OutputStream.Write(body, 0, body.Length);
-				c.Response.Close();
-			}
-		}) { IsBackground = true }.Start();
-		return host;
-	}
+	/// <summary>A web host on this machine (the start's answerer) that answers every request with a 2x1 PNG picture.</summary>
+	static readonly Lazy<string> PictureWeb = new Lazy<string>(() => Program.AnswerOnThisMachine(
+		Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAAAAADRSSBWAAAAC0lEQVR4nGP4/x8AAwAB//wl3FEAAAAASUVORK5CYII=")));
 
 	[Fact]
 	public void AFacebookLoginReachesTheBackendWithItsTokenAndOpensTheMenuWithThePlayersPicture()
 	{
-		MainMenuController menu = FacebookToMenu(answers, () => FirebaseMessaging.DeliverToken("tok-1"));
+		MainMenuController menu = FacebookToMenu(() => { EngineHost.WebHost = PictureWeb.Value; FirebaseMessaging.DeliverToken("tok-1"); });
+		EngineHost.Run(70);
 
 		Assert.Equal(1, Requests("\"accessToken\":\"fb-tok\""));
 		Assert.Equal(0, Requests("DeviceAuthenticationRequest"));

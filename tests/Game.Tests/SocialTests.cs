@@ -91,7 +91,7 @@ public class SocialTests : GameTest
 		answers["GET_FRIENDS"] = "{'scriptData':{'ingames':[{'playerId':'f1','displayName':'Bob Ray','level':4}],'socials':[{'playerId':'f2','displayName':'Cy Fox','level':2}]}}";
 		answers["LB_GET_ENTRIES_MULTIPLE"] = "{'scriptData':{'entries_LB_ALLTIME_MOST_WEALTH':[" + Entry(1, "f1", "Bob Ray", 100) + "," + Entry(2, "zz", "Stranger", 90) + ","
 			+ Entry(3, "f2", "Cy Fox", 80) + "]}}";
-		MainMenuController menu = ServiceTests.FacebookToMenu(answers);
+		MainMenuController menu = FacebookToMenu();
 		SocialController social = menu.GetComponent<SocialController>();
 		menu.OpenSocialMenu();
 		EngineHost.Run(10);

@@ -22,26 +22,6 @@ public abstract class StartFixture : GameTest
 		GSServerStandIn.Handler = (type, req) => { GSData a = player(type, req); return (req.GetString("eventKey") ?? type) == key && times-- > 0 ? GSServerStandIn.Data("{'error':" + error + "}") : a; };
 	}
 
-	/// <summary>Facebook signs the player in (answers every other call with nothing).</summary>
-	protected static void FacebookSignsIn()
-	{
-		FacebookStandIn.Handler = (call, argument) => call == "LogInWithReadPermissions" ? "{\"access_token\":\"t1\"}" : "{}";
-	}
-
-	/// <summary>From scene 0: the login scene's Facebook button, signed in, privacy accepted, the menu up.</summary>
-	protected void FacebookPlayerAtTheMenu()
-	{
-		FacebookSignsIn();
-		answers["FacebookConnectRequest"] = answers["DeviceAuthenticationRequest"];
-		if (GSServerStandIn.Handler == null) PlayerBackend();
-		FullLoginScript login = ToLogin();
-		login.FacebookLogin();
-		Assert.True(EngineHost.RunUntil(() => login.privacyPopUp.activeSelf, 60));
-		login.LoadAfterPrivacy();
-		Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 60));
-		EngineHost.Run(30);
-	}
-
 	/// <summary>The game put to the background (it saves), then a fresh start on the same data folder with the player's backend.</summary>
 	protected void Restart()
 	{
@@ -75,7 +55,7 @@ public class StartTests : StartFixture
 	[Fact]
 	public void AReturningFacebookPlayerLogsInFromTheSplashStraightToTheMenu()
 	{
-		FacebookPlayerAtTheMenu();
+		FacebookToMenu();
 		Restart();
 		FacebookSignsIn();
 		EngineHost.LoadScene(0);
@@ -89,7 +69,7 @@ public class StartTests : StartFixture
 	[Fact]
 	public void AReturningFacebookPlayerWhoseSignInIsRefusedStaysAtTheSplash()
 	{
-		FacebookPlayerAtTheMenu();
+		FacebookToMenu();
 		Restart();
 		EngineHost.LoadScene(0);
 		Assert.True(UltimateController.Instance.isFacebookLogBefore);
@@ -105,7 +85,7 @@ public class StartTests : StartFixture
 	[InlineData(true)]
 	public void AnUpdatePushedWithTheSplashsFacebookLoginHoldsItThereUntilContinue(bool required)
 	{
-		FacebookPlayerAtTheMenu();
+		FacebookToMenu();
 		Restart();
 		PushWithTheLogin("CLIENT_UPDATE", "{'updateRequired':" + (required ? "true" : "false") + ",'gameVersion':'2.0'}", "FacebookConnectRequest");
 		FacebookSignsIn();

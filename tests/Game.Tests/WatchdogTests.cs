@@ -60,7 +60,7 @@ public class WatchdogTests : StartFixture
 	public void SessionTerminatedLogsInAgainTheWayThePlayerDid(bool facebook)
 	{
 		PlayerBackend();
-		if (facebook) FacebookPlayerAtTheMenu(); else ToMenu();
+		if (facebook) FacebookToMenu(); else ToMenu();
 		GSServerStandIn.PushMessage(GSServerStandIn.Data("{'@class':'.SessionTerminatedMessage'}"));
 		EngineHost.Run(5);
 		Assert.Equal(facebook ? 0 : 2, Requests("DeviceAuthenticationRequest"));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using QUAREVAN.UI;
 using Spine.Unity;
@@ -96,7 +97,7 @@ public static class Scenes
 		foreach (TableItem table in scroll.TableItems)
 		{
 			table.transform.SetParent(content, false);
-			table.Anim.transform.SetParent(table.transform, false);
+			table.Anim.transform.SetAsFirstSibling();   // the carousel reads each table's Spine graphic at child 0
 			foreach (string name in new[] { "animation_01", "animation_02", "animation_03", "animation_04" })
 				table.Anim.GetComponent<SkeletonGraphic>().SkeletonData.Animations.Add(new Spine.Animation(name, 1f));
 			table.LockScreen.SetActive(false);
@@ -159,11 +160,11 @@ public static class Scenes
 	/// The 52 card prefabs of a card face, as OhNo loads them from Resources (cards_v1/sinekAce_v1 ...): the Cards values,
 	/// a collider, and seven drawn children, the last three the set marks, hidden.
 	/// </summary>
-	static System.Collections.Generic.List<GameObject> Deck(string version)
+	static List<GameObject> Deck(string version)
 	{
 		string[] suits = { "sinek", "karo", "kupa", "maça" };
 		string[] ranks = { "Ace", "2", "3", "4", "5", "6", "7", "8", "9", "10", "Joker", "Queen", "King" };
-		var deck = new System.Collections.Generic.List<GameObject>();
+		var deck = new List<GameObject>();
 		for (int s = 1; s <= 4; s++)
 			for (int r = 1; r <= 13; r++)
 			{

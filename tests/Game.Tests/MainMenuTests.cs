@@ -28,8 +28,6 @@ public class MainMenuTests : StartFixture
 		return Object.FindObjectOfType<MainMenuController>();
 	}
 
-	static Text PopUpText(GameObject popUp, int line = 2) => popUp.transform.GetChild(1).GetChild(line).GetComponent<Text>();
-
 	[Fact]
 	public void AFailedPlayerInfoIsAskedAgain()
 	{
@@ -160,7 +158,7 @@ public class MainMenuTests : StartFixture
 		answers["GET_PLAYER_INFO"] = answers["GET_PLAYER_INFO"].Replace("'gold':800", "'gold':1500");
 		MainMenuController menu = Menu();
 		menu.UnlockTableButtonPressed(1);
-		Assert.Equal("Are you sure to unlock this table for 1 K gold?", PopUpText(menu.unlockTablePopUp).text);
+		Assert.Equal("Are you sure to unlock this table for 1 K gold?", menu.unlockTablePopUp.PopUpText());
 		menu.UnlockTableConfirm(0);
 		EngineHost.Run(5);
 		Assert.Contains("\"roomId\":2", Assert.Single(requests, r => r.Contains("UNLOCK_ROOM")));
@@ -241,14 +239,13 @@ public class MainMenuTests : StartFixture
 		menu.OpenHelp();
 		EngineHost.Run(3);
 		Assert.True(menu.helpMenu.activeSelf);
-		Text popUpText = PopUpText(menu.feedBackPopUp);
 		menu.HelpConfirmButtonPressed();
-		Assert.Equal("Please fill body part before sending your feedback", popUpText.text);
+		Assert.Equal("Please fill body part before sending your feedback", menu.feedBackPopUp.PopUpText());
 		menu.bugBodyText.text = "cards vanish ";
 		menu.HelpConfirmButtonPressed();
 		EngineHost.Run(5);
 		Assert.Contains("\"message\":\"cards vanish\"", Assert.Single(requests, r => r.Contains("SEND_USER_FEEDBACK")));
-		Assert.Equal("You cannot send feedback this frequent.\n Try in 02 minutes", popUpText.text);
+		Assert.Equal("You cannot send feedback this frequent.\n Try in 02 minutes", menu.feedBackPopUp.PopUpText());
 		Assert.False(menu.smallLoading.activeSelf);
 	}
 
@@ -264,7 +261,7 @@ public class MainMenuTests : StartFixture
 		EngineHost.Run(5);
 		Assert.Contains("rewardedVideo", Assert.Single(requests, r => r.Contains("BONUS_REQUEST")));
 		Assert.True(menu.GoldPopUp.activeSelf);
-		Assert.Equal("You have received\n<size=55><color=#F8CF22>200</color></size> gold", PopUpText(menu.GoldPopUp, 3).text);
+		Assert.Equal("You have received\n<size=55><color=#F8CF22>200</color></size> gold", menu.GoldPopUp.PopUpText(3));
 		Assert.Equal(800, uc.playerProfileClass.gold);
 
 		menu.CollectRewardedAd();
@@ -295,7 +292,7 @@ public class MainMenuTests : StartFixture
 		MainMenuController menu = Menu();
 		menu.WatchEarnButtonPressed();
 		Assert.True(menu.WatchEarnError.activeSelf);
-		Assert.EndsWith("Plase wait 1 Hours and 30 Minutes to watch another", PopUpText(menu.WatchEarnError).text);
+		Assert.EndsWith("Plase wait 1 Hours and 30 Minutes to watch another", menu.WatchEarnError.PopUpText());
 		Assert.False(Logged("Ad is not loaded yet"));
 	}
 }

@@ -194,8 +194,8 @@ static class SeenInMenu
 {
 	public static string Text(this GameObject g) => g.GetComponent<Text>().text;
 
-	/// <summary>A pop-up's message, which the game writes at its child 1/2.</summary>
-	public static string PopUpText(this GameObject popUp) => popUp.transform.GetChild(1).GetChild(2).gameObject.Text();
+	/// <summary>A pop-up's message, which the game writes at its child 1/2 (or another line of child 1).</summary>
+	public static string PopUpText(this GameObject popUp, int line = 2) => popUp.transform.GetChild(1).GetChild(line).gameObject.Text();
 
 	public static List<string> Played(this GameObject g) => g.GetComponent<Animator>().played;
 

@@ -140,7 +140,8 @@ public static class Scenes
 	static void Table()
 	{
 		InGameController t = Find<InGameController>();
-		for (int v = 5; v >= 1; v--) t.CardArray = Deck("v" + v);
+		t.CardArray = Deck("v1");
+		for (int v = 2; v <= 5; v++) Deck("v" + v);   // the other card faces OhNo may load
 		EngineHost.Placeholder("deckItem", t.deckBase.transform);
 		t.settingObjects = Objects("setting", 6).ToList();
 		t.oppoStats = Items<Text>("oppoStat", 6);

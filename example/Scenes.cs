@@ -8,8 +8,8 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 
 /// <summary>
-/// The engine's part of the start: which scripts each scene (0 splash, 1 login, 2 main menu, 3 table)
-/// puts on which named object, and what the scene files and prefabs hold that no placeholder rule gives:
+/// The engine's part of the start: which scripts each scene (0 splash, 1 login, 2 main menu, 3 table;
+/// 4 a test scene that the game never loads) puts on which named object, and what the scene files and prefabs hold that no placeholder rule gives:
 /// the lengths of the lists the scripts index, the objects that start inactive, the widgets' objects,
 /// the card prefabs. The scene files themselves are engine assets and are not in the repository.
 /// </summary>
@@ -39,6 +39,10 @@ public static class Scenes
 			new SceneObject("Controller", typeof(InGameController), typeof(InGameCountdown), typeof(CardPositionChecker)),
 			new SceneObject("Sound", typeof(SoundManager)),
 			new SceneObject("Main Camera", typeof(Camera)));
+		EngineHost.RegisterScene(4, "Test",
+			new SceneObject("TestCode", typeof(TestCode)),
+			new SceneObject("Deneme", typeof(Deneme)),
+			new SceneObject("SpineTest", typeof(SkeletonGraphic), typeof(SpineTest)));
 		EngineHost.SceneFilled = Fill;
 	}
 
@@ -49,11 +53,14 @@ public static class Scenes
 		{
 			SplashManager s = Find<SplashManager>();
 			PopUps(s.minorUpdatePopUp, s.majorUpdatePopUp, s.connectionPopUp, s.privacyPopUp);
+			SpineObject logo = NewSpineObject("Logo", null);
+			logo.IsLogo = true;
+			logo.LogoAnimations = Animations(logo, "logo", "logo_idle");
 		}
 		else if (scene == 1)
 		{
 			FullLoginScript l = Find<FullLoginScript>();
-			PopUps(l.minorUpdatePopUp, l.majorUpdatePopUp, l.banPopUp, l.connectionPopUp, l.privacyPopUp);
+			PopUps(l.minorUpdatePopUp, l.majorUpdatePopUp, l.connectionPopUp, l.privacyPopUp);
 			Inactive(l.loading);
 			l.dummyLoginButton.AddComponent<TestLogin>();
 		}
@@ -61,6 +68,8 @@ public static class Scenes
 			MainMenu();
 		else if (scene == 3)
 			Table();
+		else if (scene == 4)
+			Animations(Find<SpineTest>(), "play_default");
 	}
 
 	static void MainMenu()
@@ -77,17 +86,38 @@ public static class Scenes
 		m.toBeDeactivated = Objects("lobbyHidden", 1);
 		m.toBeActivated = Objects("lobbyShown", 3);
 		Inactive(m.dailyBonus, m.profileMenu, m.storeMenu, m.settingsMenu, m.helpMenu, m.createRoom, m.tutor, m.WatchEarnTutor, m.smallLoading);
-		PopUps(m.noMoneyPopUp, m.continueGamePopUp, m.profileMenuSavePopUp, m.profileMenuSaveSuccessPopUp, m.levelUpPopUp, m.sendGiftPopUp,
+		PopUps(m.noMoneyPopUp, m.levelUpPopUp, m.sendGiftPopUp,
 			m.transactionSentPopUp, m.giftTransactionCamePopUp, m.challengeRequestPopUp, m.friendRequestPopUp, m.connectionErrorPopUp, m.connectionPopUp,
 			m.unlockItemPopUp, m.feedBackPopUp, m.errorPopUp, m.unlockTablePopUp, m.rateUsPopUp, m.WatchEarnError, m.GoldPopUp, m.minorUpdatePopUp,
 			m.majorUpdatePopUp);
-		// the level-up pop-up: the level's text is the first child of its animation
-		m.levelUpLevelText.transform.SetParent(EngineHost.Placeholder("levelUpLevel", m.levelUpPopUp.transform).GetComponent<LevelUpAnimation>().transform, false);
+		// the level-up pop-up: the level's text is the first child of its animation; its Spine animations, coins flying
+		// out, a turning shine and sparkles, one of them sliding
+		Transform levelUp = m.levelUpPopUp.transform;
+		m.levelUpLevelText.transform.SetParent(Put<LevelUpAnimation>(EngineHost.Placeholder("levelUpLevel", levelUp)).transform, false);
+		SpineObject levelUpSpine = NewSpineObject("levelUpSpine", levelUp);
+		levelUpSpine.IsLevelUp = true;
+		levelUpSpine.LevelUpAnimations = Animations(levelUpSpine, "level_up", "level_up_idle");
+		SpineObject plant = NewSpineObject("levelUpPlant", levelUp);
+		plant.IsLevelUpPlant = true;
+		plant.LevelUpPlantAnimations = Animations(plant, "plant", "plant_idle");
+		foreach (Vector3 to in new[] { new Vector3(90, -60, 0), new Vector3(-90, -60, 0), new Vector3(150, 30, 0), new Vector3(-150, 30, 0) })
+			EngineHost.Placeholder("coin", levelUp).AddComponent<LevelUpCoinMover>().newPos = to;
+		EngineHost.Placeholder("shine", levelUp).AddComponent<ShineRotate>();
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject sparkle = EngineHost.Placeholder("sparkle" + i, levelUp);
+			sparkle.AddComponent<Image>();
+			sparkle.AddComponent<Effect>().Slide = i == 0;
+		}
+		// the store's Spine animation, three pairs in turn
+		SpineObject shop = NewSpineObject("shopSpine", m.storeMenu.transform);
+		shop.IsShop = true;
+		shop.ShopAnimations = Animations(shop, "shop_01", "shop_02", "shop_03", "shop_04", "shop_05", "shop_06");
 		// the objects whose animations call the animator event scripts
-		m.canvas.GetComponent<AnimatorEvent>();
-		m.profileMenu.GetComponent<AnimatorEventOnProfile>();
-		m.settingsMenu.GetComponent<AnimatorEventAccountSettings>();
-		Find<InboxController>().messageBase.gameObject.GetComponent<AnimatorEventInboxMessages>();
+		Put<AnimatorEvent>(m.canvas);
+		Put<AnimatorEventOnProfile>(m.profileMenu);
+		Put<AnimatorEventAccountSettings>(m.settingsMenu);
+		Put<AnimatorEventInboxMessages>(Find<InboxController>().messageBase.gameObject);
 
 		// The table carousel: play now, the three tables and the social table, each with its Spine animations.
 		UI_InfiniteScroll scroll = Find<UI_InfiniteScroll>();
@@ -98,8 +128,8 @@ public static class Scenes
 		{
 			table.transform.SetParent(content, false);
 			table.Anim.transform.SetAsFirstSibling();   // the carousel reads each table's Spine graphic at child 0
-			foreach (string name in new[] { "animation_01", "animation_02", "animation_03", "animation_04" })
-				table.Anim.GetComponent<SkeletonGraphic>().SkeletonData.Animations.Add(new Spine.Animation(name, 1f));
+			table.Anim.gameObject.AddComponent<SkeletonGraphic>();
+			Animations(table.Anim, "animation_01", "animation_02", "animation_03", "animation_04");
 			table.LockScreen.SetActive(false);
 		}
 
@@ -107,7 +137,7 @@ public static class Scenes
 		social.socialMenuFriendsTopStats = Items<Text>("friendStat", 8).ToList();
 		social.toBeDeactivatedChallenge = Objects("challengeHidden", 1);
 		social.toBeActivatedChallenge = Objects("challengeShown", 3);
-		Inactive(social.socialMenu, social.socialMenuFriendStatsMenu);
+		Inactive(social.socialMenu);
 		PopUps(social.friendOfflinePopup);
 		SideMenu tabs = Find<SideMenu>();
 		tabs.Items = Items<SideMenuItem>("tab", 4).ToList();
@@ -121,6 +151,8 @@ public static class Scenes
 		p.CardFronts = Items<ProfileMenuItem>("cardFront", 10).ToList();
 		p.CardBacks = Items<ProfileMenuItem>("cardBack", 10).ToList();
 		p.Bakcgrounds = Items<ProfileMenuItem>("background", 10).ToList();
+		foreach (ProfileMenuItem slot in new[] { p.Frames, p.Charms, p.Emojis, p.CardFronts, p.CardBacks, p.Bakcgrounds }.SelectMany(l => l))
+			Inactive(slot.Lock, slot.LevelLock);
 		PopUps(p.PreviewPopup);
 		HorizontalScrollSnap pages = Find<HorizontalScrollSnap>();
 		pages.profile = true;
@@ -130,7 +162,7 @@ public static class Scenes
 		BankController bank = Find<BankController>();
 		Inactive(bank.bankMenu, Find<InboxController>().inboxMenu);
 		// the bank's friend card: the name at child 1, the picture at 2/0/0
-		InboxFriendItem card = bank.sendGoldFriendCard.GetComponent<InboxFriendItem>();
+		InboxFriendItem card = Put<InboxFriendItem>(bank.sendGoldFriendCard);
 		card.Name.transform.SetSiblingIndex(1);
 		card.Avatar.transform.SetParent(card.transform.GetChild(2).GetChild(0), false);
 		Purchaser store = Find<Purchaser>();
@@ -145,14 +177,17 @@ public static class Scenes
 		EngineHost.Placeholder("deckItem", t.deckBase.transform);
 		t.settingObjects = Objects("setting", 6).ToList();
 		t.oppoStats = Items<Text>("oppoStat", 6);
-		Inactive(t.EndGameScreen, t.gameIsSynching, t.loadingScreen, t.notifPopUp, t.endScreenCanvas2, t.endScreenCanvasWinner, t.endScreenRounds,
-			t.emojiPlayer, t.emojiEnemy, t.textEmojiPlayer, t.textEmojiEnemy);
+		Inactive(t.EndGameScreen, t.gameIsSynching, t.loadingScreen, t.endScreenCanvas2, t.endScreenRounds);
 		PopUps(t.findingPlayersPopUp, t.levelUpPopUp, t.disconnectPopUp, t.GameEndErrorPopUp, t.ExitPopUp);
+		// the finding-players pop-up's text, its dots cycling
+		Text searching = Put<Text>(EngineHost.Placeholder("searching", t.findingPlayersPopUp.transform));
+		searching.gameObject.AddComponent<ThreeDots>().text1 = searching;
 		// where the hand's score flies to on the end screen
 		EngineHost.Placeholder("scoreMark", t.endScreenPlayerScoreText.transform).transform.position = new Vector3(3f, -2f, 0f);
 		EngineHost.Placeholder("scoreMark", t.endScreenEnemyScoreText.transform).transform.position = new Vector3(3f, 2f, 0f);
-		t.notifPopUp.GetComponent<AnimatorEvent>().notifAnim = t.notifPopUp.GetComponent<Animator>();
-		AnimatorEventOppoProfile oppo = t.oppoStatsBg.GetComponent<AnimatorEventOppoProfile>();
+		t.notifPopUp.AddComponent<AnimatorEvent>().notifAnim = t.notifPopUp.GetComponent<Animator>();
+		t.ginAnim.gameObject.AddComponent<AnimatorEvent>().ginAnim = t.ginAnim;
+		AnimatorEventOppoProfile oppo = Put<AnimatorEventOppoProfile>(t.oppoStatsBg.gameObject);
 		oppo.oppoStatsBg = t.oppoStatsBg;
 		oppo.oppoProfileButton = t.oppoProfileButton;
 	}
@@ -180,7 +215,7 @@ public static class Scenes
 				c.sortValue = r * 10 + s;
 				c.cardId = (s - 1) * 13 + r;
 				card.AddComponent<BoxCollider2D>();
-				for (int i = 0; i < 7; i++) card.transform.GetChild(i).GetComponent<SpriteRenderer>().gameObject.SetActive(i < 4);
+				for (int i = 0; i < 7; i++) card.transform.GetChild(i).gameObject.AddComponent<SpriteRenderer>().gameObject.SetActive(i < 4);
 			}
 		return deck;
 	}
@@ -193,7 +228,30 @@ public static class Scenes
 	static void PopUps(params GameObject[] popUps)
 	{
 		Inactive(popUps);
-		foreach (GameObject g in popUps) g.GetComponent<AnimatorEventPopUp>();
+		foreach (GameObject g in popUps) g.AddComponent<AnimatorEventPopUp>();
+	}
+
+	/// <summary>A script that the scene file puts on the object; its references that the file holds are placeholders.</summary>
+	static T Put<T>(GameObject go) where T : Component
+	{
+		T c = go.AddComponent<T>();
+		EngineHost.FillInspector(c);
+		return c;
+	}
+
+	/// <summary>A Spine graphic with its SpineObject.</summary>
+	static SpineObject NewSpineObject(string name, Transform parent)
+	{
+		GameObject go = EngineHost.Placeholder(name, parent);
+		go.AddComponent<SkeletonGraphic>();
+		return go.AddComponent<SpineObject>();
+	}
+
+	/// <summary>The animations that the object's Spine skeleton data holds, a second each.</summary>
+	static string[] Animations(Component spine, params string[] names)
+	{
+		foreach (string name in names) spine.GetComponent<SkeletonGraphic>().SkeletonData.Animations.Add(new Spine.Animation(name, 1f));
+		return names;
 	}
 
 	static GameObject[] Objects(string name, int count)
@@ -203,6 +261,6 @@ public static class Scenes
 
 	static T[] Items<T>(string name, int count) where T : Component
 	{
-		return Objects(name, count).Select(g => g.GetComponent<T>()).ToArray();
+		return Objects(name, count).Select(Put<T>).ToArray();
 	}
 }

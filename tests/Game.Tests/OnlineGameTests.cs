@@ -172,6 +172,8 @@ public class OnlineGameTests : TableFixture
 		Assert.Equal(7, Sent(212).GetInt(1));
 		Assert.Equal(1, Sent(212).GetInt(2));
 		Assert.Equal("Well played", table.textEmojiPlayer.transform.GetChild(0).GetComponent<Text>().text);
+		Assert.True(table.emojiPlayer.activeSelf && table.textEmojiPlayer.activeSelf);
+		Assert.Equal(new[] { "EmojiFade+_pack_1" }, table.emojiPlayer.Played());
 
 		Image enemy = table.emojiEnemy.transform.GetChild(0).GetComponent<Image>();
 		Sprite four = (Sprite)Resources.Load("Profile/Emojis/pack_2/emoji_4", typeof(Sprite));
@@ -301,6 +303,29 @@ public class OnlineGameTests : TableFixture
 		Assert.Contains("WinnerPanel", table.endScreenRounds.GetComponent<Animator>().played);
 		Assert.Equal("+50", table.winnerExpTitle.text);
 		Assert.Equal(0, Uc.myEndScore);   // the next game starts from 0
+		Assert.False(ExceptionLogged());
+	}
+
+	/// <summary>The server's rematch (109): the player leaves the session and searches again, the search pop-up's dots cycling.</summary>
+	[Fact]
+	public void ARematchLeavesTheSessionAndSearchesAgainWithTheDotsCycling()
+	{
+		FindMatch();
+		lock (requests) requests.Clear();
+		PlayerBackend();   // no match for the new search
+		GSServerStandIn.PushPacket(109, RTData.Get());
+		EngineHost.Run(3);
+		Assert.Equal(new[] { 206 }, SentCodes);
+		Assert.True(table.findingPlayersPopUp.activeSelf);
+		Text dots = Object.FindObjectOfType<ThreeDots>().text1;
+		var seen = new List<string>();
+		for (int i = 0; i < 150; i++)
+		{
+			EngineHost.Step();
+			if (seen.Count == 0 || seen[^1] != dots.text) seen.Add(dots.text);
+		}
+		Assert.Equal(new[] { "", ".", "..", "...", ".", "..", "..." }, seen.Take(7));
+		Assert.Single(requests, r => r.StartsWith("MatchmakingRequest {\"matchShortCode\""));   // the new search
 		Assert.False(ExceptionLogged());
 	}
 

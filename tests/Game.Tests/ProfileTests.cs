@@ -64,6 +64,9 @@ public class ProfileTests : GameTest
 		Assert.Empty(menu.noMoneyPopUp.Played());
 		Assert.False(profile.Frames[4].Button.enabled);
 		Assert.True(profile.Frames[4].Lock.activeSelf);
+		// a frame within the player's level that he lacks shows its price, with no lock
+		Assert.Equal("9 K", profile.Frames[3].GoldText.text);
+		Assert.False(profile.Frames[3].Lock.activeSelf || profile.Frames[3].LevelLock.activeSelf);
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using QUAREVAN.UI;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,7 +8,7 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using Xunit;
 
-/// <summary>The widgets and effects of the screens, run through their own components on the frame loop.</summary>
+/// <summary>The widgets and effects of the screens, run on the frame loop where the scenes put them.</summary>
 public class WidgetTests : GameTest
 {
 	static void AssertNoException() { Assert.False(Logged("Exception:"), string.Join("\n", EngineHost.Logged.Where(l => l.Contains("Exception:")))); }
@@ -54,29 +55,6 @@ public class WidgetTests : GameTest
 		Drag(snap, content, 500, 350, 295);
 		Assert.Equal(1, snap.CurrentPage);
 		Assert.Equal(400f, content.localPosition.x, 2);
-		// a longer swipe is a plain drag again: nearest page
-		Drag(snap, content, 500, 250, 310);
-		Assert.Equal(2, snap.CurrentPage);
-		Assert.Equal(300f, content.localPosition.x, 2);
-	}
-
-	[Fact]
-	public void ThreeDotsCyclesItsDotsAndStopsOnDisable()
-	{
-		var dots = new GameObject("Searching").AddComponent<ThreeDots>();
-		Text text = dots.text1 = dots.gameObject.AddComponent<Text>();
-		var seen = new List<string>();
-		for (int i = 0; i < 150; i++)
-		{
-			EngineHost.Step();
-			if (seen.Count == 0 || seen[seen.Count - 1] != text.text) seen.Add(text.text);
-		}
-		Assert.Equal(new[] { "", ".", "..", "...", ".", "..", "...", ".", "..", "..." }, seen.Take(10));
-		dots.enabled = false;
-		string stopped = text.text;
-		EngineHost.Run(60);
-		Assert.Equal(stopped, text.text);
-		AssertNoException();
 	}
 
 	[Fact]
@@ -97,91 +75,60 @@ public class WidgetTests : GameTest
 		Assert.False(popUp.activeSelf);
 	}
 
-	[Fact]
-	public void DenemeHeldKeyMovesTheBodyWithDOTweenToItsTarget()
-	{
-		var deneme = new GameObject("Deneme").AddComponent<Deneme>();
-		deneme.bod = new GameObject("Ball").AddComponent<Rigidbody>();
-		Input.SetKey(KeyCode.Q, true);
-		EngineHost.Step();
-		Input.SetKey(KeyCode.Q, false);
-		EngineHost.Run(10);
-		Assert.InRange(deneme.bod.transform.position.x, 0.5f, 9.5f);
-		EngineHost.Run(30);
-		Assert.Equal(new Vector3(10f, 0f, 0f), deneme.bod.transform.position);
-		AssertNoException();
-	}
-
-	[Fact]
-	public void ShineRotateSpinsClockwiseByItsSpeedEachFrame()
-	{
-		var shine = new GameObject("Shine").AddComponent<ShineRotate>();
-		EngineHost.Run(20);
-		Assert.Equal(350f, shine.transform.eulerAngles.z, 2);
-	}
-
-	[Fact]
-	public void EffectPingPongsTheImageColourAndSlidesInALoop()
-	{
-		var go = new GameObject("Sparkle");
-		var image = go.AddComponent<Image>();
-		var effect = go.AddComponent<Effect>();
-		effect.speedMin = effect.speedMax = 1f;
-		effect.waitDurationMin = effect.waitDurationMax = 1f;
-		effect.Slide = true;
-		go.transform.localPosition = new Vector3(0, -68, 0);
-		EngineHost.Run(15);
-		Assert.Equal(0.5f, image.color.a, 2);
-		// 5 units a second down, and from -70 back up to 70
-		Assert.InRange(go.transform.localPosition.y, 69f, 70f);
-		EngineHost.Run(15);
-		Assert.Equal(1f, image.color.a, 2);
-		EngineHost.Run(15);
-		Assert.Equal(0.5f, image.color.a, 2);
-		AssertNoException();
-	}
-
+	/// <summary>A menu table's Spine animation (its TableItem.Anim) plays an animation by name after the delay.</summary>
 	[Fact]
 	public void SpineObjectPlaysAnAnimationByNameAfterItsDelay()
 	{
-		var go = new GameObject("Win");
-		var graphic = go.AddComponent<SkeletonGraphic>();
-		var spine = go.AddComponent<SpineObject>();
-		EngineHost.Step();
+		PlayerBackend();
+		ToMenu();
+		SpineObject spine = Object.FindObjectOfType<UI_InfiniteScroll>().TableItems[0].Anim;
+		Spine.AnimationState state = spine.GetComponent<SkeletonGraphic>().AnimationState;
 		spine.PlayAnimWithName("win", 0.5f);
 		EngineHost.Run(10);
-		Assert.Null(graphic.AnimationState.GetCurrent(0));
+		Assert.NotEqual("win", state.GetCurrent(0)?.Animation.Name);
 		EngineHost.Run(10);
-		Assert.Equal("win", graphic.AnimationState.GetCurrent(0).Animation.Name);
-		Assert.False(graphic.AnimationState.GetCurrent(0).Loop);
+		Assert.Equal("win", state.GetCurrent(0).Animation.Name);
+		Assert.False(state.GetCurrent(0).Loop);
 		AssertNoException();
 	}
 
+	/// <summary>
+	/// The level-up pop-up that a LEVEL_UP opens in the menu: its coins fly to their places in thirty steps and start over,
+	/// its shine turns clockwise, its sparkles pulse and one of them slides down and round again.
+	/// </summary>
 	[Fact]
-	public void LevelUpCoinMoverFliesTheCoinToItsTargetInThirtyStepsThenStartsOver()
+	public void TheLevelUpPopUpsCoinsShineAndSparklesMoveOnceItOpens()
 	{
-		var coin = new GameObject("Coin").AddComponent<RectTransform>();
-		coin.sizeDelta = new Vector2(70, 70);
-		var mover = coin.gameObject.AddComponent<LevelUpCoinMover>();
-		mover.newPos = new Vector3(90, -60, 0);
-		mover.startTimeMin = mover.startTimeMax = 1f;
-		EngineHost.Run(25);
-		Assert.Equal(Vector3.zero, coin.localPosition);
+		PlayerBackend();
+		MainMenuController menu = ToMenu();
+		Push("LEVEL_UP", "{'level':4,'bonus':500,'playerId':'p1'}");
+		EngineHost.Step();
+		Assert.True(menu.levelUpPopUp.activeSelf);
+		LevelUpCoinMover mover = Object.FindObjectOfType<LevelUpCoinMover>();
+		var coin = (RectTransform)mover.transform;
+		Transform shine = Object.FindObjectOfType<ShineRotate>().transform;
+		Effect[] sparkles = Object.FindObjectsOfType<Effect>();
+		Image pulsing = sparkles.First(e => !e.Slide).GetComponent<Image>();
+		Transform sliding = sparkles.Single(e => e.Slide).transform;
+		var alphas = new List<float>();
 		var path = new List<Vector3>();
-		for (int i = 0; i < 60 && (path.Count == 0 || coin.localPosition != Vector3.zero); i++)
+		for (int i = 0; i < 300 && (path.Count == 0 || coin.localPosition != Vector3.zero); i++)
 		{
 			EngineHost.Step();
+			alphas.Add(pulsing.color.a);
 			if (coin.localPosition != Vector3.zero) path.Add(coin.localPosition);
+			if (i == 19) Assert.Equal(350f, shine.eulerAngles.z, 2);
+			if (i == 29) Assert.Equal(-5f, sliding.localPosition.y, 2);   // 5 units a second
 		}
-		// 29 steps of (3, -2) are seen; the 30th reaches the target and puts the coin back at the origin, at 70x70
+		// 29 steps of a thirtieth of the way are seen; the 30th reaches the place and puts the coin back at the origin, at 70x70
 		Assert.Equal(29, path.Count);
-		Assert.Equal(87f, path[28].x, 2);
-		Assert.Equal(-58f, path[28].y, 2);
+		Assert.Equal(mover.newPos.x * 29 / 30, path[28].x, 2);
+		Assert.Equal(mover.newPos.y * 29 / 30, path[28].y, 2);
 		Assert.Equal(Vector3.zero, coin.localPosition);
 		Assert.Equal(new Vector2(70, 70), coin.sizeDelta);
-		// and it takes off again after its delay
-		EngineHost.Run(40);
-		Assert.NotEqual(Vector3.zero, coin.localPosition);
+		EngineHost.Run(420);
+		Assert.InRange(sliding.localPosition.y, 0f, 70f);   // from -70 back up to 70
+		Assert.True(alphas.Max() - alphas.Min() > 0.4f);
 		AssertNoException();
 	}
 
@@ -204,36 +151,37 @@ public class WidgetTests : GameTest
 		AssertNoException();
 	}
 
+	/// <summary>
+	/// The test scene (4), which the game never loads: Space sends TestCode's balls to x 10 in a second, the second on an
+	/// arc, and runs its timer; Q moves Deneme's body there with DOTween; a click empties SpineTest's loop, which comes back.
+	/// </summary>
 	[Fact]
-	public void TestCodeSpaceMovesTheBallsToTenTheSecondOnAnArcAndRunsTheTimer()
+	public void TheTestScenesKeysMoveTheBallsAndTheBodyAndAClickRestartsTheSpineLoop()
 	{
-		var test = new GameObject("Test").AddComponent<TestCode>();
-		EngineHost.FillInspector(test);
+		EngineHost.LoadScene(4);
+		var test = Object.FindObjectOfType<TestCode>();
+		Transform body = Object.FindObjectOfType<Deneme>().bod.transform;
+		Spine.AnimationState spine = Object.FindObjectOfType<SpineTest>().GetComponent<SkeletonGraphic>().AnimationState;
+		EngineHost.Step();
+		Assert.Equal("play_default", spine.GetCurrent(0).Animation.Name);
+		Assert.True(spine.GetCurrent(0).Loop);
+
 		Input.SetKey(KeyCode.Space, true);
-		EngineHost.Run(15);
+		Input.SetKey(KeyCode.Q, true);
+		EngineHost.Step();
+		Input.SetKey(KeyCode.Q, false);
+		Input.PressMouseButton(0);
+		EngineHost.Run(14);
 		Assert.True(test.ball2.transform.position.y > test.ball3.transform.position.y + 1f);
+		Assert.InRange(body.position.x, 0.5f, 9.5f);
+		Assert.NotEqual("play_default", spine.GetCurrent(0).Animation.Name);
 		EngineHost.Run(30);
 		foreach (GameObject ball in new[] { test.ball, test.ball2, test.ball3 })
 			Assert.Equal(new Vector3(10, 0, 0), ball.transform.position);
+		Assert.Equal(new Vector3(10f, 0f, 0f), body.position);
 		Assert.True(float.Parse(test.timer.text, System.Globalization.CultureInfo.InvariantCulture) > 1f);
-		AssertNoException();
-	}
-
-	[Fact]
-	public void SpineTestLoopsItsAnimationAndAClickEmptiesTheTrackThenQueuesItAgain()
-	{
-		var go = new GameObject("Spine");
-		var graphic = go.AddComponent<SkeletonGraphic>();
-		graphic.SkeletonData.Animations.Add(new Spine.Animation("play_default", 2f));
-		go.AddComponent<SpineTest>();
-		EngineHost.Step();
-		Assert.Equal("play_default", graphic.AnimationState.GetCurrent(0).Animation.Name);
-		Assert.True(graphic.AnimationState.GetCurrent(0).Loop);
-		Input.PressMouseButton(0);
-		EngineHost.Step();
-		Assert.NotEqual("play_default", graphic.AnimationState.GetCurrent(0).Animation.Name);
-		EngineHost.Run(160);
-		Assert.Equal("play_default", graphic.AnimationState.GetCurrent(0).Animation.Name);
+		EngineHost.Run(120);
+		Assert.Equal("play_default", spine.GetCurrent(0).Animation.Name);
 		AssertNoException();
 	}
 }

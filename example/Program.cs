@@ -23,8 +23,8 @@ public static class Program
 		Console.WriteLine("Scene after " + frames + " frames: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
 	}
 
-	/// <summary>A small answerer on this machine for the scripts' web requests: every request gets "ok" (or the body given).</summary>
-	public static string AnswerOnThisMachine(byte[] body = null)
+	/// <summary>A small answerer on this machine for the scripts' web requests: every request gets "ok".</summary>
+	public static string AnswerOnThisMachine()
 	{
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
@@ -33,7 +33,7 @@ public static class Program
 		var listener = new HttpListener();
 		listener.Prefixes.Add(host + "/");
 		listener.Start();
-		body ??= Encoding.UTF8.GetBytes("ok");
+		byte[] body = Encoding.UTF8.GetBytes("ok");
 		new Thread(() =>
 		{
 			while (true)

@@ -65,8 +65,9 @@ public class FBHelper : MonoSingleton<FBHelper>
     }
 
     /// <summary>
-    /// Always returns null. When the SDK is not initialised it calls FacebookLogin again, which
-    /// calls back here until initialisation completes.
+    /// Runs once the SDK is ready (FB.Init's callback, or at once when it already was): logs in
+    /// to Facebook, then to the backend. Always returns null. Should the SDK not be initialised,
+    /// it calls FacebookLogin again.
     /// </summary>
     private InitDelegate ConnectGameSparksToGameSparks(FacebookLoginCallBack onFacebookLogin)
     {

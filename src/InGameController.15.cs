@@ -71,8 +71,9 @@ public partial class InGameController : MonoBehaviour
         // the caller's emoji, pack id included.
         endGameEnemyemoji = emoji;
 
-        // A text reaction carries no EmoticonManager, so a blank one is built only to carry the
-        // sender id through the checks below. emojiText must be non-null when textFlag is true.
+        // A text reaction carries no EmoticonManager, so a blank one is built to carry the sender
+        // id and display time through the checks below. emojiText must be non-null when textFlag
+        // is true.
         if (textFlag)
         {
             emoji = new EmoticonManager();

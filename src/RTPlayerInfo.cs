@@ -1,4 +1,5 @@
 using UnityEngine;
+
 public class RTPlayerInfo
 {
     public string displayName;

@@ -1,4 +1,5 @@
 using UnityEngine;
+
 /// <summary>
 /// Exposes animTime through MonoSingleton&lt;TestSingleton&gt;.Instance.
 /// </summary>

@@ -5,8 +5,8 @@
 //     call is the FB method asked: "LogInWithReadPermissions" (argument: the permissions joined by ","), "API"
 //     (the graph query, e.g. "me/friends" or "me/picture?type=square&height=200&width=200"), "AppRequest" (the
 //     message) or "ShareLink" (the content title). The answer is the SDK's raw result text (JSON), which the
-//     result holds as RawResult and reads as the SDK does: "error" -> Error (a string, or an object's "message"),
-//     "cancelled": true -> Cancelled, "postId" or "post_id" -> PostId of a share.
+//     result holds as RawResult and reads: "error" (a string) -> Error, "cancelled": true -> Cancelled, "postId" ->
+//     PostId of a share.
 //     A login answer with none of "error" and "cancelled" and with "access_token" signs in:
 //     AccessToken.CurrentAccessToken.TokenString is that token and FB.IsLoggedIn is true (a "user_id" stays in
 //     RawResult only). A login with an error, a cancel or no token leaves the current token as it was.

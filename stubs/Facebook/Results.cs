@@ -39,14 +39,9 @@ namespace Facebook.Unity
 		{
 			RawResult = raw ?? new JObject { ["error"] = refusal }.ToString(Newtonsoft.Json.Formatting.None);
 			JObject fields = JToken.Parse(RawResult) as JObject ?? new JObject();
-			JToken error = fields["error"];
-			if (error is JObject)
-				Error = (string)error["message"] ?? error.ToString(Newtonsoft.Json.Formatting.None);
-			else if (error is JValue && error.Type != JTokenType.Null)
-				Error = (string)error;
-			JToken cancelled = fields["cancelled"];
-			Cancelled = cancelled != null && (cancelled.Type == JTokenType.Boolean ? (bool)cancelled : (string)cancelled == "true");
-			PostId = (string)(fields["postId"] ?? fields["post_id"]);
+			Error = (string)fields["error"];
+			Cancelled = (bool?)fields["cancelled"] ?? false;
+			PostId = (string)fields["postId"];
 			Token = (string)fields["access_token"];
 			if (picture && Error == null && !Cancelled)
 				Texture = new Texture2D(1, 1);

@@ -49,7 +49,7 @@ public class ComputerGameTests : TableFixture
 		Assert.Equal(21, Uc.myCards.Concat(Uc.enemyCard).Concat(Uc.discards).Select(Name).Distinct().Count());
 		// whoStarts has the first say on the face-up card: the player (state 0) or the computer (4), whose pass gives the player his (1).
 		Assert.Contains(Uc.gameState, Uc.whoStarts == Uc.playerProfileClass.peerId ? new[] { 0 } : new[] { 4, 1 });
-		Assert.True(Requests("\"requestAction\":\"StartGame\"") > 0);
+		Assert.Equal(1, Requests("\"requestAction\":\"StartGame\""));
 		EngineHost.Run(300);
 		Assert.Equal(3, ActiveScene);
 		Assert.False(ExceptionLogged());
@@ -195,6 +195,9 @@ public class ComputerGameTests : TableFixture
 		Assert.True(EngineHost.RunUntil(() => Uc.isGameEnd, 300));
 		Assert.Equal(1, Sent<InGameController.NoServerRequestDataEndGame>("EndGame").knockerPeerId);
 		Assert.Equal(45, Uc.myEndScore);
+		Assert.Equal(new[] { "Gin" }, table.ginAnim.played);
+		table.ginAnim.GetComponent<AnimatorEvent>().GinAnimFinish();   // the gin animation's end, on its object
+		Assert.Equal(new[] { "Gin", "GinAnimReverse" }, table.ginAnim.played);
 	}
 
 	[Fact]
@@ -251,11 +254,7 @@ public class ComputerGameTests : TableFixture
 		string top = Name(Uc.discards.Last());
 		int left = Uc.cardLeftNumber;
 
-		Uc.OnApplicationPause(true);   // the app goes to the background: UltimateController.Save
-		string data = EngineHost.DataPath;
-		new Restart();   // closed and started again on this machine: all fresh but the data folder
-		EngineHost.DataPath = data;
-		PlayerBackend();
+		Restart();   // to the background (UltimateController.Save), closed and started again on this machine
 		Resume();
 
 		Assert.Equal(mine, Names(Uc.myCards));
@@ -266,8 +265,6 @@ public class ComputerGameTests : TableFixture
 		Assert.Equal(10, Uc.bet);
 		Assert.False(ExceptionLogged());
 	}
-
-	sealed class Restart : GameTest { }
 
 	/// <summary>
 	/// Issue 14.2: the backend's LEVEL_UP at the table is owed (a notice only) and shown by the menu once the
@@ -282,6 +279,8 @@ public class ComputerGameTests : TableFixture
 		EngineHost.Run(3);
 		Assert.True(Uc.showLevelUp);
 		Assert.Equal("Level Up!", table.notifPopUp.transform.GetChild(1).GetComponent<Text>().text);
+		Assert.True(table.notifPopUp.activeSelf);
+		Assert.Equal(new[] { "Open" }, table.notifPopUp.Played());
 		Assert.False(ExceptionLogged());
 
 		table.ExitButton();

@@ -61,15 +61,9 @@ public class EngineJobTests : GameTest
 	}
 
 	[Fact]
-	public void LoaderLoadsTheMainMenuOnlyFromTheLoginScene()
+	public void TheLoginScenesLoaderLoadsTheMainMenu()
 	{
-		var loader = new GameObject("Loader").AddComponent<Loader>();
-		loader.LoadMainMenu();
-		EngineHost.Step();
-		Assert.NotEqual(2, ActiveScene);
-
-		EngineHost.LoadScene(1);
-		EngineHost.Step();
+		ToLogin();
 		Object.FindObjectOfType<Loader>().LoadMainMenu();
 		EngineHost.Step();
 		Assert.Equal(2, ActiveScene);

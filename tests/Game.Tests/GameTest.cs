@@ -101,6 +101,27 @@ public abstract class GameTest : IDisposable
 		};
 	}
 
+	/// <summary>The player's backend, answering the first `times` requests of the key (event key or type) with the error.</summary>
+	protected void Failing(string key, int times, string error)
+	{
+		PlayerBackend();
+		var player = GSServerStandIn.Handler;
+		GSServerStandIn.Handler = (type, req) => { GSData a = player(type, req); return (req.GetString("eventKey") ?? type) == key && times-- > 0 ? GSServerStandIn.Data("{'error':" + error + "}") : a; };
+	}
+
+	/// <summary>The game put to the background (it saves), then a fresh start on the same data folder with the player's backend.</summary>
+	protected void Restart()
+	{
+		UltimateController.Instance.OnApplicationPause(true);
+		string folder = dataPath;
+		_ = new Fresh();
+		EngineHost.DataPath = folder;
+		EngineHost.WebHost = LocalWeb;
+		PlayerBackend();
+	}
+
+	sealed class Fresh : GameTest { }
+
 	/// <summary>How many requests the backend got that hold the fragment.</summary>
 	protected int Requests(string fragment)
 	{

@@ -167,13 +167,7 @@ public class GiftTests : GameTest
 	[Fact]
 	public void AThrottledGiftIsSentAgainToTheSameFriend()
 	{
-		int tries = 0;
-		var player = GSServerStandIn.Handler;
-		GSServerStandIn.Handler = (type, req) =>
-		{
-			GSData answer = player(type, req);
-			return req.JSON.Contains("SEND_GIFT") && ++tries == 1 ? GSServerStandIn.Data("{'error':{'error':'Throttled'}}") : answer;
-		};
+		Failing("SEND_GIFT", 1, "{'error':'Throttled'}");
 		SendGiftToFirstFriend();
 		EngineHost.Run(90);
 		// RequestClass sends the throttled request once more, and the menu's own retry sends it again

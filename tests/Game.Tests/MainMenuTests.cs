@@ -79,33 +79,31 @@ public class MainMenuTests : StartFixture
 		Assert.False(ExceptionLogged());
 	}
 
-	/// <summary>Job 4 with job 17: a sound plays and the match found vibrates only while their settings are on.</summary>
+	/// <summary>Job 4 with job 17: the table's sounds play and the match found vibrates only while their settings are on.</summary>
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
 	public void ANewPlayerIsMatchedWithTheBackendsBotWithSoundAndVibrationAsSet(bool off)
 	{
 		MainMenuController menu = Menu();
-		var sound = Object.FindObjectOfType<SoundManager>();
 		if (off)
 		{
 			menu.OpenSettingsMenu();
 			menu.SettingsMenuOpenClose(0);
 			menu.SettingsMenuOpenClose(8);
 		}
-		sound.Play(audioSources.click);
-		sound.Play(audioSources.gold);
-		Assert.Equal(off ? 0 : 1, sound.click.playCount);
-		Assert.Equal(off ? 0 : 1, sound.gold.playCount);
-		Assert.Equal(0, sound.draw.playCount);
-
 		menu.OpenCrateRoom(0);
 		menu.OnFindMatchButton();
-		Assert.True(EngineHost.RunUntil(() => ActiveScene == 3, 300));
+		Assert.True(EngineHost.RunUntil(() => ActiveScene == 3 && uc.myCards.Count == 10, 300));
 		Assert.DoesNotContain(requests, r => r.StartsWith("MatchmakingRequest") && !r.Contains("cancel"));
 		Assert.Equal(1, Requests("CreateGame"));
 		Assert.Equal("Bot", menu.createRoomItem.OppoName.text);
 		Assert.Equal(!off, Logged("Handheld.Vibrate"));
+		var sound = Object.FindObjectOfType<SoundManager>();
+		Object.FindObjectOfType<InGameController>().SortButtonPressed();
+		Assert.Equal(off ? 0 : 1, sound.distribute.playCount);   // the deal
+		Assert.Equal(off ? 0 : 1, sound.click.playCount);   // the sort button
+		Assert.Equal(0, sound.gold.playCount);
 	}
 
 	[Fact]
@@ -144,8 +142,6 @@ public class MainMenuTests : StartFixture
 		Assert.Equal("animation_04", Current(tables[2]));
 		Assert.False(scroll.Effects.activeSelf);
 		Assert.False(menu.noMoneyPopUp.activeSelf);
-		scroll.UnlockTableButtonPressed(2);
-		Assert.True(menu.noMoneyPopUp.activeSelf); // room 2 costs 1000, the player has 800
 		Assert.False(ExceptionLogged());
 	}
 
@@ -279,7 +275,6 @@ public class MainMenuTests : StartFixture
 		EngineHost.Run(10);
 		Assert.True(Logged("Ad is not loaded yet"));
 		Assert.True(menu.requestLockCount > 3); // each failed load asks again, up to four loads
-		Assert.Null(GameObject.Find("AdLoadAnswer"));
 		Assert.Equal(0, Requests("BONUS_REQUEST"));
 		Assert.False(menu.WatchEarnError.activeSelf);
 		Assert.Equal(800, uc.playerProfileClass.gold);

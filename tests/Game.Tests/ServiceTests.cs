@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using Facebook.Unity;
 using Firebase.Messaging;
 using UnityEngine;
@@ -10,9 +15,16 @@ public class ServiceTests : GameTest
 {
 	public ServiceTests() { PlayerBackend(); }
 
-	/// <summary>A web host on this machine (the start's answerer) that answers every request with a 2x1 PNG picture.</summary>
-	static readonly Lazy<string> PictureWeb = new Lazy<string>(() => Program.AnswerOnThisMachine(
-		Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAAAAADRSSBWAAAAC0lEQVR4nGP4/x8AAwAB//wl3FEAAAAASUVORK5CYII=")));
+	/// <summary>A web host on this machine that answers every request with a 2x1 PNG picture.</summary>
+	static readonly Lazy<string> PictureWeb = new Lazy<string>(() =>
+	{
+		byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAAAAADRSSBWAAAAC0lEQVR4nGP4/x8AAwAB//wl3FEAAAAASUVORK5CYII=");
+		byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + png.Length + "\r\nConnection: close\r\n\r\n").Concat(png).ToArray();
+		var server = new TcpListener(IPAddress.Loopback, 0);
+		server.Start();
+		new Thread(() => { while (true) using (Socket client = server.AcceptSocket()) { client.Receive(new byte[8192]); client.Send(answer); client.Shutdown(SocketShutdown.Both); } }) { IsBackground = true }.Start();
+		return "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port;
+	});
 
 	[Fact]
 	public void AFacebookLoginReachesTheBackendWithItsTokenAndOpensTheMenuWithThePlayersPicture()

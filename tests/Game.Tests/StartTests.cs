@@ -3,7 +3,7 @@ using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The start's shared fixture: backend answers changed or pushed with, a Facebook player, a fresh start on the same data.</summary>
+/// <summary>The start's shared fixture: a backend that pushes a message with the login's answer.</summary>
 public abstract class StartFixture : GameTest
 {
 	/// <summary>The player's backend, pushing a script message while it answers the login request, as its login script does.</summary>
@@ -13,27 +13,6 @@ public abstract class StartFixture : GameTest
 		var player = GSServerStandIn.Handler;
 		GSServerStandIn.Handler = (type, req) => { if (type == login) Push(action, content); return player(type, req); };
 	}
-
-	/// <summary>The player's backend, answering the first `times` requests of the key (event key or type) with the error.</summary>
-	protected void Failing(string key, int times, string error)
-	{
-		PlayerBackend();
-		var player = GSServerStandIn.Handler;
-		GSServerStandIn.Handler = (type, req) => { GSData a = player(type, req); return (req.GetString("eventKey") ?? type) == key && times-- > 0 ? GSServerStandIn.Data("{'error':" + error + "}") : a; };
-	}
-
-	/// <summary>The game put to the background (it saves), then a fresh start on the same data folder with the player's backend.</summary>
-	protected void Restart()
-	{
-		UltimateController.Instance.OnApplicationPause(true);
-		string folder = dataPath;
-		_ = new Fresh();
-		EngineHost.DataPath = folder;
-		EngineHost.WebHost = LocalWeb;
-		PlayerBackend();
-	}
-
-	sealed class Fresh : GameTest { }
 }
 
 /// <summary>Job 1: the start: splash, hint, connectivity, auto login, update and privacy pop-ups, on to login or menu.</summary>

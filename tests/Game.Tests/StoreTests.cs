@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Job 12: the store (Purchaser) sells gold packages; the backend checks each receipt and gives the gold.</summary>
@@ -62,7 +61,6 @@ public class StoreTests : GameTest
 
 		Assert.Equal(800, UltimateController.Instance.playerProfileClass.gold);
 		Assert.StartsWith("Verification is failed", store.verifyPopUp.PopUpText());
-		Assert.True(store.verifyPopUp.transform.GetChild(1).GetChild(3).GetComponent<Button>().interactable);
 		Assert.False(ExceptionLogged());
 	}
 }

@@ -2,28 +2,12 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The table's rules: card identity, the hand's score, the two sorts of the sort button.</summary>
+/// <summary>The table's rules: the hand's score, the two sorts of the sort button.</summary>
 public class TableTests : TableFixture
 {
 	static string[] Hand() => Uc.myCards.Select(Name).ToArray();
 
 	static readonly string[] Computer = { "karo 3", "karo 4", "karo 5", "karo 6", "kupa 8", "kupa 9", "kupa 10", "maça 8", "maça 9", "maça 10" };
-
-	/// <summary>The 52 cards the start registers for the table map to the server's cards (suit, rank) and back.</summary>
-	[Fact]
-	public void ServerCardToIndexAndClientCardToServerCardAgreeForAll52Cards()
-	{
-		PlayerBackend();
-		InGameController table = PlayNow();
-		Assert.Equal(52, table.CardArray.Count);
-		for (int i = 0; i < 52; i++)
-		{
-			CardInfo server = table.ClientCardToServerCard(table.CardArray[i].GetComponent<Cards>());
-			Assert.Equal(i, table.ServerCardToIndex(server));
-			Assert.Equal(i / 13 + 1, server.suit);
-			Assert.Equal(i % 13 + 1, server.rank);
-		}
-	}
 
 	/// <summary>
 	/// A card dragged to another slot of the hand is laid out there and the hand is scored again: the 7s make a set

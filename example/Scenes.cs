@@ -9,9 +9,9 @@ using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// The engine's part of the start: which scripts each scene (0 splash, 1 login, 2 main menu, 3 table;
-/// 4 a test scene that the game never loads) puts on which named object, and what the scene files and prefabs hold that no placeholder rule gives:
-/// the lengths of the lists the scripts index, the objects that start inactive, the widgets' objects,
-/// the card prefabs. The scene files themselves are engine assets and are not in the repository.
+/// 4 a test scene that the game never loads) puts on which named object, and what the scene files and
+/// prefabs hold that no placeholder rule gives: the lengths of the lists the scripts index, the objects
+/// that start inactive, the widgets' objects, the card prefabs. The scene files themselves are engine assets and are not in the repository.
 /// </summary>
 public static class Scenes
 {

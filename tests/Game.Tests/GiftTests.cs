@@ -1,5 +1,4 @@
 using System.Linq;
-using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 

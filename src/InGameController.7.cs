@@ -315,11 +315,11 @@ public partial class InGameController : MonoBehaviour
                 }
                 else
                 {
-                    // Removes cards from the end while the index is above 11, so at most 12 cards
-                    // remain. For example, 14 cards become 12, and then the equal-to-11 check
-                    // below does not match.
+                    // Removes cards from the end while the index is above 10, so at most 11 cards
+                    // remain. For example, 14 cards become 11, and the player's owed discard is
+                    // then forced below.
                     int _y = UltimateController.Instance.myCards.Count;
-                    for (int y = _y - 1; y > 11; y--)
+                    for (int y = _y - 1; y > 10; y--)
                     {
                         Destroy(UltimateController.Instance.myCards[y]);
                         UltimateController.Instance.myCards.RemoveAt(y);
@@ -579,10 +579,10 @@ public partial class InGameController : MonoBehaviour
                         return;
                     }
 
-                    // Same trimming and turn recovery as in the tie path, with the same 12-card
+                    // Same trimming and turn recovery as in the tie path, with the same 11-card
                     // upper bound.
                     int _y = UltimateController.Instance.myCards.Count;
-                    for (int y = _y - 1; y > 11; y--)
+                    for (int y = _y - 1; y > 10; y--)
                     {
                         Destroy(UltimateController.Instance.myCards[y]);
                         UltimateController.Instance.myCards.RemoveAt(y);

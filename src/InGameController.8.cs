@@ -204,7 +204,7 @@ public partial class InGameController : MonoBehaviour
 
     /// <summary>
     /// Discards on the player's behalf, for example when time runs out. A random deadwood card is
-    /// chosen first, and a random hand card only if there is no deadwood.
+    /// chosen first, and a random hand card only if no deadwood card is free of a drag (Moving).
     /// </summary>
     public void ForcedDiscard()
     {
@@ -217,11 +217,10 @@ public partial class InGameController : MonoBehaviour
             MiddleButtonAnim.Play("GinGo");
 
         int _index = 0;
-        if (UltimateController.Instance.deadwoods.Count > 0)
+        if (UltimateController.Instance.deadwoods.Exists(c => c.tag != "Moving"))
         {
             int _index2 = UnityEngine.Random.Range(0, UltimateController.Instance.deadwoods.Count);
-            // Cards tagged Moving are skipped so a card in mid-animation is never picked. If every
-            // candidate is moving, this loop never exits.
+            // Cards tagged Moving are skipped so a card in mid-animation is never picked.
             while (UltimateController.Instance.deadwoods[_index2].tag == "Moving")
             {
                 _index2 = UnityEngine.Random.Range(0, UltimateController.Instance.deadwoods.Count);
@@ -461,8 +460,9 @@ public partial class InGameController : MonoBehaviour
         // RemoveCards runs after the lists are replaced, so it never sees the destroyed objects.
         RemoveCards();
 
-        // A suit or rank of -1 means the server pile is empty, so no pile card is created.
-        if (lastDiscard.suit != -1 && lastDiscard.rank != -1)
+        // No card, or a suit or rank of -1, means the server pile is empty, so no pile card is
+        // created.
+        if (lastDiscard != null && lastDiscard.suit != -1 && lastDiscard.rank != -1)
         {
             GameObject temp2 = Instantiate(CardArray[ServerCardToIndex(lastDiscard)]);
             temp2.GetComponent<Cards>().cardId = lastDiscard.cardId;

@@ -241,6 +241,20 @@ public class OnlineGameTests : TableFixture
 		Assert.False(ExceptionLogged());
 	}
 
+	/// <summary>Issue 25.17: the server's view differs and it names no pile card; the hand is built again and the table is free.</summary>
+	[Fact]
+	public void ASynchWithNoPileCardRebuildsTheHandAndLetsThePlayerGoOn()
+	{
+		FindMatch();
+		GSServerStandIn.PushPacket(100, RTData.Get().SetString(1, "DRAW").SetString(2, HandWith(Card(3, 1))).SetString(3, "null").SetInt(4, 1));
+		Seconds(2);
+		Assert.Equal(Ids(Cards(HandWith(Card(3, 1))).OrderBy(c => c.cardId)), Ids(Uc.myCards.Select(c => table.ClientCardToServerCard(c.GetComponent<Cards>())).OrderBy(c => c.cardId)));
+		Assert.Empty(Uc.discards);
+		Assert.False(Uc.holdingCard);
+		Assert.False(table.gameIsSynching.activeSelf);
+		Assert.False(ExceptionLogged());
+	}
+
 	/// <summary>The end-of-hand state (105): the knocker's and the other's hands, the rounds and the game's result.</summary>
 	static RTData HandEnd(int winner, string knockerSets, string knockerDeadwood, string otherSets, string otherDeadwood, string rounds, string game)
 	{

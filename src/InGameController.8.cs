@@ -541,12 +541,15 @@ public partial class InGameController : MonoBehaviour
             {
                 UltimateController.Instance.gameState = 7;
                 int _maxCardValue = 0;
-                // _maxCardValue is never raised, so the last card in the list is the one chosen.
-                GameObject card = new GameObject();
+                // The highest card is chosen; with equal values the later card wins.
+                GameObject card = null;
                 for (int i = 0; i < UltimateController.Instance.enemyCard.Count; i++)
                 {
                     if (UltimateController.Instance.enemyCard[i].GetComponent<Cards>().value >= _maxCardValue)
+                    {
+                        _maxCardValue = UltimateController.Instance.enemyCard[i].GetComponent<Cards>().value;
                         card = UltimateController.Instance.enemyCard[i];
+                    }
                 }
                 cardToBeDiscarded = CardTemp3(card);
                 noServerEndResult = gameEnds.Tie;
@@ -557,11 +560,14 @@ public partial class InGameController : MonoBehaviour
             {
                 UltimateController.Instance.gameState = 7;
                 int _maxCardValue = 0;
-                GameObject card = new GameObject();
+                GameObject card = null;
                 for (int i = 0; i < UltimateController.Instance.myCards.Count; i++)
                 {
                     if (UltimateController.Instance.myCards[i].GetComponent<Cards>().value >= _maxCardValue)
+                    {
+                        _maxCardValue = UltimateController.Instance.myCards[i].GetComponent<Cards>().value;
                         card = UltimateController.Instance.myCards[i];
+                    }
                 }
                 cardToBeDiscarded = CardTemp3(card);
                 noServerEndResult = gameEnds.Tie;
@@ -575,7 +581,7 @@ public partial class InGameController : MonoBehaviour
         // at least seven children.
         if (UltimateController.Instance.myCards.Count >= 10)
         {
-            if (UltimateController.Instance.gameState != 6 || UltimateController.Instance.gameState != 5 || UltimateController.Instance.gameState != 7 || UltimateController.Instance.gameState != 8)
+            if (UltimateController.Instance.gameState != 6 && UltimateController.Instance.gameState != 5 && UltimateController.Instance.gameState != 7 && UltimateController.Instance.gameState != 8)
             {
                 if (UltimateController.Instance.inGameBugflag)
                 {

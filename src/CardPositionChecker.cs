@@ -102,8 +102,6 @@ public class CardPositionChecker : MonoBehaviour
         // overwritten.
         if (!MonoSingleton<UltimateController>.Instance.waitForAnim && MonoSingleton<UltimateController>.Instance.inGameBugflag && MonoSingleton<UltimateController>.Instance.gameState != 5 && MonoSingleton<UltimateController>.Instance.gameState != 6)
         {
-            // Only the first 10 cards are placed, so in an 11-card hand the last card is never
-            // snapped here.
             int x = 10;
             if (MonoSingleton<UltimateController>.Instance.myCards.Count == 10)
             {
@@ -119,7 +117,7 @@ public class CardPositionChecker : MonoBehaviour
             }
             if (MonoSingleton<UltimateController>.Instance.myCards.Count == 11 && is11CardInHandFlag)
             {
-                for (var i = 0; i < x; i++)
+                for (var i = 0; i < x + 1; i++)
                 {
                     if (MonoSingleton<UltimateController>.Instance.myCards[i].tag != "Moving" && MonoSingleton<UltimateController>.Instance.myCards[i].tag != "DontTouch")
                     {
@@ -147,12 +145,11 @@ public class CardPositionChecker : MonoBehaviour
         }
         if (MonoSingleton<UltimateController>.Instance.myCards.Count == 11 && is11CardInHandFlag)
         {
-            for (var i = 0; i < x; i++)
+            for (var i = 0; i < x + 1; i++)
             {
                 if (MonoSingleton<UltimateController>.Instance.myCards[i].tag != "Moving" && MonoSingleton<UltimateController>.Instance.myCards[i].tag != "DontTouch")
                 {
-                    // The 11-card branch reuses the 10-card tables.
-                    StartCoroutine(MoveRotateFast(MonoSingleton<UltimateController>.Instance.myCards[i], cardPositions[i], cardRotations[i]));
+                    StartCoroutine(MoveRotateFast(MonoSingleton<UltimateController>.Instance.myCards[i], cardPositions11[i], cardRotations11[i]));
                 }
             }
         }
@@ -243,7 +240,8 @@ public class CardPositionChecker : MonoBehaviour
                     go.transform.localPosition = new Vector3(go.transform.localPosition.x - (xDifPos / 10), go.transform.localPosition.y - (yDifPos / 10), go.transform.localPosition.z);
                 }
             }
-            go.tag = tmpTag;
+            if (go != null)
+                go.tag = tmpTag;
         }
     }
 }

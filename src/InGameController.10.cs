@@ -129,8 +129,10 @@ public partial class InGameController : MonoBehaviour
                 else
                     break;
             }
-            // Runs after every exit path, so the tag and collider always go back to their state
-            // from before the move.
+            // Runs after every exit path but a destroyed card's, so the tag and collider go back
+            // to their state from before the move.
+            if (go == null)
+                yield break;
             go.tag = tmpTag;
             if (!waitFlag)
                 go.GetComponent<BoxCollider2D>().enabled = true;
@@ -210,7 +212,8 @@ public partial class InGameController : MonoBehaviour
                 else
                     break;
             }
-            go.tag = tmpTag;
+            if (go != null)
+                go.tag = tmpTag;
         }
     }
 
@@ -282,10 +285,13 @@ public partial class InGameController : MonoBehaviour
                     break;
             }
             // The tag is restored before the pause, so the follow-up MoveRotateEnd does not see
-            // "DontTouch" and skip.
+            // "DontTouch" and skip. A destroyed card is not moved on.
+            if (go == null)
+                yield break;
             go.tag = tmpTag;
             yield return new WaitForSeconds(0.6f);
-            StartCoroutine(MoveRotateEnd(go, new Vector3(5, 1, 0), new Vector3(0, 0, 10), new Vector3(1, 1, 1)));
+            if (go != null)
+                StartCoroutine(MoveRotateEnd(go, new Vector3(5, 1, 0), new Vector3(0, 0, 10), new Vector3(1, 1, 1)));
         }
     }
 

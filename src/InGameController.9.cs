@@ -596,8 +596,11 @@ public partial class InGameController : MonoBehaviour
             // per frame.
             yield return new WaitForSeconds(.0006f);
 
-            go.transform.eulerAngles = new Vector3(this.transform.eulerAngles.x, go.transform.eulerAngles.y, go.transform.eulerAngles.z - zDif/20);
-            go.transform.localPosition = new Vector3(go.transform.localPosition.x - xDifPos/20, go.transform.localPosition.y - yDifPos/20, go.transform.localPosition.z);
+            if (go != null)
+            {
+                go.transform.eulerAngles = new Vector3(this.transform.eulerAngles.x, go.transform.eulerAngles.y, go.transform.eulerAngles.z - zDif/20);
+                go.transform.localPosition = new Vector3(go.transform.localPosition.x - xDifPos/20, go.transform.localPosition.y - yDifPos/20, go.transform.localPosition.z);
+            }
 
 
         }
@@ -722,20 +725,21 @@ public partial class InGameController : MonoBehaviour
 
             }
 
-            go.tag = newTag;
-            if (go.GetComponent<BoxCollider2D>() != null && flag)
+            if (go != null)
+                go.tag = newTag;
+            if (go != null && go.GetComponent<BoxCollider2D>() != null && flag)
             {
                 go.GetComponent<BoxCollider2D>().enabled = true;
             }
             // drawFlag forces the collider on even if it was off before the move.
-            if (drawFlag)
+            if (drawFlag && go != null)
             {
                 go.GetComponent<BoxCollider2D>().enabled = true;
             }
 
             // notTouchable overrides drawFlag and the restore above, leaving the card unclickable,
             // and is cleared so it applies to this one move only.
-            if (go.GetComponent<Cards>() != null && go.GetComponent<Cards>().notTouchable)
+            if (go != null && go.GetComponent<Cards>() != null && go.GetComponent<Cards>().notTouchable)
             {
                 go.GetComponent<BoxCollider2D>().enabled = false;
                 go.GetComponent<Cards>().notTouchable = false;

@@ -31,6 +31,9 @@ public partial class InGameController : MonoBehaviour
             return;
         }
 
+        // The game kind is read before the flag is cleared, so a game against the computer
+        // cancels with its own room and score below.
+        bool noServerGame = MonoSingleton<UltimateController>.Instance.noServerGame;
         MonoSingleton<UltimateController>.Instance.noServerGame = false;
         MonoSingleton<UltimateController>.Instance.leaveMatch = true;
 
@@ -43,7 +46,7 @@ public partial class InGameController : MonoBehaviour
             // before match found
             Debug.Log("before match found cancel in game");
 
-            if(MonoSingleton<UltimateController>.Instance.noServerGame)
+            if(noServerGame)
             {
                 // The jackpot passed on is the rematch jackpot minus a tenth of the rematch bet.
                 // For example, jackpot 2000 and bet 1000 pass 1900. int.Parse throws if roomId or
@@ -100,7 +103,7 @@ public partial class InGameController : MonoBehaviour
             // match found but rt sess not built
             Debug.Log("after match found cancel in game");
 
-            if(MonoSingleton<UltimateController>.Instance.noServerGame)
+            if(noServerGame)
             {
                 MonoSingleton<GSHelper>.Instance.CancelMatchmaking(int.Parse(MonoSingleton<UltimateController>.Instance.singlePlayerClass.roomId), int.Parse(MonoSingleton<UltimateController>.Instance.singlePlayerClass.score), MonoSingleton<UltimateController>.Instance.bet, MonoSingleton<UltimateController>.Instance.jackpot_rematch - (MonoSingleton<UltimateController>.Instance.bet_rematch / 10), false);
             }

@@ -244,6 +244,24 @@ public class ComputerGameTests : TableFixture
 		Assert.Equal(0, Requests("\"requestAction\":\"EndGame\""));
 	}
 
+	/// <summary>Issue 25.4: a search for the next game against the computer, cancelled, is cancelled with that game's table and score.</summary>
+	[Fact]
+	public void ASearchAfterAHandCancelledCancelsWithTheGamesTableAndScore()
+	{
+		InGameController table = ResumedGame(2, Knocker, Computer, new[] { "sinek 10" }, new[] { "karo 12", "kupa 1" });
+		EndAnswer("Knock", 1, 25);
+		Mouse(table.PileNewCard, "OnMouseDown");
+		table.KnockButtonPressed();
+		Assert.True(EngineHost.RunUntil(() => Uc.isGameEnd, 300));
+
+		table.FindPlayersAgain();
+		Assert.True(table.findingPlayersPopUp.activeSelf);
+		table.FindingPlayersCancelButton();
+		Assert.True(EngineHost.RunUntil(() => ActiveScene == 2, 120));
+		Assert.Contains(requests, r => r.StartsWith("MatchmakingRequest") && r.Contains("\"1_50\""));
+		Assert.False(ExceptionLogged());
+	}
+
 	[Fact]
 	public void LeavingMidGameSavesItAndTheNextStartResumesIt()
 	{

@@ -119,16 +119,15 @@ public partial class InGameController : MonoBehaviour
             //Print cards in hands
             for (int i = 1; i <= UltimateController.Instance.rtPacket1001.handCards.Count; i++)
             {
-                // The test uses how many cards have been placed so far, not the packet size. The
-                // first ten cards use the ten-card layout. An eleventh card, at index 10, takes
-                // its place from cardPositions11. So an 11-card hand mixes both layouts.
-                if (UltimateController.Instance.myCards.Count < 10)
+                // The layout follows the packet's hand size: a hand of up to ten cards uses the
+                // ten-card layout, an eleven-card hand uses cardPositions11 for every card.
+                if (UltimateController.Instance.rtPacket1001.handCards.Count <= 10)
                 {
                     GameObject temp = (GameObject)Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.handCards[i - 1])], new Vector3(cardPositions[i - 1].x, cardPositions[i - 1].y, cardPositions[i - 1].z), Quaternion.identity);
                     temp.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
                     temp.GetComponent<Cards>().cardId = UltimateController.Instance.rtPacket1001.handCards[i - 1].cardId;
-                    // Each hand card is drawn above the previous one: orders 3, 6, 9 … up to 33
-                    // for the eleventh card.
+                    // Each hand card is drawn above the previous one: orders 3, 6, 9 … up to 30
+                    // for the tenth card (33 for an eleventh, below).
                     temp.GetComponent<Cards>().IncreasesortingOrder((3 * (i - 1)) + 3);
                     temp.GetComponent<Cards>().basePos = cardPositions[i - 1];
                     temp.GetComponent<Cards>().baseRotation = cardRotations[i - 1];

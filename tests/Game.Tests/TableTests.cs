@@ -1,4 +1,6 @@
 using System.Linq;
+using GameSparks.Core;
+using GameSparks.RT;
 using UnityEngine;
 using Xunit;
 
@@ -44,5 +46,33 @@ public class TableTests : TableFixture
 		Assert.Equal(10, Uc.myCards.Count);
 		Assert.False(ExceptionLogged());
 		Assert.True(firstMeld.OrderBy(n => n).SequenceEqual(Hand().Take(3).OrderBy(n => n)), winner + ": " + string.Join(", ", Hand()));
+	}
+
+	/// <summary>
+	/// Issue 25.5: a server game resumed from the menu while the player holds eleven cards (his turn, drawn): the
+	/// server's state (110) lays every card in the eleven-card slots.
+	/// </summary>
+	[Fact]
+	public void AServerGameResumedWithElevenCardsLaysThemInTheElevenCardSlots()
+	{
+		PlayerBackend();
+		ToMenu();
+		string hand = "[" + string.Join(",", Enumerable.Range(1, 11).Select(r => "{'cardId':" + r + ",'suit':1,'rank':" + r + "}")) + "]";
+		GSServerStandIn.RealtimeConnect = session => new[] { 1, 2 };
+		GSServerStandIn.RealtimeReceive = (op, data, to) =>
+		{
+			if (op == 207)
+				GSServerStandIn.PushPacket(110, RTData.Get().SetInt(1, 1).SetInt(2, 9000).SetString(3, hand).SetString(4, "{'cardId':22,'suit':2,'rank':9}")
+					.SetInt(5, 25).SetString(6, "{'playerId':'bob','peerId':2,'displayName':'Bob','score':50,'bet':50,'jackpot':20}").SetInt(7, 1).SetInt(8, 0)
+					.SetInt(9, 15000).SetString(10, "{'playerId':'p1','peerId':1}").SetString(11, "[]").SetInt(12, 1));
+		};
+		Push("RESUME_GAME", "{'lobbyInfo':{'matchId':'m1','host':'rt','port':7000,'matchData':{'score':50},'participants':["
+			+ "{'playerId':'bob','peerId':2,'accessToken':'t2','participantData':{'bet':50},'profile':{'playerId':'bob','displayName':'Bob','level':9}},"
+			+ "{'playerId':'p1','peerId':1,'accessToken':'t1','participantData':{'bet':50},'profile':{'playerId':'p1','displayName':'Ann Lee','level':3}}]}}");
+		Assert.True(EngineHost.RunUntil(() => ActiveScene == 3 && Uc.myCards.Count == 11, 60));
+
+		Assert.Equal(3, Uc.gameState);
+		Assert.Equal(Object.FindObjectOfType<CardPositionChecker>().GetLayouts()[2], Uc.myCards.Select(c => c.GetComponent<Cards>().basePos));
+		Assert.False(ExceptionLogged());
 	}
 }

@@ -782,8 +782,10 @@ public partial class InGameController : MonoBehaviour {
 
                             // Appending to sequentialsMain while looping is fine because the loop
                             // bound sequentialsCount was read before the loop, so new groups are
-                            // not checked again.
+                            // not checked again. The pair is used once, so no other run gives up a
+                            // card for it.
                             sequentialsMain.Add(sequentialsTemp);
+                            break;
                         }
                         else if (sequentialsMain[j][lSequentialsMainCount - 1].GetComponent<Cards>().value2 == cards[i].GetComponent<Cards>().value2)
                         {
@@ -800,6 +802,7 @@ public partial class InGameController : MonoBehaviour {
                             }
 
                             sequentialsMain.Add(sequentialsTemp);
+                            break;
                         }
                     }
                 }

@@ -550,6 +550,7 @@ public partial class InGameController : MonoBehaviour
                                 used.Add(pool[t]);
                             }
                             blbl.Add(templist);
+                            break;
                         }
                         else if (blbl[a][cntttttt - 1].GetComponent<Cards>().value2 == pool[i].GetComponent<Cards>().value2)
                         {
@@ -563,6 +564,7 @@ public partial class InGameController : MonoBehaviour
                                 used.Add(pool[t]);
                             }
                             blbl.Add(templist);
+                            break;
                         }
                     }
                 }

@@ -129,6 +129,10 @@ public partial class InGameController : MonoBehaviour
         if (UltimateController.Instance.myCards.Count == 10)
         {
             DrawCardNoServer(false);
+            // No card came: the deck was exhausted and the draw has ended the hand as a tie, so
+            // no discard and no turn end follow.
+            if (UltimateController.Instance.myCards.Count == 10)
+                yield break;
         }
         
         if(UltimateController.Instance.myCards.Count == 11)

@@ -143,10 +143,9 @@ public partial class InGameController : MonoBehaviour
             {
                 int randomDead = UnityEngine.Random.Range(0, UltimateController.Instance.deadwoods.Count);
                 
-                // The index is drawn from the deadwood count but used on myCards, so it only
-                // reaches the first deadwoods.Count hand slots; the loop repeats until that slot
-                // holds a card that is neither moving nor marked DontTouch.
-                while (UltimateController.Instance.myCards[randomDead].CompareTag("Moving")||UltimateController.Instance.myCards[randomDead].CompareTag("DontTouch") )
+                // The loop repeats until the chosen deadwood is neither moving nor marked
+                // DontTouch.
+                while (UltimateController.Instance.deadwoods[randomDead].CompareTag("Moving")||UltimateController.Instance.deadwoods[randomDead].CompareTag("DontTouch") )
                 {
                     randomDead = UnityEngine.Random.Range(0, UltimateController.Instance.deadwoods.Count);
                 }
@@ -245,8 +244,9 @@ public partial class InGameController : MonoBehaviour
             int max = 0;
            
             // If the enemy has no deadwoods, card stays as this new empty GameObject when it is
-            // passed to CardTemp3.
-            GameObject card = new GameObject();
+            // passed to CardTemp3; the empty object is destroyed once read.
+            GameObject blank = new GameObject();
+            GameObject card = blank;
             for (int x = 0; x < UltimateController.Instance.enemyDeadwoods.Count; x++)
             {
                 if (UltimateController.Instance.enemyDeadwoods[x].GetComponent<Cards>().value >= max)
@@ -256,6 +256,7 @@ public partial class InGameController : MonoBehaviour
                 }
             }
             cardToBeDiscarded = CardTemp3(card);
+            Destroy(blank);
             noServerEndResult = gameEnds.Tie;
             NoServerGameEnd(-1);
             noServerTie = false;

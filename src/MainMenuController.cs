@@ -572,16 +572,11 @@ public class MainMenuController : MonoBehaviour
 		DailyGiftCollect("Ads");
 	}
 
-	void ProfileInfoRetry()
+	// Invoke calls only methods without parameters; a retry that needs its arguments waits here.
+	IEnumerator RetryCoroutine(float delay, Action retry)
 	{
-		GetProfileInfo();
-	}
-
-	string sendGiftRetryId;
-
-	void SendGiftRetry()
-	{
-		SendGift(sendGiftRetryId);
+		yield return new WaitForSeconds(delay);
+		retry();
 	}
 
 	public void WatchEarnButtonPressed()
@@ -2207,9 +2202,9 @@ public class MainMenuController : MonoBehaviour
                 // requests share.
                 if(requestLimit <= 10)
 				{
-					// Invoke calls only methods without parameters, so the retry goes through
-					// ProfileInfoRetry: GetProfileInfo with its defaults, a button action with isBank false.
-					Invoke("ProfileInfoRetry", (float)UnityEngine.Random.Range(0, 2));
+					// The retry asks with the same arguments, so a failed first load still counts
+					// the bank's transactions instead of opening the inbox.
+					StartCoroutine(RetryCoroutine((float)UnityEngine.Random.Range(0, 2), () => GetProfileInfo(isBank, fromButtonAction)));
 				}
 				requestLimit++;
             }
@@ -2446,9 +2441,8 @@ public class MainMenuController : MonoBehaviour
 		}
 		else
 		{
-			// If GameSparks is not ready, this retries in 0.5 s through GiftCollect. That always
-			// sends the Ads bonus name, whatever name was passed in.
-			Invoke("GiftCollect", 0.5f);
+			// If GameSparks is not ready, this retries in 0.5 s with the same bonus name.
+			StartCoroutine(RetryCoroutine(0.5f, () => DailyGiftCollect(extraBonusName)));
 		}
 	}
 
@@ -3138,15 +3132,13 @@ public class MainMenuController : MonoBehaviour
             if (response.HasErrors)
             {
 				// A throttled error is retried after a random 0–1 s delay, as long as requestLimit
-				// is at most 10. Invoke calls only methods without parameters, so the retry goes
-				// through SendGiftRetry with the same receiver.
+				// is at most 10, to the same receiver.
 				if (response.Errors.JSON.Contains("Throttled") && requestLimit <= 10)
                 {
                     googleAnalytics.LogEvent(new EventHitBuilder().SetEventCategory("Error").SetEventAction("RequestLimit"));
 
                     Debug.Log("Request Limit");
-					sendGiftRetryId = userId;
-					Invoke("SendGiftRetry", (float)UnityEngine.Random.Range(0, 2));
+					StartCoroutine(RetryCoroutine((float)UnityEngine.Random.Range(0, 2), () => SendGift(userId)));
 					requestLimit++;
 					return;
                 }

@@ -37,6 +37,7 @@ public class MainMenuTests : StartFixture
 		Assert.Equal(2, Requests("GET_PLAYER_INFO"));
 		Assert.Equal(1, Requests("GET_META_DATA"));
 		Assert.Equal("Ann L.", menu.nameText.text);
+		Assert.False(menu.GetComponent<InboxController>().inboxMenu.activeSelf);   // the retry is the first load's, not the inbox button's
 	}
 
 	[Fact]

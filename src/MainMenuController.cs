@@ -1913,20 +1913,21 @@ public class MainMenuController : MonoBehaviour
         {
             if (response.HasErrors)
             {
-				errorPopUp.SetActive(false);
+				errorPopUp.SetActive(true);
 				errorPopUp.GetComponent<Animator>().Play("PopUpCome");
             }
             else
             {
 				string json = response.ScriptData.JSON;
 				Debug.Log(json);
-				// The unlock price is taken off locally before the result is checked. This uses
-				// roomId - 1, so it assumes room ids start at 1 and match their sorted index.
-				MonoSingleton<UltimateController>.Instance.playerProfileClass.gold -= MonoSingleton<UltimateController>.Instance.roomClass[roomId - 1].unlockPrice;
 				RoomUnlock roomUnlock = new RoomUnlock();
 				roomUnlock = FSerializer.FromJson<RoomUnlock>(json);
 				if(roomUnlock.result)
 				{
+					// The unlock price is taken off locally once the server has unlocked the table.
+					// This uses roomId - 1, so it assumes room ids start at 1 and match their sorted
+					// index.
+					MonoSingleton<UltimateController>.Instance.playerProfileClass.gold -= MonoSingleton<UltimateController>.Instance.roomClass[roomId - 1].unlockPrice;
 					// table2 is the fallback when roomId is not 1, 2 or 3.
 					TableItem selectedTable = table2;
 					if(roomId == 1)
@@ -2025,7 +2026,7 @@ public class MainMenuController : MonoBehaviour
 		{
 			if (response.HasErrors)
 			{
-				errorPopUp.SetActive(false);
+				errorPopUp.SetActive(true);
 				errorPopUp.GetComponent<Animator>().Play("PopUpCome");
 			}
 			else

@@ -148,10 +148,12 @@ public class MainMenuTests : StartFixture
 
 	static string Current(TableItem t) => t.Anim.GetComponent<SkeletonGraphic>().AnimationState.GetCurrent(0).Animation.Name;
 
-	[Fact]
-	public void ALockedTableIsUnlockedForGold()
+	[Theory]
+	[InlineData(true, 500)]
+	[InlineData(false, 1500)]
+	public void ALockedTableIsUnlockedForGoldOnlyWhenTheBackendUnlocksIt(bool result, int gold)
 	{
-		answers["UNLOCK_ROOM"] = "{'scriptData':{'result':true}}";
+		answers["UNLOCK_ROOM"] = "{'scriptData':{'result':" + result.ToString().ToLower() + "}}";
 		answers["GET_PLAYER_INFO"] = answers["GET_PLAYER_INFO"].Replace("'gold':800", "'gold':1500");
 		MainMenuController menu = Menu();
 		menu.UnlockTableButtonPressed(1);
@@ -159,8 +161,8 @@ public class MainMenuTests : StartFixture
 		menu.UnlockTableConfirm(0);
 		EngineHost.Run(5);
 		Assert.Contains("\"roomId\":2", Assert.Single(requests, r => r.Contains("UNLOCK_ROOM")));
-		Assert.Equal(500, uc.playerProfileClass.gold);
-		Assert.False(menu.table2.LockScreen.activeSelf);
+		Assert.Equal(gold, uc.playerProfileClass.gold);
+		Assert.Equal(!result, menu.table2.LockScreen.activeSelf);
 	}
 
 	[Fact]

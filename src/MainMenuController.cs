@@ -3890,8 +3890,8 @@ public class MainMenuController : MonoBehaviour
 
 		if(dailyBonusAd)
 		{
-			// The daily-bonus ad path collects with ConnectSocial when the ad closes. That is
-			// separate from the Ads collect triggered by the reward flag.
+			// A daily-bonus ad closed before its reward collects with ConnectSocial. A rewarded
+			// one has cleared dailyBonusAd and collects Ads through the reward flag.
 			DailyGiftCollect("ConnectSocial");
 		}
 
@@ -3925,8 +3925,10 @@ public class MainMenuController : MonoBehaviour
 			Debug.Log("dailyBonusAd2 true");
 
 			// Ad callbacks can arrive off Unity's main thread, so this only sets a flag. Update
-			// does the request on the next frame.
+			// does the request on the next frame. dailyBonusAd is cleared so the close does not
+			// collect the bonus a second time.
 			dailyBonusAd2 = true;
+			dailyBonusAd = false;
 		}
 		else if(WatchEarnAd)
 		{

@@ -185,6 +185,18 @@ public class MainMenuTests : StartFixture
 	}
 
 	[Fact]
+	public void ADailyBonusAdWatchedToItsEndCollectsTheDoubledBonusOnce()
+	{
+		PushWithTheLogin("DAILY_BONUS", "{'dayCount':3,'dayBonus':100,'levelBonus':50,'likeBonus':20,'friendBonus':30}", "FacebookConnectRequest");
+		RewardBasedVideoAd.StandInFill = new Reward { Type = "gold", Amount = 200 };
+		MainMenuController menu = FacebookToMenu();
+		menu.ShareButtonPressed();
+		EngineHost.Run(10);
+		Assert.Contains("\"extraBonusName\":\"Ads\"", Assert.Single(requests, r => r.Contains("COLLECT_DAILY_BONUS")));
+		Assert.Equal(1200, uc.playerProfileClass.gold);
+	}
+
+	[Fact]
 	public void NoDailyBonusTodayKeepsThePanelHidden()
 	{
 		PushWithTheLogin("DAILY_BONUS", "{'dayCount':0}");

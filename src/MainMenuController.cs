@@ -3660,7 +3660,7 @@ public class MainMenuController : MonoBehaviour
 		if(reFindMatch)
 		{
 			UnityEngine.Debug.Log("find match again");
-			MonoSingleton<UltimateController>.Instance.roomIndex_rematch = roomIndex;
+			MonoSingleton<UltimateController>.Instance.roomIndex_rematch = (short)MonoSingleton<UltimateController>.Instance.roomClass[roomIndex].roomId;
 			MonoSingleton<UltimateController>.Instance.score_rematch = score;
 			MonoSingleton<UltimateController>.Instance.gameEndScore = score;
 			MonoSingleton<UltimateController>.Instance.bet_rematch = MonoSingleton<UltimateController>.Instance.bet;

@@ -196,6 +196,30 @@ public class MainMenuTests : StartFixture
 		Assert.Equal(1200, uc.playerProfileClass.gold);
 	}
 
+	/// <summary>The opponent leaves and the search starts again; its match's session never starts, so a bot game is asked for.</summary>
+	[Fact]
+	public void AfterAnOpponentLeavesTheSearchAndItsBotGameStayInTheSameRoom()
+	{
+		MainMenuController menu = ReturningPlayer();
+		var player = GameSparks.Core.GSServerStandIn.Handler;
+		int searches = 0;
+		GameSparks.Core.GSServerStandIn.Handler = (type, req) =>
+		{
+			if (type == "MatchmakingRequest" && req.GetString("action") == null && ++searches == 2)
+			{
+				Push("MATCH_FOUND", "{'lobbyInfo':{'matchId':'m1','participants':[{'playerId':'bob','peerId':2},{'playerId':'p1','peerId':1}]}}");
+				Push("START_RT_SESSION");
+			}
+			return player(type, req);
+		};
+		menu.OpenCrateRoom(0);
+		menu.OnFindMatchButton();
+		Push("MATCH_LEAVE");
+		EngineHost.Run((int)(11 / EngineHost.FrameStep));   // the search again 2.3 s later, its session's wait of 8 s
+		Assert.Equal(2, searches);
+		Assert.Contains("\\\"roomId\\\":1,", Assert.Single(requests, r => r.Contains("SINGLE_PLAYER_REQUEST_2")));
+	}
+
 	[Fact]
 	public void NoDailyBonusTodayKeepsThePanelHidden()
 	{

@@ -3604,9 +3604,13 @@ public class MainMenuController : MonoBehaviour
 
 		Debug.Log("no server match found");
 		leavelobby = false;
-		// The stored enumerator is stopped first. Restarting a coroutine that is already running
-		// would run it twice.
-		StopCoroutine(_countDownNoServer);
+		// The stored enumerator is stopped first, and a new one started: a spent enumerator does
+		// not run again.
+		if(_countDownNoServer != null)
+		{
+			StopCoroutine(_countDownNoServer);
+		}
+		_countDownNoServer = CountDownNoServer();
 		StartCoroutine(_countDownNoServer);
 
 		createRoomItem.VsAnim.gameObject.SetActive(true);

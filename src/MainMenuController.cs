@@ -1037,7 +1037,7 @@ public class MainMenuController : MonoBehaviour
         Texture2D tex = (Texture2D)bugImage.mainTexture;
         TextureScale.Bilinear(tex, 1024, (int)((float)Screen.height / (float)Screen.width * 1024));
         byte[] bytes = tex.EncodeToJPG(70);
-        System.IO.File.WriteAllBytes("/Users/exampleuser/Desktop/GinRummyOnline/aa.jpg", bytes);
+        System.IO.File.WriteAllBytes(Application.persistentDataPath + "/aa.jpg", bytes);
 
         WWWForm form = new WWWForm();
         form.AddField("somefield", "somedata");

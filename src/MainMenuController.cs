@@ -2214,9 +2214,9 @@ public class MainMenuController : MonoBehaviour
 				string json = response.ScriptData.JSON;
 				requestLimit = 0;
 
-				// A new profile is created first, so the peerId read on the next line comes from
-				// that new object.
-				MonoSingleton<UltimateController>.Instance.playerProfileClass = new PlayerProfile();
+				// A new profile is created only when there is none, so the peerId read on the next
+				// line is the one this player holds.
+				MonoSingleton<UltimateController>.Instance.playerProfileClass = MonoSingleton<UltimateController>.Instance.playerProfileClass ?? new PlayerProfile();
 
 				int reconnectPeerId = MonoSingleton<UltimateController>.Instance.playerProfileClass.peerId;
 

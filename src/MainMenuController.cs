@@ -572,16 +572,11 @@ public class MainMenuController : MonoBehaviour
 		DailyGiftCollect("Ads");
 	}
 
-	void ProfileInfoRetry()
+	// Invoke calls only methods without parameters; a retry that needs its arguments waits here.
+	IEnumerator RetryCoroutine(float delay, Action retry)
 	{
-		GetProfileInfo();
-	}
-
-	string sendGiftRetryId;
-
-	void SendGiftRetry()
-	{
-		SendGift(sendGiftRetryId);
+		yield return new WaitForSeconds(delay);
+		retry();
 	}
 
 	public void WatchEarnButtonPressed()
@@ -1042,7 +1037,7 @@ public class MainMenuController : MonoBehaviour
         Texture2D tex = (Texture2D)bugImage.mainTexture;
         TextureScale.Bilinear(tex, 1024, (int)((float)Screen.height / (float)Screen.width * 1024));
         byte[] bytes = tex.EncodeToJPG(70);
-        System.IO.File.WriteAllBytes("/Users/exampleuser/Desktop/GinRummyOnline/aa.jpg", bytes);
+        System.IO.File.WriteAllBytes(Application.persistentDataPath + "/aa.jpg", bytes);
 
         WWWForm form = new WWWForm();
         form.AddField("somefield", "somedata");
@@ -1918,20 +1913,21 @@ public class MainMenuController : MonoBehaviour
         {
             if (response.HasErrors)
             {
-				errorPopUp.SetActive(false);
+				errorPopUp.SetActive(true);
 				errorPopUp.GetComponent<Animator>().Play("PopUpCome");
             }
             else
             {
 				string json = response.ScriptData.JSON;
 				Debug.Log(json);
-				// The unlock price is taken off locally before the result is checked. This uses
-				// roomId - 1, so it assumes room ids start at 1 and match their sorted index.
-				MonoSingleton<UltimateController>.Instance.playerProfileClass.gold -= MonoSingleton<UltimateController>.Instance.roomClass[roomId - 1].unlockPrice;
 				RoomUnlock roomUnlock = new RoomUnlock();
 				roomUnlock = FSerializer.FromJson<RoomUnlock>(json);
 				if(roomUnlock.result)
 				{
+					// The unlock price is taken off locally once the server has unlocked the table.
+					// This uses roomId - 1, so it assumes room ids start at 1 and match their sorted
+					// index.
+					MonoSingleton<UltimateController>.Instance.playerProfileClass.gold -= MonoSingleton<UltimateController>.Instance.roomClass[roomId - 1].unlockPrice;
 					// table2 is the fallback when roomId is not 1, 2 or 3.
 					TableItem selectedTable = table2;
 					if(roomId == 1)
@@ -2030,7 +2026,7 @@ public class MainMenuController : MonoBehaviour
 		{
 			if (response.HasErrors)
 			{
-				errorPopUp.SetActive(false);
+				errorPopUp.SetActive(true);
 				errorPopUp.GetComponent<Animator>().Play("PopUpCome");
 			}
 			else
@@ -2207,9 +2203,9 @@ public class MainMenuController : MonoBehaviour
                 // requests share.
                 if(requestLimit <= 10)
 				{
-					// Invoke calls only methods without parameters, so the retry goes through
-					// ProfileInfoRetry: GetProfileInfo with its defaults, a button action with isBank false.
-					Invoke("ProfileInfoRetry", (float)UnityEngine.Random.Range(0, 2));
+					// The retry asks with the same arguments, so a failed first load still counts
+					// the bank's transactions instead of opening the inbox.
+					StartCoroutine(RetryCoroutine((float)UnityEngine.Random.Range(0, 2), () => GetProfileInfo(isBank, fromButtonAction)));
 				}
 				requestLimit++;
             }
@@ -2218,9 +2214,9 @@ public class MainMenuController : MonoBehaviour
 				string json = response.ScriptData.JSON;
 				requestLimit = 0;
 
-				// A new profile is created first, so the peerId read on the next line comes from
-				// that new object.
-				MonoSingleton<UltimateController>.Instance.playerProfileClass = new PlayerProfile();
+				// A new profile is created only when there is none, so the peerId read on the next
+				// line is the one this player holds.
+				MonoSingleton<UltimateController>.Instance.playerProfileClass = MonoSingleton<UltimateController>.Instance.playerProfileClass ?? new PlayerProfile();
 
 				int reconnectPeerId = MonoSingleton<UltimateController>.Instance.playerProfileClass.peerId;
 
@@ -2446,9 +2442,8 @@ public class MainMenuController : MonoBehaviour
 		}
 		else
 		{
-			// If GameSparks is not ready, this retries in 0.5 s through GiftCollect. That always
-			// sends the Ads bonus name, whatever name was passed in.
-			Invoke("GiftCollect", 0.5f);
+			// If GameSparks is not ready, this retries in 0.5 s with the same bonus name.
+			StartCoroutine(RetryCoroutine(0.5f, () => DailyGiftCollect(extraBonusName)));
 		}
 	}
 
@@ -3138,15 +3133,13 @@ public class MainMenuController : MonoBehaviour
             if (response.HasErrors)
             {
 				// A throttled error is retried after a random 0–1 s delay, as long as requestLimit
-				// is at most 10. Invoke calls only methods without parameters, so the retry goes
-				// through SendGiftRetry with the same receiver.
+				// is at most 10, to the same receiver.
 				if (response.Errors.JSON.Contains("Throttled") && requestLimit <= 10)
                 {
                     googleAnalytics.LogEvent(new EventHitBuilder().SetEventCategory("Error").SetEventAction("RequestLimit"));
 
                     Debug.Log("Request Limit");
-					sendGiftRetryId = userId;
-					Invoke("SendGiftRetry", (float)UnityEngine.Random.Range(0, 2));
+					StartCoroutine(RetryCoroutine((float)UnityEngine.Random.Range(0, 2), () => SendGift(userId)));
 					requestLimit++;
 					return;
                 }
@@ -3611,9 +3604,13 @@ public class MainMenuController : MonoBehaviour
 
 		Debug.Log("no server match found");
 		leavelobby = false;
-		// The stored enumerator is stopped first. Restarting a coroutine that is already running
-		// would run it twice.
-		StopCoroutine(_countDownNoServer);
+		// The stored enumerator is stopped first, and a new one started: a spent enumerator does
+		// not run again.
+		if(_countDownNoServer != null)
+		{
+			StopCoroutine(_countDownNoServer);
+		}
+		_countDownNoServer = CountDownNoServer();
 		StartCoroutine(_countDownNoServer);
 
 		createRoomItem.VsAnim.gameObject.SetActive(true);
@@ -3667,7 +3664,7 @@ public class MainMenuController : MonoBehaviour
 		if(reFindMatch)
 		{
 			UnityEngine.Debug.Log("find match again");
-			MonoSingleton<UltimateController>.Instance.roomIndex_rematch = roomIndex;
+			MonoSingleton<UltimateController>.Instance.roomIndex_rematch = (short)MonoSingleton<UltimateController>.Instance.roomClass[roomIndex].roomId;
 			MonoSingleton<UltimateController>.Instance.score_rematch = score;
 			MonoSingleton<UltimateController>.Instance.gameEndScore = score;
 			MonoSingleton<UltimateController>.Instance.bet_rematch = MonoSingleton<UltimateController>.Instance.bet;
@@ -3897,8 +3894,8 @@ public class MainMenuController : MonoBehaviour
 
 		if(dailyBonusAd)
 		{
-			// The daily-bonus ad path collects with ConnectSocial when the ad closes. That is
-			// separate from the Ads collect triggered by the reward flag.
+			// A daily-bonus ad closed before its reward collects with ConnectSocial. A rewarded
+			// one has cleared dailyBonusAd and collects Ads through the reward flag.
 			DailyGiftCollect("ConnectSocial");
 		}
 
@@ -3932,8 +3929,10 @@ public class MainMenuController : MonoBehaviour
 			Debug.Log("dailyBonusAd2 true");
 
 			// Ad callbacks can arrive off Unity's main thread, so this only sets a flag. Update
-			// does the request on the next frame.
+			// does the request on the next frame. dailyBonusAd is cleared so the close does not
+			// collect the bonus a second time.
 			dailyBonusAd2 = true;
+			dailyBonusAd = false;
 		}
 		else if(WatchEarnAd)
 		{

@@ -37,6 +37,7 @@ public class MainMenuTests : StartFixture
 		Assert.Equal(2, Requests("GET_PLAYER_INFO"));
 		Assert.Equal(1, Requests("GET_META_DATA"));
 		Assert.Equal("Ann L.", menu.nameText.text);
+		Assert.False(menu.GetComponent<InboxController>().inboxMenu.activeSelf);   // the retry is the first load's, not the inbox button's
 	}
 
 	[Fact]
@@ -147,10 +148,12 @@ public class MainMenuTests : StartFixture
 
 	static string Current(TableItem t) => t.Anim.GetComponent<SkeletonGraphic>().AnimationState.GetCurrent(0).Animation.Name;
 
-	[Fact]
-	public void ALockedTableIsUnlockedForGold()
+	[Theory]
+	[InlineData(true, 500)]
+	[InlineData(false, 1500)]
+	public void ALockedTableIsUnlockedForGoldOnlyWhenTheBackendUnlocksIt(bool result, int gold)
 	{
-		answers["UNLOCK_ROOM"] = "{'scriptData':{'result':true}}";
+		answers["UNLOCK_ROOM"] = "{'scriptData':{'result':" + result.ToString().ToLower() + "}}";
 		answers["GET_PLAYER_INFO"] = answers["GET_PLAYER_INFO"].Replace("'gold':800", "'gold':1500");
 		MainMenuController menu = Menu();
 		menu.UnlockTableButtonPressed(1);
@@ -158,8 +161,8 @@ public class MainMenuTests : StartFixture
 		menu.UnlockTableConfirm(0);
 		EngineHost.Run(5);
 		Assert.Contains("\"roomId\":2", Assert.Single(requests, r => r.Contains("UNLOCK_ROOM")));
-		Assert.Equal(500, uc.playerProfileClass.gold);
-		Assert.False(menu.table2.LockScreen.activeSelf);
+		Assert.Equal(gold, uc.playerProfileClass.gold);
+		Assert.Equal(!result, menu.table2.LockScreen.activeSelf);
 	}
 
 	[Fact]
@@ -179,6 +182,42 @@ public class MainMenuTests : StartFixture
 		Assert.DoesNotContain("extraBonusName", Assert.Single(requests, r => r.Contains("COLLECT_DAILY_BONUS")));
 		Assert.Equal(950, uc.playerProfileClass.gold);
 		Assert.False(menu.dailyBonus.activeSelf);
+	}
+
+	[Fact]
+	public void ADailyBonusAdWatchedToItsEndCollectsTheDoubledBonusOnce()
+	{
+		PushWithTheLogin("DAILY_BONUS", "{'dayCount':3,'dayBonus':100,'levelBonus':50,'likeBonus':20,'friendBonus':30}", "FacebookConnectRequest");
+		RewardBasedVideoAd.StandInFill = new Reward { Type = "gold", Amount = 200 };
+		MainMenuController menu = FacebookToMenu();
+		menu.ShareButtonPressed();
+		EngineHost.Run(10);
+		Assert.Contains("\"extraBonusName\":\"Ads\"", Assert.Single(requests, r => r.Contains("COLLECT_DAILY_BONUS")));
+		Assert.Equal(1200, uc.playerProfileClass.gold);
+	}
+
+	/// <summary>The opponent leaves and the search starts again; its match's session never starts, so a bot game is asked for.</summary>
+	[Fact]
+	public void AfterAnOpponentLeavesTheSearchAndItsBotGameStayInTheSameRoom()
+	{
+		MainMenuController menu = ReturningPlayer();
+		var player = GameSparks.Core.GSServerStandIn.Handler;
+		int searches = 0;
+		GameSparks.Core.GSServerStandIn.Handler = (type, req) =>
+		{
+			if (type == "MatchmakingRequest" && req.GetString("action") == null && ++searches == 2)
+			{
+				Push("MATCH_FOUND", "{'lobbyInfo':{'matchId':'m1','participants':[{'playerId':'bob','peerId':2},{'playerId':'p1','peerId':1}]}}");
+				Push("START_RT_SESSION");
+			}
+			return player(type, req);
+		};
+		menu.OpenCrateRoom(0);
+		menu.OnFindMatchButton();
+		Push("MATCH_LEAVE");
+		EngineHost.Run((int)(11 / EngineHost.FrameStep));   // the search again 2.3 s later, its session's wait of 8 s
+		Assert.Equal(2, searches);
+		Assert.Contains("\\\"roomId\\\":1,", Assert.Single(requests, r => r.Contains("SINGLE_PLAYER_REQUEST_2")));
 	}
 
 	[Fact]

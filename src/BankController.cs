@@ -194,8 +194,8 @@ public class BankController : MonoBehaviour
 	public bool bankBoolTransactions = true;
 
 	/// <summary>
-	/// Appends one row per transfer below the existing content; rows are never removed here, and
-	/// each row adds 200 to the content height starting from 200.
+	/// Replaces the rows with one row per transfer; each row adds 200 to the content height starting
+	/// from 200.
 	/// </summary>
 	public void InsertTransactionInfo(){
 		if (MonoSingleton<UltimateController>.Instance.inboxClass.transactions.Count != 0) {
@@ -204,6 +204,9 @@ public class BankController : MonoBehaviour
 			bankEmptyTextTrans.SetActive (true);
 		}
 		RectTransform bankRect = transactionsContent.GetComponent<RectTransform> ();
+		foreach (Transform row in transactionsContent.transform) {
+			if (row.gameObject != transactionBase) Destroy (row.gameObject);
+		}
 
 		bankRect.sizeDelta = new Vector2 (bankRect.sizeDelta.x, 200);
 		int messageAmount = 0;
@@ -272,7 +275,7 @@ public class BankController : MonoBehaviour
 				Utilities.InsertName (go.transform.GetChild (1).GetComponent<Text> ().text, OppoName);
 				Utilities.InsertName (MonoSingleton<UltimateController>.Instance.playerProfileClass.displayName, MyName);
 				OppoAvatar.GetComponent<Image> ().sprite = go.transform.GetChild (2).GetChild (0).GetChild (0).GetComponent<Image> ().sprite;
-				Utilities.LoadImage (go.transform.GetChild (1).GetComponent<Text> ().text, OppoName);
+				StartCoroutine (Utilities.LoadImage (allFriends[id].imageUrl, OppoAvatar));
 				MyLevel.text = MonoSingleton<UltimateController>.Instance.playerProfileClass.level.ToString ();
 				if (MonoSingleton<UltimateController>.Instance.isFacebookLoggedIn) {
 					MyAvatar.GetComponent<Image> ().sprite = MonoSingleton<UltimateController>.Instance.facebookProfilePicture;

@@ -72,6 +72,23 @@ public class GiftTests : GameTest
 	}
 
 	[Fact]
+	public void ATransferKeptForTheBankIsListedOnce()
+	{
+		MainMenuController menu = ToMenu();
+		BankController bank = menu.GetComponent<BankController>();
+		menu.OpenCrateRoom(0);
+		menu.OnFindMatchButton();   // no pop-ups while searching: the transfer is kept for the bank's list
+		Push("GOLD_TRANSFER", "{'transaction':{'senderId':'f1','senderGold':500,'receiverGold':450,'fee':50,'extra':{'senderName':'Bob'}}}");
+		EngineHost.Run(3);
+		menu.CloseCreateRoom();
+		menu.OpenBank();
+		bank.BankButtonPressed(2);
+		EngineHost.Step();
+		Assert.Equal(1, bank.transactionsContent.transform.childCount);
+		Assert.False(ExceptionLogged());
+	}
+
+	[Fact]
 	public void GiftReceivedIsClaimedFromItsPopUp()
 	{
 		answers["COLLECT_GIFT"] = "{'scriptData':{'newGold':900}}";

@@ -560,8 +560,8 @@ public class Purchaser : MonoBehaviour, IStoreListener {
     }
 
     /// <summary>
-    /// Formats gold with a suffix. Examples: 250,000,000 → "2.5 T", 25,000,000 → "2.5 B", 2,500,000
-    /// → "2.5 M", 1,500 → "1.5 K", 999 → "999". A long argument becomes a float, which holds
+    /// Formats gold with a suffix. Examples: 2,500,000,000,000 → "2.5 T", 2,500,000,000 → "2.5 B",
+    /// 25,000,000 → "25 M", 1,500 → "1.5 K", 999 → "999". A long argument becomes a float, which holds
     /// integers exactly only up to 16,777,216.
     /// </summary>
     void InsertGold(Text go, float goldAmount)
@@ -571,13 +571,13 @@ public class Purchaser : MonoBehaviour, IStoreListener {
         {
             return;
         }
-        if (goldAmount >= 100000000f)
+        if (goldAmount >= 1000000000000f)
         {
-            go.text = ((float)(goldAmount / 100000000f)).ToString("##.###") + " T";
+            go.text = ((float)(goldAmount / 1000000000000f)).ToString("##.###") + " T";
         }
-        else if (goldAmount >= 10000000f)
+        else if (goldAmount >= 1000000000f)
         {
-            go.text = ((float)(goldAmount / 10000000f)).ToString("##.##") + " B";
+            go.text = ((float)(goldAmount / 1000000000f)).ToString("##.##") + " B";
         }
         else if (goldAmount >= 1000000f)
         {

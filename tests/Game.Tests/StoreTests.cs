@@ -13,6 +13,7 @@ public class StoreTests : GameTest
 	public StoreTests()
 	{
 		answers["VERIFY_IN_APP_PURCHASE"] = "{'scriptData':{'result':{'isValid':true,'oldGold':800,'newGold':25800}}}";
+		answers["GET_PRODUCT_LIST"] = answers["GET_PRODUCT_LIST"].Replace("'gold':250000", "'gold':25000000");
 		PlayerBackend();
 		store = ToMenu().GetComponent<Purchaser>();
 	}
@@ -22,6 +23,7 @@ public class StoreTests : GameTest
 	{
 		// the slots follow the products sorted by id
 		Assert.Equal("25 K", store.prod1Gold.text);
+		Assert.Equal("25 M", store.prod4Gold.text);
 		Assert.Equal("500 K", store.prod5Gold.text);
 		Assert.True(store.prod5.interactable);
 

@@ -158,6 +158,7 @@ public class ProfileMenuController : MonoBehaviour
                     // item.
                     int j = i;
                     Frames[i].Image.sprite = (Sprite)Resources.Load("Profile/Frames/" + UltimateController.Instance.allFrames[i].itemId, typeof(Sprite));
+                    Frames[i].Button.onClick.RemoveAllListeners();
                     // Ownership is checked before the level lock, so an owned item can always be
                     // equipped, whatever the player's level.
                     if (ContainItem(UltimateController.Instance.inventoryClass.items, UltimateController.Instance.allFrames[i]))
@@ -200,6 +201,7 @@ public class ProfileMenuController : MonoBehaviour
                             // Action 1 opens the purchase path. HandleAfterPurchase later replaces
                             // this listener with an equip one.
                             Frames[i].Button.onClick.AddListener(() => { ProfileMenuSelect(j,1,0,Frames,UltimateController.Instance.allFrames); });
+                            Frames[i].LevelLock.SetActive(false);
                             Frames[i].Gold.SetActive(true);
                             Utilities.InsertGold(Frames[i].GoldText.gameObject, UltimateController.Instance.allFrames[i].price);
                         }
@@ -234,6 +236,7 @@ public class ProfileMenuController : MonoBehaviour
 
                     int j = i;
                     Charms[i].Image.sprite = (Sprite)Resources.Load("Profile/Charms/" + UltimateController.Instance.allCharms[i].itemId, typeof(Sprite));
+                    Charms[i].Button.onClick.RemoveAllListeners();
                     if (ContainItem(UltimateController.Instance.inventoryClass.items, UltimateController.Instance.allCharms[i]))
                     {
                         Charms[i].Button.enabled = true;
@@ -268,6 +271,7 @@ public class ProfileMenuController : MonoBehaviour
                         {
                             Charms[i].Button.enabled = true;
                             Charms[i].Button.onClick.AddListener(() => { ProfileMenuSelect(j,1,1,Charms,UltimateController.Instance.allCharms); });
+                            Charms[i].LevelLock.SetActive(false);
                             Charms[i].Gold.SetActive(true);
                             Utilities.InsertGold(Charms[i].GoldText.gameObject, UltimateController.Instance.allCharms[i].price);
                         }
@@ -300,6 +304,7 @@ public class ProfileMenuController : MonoBehaviour
 
                     int j = i;
                     Emojis[i].Image.sprite = (Sprite)Resources.Load("Profile/Emojis/" + UltimateController.Instance.allEmoticons[i].itemId, typeof(Sprite));
+                    Emojis[i].Button.onClick.RemoveAllListeners();
                     if (ContainItem(UltimateController.Instance.inventoryClass.items, UltimateController.Instance.allEmoticons[i]))
                     {
                         Emojis[i].Button.enabled = true;
@@ -334,6 +339,7 @@ public class ProfileMenuController : MonoBehaviour
                         {
                             Emojis[i].Button.enabled = true;
                             Emojis[i].Button.onClick.AddListener(() => { ProfileMenuSelect(j,1,2,Emojis,UltimateController.Instance.allEmoticons); });
+                            Emojis[i].LevelLock.SetActive(false);
                             Emojis[i].Gold.SetActive(true);
                             Utilities.InsertGold(Emojis[i].GoldText.gameObject, UltimateController.Instance.allEmoticons[i].price);
                         }
@@ -365,6 +371,7 @@ public class ProfileMenuController : MonoBehaviour
                 {
                     int j = i;
                     CardFronts[i].Image.sprite = (Sprite)Resources.Load("Profile/CardFronts/" + UltimateController.Instance.allCardFronts[i].itemId, typeof(Sprite));
+                    CardFronts[i].Button.onClick.RemoveAllListeners();
                     if (ContainItem(UltimateController.Instance.inventoryClass.items, UltimateController.Instance.allCardFronts[i]))
                     {
                         CardFronts[i].Button.enabled = true;
@@ -399,6 +406,7 @@ public class ProfileMenuController : MonoBehaviour
                         {
                             CardFronts[i].Button.enabled = true;
                             CardFronts[i].Button.onClick.AddListener(() => { ProfileMenuSelect(j,1,3,CardFronts,UltimateController.Instance.allCardFronts); });
+                            CardFronts[i].LevelLock.SetActive(false);
                             CardFronts[i].Gold.SetActive(true);
                             Utilities.InsertGold(CardFronts[i].GoldText.gameObject, UltimateController.Instance.allCardFronts[i].price);
                         }
@@ -415,6 +423,7 @@ public class ProfileMenuController : MonoBehaviour
                 {
                     int j = i;
                     CardBacks[i].Image.sprite = (Sprite)Resources.Load("Profile/CardBacks/" + UltimateController.Instance.allCardBacks[i].itemId, typeof(Sprite));
+                    CardBacks[i].Button.onClick.RemoveAllListeners();
                     if (ContainItem(UltimateController.Instance.inventoryClass.items, UltimateController.Instance.allCardBacks[i]))
                     {
                         CardBacks[i].Button.enabled = true;
@@ -449,6 +458,7 @@ public class ProfileMenuController : MonoBehaviour
                         {
                             CardBacks[i].Button.enabled = true;
                             CardBacks[i].Button.onClick.AddListener(() => { ProfileMenuSelect(j,1,4,CardBacks,UltimateController.Instance.allCardBacks); });
+                            CardBacks[i].LevelLock.SetActive(false);
                             CardBacks[i].Gold.SetActive(true);
                             Utilities.InsertGold(CardBacks[i].GoldText.gameObject, UltimateController.Instance.allCardBacks[i].price);
                         }
@@ -480,6 +490,7 @@ public class ProfileMenuController : MonoBehaviour
                     // Background sprites load from a top-level Backgrounds folder, not from under
                     // Profile like the other item kinds.
                     Bakcgrounds[i].Image.GetComponent<Image>().sprite = (Sprite)Resources.Load("Backgrounds/" + UltimateController.Instance.allBgs[i].itemId, typeof(Sprite));
+                    Bakcgrounds[i].Button.onClick.RemoveAllListeners();
                     if (ContainItem(UltimateController.Instance.inventoryClass.items, UltimateController.Instance.allBgs[i]))
                     {
                         Bakcgrounds[i].Button.enabled = true;
@@ -516,6 +527,7 @@ public class ProfileMenuController : MonoBehaviour
                         {
                             Bakcgrounds[i].Button.enabled = true;
                             Bakcgrounds[i].Button.onClick.AddListener(() => { ProfileMenuSelect(j,1,6,Bakcgrounds,UltimateController.Instance.allBgs); });
+                            Bakcgrounds[i].LevelLock.SetActive(false);
                             Bakcgrounds[i].Gold.SetActive(true);
                             Utilities.InsertGold(Bakcgrounds[i].GoldText.gameObject, UltimateController.Instance.allBgs[i].price);
                         }
@@ -646,13 +658,13 @@ public class ProfileMenuController : MonoBehaviour
                 float n = items[id].price;
 
                 string priceText;
-                if (n >= 100000000)
+                if (n >= 1000000000000)
                 {
-                    priceText = (n/100000000f).ToString("##.###") + " T";
+                    priceText = (n/1000000000000f).ToString("##.###") + " T";
                 }
-                else if (n >= 10000000)
+                else if (n >= 1000000000)
                 {
-                    priceText = (n/10000000f).ToString("##.###") + " B";
+                    priceText = (n/1000000000f).ToString("##.###") + " B";
                 }
                 else if (n >= 1000000)
                 {

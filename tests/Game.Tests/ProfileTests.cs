@@ -70,6 +70,16 @@ public class ProfileTests : GameTest
 	}
 
 	[Fact]
+	public void ASlotTappedAfterItsPageOpenedAgainAsksOnce()
+	{
+		FramesPage();
+		profile.ProfileMenuButtonPressed(1);
+		profile.ProfileMenuButtonPressed(2);
+		profile.Frames[1].Button.onClick.Invoke();
+		Assert.Equal(new[] { "PopUpCome" }, menu.unlockItemPopUp.Played());
+	}
+
+	[Fact]
 	public void NotEnoughGoldIsRefusedByTheGameAndByTheBackend()
 	{
 		FramesPage();

@@ -37,6 +37,22 @@ public class SocialTests : GameTest
 	}
 
 	[Fact]
+	public void APlayersOwnEntryInTheFirstRowsOfTheWeeklyBoardIsShown()
+	{
+		answers["LB_GET_ENTRIES_MULTIPLE"] = "{'scriptData':{'entries_LB_WEEKLY_MOST_EARNING':[" + Entry(1, "q1", "Bob", 500) + "," + Entry(2, "q2", "Cy", 300) + ","
+			+ Entry(3, "q3", "Di", 200) + "," + Entry(4, "q4", "Ed", 150) + "],'me_LB_WEEKLY_MOST_EARNING':" + Entry(5, "p1", "Ann Lee", 100) + "}}";
+		MainMenuController menu = FacebookToMenu();
+		SocialController social = menu.GetComponent<SocialController>();
+		menu.OpenSocialMenu();
+		EngineHost.Run(10);
+		social.SocialMenuButtonPressed(2);
+		EngineHost.Run(3);
+		Assert.False(ExceptionLogged());
+		Assert.True(social.socialMenuWeeklyScroll.activeSelf);
+		Assert.Equal("Ann L.", social.socialWeeklyMe.Name.Text());
+	}
+
+	[Fact]
 	public void GuestsOwnEntryTakesItsPlaceOnTheBoardsAndTheFriendsTabAsksForALogin()
 	{
 		string guest = Entry(0, "p1", "Ann Lee", 400);

@@ -589,6 +589,7 @@ public class SocialController : MonoBehaviour
                                 {
                                     title.SetActive(true);
                                     InsertLeaderboardItemInfo(socialFriendsMe, MonoSingleton<UltimateController>.Instance.leaderboardFriends, i, true, false, k, true, true);
+                                    rankFriends = MonoSingleton<UltimateController>.Instance.leaderboardFriends[i].rank;
                                     if (rankFriends < 50)
                                     {
                                         isMeThereFriends = true;
@@ -717,8 +718,8 @@ public class SocialController : MonoBehaviour
                                 if (MonoSingleton<UltimateController>.Instance.playerProfileClass.playerId == MonoSingleton<UltimateController>.Instance.leaderboardDaily[i].playerId)
                                 {
                                     InsertLeaderboardItemInfo(socialDailyMe, MonoSingleton<UltimateController>.Instance.leaderboardDaily, i,true,false, k);
-                                    // Only the daily tab takes the rank from the data here. The
-                                    // scroll logic then uses it as a child index.
+                                    // The daily and friends tabs take the rank from the data here.
+                                    // The scroll logic then uses it as a child index.
                                     rankDaily = MonoSingleton<UltimateController>.Instance.leaderboardDaily[i].rank;
                                     if (rankDaily < 50)
                                     {
@@ -1508,6 +1509,7 @@ public class SocialController : MonoBehaviour
             listBase = socialFriendListBase;
             siblingMy = friends;
             ranks = rankFriends;
+            flag = true;
 
             tit = title;
 

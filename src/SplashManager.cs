@@ -142,6 +142,12 @@ public class SplashManager : MonoBehaviour
                 Invoke("Load", 1);
             }
         }
+        else
+        {
+            // A refused or cancelled Facebook login goes on to the login scene, as the other
+            // failures at startup do.
+            SceneManager.LoadScene(1);
+        }
     }
 
     private void Load()

@@ -46,16 +46,16 @@ public class StartTests : StartFixture
 	}
 
 	[Fact]
-	public void AReturningFacebookPlayerWhoseSignInIsRefusedStaysAtTheSplash()
+	public void AReturningFacebookPlayerWhoseSignInIsRefusedGoesOnToTheLoginScene()
 	{
 		FacebookToMenu();
 		Restart();
 		EngineHost.LoadScene(0);
 		Assert.True(UltimateController.Instance.isFacebookLogBefore);
-		EngineHost.Run(60);
+		Assert.True(EngineHost.RunUntil(() => ActiveScene != 0, 120));
 		Assert.True(Logged("Facebook Login Failed"));
 		Assert.False(UltimateController.Instance.isFacebookLoggedIn);
-		Assert.Equal(0, ActiveScene);
+		Assert.Equal(1, ActiveScene);
 		Assert.False(ExceptionLogged());
 	}
 

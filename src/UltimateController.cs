@@ -1261,7 +1261,6 @@ public class UltimateController : MonoSingleton<UltimateController>{
 			Debug.Log("authentication failed, loading loading menu");
 
 			noServerCountinue = false;
-			noServerGame = false;
 
 			isDisconnected = false;
 
@@ -1294,6 +1293,7 @@ public class UltimateController : MonoSingleton<UltimateController>{
 
 				RequestClass.GSRequest("SINGLE_PLAYER_REQUEST_2", eventAttribute, (response) => {});
 			}
+			noServerGame = false;
 
 			// A failed login returns the player to scene 1, not the menu.
 			SceneManager.LoadScene(1);

@@ -294,4 +294,21 @@ public class ComputerGameTests : TableFixture
 		Assert.True(EngineHost.RunUntil(() => Requests("\"requestAction\":\"LeaveGame\"") == 1, 60));
 		Assert.False(ExceptionLogged());
 	}
+
+	/// <summary>
+	/// Issue 24.11: a Facebook player's game against the computer, back from the background when the backend refuses
+	/// the Facebook login: the game is left on the backend and the login scene opens.
+	/// </summary>
+	[Fact]
+	public void AResumeWhoseFacebookLoginFailsLeavesTheGameOnTheBackend()
+	{
+		FacebookToMenu().OpenCrateRoom(4);
+		Assert.True(EngineHost.RunUntil(() => ActiveScene == 3 && Uc.myCards.Count == 10, 300));
+		answers["FacebookConnectRequest"] = "{'error':{'accessToken':'NOTAUTHENTICATED'}}";
+		Uc.OnApplicationPause(true);
+		Uc.OnApplicationPause(false);
+		Assert.True(EngineHost.RunUntil(() => ActiveScene == 1, 60));
+		Assert.True(EngineHost.RunUntil(() => Requests("\"requestAction\":\"LeaveGame\"") == 1, 60));
+		Assert.False(ExceptionLogged());
+	}
 }

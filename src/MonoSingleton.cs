@@ -15,8 +15,8 @@ public abstract class MonoSingleton<T>: MonoBehaviour where T : MonoSingleton<T>
 
 	public static T Instance {
 		get {
-			// After any singleton is destroyed this stays true for every type, so Instance returns
-			// null instead of building a new object during shutdown.
+			// After this type's instance is destroyed this stays true for the type, so Instance
+			// returns null instead of building a new object during shutdown.
 			if (applicationIsQuitting) {
 				return null;
 			}
@@ -26,12 +26,14 @@ public abstract class MonoSingleton<T>: MonoBehaviour where T : MonoSingleton<T>
 				lock (_lock) {
 					if (_instance == null) {
 						Debug.Log ("No instance of " + typeof(T) + ", a temporary one is created.");
+						// Its Awake, run as the component is added, has already called Init.
 						_instance = new GameObject ("Temp Instance of " + typeof(T), typeof(T)).GetComponent<T>();
+					} else {
+						// One found in the scene before its Awake is initialised here; its Awake
+						// then keeps it without a second Init.
+						_instance.Init ();
 					}
 				}
-				// Init runs once per lookup that finds or creates the instance, including one
-				// found in the scene whose Awake may also call Init.
-				_instance.Init ();
 			}
 
 			return _instance;
@@ -44,15 +46,17 @@ public abstract class MonoSingleton<T>: MonoBehaviour where T : MonoSingleton<T>
 	private void Awake()
 	{
 		// A second copy loaded later, such as from reloading a scene, destroys itself so only the
-		// first stays.
+		// first stays; the copy that Instance already returned stays.
 		if(_instance == null) {
 			DontDestroyOnLoad(gameObject);
 			_instance = this as T;
 			_instance.Init ();
 			Debug.Log (gameObject.name+" is created");
-		} else {
+		} else if (_instance != this) {
 			Debug.Log (gameObject.name+" destroyed");
 			Destroy (gameObject);
+		} else {
+			DontDestroyOnLoad(gameObject);
 		}
 	}
 
@@ -67,8 +71,9 @@ public abstract class MonoSingleton<T>: MonoBehaviour where T : MonoSingleton<T>
 	/// So, this was made to be sure we're not creating that buggy ghost object.
 	/// </summary>
 	public void OnDestroy () {
-		// The flag is static and shared, so even a duplicate destroyed in Awake sets it and later
-		// Instance calls return null.
-		applicationIsQuitting = true;
+		// Only the instance itself sets the flag; a duplicate destroyed in Awake leaves it.
+		if (_instance == this) {
+			applicationIsQuitting = true;
+		}
 	}
 }

@@ -88,6 +88,18 @@ public class StartTests : StartFixture
 	}
 
 	[Fact]
+	public void TheSplashLoadedAgainKeepsTheManagersOfTheFirstLoad()
+	{
+		PlayerBackend();
+		ToMenu();
+		UltimateController first = UltimateController.Instance;
+		EngineHost.LoadScene(0);
+		EngineHost.Run(5);
+		Assert.Same(first, UltimateController.Instance);
+		Assert.False(ExceptionLogged());
+	}
+
+	[Fact]
 	public void SavedSettingsLoadOnTheNextStartAndTheLoginSkipsThePrivacyPopUp()
 	{
 		PlayerBackend();

@@ -366,7 +366,7 @@ public class FBHelper : MonoSingleton<FBHelper>
     }
 
     /// <summary>
-    /// Retries at once on every error with no limit or delay.
+    /// Retries 3 seconds after every error.
     /// </summary>
     private void GetMetaData()
     {
@@ -375,7 +375,7 @@ public class FBHelper : MonoSingleton<FBHelper>
         {
             if (response.HasErrors)
             {
-                GetMetaData();
+                Invoke("GetMetaData", 3f);
             }
             else
             {

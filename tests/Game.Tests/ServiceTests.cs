@@ -53,6 +53,21 @@ public class ServiceTests : GameTest
 		Assert.Equal(0, Requests("FacebookConnectRequest"));
 	}
 
+	/// <summary>Issue 24.25: a Facebook player back to his game against the computer while the backend's metadata fails.</summary>
+	[Fact]
+	public void AFailedMetadataRequestOfAResumedGameIsRetriedEveryThreeSeconds()
+	{
+		FacebookToMenu().OpenCrateRoom(4);
+		Assert.True(EngineHost.RunUntil(() => ActiveScene == 3 && UltimateController.Instance.myCards.Count == 10, 300));
+		Restart();
+		FacebookSignsIn();
+		Failing("GET_META_DATA", 1000, "'down'");
+		lock (requests) requests.Clear();
+		EngineHost.LoadScene(0);
+		EngineHost.Run(30 * 10);   // 10 s: the request and a retry every three seconds, not one every few frames
+		Assert.InRange(Requests("GET_META_DATA"), 3, 4);
+	}
+
 	[Fact]
 	public void ATokenArrivingJustAfterLoginIsRegisteredThreeSecondsLater()
 	{

@@ -332,8 +332,12 @@ public class UltimateController : MonoSingleton<UltimateController>{
 	/// </summary>
 	public void ScreenShot()
 	{
-		ScreenCapture.CaptureScreenshot("Screenshot.png");
+		// The earlier capture and its sprite are dropped first, so that only this capture's file
+		// and sprite are waited for.
+		bug = null;
 		var URL = Application.persistentDataPath + "/Screenshot.png";
+		File.Delete(URL);
+		ScreenCapture.CaptureScreenshot("Screenshot.png");
 
 		StartCoroutine(Coroutine(URL));
 	}
@@ -363,8 +367,10 @@ public class UltimateController : MonoSingleton<UltimateController>{
 	/// </summary>
 	public void ScreenShotDummy()
 	{
-		ScreenCapture.CaptureScreenshot("Screenshot.png");
+		bug = null;
 		var URL = Application.persistentDataPath + "/Screenshot.png";
+		File.Delete(URL);
+		ScreenCapture.CaptureScreenshot("Screenshot.png");
 
 		StartCoroutine(CoroutineDummy(URL));
 	}

@@ -285,9 +285,12 @@ public class FBHelper : MonoSingleton<FBHelper>
         var www = new WWW(url);
         yield return www;
 
-        // Download errors are not checked, so the callback still fires with whatever was loaded.
-        www.LoadImageIntoTexture(texture);
-        onCompleted(texture);
+        // A failed download calls nothing back, so the placeholder is not passed on as a picture.
+        if (www.error == null)
+        {
+            www.LoadImageIntoTexture(texture);
+            onCompleted(texture);
+        }
     }
 
     public static string FacebookProfilePicture(string fbid)
@@ -341,7 +344,8 @@ public class FBHelper : MonoSingleton<FBHelper>
         string query = "me/friends";
         FB.API(query, HttpMethod.GET, result =>
         {
-            // Assumes the reply parses and has a "data" list; an error reply would throw here.
+            // An error reply has no "data" list, so it lists nothing.
+            if (result.Error != null) return;
             var dictionary = (Dictionary<string, object>)Json.Deserialize(result.RawResult);
             var friendsList = (List<object>)dictionary["data"];
             foreach (var dict in friendsList)
@@ -356,6 +360,7 @@ public class FBHelper : MonoSingleton<FBHelper>
         string query = "me/likes/";
         FB.API(query, HttpMethod.GET, result =>
         {
+            if (result.Error != null) return;
             var dictionary = (Dictionary<string, object>)Json.Deserialize(result.RawResult);
             var friendsList = (List<object>)dictionary["data"];
             foreach (var dict in friendsList)

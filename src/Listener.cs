@@ -277,17 +277,15 @@ public class Listener : MonoSingleton<Listener> {
             }
 
             else if (SceneManager.GetActiveScene().buildIndex == 3) {
-                if (SceneManager.GetActiveScene().buildIndex != 3) {
-                    if (inGameController == null)
-                        inGameController = GameObject.Find("Controller").GetComponent<InGameController>();
+                if (inGameController == null)
+                    inGameController = GameObject.Find("Controller").GetComponent<InGameController>();
 
-                    inGameController.notifPopUp.transform.GetChild(1).GetComponent<Text>().text = myClass.gift.senderName + " has sent you a gift";
-                    inGameController.notifPopUp.GetComponent<Animator>().Play("Open");
-                    UltimateController.Instance.newMessageCount++;
+                inGameController.notifPopUp.transform.GetChild(1).GetComponent<Text>().text = myClass.gift.senderName + " has sent you a gift";
+                inGameController.notifPopUp.GetComponent<Animator>().Play("Open");
+                UltimateController.Instance.newMessageCount++;
 
-                    if (newMessage != null)
-                        newMessage.Invoke();
-                }
+                if (newMessage != null)
+                    newMessage.Invoke();
             }
         }
         else if (logEvent.action == "GOLD_TRANSFER" && oneSec) {

@@ -115,7 +115,7 @@ public class RequestClass
                             UltimateController.Instance.SendEvent("Error", "Timeout", eventKey);                                                      
                         }
                     }
-                    else if (response.Errors.JSON.Contains("NOTAUTH"))
+                    else if (response.Errors.JSON.Contains("NOTAUTH") && UltimateController.Instance != null)
                     {
                         if (UltimateController.Instance != null)
                         {

@@ -997,7 +997,7 @@ public class UltimateController : MonoSingleton<UltimateController>{
 			isDeviceLoggedIn = true;
 			isDeviceLogBefore = true;
 		}else {
-			Invoke("DeviceLoginInGame", 2.0f);
+			Invoke("DeviceLoginInGame2", 2.0f);
 		}
 	}
 

@@ -332,8 +332,12 @@ public class UltimateController : MonoSingleton<UltimateController>{
 	/// </summary>
 	public void ScreenShot()
 	{
-		ScreenCapture.CaptureScreenshot("Screenshot.png");
+		// The earlier capture and its sprite are dropped first, so that only this capture's file
+		// and sprite are waited for.
+		bug = null;
 		var URL = Application.persistentDataPath + "/Screenshot.png";
+		File.Delete(URL);
+		ScreenCapture.CaptureScreenshot("Screenshot.png");
 
 		StartCoroutine(Coroutine(URL));
 	}
@@ -363,8 +367,10 @@ public class UltimateController : MonoSingleton<UltimateController>{
 	/// </summary>
 	public void ScreenShotDummy()
 	{
-		ScreenCapture.CaptureScreenshot("Screenshot.png");
+		bug = null;
 		var URL = Application.persistentDataPath + "/Screenshot.png";
+		File.Delete(URL);
+		ScreenCapture.CaptureScreenshot("Screenshot.png");
 
 		StartCoroutine(CoroutineDummy(URL));
 	}
@@ -991,7 +997,7 @@ public class UltimateController : MonoSingleton<UltimateController>{
 			isDeviceLoggedIn = true;
 			isDeviceLogBefore = true;
 		}else {
-			Invoke("DeviceLoginInGame", 2.0f);
+			Invoke("DeviceLoginInGame2", 2.0f);
 		}
 	}
 
@@ -1261,7 +1267,6 @@ public class UltimateController : MonoSingleton<UltimateController>{
 			Debug.Log("authentication failed, loading loading menu");
 
 			noServerCountinue = false;
-			noServerGame = false;
 
 			isDisconnected = false;
 
@@ -1294,6 +1299,7 @@ public class UltimateController : MonoSingleton<UltimateController>{
 
 				RequestClass.GSRequest("SINGLE_PLAYER_REQUEST_2", eventAttribute, (response) => {});
 			}
+			noServerGame = false;
 
 			// A failed login returns the player to scene 1, not the menu.
 			SceneManager.LoadScene(1);

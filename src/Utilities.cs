@@ -50,17 +50,16 @@ public class Utilities : MonoBehaviour
 				go.GetComponent<AspectRatioFitter>().aspectMode = AspectRatioFitter.AspectMode.EnvelopeParent;
 				go.GetComponent<AspectRatioFitter>().aspectRatio = aspectRatio;
 			}
-			Transform thumb = go.transform;
-			thumb.GetComponent<Image>().sprite = sprite;
 		}
+		Transform thumb = go.transform;
+		thumb.GetComponent<Image>().sprite = sprite;
 		yield break;
 	}
 
 	private IEnumerator LoadSprite(string loadedURL, GameObject go)
 	{
-		loadedURL += "?type=square&height=200&width=200";
 		Texture2D temp = new Texture2D(5, 5);
-		WWW www = new WWW(loadedURL);
+		WWW www = new WWW(loadedURL + "?type=square&height=200&width=200");
 		yield return www;
 		temp = www.texture;
 		Sprite sprite;
@@ -68,7 +67,8 @@ public class Utilities : MonoBehaviour
 		{
 			sprite = (Sprite)Resources.Load("Profile/Avatars/avatar_1", typeof(Sprite));
 		}
-		sprite = Sprite.Create(temp, new Rect(0f, 0f, (float)temp.width, (float)temp.height), default(Vector2));
+		else
+			sprite = Sprite.Create(temp, new Rect(0f, 0f, (float)temp.width, (float)temp.height), default(Vector2));
 		Transform thumb = go.transform;
 		thumb.GetComponent<SpriteRenderer>().sprite = sprite;
 		yield break;
@@ -84,13 +84,13 @@ public class Utilities : MonoBehaviour
 		Text text = go.GetComponent<Text>();
 		// The suffix is picked by the first threshold reached. 1500 shows "1.5 K" and 2500000
 		// shows "2.5 M".
-		if (goldAmount >= 100000000f)
+		if (goldAmount >= 1E+12f)
 		{
-			text.text = (goldAmount / 1E+08f).ToString("##.###") + " T";
+			text.text = (goldAmount / 1E+12f).ToString("##.###") + " T";
 		}
-		else if (goldAmount >= 10000000f)
+		else if (goldAmount >= 1E+09f)
 		{
-			text.text = (goldAmount / 1E+07f).ToString("##.###") + " B";
+			text.text = (goldAmount / 1E+09f).ToString("##.###") + " B";
 		}
 		else if (goldAmount >= 1000000f)
 		{

@@ -57,6 +57,30 @@ public class WidgetTests : GameTest
 		Assert.Equal(400f, content.localPosition.x, 2);
 	}
 
+	/// <summary>The menu's gold texts: tens and hundreds of millions in millions (the player's gold and a table's top bet).</summary>
+	[Fact]
+	public void GoldOfTensAndHundredsOfMillionsShowsInMillions()
+	{
+		answers["GET_PLAYER_INFO"] = answers["GET_PLAYER_INFO"].Replace("'gold':800", "'gold':250000000");
+		answers["GET_META_DATA"] = answers["GET_META_DATA"].Replace("'maxBet':100,", "'maxBet':25000000,");
+		PlayerBackend();
+		MainMenuController menu = ToMenu();
+		Assert.Equal("250 M", menu.gold.text);
+		menu.OpenCrateRoom(0);
+		Assert.Equal("25 M", menu.createRoomItem.MaxBet.text);
+	}
+
+	/// <summary>The menu's showcases of the daily leaders: a leader with no picture gets the first avatar.</summary>
+	[Fact]
+	public void ADailyLeaderWithNoPictureShowsTheFirstAvatarInTheShowcase()
+	{
+		answers["LB_GET_ENTRIES_MULTIPLE"] = "{'scriptData':{'entries_LB_DAILY_MOST_EARNING':[{'rank':1,'playerId':'q1','displayName':'Cy','gold':9000,'goldEarned':300,'imageUrl':''}]}}";
+		PlayerBackend();
+		MainMenuController menu = ToMenu();
+		Assert.Same(Resources.Load("Profile/Avatars/avatar_1", typeof(Sprite)), menu.showcases[0].GetComponent<Image>().sprite);
+		AssertNoException();
+	}
+
 	[Fact]
 	public void APopUpsAnimatorEventHidesItOnEverySecondCall()
 	{

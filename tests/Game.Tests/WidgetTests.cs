@@ -57,6 +57,71 @@ public class WidgetTests : GameTest
 		Assert.Equal(400f, content.localPosition.x, 2);
 	}
 
+	// The menu's table carousel: play now, the three tables and the social table, 7.5 apart; the content at -7.5 k
+	// centres table k.
+	static (UI_InfiniteScroll, Transform, TableItem[]) Carousel()
+	{
+		var scroll = Object.FindObjectOfType<UI_InfiniteScroll>();
+		return (scroll, scroll.GetComponent<ScrollRect>().content, scroll.TableItems);
+	}
+
+	static void Drag(UI_InfiniteScroll scroll, Transform content, float mouseFrom, float mouseTo, float contentTo)
+	{
+		Input.mousePosition = new Vector3(mouseFrom, 0, 0);
+		scroll.OnDrag(new PointerEventData());
+		Input.mousePosition = new Vector3(mouseTo, 0, 0);
+		content.localPosition = new Vector3(contentTo, 0, 0);
+		EngineHost.Run(3);
+		scroll.OnEndDrag(new PointerEventData());
+		EngineHost.Run(120);
+	}
+
+	static string Playing(TableItem table) => table.Anim.GetComponent<SkeletonGraphic>().AnimationState.GetCurrent(0).Animation.Name;
+
+	[Fact]
+	public void TheTableCarouselFocusesTheTableItSettlesOnAndATapBackPlaysTheFocusAnimation()
+	{
+		PlayerBackend();
+		ToMenu();
+		var (scroll, content, tables) = Carousel();
+		Drag(scroll, content, 500, 480, -8f);
+		Assert.Equal(-7.5f, content.localPosition.x, 3);
+		Assert.Equal(1f, tables[1].transform.localScale.x, 3);
+		Assert.Equal(0.7f, tables[0].transform.localScale.x, 3);
+		Assert.Equal("animation_04", Playing(tables[0]));
+
+		scroll.TableButtonPressed(0);   // back to the table where the drag began
+		Assert.Equal("animation_01", Playing(tables[0]));
+		Assert.Equal("animation_04", Playing(tables[1]));
+		EngineHost.Run(120);
+		Assert.Equal(1f, tables[0].transform.localScale.x, 3);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void TheTableCarouselStylesTheTablesAlongADragAndAQuickSwipeRightGoesBackOne()
+	{
+		PlayerBackend();
+		ToMenu();
+		var (scroll, content, tables) = Carousel();
+		Input.mousePosition = new Vector3(500, 0, 0);
+		scroll.OnDrag(new PointerEventData());
+		content.localPosition = new Vector3(-14f, 0, 0);   // most of the way from table 1 to table 2
+		EngineHost.Step();
+		Assert.Equal(0.74f, tables[1].transform.localScale.x, 3);
+		Assert.Equal(0.96f, tables[2].transform.localScale.x, 3);
+		Input.mousePosition = new Vector3(400, 0, 0);
+		scroll.OnEndDrag(new PointerEventData());   // 100 px, no fast swipe: it settles on table 2
+		EngineHost.Run(120);
+		Assert.Equal(-15f, content.localPosition.x, 3);
+
+		// 150 px to the right within a few frames: back to table 1, though -13 is nearest to table 2
+		Drag(scroll, content, 350, 500, -13f);
+		Assert.Equal(-7.5f, content.localPosition.x, 3);
+		Assert.Equal(1f, tables[1].transform.localScale.x, 3);
+		AssertNoException();
+	}
+
 	/// <summary>The menu's gold texts: tens and hundreds of millions in millions (the player's gold and a table's top bet).</summary>
 	[Fact]
 	public void GoldOfTensAndHundredsOfMillionsShowsInMillions()

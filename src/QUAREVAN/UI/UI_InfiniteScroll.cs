@@ -148,16 +148,16 @@ namespace QUAREVAN.UI
 		{
 			if (IsInfinity)
 			{
-				// Places about half the items to the right of StartingScreen at 0, 1, 2...
-				// spacings, then the rest to the left at -1, -2... With 5 items and start 0, items
-				// 0 and 1 go right and items 4, 3, 2 go left.
+				// Places about half the items to the right of StartingScreen's slot at 0, 1, 2...
+				// spacings from it, then the rest to the left at -1, -2... With 5 items and start 0,
+				// items 0 and 1 go right and items 4, 3, 2 go left.
 				int posMultipler = 0;
 				int examinedItemCount = 0;
 
 				int i = StartingScreen;
 				do
 				{
-					_items[i].localPosition = new Vector3(posMultipler * ItemDistance, 0, 0);
+					_items[i].localPosition = new Vector3((StartingScreen + posMultipler) * ItemDistance, 0, 0);
 					i++;
 					i %= _itemCount;
 					posMultipler++;
@@ -170,7 +170,7 @@ namespace QUAREVAN.UI
 
 				do
 				{
-					_items[i].localPosition = new Vector3(-posMultipler * ItemDistance, 0, 0);
+					_items[i].localPosition = new Vector3((StartingScreen - posMultipler) * ItemDistance, 0, 0);
 					i--;
 					i = Modulo(i, _itemCount);
 					posMultipler++;
@@ -178,6 +178,8 @@ namespace QUAREVAN.UI
 				} while (examinedItemCount != _itemCount);
 
 				_currentScreen = StartingScreen;
+				// The content starts on StartingScreen's slot, as arrows and styling read it.
+				_scrollContent.localPosition = _lerpTarget = new Vector3(-StartingScreen * ItemDistance, 0, 0);
 
 				ArrangeChildIndex();
 			}
@@ -216,9 +218,9 @@ namespace QUAREVAN.UI
 			}
 
 			float currentPos = _scrollContent.localPosition.x;
-			// currentPos is cast to int before dividing, so with spacings below 1 or fractional
-			// positions the index can lag by one slot.
-			int index = (int) -((int) currentPos / ItemDistance);
+			// The slot whose range holds the content's position; with 7.5 spacing, slot 1 runs
+			// from -7.5 to -15.
+			int index = (int) -(currentPos / ItemDistance);
 			index = Modulo((index), _itemCount);
 			int nextIndex;
 
@@ -454,12 +456,11 @@ namespace QUAREVAN.UI
 
 				this._fastSwipe = false;
 				this._fastSwipeTimer = false;
-				// A fast swipe must be short in time and between the min and max pixel distances;
-				// only a leftward swipe can qualify, because posDif must exceed a positive
-				// minimum.
+				// A fast swipe must be short in time and between the min and max pixel distances,
+				// in either direction.
 				if (_fastSwipeCounter <= _fastSwipeTarget)
 				{
-					if (posDif > FastSwipeThresholdMin && posDif < FastSwipeThresholdMax)
+					if (Mathf.Abs(posDif) > FastSwipeThresholdMin && Mathf.Abs(posDif) < FastSwipeThresholdMax)
 					{
 						_fastSwipe = true;
 					}
@@ -539,12 +540,11 @@ namespace QUAREVAN.UI
 
 		/// <summary>
 		/// Returns the lower or upper edge of the slot containing x in the given direction. With
-		/// spacing 7.5 and x -10, the slot is 1 and the limits are 7.5 and 15; casting ItemDistance
-		/// to int makes a spacing below 1 divide by zero.
+		/// spacing 7.5 and x -10, the slot is 1 and the limits are 7.5 and 15.
 		/// </summary>
 		public float FindLimits(float x, bool isUpper, int direction = 1)
 		{
-			int firstIndex = -direction * (int) x / (int) ItemDistance;
+			int firstIndex = (int) (-direction * x / ItemDistance);
 			if (isUpper)
 				return (firstIndex + 1) * ItemDistance;
 			else
@@ -621,6 +621,7 @@ namespace QUAREVAN.UI
 
 		private void ChangeCurrentScreen(bool increment)
 		{
+			_oldCurrentScreen = _currentScreen;
 			if (increment)
 				_currentScreen++;
 			else
@@ -639,8 +640,8 @@ namespace QUAREVAN.UI
 
 		/// <summary>
 		/// Plays 1 on the new focused table, 3 on the one that just lost focus and 4 on all others
-		/// and on locked ones. _oldCurrentScreen is set only when a drag begins, so arrow or tap
-		/// moves compare against that earlier screen.
+		/// and on locked ones. _oldCurrentScreen is the screen when the drag began or before the
+		/// last arrow or tap move.
 		/// </summary>
 		private void ArrangeAnimations()
 		{

@@ -23,12 +23,14 @@ public class WidgetTests : GameTest
 		return (snap, snap.GetComponent<ScrollRect>().content);
 	}
 
-	static void Drag(HorizontalScrollSnap snap, Transform content, float fingerFrom, float fingerTo, float contentTo)
+	static void Drag(HorizontalScrollSnap snap, Transform content, float fingerFrom, float fingerTo, float contentTo, bool mouse = false)
 	{
-		Input.touches = new[] { new Touch { position = new Vector2(fingerFrom, 0) } };
+		if (mouse) (Input.touches, Input.mousePosition) = (new Touch[0], new Vector3(fingerFrom, 0, 0));
+		else Input.touches = new[] { new Touch { position = new Vector2(fingerFrom, 0) } };
 		snap.OnBeginDrag(new PointerEventData());
 		snap.OnDrag(new PointerEventData());
-		Input.touches = new[] { new Touch { position = new Vector2(fingerTo, 0) } };
+		if (mouse) Input.mousePosition = new Vector3(fingerTo, 0, 0);
+		else Input.touches = new[] { new Touch { position = new Vector2(fingerTo, 0) } };
 		content.localPosition = new Vector3(contentTo, 0, 0);
 		snap.OnDrag(new PointerEventData());
 		EngineHost.Run(3);
@@ -55,6 +57,34 @@ public class WidgetTests : GameTest
 		Drag(snap, content, 500, 350, 295);
 		Assert.Equal(1, snap.CurrentPage);
 		Assert.Equal(400f, content.localPosition.x, 2);
+	}
+
+	[Fact]
+	public void HorizontalScrollSnapTakesAMouseDragAndAFastSwipeToTheRight()
+	{
+		var (snap, content) = Scroller();
+		Drag(snap, content, 500, 480, 300);
+		// the mouse, with no touch, swipes 150 px to the right: one page the other way, though 305 is nearest to page 2
+		Drag(snap, content, 350, 500, 305, mouse: true);
+		Assert.Equal(3, snap.CurrentPage);
+		Assert.Equal(200f, content.localPosition.x, 2);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void HorizontalScrollSnapStartsOnAKeptPageAndItsButtonsStayWithinThem()
+	{
+		var (snap, content) = Scroller();
+		Assert.Equal(2, snap.CurrentPage);   // the middle of pages 0..3
+		snap.NextScreen();
+		snap.NextScreen();   // on the last page
+		EngineHost.Run(60);
+		Assert.Equal(3, snap.CurrentPage);
+		Assert.Equal(200f, content.localPosition.x, 2);
+		snap.GoToScreen(4);   // past the last page
+		snap.GoToScreen(0);
+		EngineHost.Run(60);
+		Assert.Equal(500f, content.localPosition.x, 2);
 	}
 
 	// The menu's table carousel: play now, the three tables and the social table, 7.5 apart; the content at -7.5 k

@@ -74,7 +74,8 @@ namespace UnityEngine.UI.Extensions
         private bool _startDrag = true;
 
         /// <summary>
-        /// A fast swipe needs begin minus end touch x strictly between Min and Max pixels.
+        /// A fast swipe needs the distance between begin and end touch x strictly between Min and Max
+        /// pixels, in either direction.
         /// </summary>
         public int FastSwipeThresholdMin = 100;
         public int FastSwipeThresholdMax = 200;
@@ -123,8 +124,8 @@ namespace UnityEngine.UI.Extensions
             DistributePages();
             _lerp = false;
 
-            // DistributePages has just overwritten StartingScreen with half the child count, so
-            // that value is used here, not the inspector one.
+            // DistributePages has just overwritten StartingScreen with half the kept page count,
+            // so that value is used here, not the inspector one.
             _currentScreen = StartingScreen;
         }
 
@@ -156,7 +157,7 @@ namespace UnityEngine.UI.Extensions
 
         public void NextScreen()
         {
-            if (_currentScreen < _screens-1)
+            if (_currentScreen < _positions.Count-1)
             { 
                 _currentScreen++;
                 _lerp = true;
@@ -194,7 +195,7 @@ namespace UnityEngine.UI.Extensions
         /// </summary>
         public void GoToScreen(int screenIndex)
         {
-            if (screenIndex <= _screens && screenIndex >= 0)
+            if (screenIndex < _positions.Count && screenIndex >= 0)
             {
                 _lerp = true;
                 _lerp_target = _positions[screenIndex];
@@ -209,7 +210,7 @@ namespace UnityEngine.UI.Extensions
         /// </summary>
         private void NextScreenCommand()
         {
-            if (_currentScreen < _screens-1)
+            if (_currentScreen < _positions.Count-1)
             {
                 _lerp = true;
                 _lerp_target = _positions[_currentScreen+1];
@@ -319,8 +320,8 @@ namespace UnityEngine.UI.Extensions
             _positions = newPositions;
             
             
-            // Uses the full child count, so 8 children give 4.
-            StartingScreen = _screens / 2;
+            // The middle of the kept pages, so 8 children give 2.
+            StartingScreen = _positions.Count / 2;
         }
 
 
@@ -352,8 +353,8 @@ namespace UnityEngine.UI.Extensions
            
             _currentScreen = CurrentScreen();
             
-            // Needs at least one active touch. Input.touches[0] throws when there is none.
-            toucPosBegin =Input.touches[0].position.x;
+            // The first touch, or the mouse when there is no touch.
+            toucPosBegin = Input.touches.Length > 0 ? Input.touches[0].position.x : Input.mousePosition.x;
 
 
         }
@@ -371,16 +372,14 @@ namespace UnityEngine.UI.Extensions
                 _fastSwipeTimer = false;
                 if (_fastSwipeCounter <= _fastSwipeTarget)
                 {
-                    Touch touch = Input.touches[0];
-                    var touchPosition = touch.position;
-                    touchPosEnd = touchPosition.x;
+                    touchPosEnd = Input.touches.Length > 0 ? Input.touches[0].position.x : Input.mousePosition.x;
                     
                     // Positive when the finger moved left. The modulo keeps the sign, so -3500
                     // becomes -500.
                     dragDirection = (toucPosBegin - touchPosEnd);
                     dragDirection %= 3000;
                     
-                    if (dragDirection > FastSwipeThresholdMin && dragDirection < FastSwipeThresholdMax)
+                    if (Mathf.Abs(dragDirection) > FastSwipeThresholdMin && Mathf.Abs(dragDirection) < FastSwipeThresholdMax)
                     {
                         fastSwipe = true;
                     }
@@ -389,7 +388,7 @@ namespace UnityEngine.UI.Extensions
                     }
                 }
             
-            if (fastSwipe)
+            if (fastSwipe && _positions.Count > 0)
                 {
                     if (dragDirection < 0)
                     {

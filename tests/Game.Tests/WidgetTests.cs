@@ -23,12 +23,14 @@ public class WidgetTests : GameTest
 		return (snap, snap.GetComponent<ScrollRect>().content);
 	}
 
-	static void Drag(HorizontalScrollSnap snap, Transform content, float fingerFrom, float fingerTo, float contentTo)
+	static void Drag(HorizontalScrollSnap snap, Transform content, float fingerFrom, float fingerTo, float contentTo, bool mouse = false)
 	{
-		Input.touches = new[] { new Touch { position = new Vector2(fingerFrom, 0) } };
+		if (mouse) (Input.touches, Input.mousePosition) = (new Touch[0], new Vector3(fingerFrom, 0, 0));
+		else Input.touches = new[] { new Touch { position = new Vector2(fingerFrom, 0) } };
 		snap.OnBeginDrag(new PointerEventData());
 		snap.OnDrag(new PointerEventData());
-		Input.touches = new[] { new Touch { position = new Vector2(fingerTo, 0) } };
+		if (mouse) Input.mousePosition = new Vector3(fingerTo, 0, 0);
+		else Input.touches = new[] { new Touch { position = new Vector2(fingerTo, 0) } };
 		content.localPosition = new Vector3(contentTo, 0, 0);
 		snap.OnDrag(new PointerEventData());
 		EngineHost.Run(3);
@@ -55,6 +57,123 @@ public class WidgetTests : GameTest
 		Drag(snap, content, 500, 350, 295);
 		Assert.Equal(1, snap.CurrentPage);
 		Assert.Equal(400f, content.localPosition.x, 2);
+	}
+
+	[Fact]
+	public void HorizontalScrollSnapTakesAMouseDragAndAFastSwipeToTheRight()
+	{
+		var (snap, content) = Scroller();
+		Drag(snap, content, 500, 480, 300);
+		// the mouse, with no touch, swipes 150 px to the right: one page the other way, though 305 is nearest to page 2
+		Drag(snap, content, 350, 500, 305, mouse: true);
+		Assert.Equal(3, snap.CurrentPage);
+		Assert.Equal(200f, content.localPosition.x, 2);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void HorizontalScrollSnapStartsOnAKeptPageAndItsButtonsStayWithinThem()
+	{
+		var (snap, content) = Scroller();
+		Assert.Equal(2, snap.CurrentPage);   // the middle of pages 0..3
+		snap.NextScreen();
+		snap.NextScreen();   // on the last page
+		EngineHost.Run(60);
+		Assert.Equal(3, snap.CurrentPage);
+		Assert.Equal(200f, content.localPosition.x, 2);
+		snap.GoToScreen(4);   // past the last page
+		snap.GoToScreen(0);
+		EngineHost.Run(60);
+		Assert.Equal(500f, content.localPosition.x, 2);
+	}
+
+	// The menu's table carousel: play now, the three tables and the social table, 7.5 apart; the content at -7.5 k
+	// centres table k.
+	static (UI_InfiniteScroll, Transform, TableItem[]) Carousel()
+	{
+		var scroll = Object.FindObjectOfType<UI_InfiniteScroll>();
+		return (scroll, scroll.GetComponent<ScrollRect>().content, scroll.TableItems);
+	}
+
+	static void Drag(UI_InfiniteScroll scroll, Transform content, float mouseFrom, float mouseTo, float contentTo)
+	{
+		Input.mousePosition = new Vector3(mouseFrom, 0, 0);
+		scroll.OnDrag(new PointerEventData());
+		Input.mousePosition = new Vector3(mouseTo, 0, 0);
+		content.localPosition = new Vector3(contentTo, 0, 0);
+		EngineHost.Run(3);
+		scroll.OnEndDrag(new PointerEventData());
+		EngineHost.Run(120);
+	}
+
+	static string Playing(TableItem table) => table.Anim.GetComponent<SkeletonGraphic>().AnimationState.GetCurrent(0).Animation.Name;
+
+	[Fact]
+	public void TheTableCarouselFocusesTheTableItSettlesOnAndATapBackPlaysTheFocusAnimation()
+	{
+		PlayerBackend();
+		ToMenu();
+		var (scroll, content, tables) = Carousel();
+		Drag(scroll, content, 500, 480, -8f);
+		Assert.Equal(-7.5f, content.localPosition.x, 3);
+		Assert.Equal(1f, tables[1].transform.localScale.x, 3);
+		Assert.Equal(0.7f, tables[0].transform.localScale.x, 3);
+		Assert.Equal("animation_04", Playing(tables[0]));
+
+		scroll.TableButtonPressed(0);   // back to the table where the drag began
+		Assert.Equal("animation_01", Playing(tables[0]));
+		Assert.Equal("animation_04", Playing(tables[1]));
+		EngineHost.Run(120);
+		Assert.Equal(1f, tables[0].transform.localScale.x, 3);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void TheTableCarouselStylesTheTablesAlongADragAndAQuickSwipeRightGoesBackOne()
+	{
+		PlayerBackend();
+		ToMenu();
+		var (scroll, content, tables) = Carousel();
+		Input.mousePosition = new Vector3(500, 0, 0);
+		scroll.OnDrag(new PointerEventData());
+		content.localPosition = new Vector3(-14f, 0, 0);   // most of the way from table 1 to table 2
+		EngineHost.Step();
+		Assert.Equal(0.74f, tables[1].transform.localScale.x, 3);
+		Assert.Equal(0.96f, tables[2].transform.localScale.x, 3);
+		Input.mousePosition = new Vector3(400, 0, 0);
+		scroll.OnEndDrag(new PointerEventData());   // 100 px, no fast swipe: it settles on table 2
+		EngineHost.Run(120);
+		Assert.Equal(-15f, content.localPosition.x, 3);
+
+		// 150 px to the right within a few frames: back to table 1, though -13 is nearest to table 2
+		Drag(scroll, content, 350, 500, -13f);
+		Assert.Equal(-7.5f, content.localPosition.x, 3);
+		Assert.Equal(1f, tables[1].transform.localScale.x, 3);
+		AssertNoException();
+	}
+
+	/// <summary>The menu's gold texts: tens and hundreds of millions in millions (the player's gold and a table's top bet).</summary>
+	[Fact]
+	public void GoldOfTensAndHundredsOfMillionsShowsInMillions()
+	{
+		answers["GET_PLAYER_INFO"] = answers["GET_PLAYER_INFO"].Replace("'gold':800", "'gold':250000000");
+		answers["GET_META_DATA"] = answers["GET_META_DATA"].Replace("'maxBet':100,", "'maxBet':25000000,");
+		PlayerBackend();
+		MainMenuController menu = ToMenu();
+		Assert.Equal("250 M", menu.gold.text);
+		menu.OpenCrateRoom(0);
+		Assert.Equal("25 M", menu.createRoomItem.MaxBet.text);
+	}
+
+	/// <summary>The menu's showcases of the daily leaders: a leader with no picture gets the first avatar.</summary>
+	[Fact]
+	public void ADailyLeaderWithNoPictureShowsTheFirstAvatarInTheShowcase()
+	{
+		answers["LB_GET_ENTRIES_MULTIPLE"] = "{'scriptData':{'entries_LB_DAILY_MOST_EARNING':[{'rank':1,'playerId':'q1','displayName':'Cy','gold':9000,'goldEarned':300,'imageUrl':''}]}}";
+		PlayerBackend();
+		MainMenuController menu = ToMenu();
+		Assert.Same(Resources.Load("Profile/Avatars/avatar_1", typeof(Sprite)), menu.showcases[0].GetComponent<Image>().sprite);
+		AssertNoException();
 	}
 
 	[Fact]

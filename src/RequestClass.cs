@@ -102,10 +102,10 @@ public class RequestClass
 
                         if (_eventSendCount <= _eventSendLimit)
                         {
-                            // The retry is a new call with the same callback, and the callback
-                            // below still receives this error response, so a caller can be called
-                            // more than once.
+                            // The retry is a new call with the same callback, which answers the
+                            // caller once, so this error response is not passed on.
                             GSRequest(eventKey, eventAttributes, callBack);
+                            return;
                         }
                     }
                     else if (response.Errors.JSON.Contains("timeout"))

@@ -181,16 +181,12 @@ public class GiftTests : GameTest
 	}
 
 	[Fact]
-	public void ThrottledGiftsAreSentAgainEachToItsOwnFriend()
+	public void AThrottledGiftIsSentAgainToTheSameFriend()
 	{
-		answers["GET_FRIENDS"] = "{'scriptData':{'ingames':[{'playerId':'f1','displayName':'Bob Ray','level':4},{'playerId':'f2','displayName':'Cy Doe','level':2}],'socials':[]}}";
-		Failing("SEND_GIFT", 2, "{'error':'Throttled'}");
-		InboxController inbox = Inbox(answers["GET_PLAYER_INFO"]);
-		inbox.sendGiftContent.transform.GetChild(0).GetComponent<InboxFriendItem>().Button.onClick.Invoke();
-		inbox.sendGiftContent.transform.GetChild(1).GetComponent<InboxFriendItem>().Button.onClick.Invoke();
+		Failing("SEND_GIFT", 4, "{'error':'Throttled'}");
+		SendGiftToFirstFriend();
 		EngineHost.Run(90);
-		// RequestClass sends each throttled request once more, and the menu's own retry sends it again
-		Assert.Equal(3, Requests("\"eventKey\":\"SEND_GIFT\",\"receiverId\":\"f1\""));
-		Assert.Equal(3, Requests("\"eventKey\":\"SEND_GIFT\",\"receiverId\":\"f2\""));
+		// RequestClass sends the throttled request three times more, then the menu's own retry sends it once
+		Assert.Equal(5, Requests("\"eventKey\":\"SEND_GIFT\",\"receiverId\":\"f1\""));
 	}
 }

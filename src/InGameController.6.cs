@@ -304,8 +304,10 @@ public partial class InGameController : MonoBehaviour {
                 MonoSingleton<UltimateController>.Instance.gameState = 7;
                 // I'll send the card with much value.
                 int maxValue = 0;
-                // If the deadwood list is empty, this new empty object stays as onTable.
-                GameObject onTable = new GameObject ();
+                // If the deadwood list is empty, this new empty object stays as onTable; it is
+                // destroyed once read.
+                GameObject blank = new GameObject ();
+                GameObject onTable = blank;
                 for (int i = 0; i < MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Count; i++) {
                     if (MonoSingleton<UltimateController>.Instance.enemyDeadwoods[i].GetComponent<Cards> ().value >= maxValue) {
                         maxValue = MonoSingleton<UltimateController>.Instance.enemyDeadwoods[i].GetComponent<Cards> ().value;
@@ -313,6 +315,7 @@ public partial class InGameController : MonoBehaviour {
                     }
                 }
                 cardToBeDiscarded = CardTemp3 (onTable);
+                Destroy (blank);
                 noServerEndResult = gameEnds.Tie;
                 NoServerGameEnd (-1);
                 noServerTie = false;
@@ -353,7 +356,8 @@ public partial class InGameController : MonoBehaviour {
             MonoSingleton<UltimateController>.Instance.gameState = 7;
             // I'll send the card with much value.
             int maxValue = 0;
-            GameObject onTable = new GameObject ();
+            GameObject blank = new GameObject ();
+            GameObject onTable = blank;
             for (int i = 0; i < MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Count; i++) {
                 if (MonoSingleton<UltimateController>.Instance.enemyDeadwoods[i].GetComponent<Cards> ().value >= maxValue) {
                     maxValue = MonoSingleton<UltimateController>.Instance.enemyDeadwoods[i].GetComponent<Cards> ().value;
@@ -361,6 +365,7 @@ public partial class InGameController : MonoBehaviour {
                 }
             }
             cardToBeDiscarded = CardTemp3 (onTable);
+            Destroy (blank);
             noServerEndResult = gameEnds.Tie;
             NoServerGameEnd (-1);
             noServerTie = false;
@@ -549,7 +554,8 @@ public partial class InGameController : MonoBehaviour {
                 MonoSingleton<UltimateController>.Instance.gameState = 7;
                 // I'll send the card with much value.
                 int maxValue = 0;
-                GameObject onTable = new GameObject ();
+                GameObject blank = new GameObject ();
+                GameObject onTable = blank;
                 for (int i = 0; i < MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Count; i++) {
                     if (MonoSingleton<UltimateController>.Instance.enemyDeadwoods[i].GetComponent<Cards> ().value >= maxValue) {
                         maxValue = MonoSingleton<UltimateController>.Instance.enemyDeadwoods[i].GetComponent<Cards> ().value;
@@ -557,6 +563,7 @@ public partial class InGameController : MonoBehaviour {
                     }
                 }
                 cardToBeDiscarded = CardTemp3 (onTable);
+                Destroy (blank);
                 noServerEndResult = gameEnds.Tie;
                 NoServerGameEnd (-1);
                 noServerTie = false;

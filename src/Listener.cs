@@ -309,6 +309,9 @@ public class Listener : MonoSingleton<Listener> {
                 // Marks the shared popup as a transfer notice, not a claimable gift, so its button
                 // does not collect anything.
                 UltimateController.Instance.isGiftForPopUp = false;
+                if (bankController == null)
+                    bankController = GameObject.Find("Controller").GetComponent<BankController>();
+                bankController.newTransaction = true;
             }
 
             else if (!UltimateController.Instance.popUpAvail && SceneManager.GetActiveScene().buildIndex != 3) {

@@ -85,6 +85,11 @@ public class GiftTests : GameTest
 		bank.BankButtonPressed(2);
 		EngineHost.Step();
 		Assert.Equal(1, bank.transactionsContent.transform.childCount);
+		Push("GOLD_TRANSFER", "{'transaction':{'senderId':'f2','senderGold':500,'receiverGold':450,'fee':50,'extra':{'senderName':'Cy'}}}");
+		EngineHost.Run(3);   // shown in its pop-up, and listed when the tab opens again
+		bank.BankButtonPressed(2);
+		EngineHost.Step();
+		Assert.Equal(2, bank.transactionsContent.transform.childCount);
 		Assert.False(ExceptionLogged());
 	}
 

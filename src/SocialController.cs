@@ -554,6 +554,10 @@ public class SocialController : MonoBehaviour
                     RectTransform rt = socialMenuFriendsTopContent.GetComponent<RectTransform>();
                     for (int i = 1; i < socialMenuFriendsTopContent.transform.childCount; i++) { Destroy(socialMenuFriendsTopContent.transform.GetChild(i).gameObject); } rt.sizeDelta = new Vector2(rt.sizeDelta.x, 105f); int leaderboardCount = MonoSingleton<UltimateController>.Instance.leaderboardFriends.Count;
 
+                    // A rebuild replaces the top entries' listeners, so a tap opens the panel once.
+                    leaderboardTop1.GetComponent<Button>().onClick.RemoveAllListeners();
+                    leaderboardTop2.GetComponent<Button>().onClick.RemoveAllListeners();
+                    leaderboardTop3.GetComponent<Button>().onClick.RemoveAllListeners();
                     if (leaderboardCount >= 3)
                     {
                         if (MonoSingleton<UltimateController>.Instance.playerProfileClass.playerId == MonoSingleton<UltimateController>.Instance.leaderboardFriends[0].playerId ||

@@ -126,6 +126,15 @@ public class SocialTests : GameTest
 		Assert.Equal(new[] { "f1", "f2" }, UC.leaderboardFriends.Select(e => e.playerId));
 		Assert.Equal("Bob R.", social.socialFriendTop1.GetComponent<LeaderboardItem>().Name.Text());
 		Assert.Equal("Cy F.", social.socialFriendTop2.GetComponent<LeaderboardItem>().Name.Text());
+		Push("FRIEND_REQUEST_INVITE", "{'friendRequestData':{'senderId':'p9','senderName':'Zoe'}}");
+		EngineHost.Run(3);
+		social.mainMenuController.AcceptRejectFriendRequest(1);   // the board is built again
+		EngineHost.Run(10);
+		social.SocialMenuButtonPressed(3);
+		social.socialFriendTop1.GetComponent<Button>().onClick.Invoke();
+		EngineHost.Run(10);
+		Assert.Contains("PopUpCome", social.mainMenuController.friendRequestPopUp.Played());
+		Assert.Equal(1, Requests("\"targetPlayerId\":\"f1\""));
 
 		Facebook.Unity.FacebookStandIn.Handler = (call, argument) => { if (call == "AppRequest") invite = argument; return "{\"request\":\"r1\"}"; };
 		social.InviteFriends();

@@ -337,7 +337,7 @@ public class SocialController : MonoBehaviour
                                     GameObject listItem = Instantiate(socialAllTimeListBase.gameObject);
                                     listItem.transform.SetParent(socialMenuAllTimeContent.transform, false);
                                     listItem.transform.localPosition = new Vector3(listItem.transform.localPosition.x, listItem.transform.localPosition.y - 105 * (i - 3 - k), 0) ;
-                                    if (is_rectTransformsOverlap(Camera.main, listItem.GetComponent<RectTransform>(), socialMenuAllTimeScroll.transform.GetChild(1).GetComponent<RectTransform>(), 2) && isMeThereAlltime) { LeaderboardFirstPage(2); }
+                                    if (is_rectTransformsOverlap(Camera.main, listItem.GetComponent<RectTransform>(), socialMenuAllTimeScroll.transform.GetChild(1).GetComponent<RectTransform>(), 2)) { LeaderboardFirstPage(2); }
                                     Destroy(listItem);
                                     ActivateMe(socialAllTimeMe);
                                 }
@@ -456,7 +456,7 @@ public class SocialController : MonoBehaviour
                                     GameObject listItem = Instantiate(socialWeeklyListBase.gameObject);
                                     listItem.transform.SetParent(socialMenuWeeklyContent.transform, false);
                                     listItem.transform.localPosition = new Vector3(listItem.transform.localPosition.x, listItem.transform.localPosition.y - 105 * (i - 3 - k), 0) ;
-                                    if (is_rectTransformsOverlap(Camera.main, listItem.GetComponent<RectTransform>(), socialMenuWeeklyScroll.transform.GetChild(1).GetComponent<RectTransform>(), 1) && isMeThereWeekly) { LeaderboardFirstPage(1); }
+                                    if (is_rectTransformsOverlap(Camera.main, listItem.GetComponent<RectTransform>(), socialMenuWeeklyScroll.transform.GetChild(1).GetComponent<RectTransform>(), 1)) { LeaderboardFirstPage(1); }
                                     Destroy(listItem);
                                     ActivateMe(socialWeeklyMe);
                                 }
@@ -605,7 +605,7 @@ public class SocialController : MonoBehaviour
                                     // The probe slot for friends is i-2 rows below the template,
                                     // unlike i-4 on the all-time and weekly tabs.
                                     listItem.transform.localPosition = new Vector3(listItem.transform.localPosition.x, listItem.transform.localPosition.y - 105 * (i - 2), 0) ;
-                                    if (is_rectTransformsOverlap(Camera.main, listItem.GetComponent<RectTransform>(), socialMenuFriendsTopScroll.transform.GetChild(1).GetComponent<RectTransform>(), 3) && isMeThereFriends) { LeaderboardFirstPage(3); }
+                                    if (is_rectTransformsOverlap(Camera.main, listItem.GetComponent<RectTransform>(), socialMenuFriendsTopScroll.transform.GetChild(1).GetComponent<RectTransform>(), 3)) { LeaderboardFirstPage(3); }
                                     Destroy(listItem);
                                     ActivateMe(socialFriendsMe);
                                 }
@@ -734,7 +734,7 @@ public class SocialController : MonoBehaviour
                                     GameObject listItem = Instantiate(socialDailyListBase.gameObject);
                                     listItem.transform.SetParent(socialMenuDailyContent.transform, false);
                                     listItem.transform.localPosition = new Vector3(listItem.transform.localPosition.x, listItem.transform.localPosition.y - 105 * (i - 2), 0) ;
-                                    if (is_rectTransformsOverlap(Camera.main, listItem.GetComponent<RectTransform>(), socialMenuDailyScroll.transform.GetChild(1).GetComponent<RectTransform>(), 0) && isMeThereDaily) { LeaderboardFirstPage(0); }
+                                    if (is_rectTransformsOverlap(Camera.main, listItem.GetComponent<RectTransform>(), socialMenuDailyScroll.transform.GetChild(1).GetComponent<RectTransform>(), 0)) { LeaderboardFirstPage(0); }
                                     Destroy(listItem);
                                     ActivateMe(socialDailyMe);
                                 }
@@ -1882,6 +1882,10 @@ public class SocialController : MonoBehaviour
             siblingMy = friends;
             ranks = rankFriends;
         }
+
+        // An own row that is not tracked on this tab is not put into the list.
+        if (me == null)
+            return;
 
         // The docked position is saved before re-parenting so OnDailyScroll can restore it when
         // the row leaves the viewport.

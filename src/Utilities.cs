@@ -25,11 +25,11 @@ public class Utilities : MonoBehaviour
 		}
 		else
 		{
-			Texture2D temp = new Texture2D(5, 5);
+			Texture2D texture = new Texture2D(5, 5);
 			WWW www = new WWW(loadedURL);
 			yield return www;
-			temp = www.texture;
-			if (temp == null)
+			texture = www.texture;
+			if (texture == null)
 			{
 				sprite = (Sprite)Resources.Load("Profile/Avatars/avatar_1", typeof(Sprite));
 				if (go.GetComponent<AspectRatioFitter>() != null)
@@ -39,9 +39,9 @@ public class Utilities : MonoBehaviour
 			}
 			else
 			{
-				sprite = Sprite.Create(temp, new Rect(0f, 0f, (float)temp.width, (float)temp.height), default(Vector2));
+				sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), default(Vector2));
 				// A 400x200 picture gives 2.
-				float aspectRatio = (float)temp.width / (float)temp.height;
+				float aspectRatio = (float)texture.width / texture.height;
 				if (go.GetComponent<AspectRatioFitter>() == null)
 				{
 					go.AddComponent<AspectRatioFitter>();
@@ -51,26 +51,24 @@ public class Utilities : MonoBehaviour
 				go.GetComponent<AspectRatioFitter>().aspectRatio = aspectRatio;
 			}
 		}
-		Transform thumb = go.transform;
-		thumb.GetComponent<Image>().sprite = sprite;
+		go.GetComponent<Image>().sprite = sprite;
 		yield break;
 	}
 
 	private IEnumerator LoadSprite(string loadedURL, GameObject go)
 	{
-		Texture2D temp = new Texture2D(5, 5);
+		Texture2D texture = new Texture2D(5, 5);
 		WWW www = new WWW(loadedURL + "?type=square&height=200&width=200");
 		yield return www;
-		temp = www.texture;
+		texture = www.texture;
 		Sprite sprite;
-		if (temp == null || loadedURL == "http://graph.facebook.com/undefined/picture")
+		if (texture == null || loadedURL == "http://graph.facebook.com/undefined/picture")
 		{
 			sprite = (Sprite)Resources.Load("Profile/Avatars/avatar_1", typeof(Sprite));
 		}
 		else
-			sprite = Sprite.Create(temp, new Rect(0f, 0f, (float)temp.width, (float)temp.height), default(Vector2));
-		Transform thumb = go.transform;
-		thumb.GetComponent<SpriteRenderer>().sprite = sprite;
+			sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), default(Vector2));
+		go.GetComponent<SpriteRenderer>().sprite = sprite;
 		yield break;
 	}
 
@@ -110,17 +108,16 @@ public class Utilities : MonoBehaviour
 	{
 		// "John Ronald Smith" becomes "John R. S.". Double spaces leave empty entries, which are
 		// skipped.
-		string[] array = name.Split(new char[]
+		string[] words = name.Split(new char[]
 		{
 			' '
 		});
-		string text = array[0];
-		for (int i = 1; i < array.Length; i++)
+		string text = words[0];
+		for (int i = 1; i < words.Length; i++)
 		{
-			if (!(array[i] == string.Empty))
+			if (!(words[i] == string.Empty))
 			{
-				string str = text;
-				text = str + " " + array[i][0] + ".";
+				text = text + " " + words[i][0] + ".";
 			}
 		}
 		go.GetComponent<Text>().text = text;
@@ -134,7 +131,6 @@ public class Utilities : MonoBehaviour
 	{
 		int count = handCards.Count;
 		int i = 0;
-		i = 0;
 		while (i < count)
 		{
 			if (handCards[i].cardId == cardId)

@@ -9,13 +9,13 @@ public class AnimatorEventOppoProfile : MonoBehaviour
     public Button oppoStatsBg;
     public Button oppoProfileButton;
 
-    bool flag = false;
+    bool firstEventSeen = false;
 
     public void OppoStatAnim()
     {
         // The reverse clips start only on every second event.
-        flag = !flag;
-        if (!flag)
+        firstEventSeen = !firstEventSeen;
+        if (!firstEventSeen)
             Invoke("AnimPlay", 0.001f);
     }
 

@@ -4,18 +4,18 @@ using DG.Tweening;
 
 public class AnimatorEventPopUp : MonoBehaviour
 {
-    bool flag = false;
+    bool shown = false;
 
     /// <summary>
     /// Hides the object on every second call. The first event, presumably from the show animation,
-    /// only arms the flag.
+    /// only sets shown.
     /// </summary>
     public void DisableObject()
     {
-        if (flag)
+        if (shown)
             gameObject.SetActive(false);
 
-        flag = !flag;
+        shown = !shown;
     }
 
     public void DisableForSure()

@@ -14,7 +14,7 @@ public class LevelUpCoinMover : MonoBehaviour
     private float speed;
     private float scaleDelta;
 
-    private bool _flag = true;
+    private bool _readyForFlight = true;
 
     /// <summary>
     /// A coin enabled at the origin waits for Update to start it with a random delay; one enabled
@@ -24,11 +24,11 @@ public class LevelUpCoinMover : MonoBehaviour
     {
         if (transform.localPosition == new Vector3(0,0,0))
         {
-            _flag = true;
+            _readyForFlight = true;
         }
         else
         {
-            _flag = false;
+            _readyForFlight = false;
             startTime = 0;
             speed = UnityEngine.Random.Range(5, 10);
             scaleDelta = 3;
@@ -37,13 +37,13 @@ public class LevelUpCoinMover : MonoBehaviour
     }
 
     /// <summary>
-    /// _flag is set again when a flight ends, so the coin loops forever while enabled.
+    /// _readyForFlight is set again when a flight ends, so the coin loops forever while enabled.
     /// </summary>
     private void Update()
     {
-        if (_flag == true)
+        if (_readyForFlight == true)
         {
-            _flag = false;
+            _readyForFlight = false;
             startTime = UnityEngine.Random.Range(startTimeMin, startTimeMax);
             speed = UnityEngine.Random.Range(5, 10);
             scaleDelta = 3;
@@ -77,6 +77,6 @@ public class LevelUpCoinMover : MonoBehaviour
         // The reset to the origin and 70x70 size is what the next flight starts from.
         go.transform.localPosition = new Vector3(0,0,0);
         go.GetComponent<RectTransform>().sizeDelta = new Vector2(70, 70);
-        _flag = true;
+        _readyForFlight = true;
     }
 }

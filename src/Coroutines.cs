@@ -85,22 +85,22 @@ public static class Coroutines
         float diffY = end.y - start.y;
         float diffZ = end.z - start.z;
 
-        float diffSliceR = diffX * timeSlice / time;
-        float diffSliceG = diffY * timeSlice / time;
-        float diffSliceB = diffZ * timeSlice / time;
+        float diffSliceX = diffX * timeSlice / time;
+        float diffSliceY = diffY * timeSlice / time;
+        float diffSliceZ = diffZ * timeSlice / time;
         Vector3 returnSize = start;
 
         while (totalTime < time)
         {
             func.Invoke(returnSize);
 
-            returnSize = new Vector3(returnSize.x + diffSliceR, returnSize.y + diffSliceG, returnSize.z + diffSliceB);
+            returnSize = new Vector3(returnSize.x + diffSliceX, returnSize.y + diffSliceY, returnSize.z + diffSliceZ);
 
             timeSlice = Time.deltaTime;
             totalTime += timeSlice;
-            diffSliceR = diffX * timeSlice / time;
-            diffSliceG = diffY * timeSlice / time;
-            diffSliceB = diffZ * timeSlice / time;
+            diffSliceX = diffX * timeSlice / time;
+            diffSliceY = diffY * timeSlice / time;
+            diffSliceZ = diffZ * timeSlice / time;
             yield return new WaitForSeconds(timeSlice);
         }
         func.Invoke(end);

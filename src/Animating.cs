@@ -341,7 +341,7 @@ public static class Animating
             for (float i = 0; i < tm;)
             {
                 CalculateNext(ref state, ref i, ref k, ref c, ref tm, ref points, ref times);
-                float ev = Easing.Calculate(t, i / times[k], points[k], c, 1);
+                float ev = Easing.Calculate(t, i / times[k], points[k], c, dValue);
                 if (state == AnimationState.Cancel)
                 {
                     anim.Invoke(ev);

@@ -90,10 +90,10 @@ public class SpineObject : MonoBehaviour {
 
     public void PlayAnimWithName(string name, float delay)
     {
-        StartCoroutine(Helper(name, delay));
+        StartCoroutine(PlayAnimAfterDelay(name, delay));
     }
 
-    IEnumerator Helper(string name, float delay)
+    IEnumerator PlayAnimAfterDelay(string name, float delay)
     {
         yield return new WaitForSeconds(delay);
         spineAnimationState.SetAnimation(0, name, false);
@@ -102,8 +102,7 @@ public class SpineObject : MonoBehaviour {
     float GetAnimTime(string animName)
     {
         // The name must exist in the skeleton data.
-        var time = skeletonGraphic.SkeletonData.FindAnimation(animName).Duration;
-        return time;
+        return skeletonGraphic.SkeletonData.FindAnimation(animName).Duration;
     }
 
     /// <summary>

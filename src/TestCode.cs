@@ -20,13 +20,13 @@ public class TestCode : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
     {
-		// Each press restarts the offset and adds another Tim coroutine alongside any still
+		// Each press restarts the offset and adds another RunTimer coroutine alongside any still
 		// running.
 		if(Input.GetKeyDown(KeyCode.Space))
         {
             StartAnimating();
             offset = Time.time;
-            StartCoroutine(Tim());
+            StartCoroutine(RunTimer());
         }
 	}
 
@@ -60,7 +60,7 @@ public class TestCode : MonoBehaviour {
         },0f));
    }
     
-    IEnumerator Tim()
+    IEnumerator RunTimer()
     {
         while(true)
         {

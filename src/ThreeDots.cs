@@ -14,7 +14,7 @@ public class ThreeDots : MonoBehaviour
     {
         // The loop starts only in Start, so once OnDisable stops it, enabling the object again
         // does not restart the dots.
-        StartCoroutine(DotsC2());
+        StartCoroutine(CycleDots());
     }
 
     private void OnDisable()
@@ -22,7 +22,7 @@ public class ThreeDots : MonoBehaviour
         StopAllCoroutines();
     }
 
-    IEnumerator DotsC2()
+    IEnumerator CycleDots()
     {
         yield return new WaitForSeconds(.5f);
         text1.GetComponent<Text>().text = ".";
@@ -38,6 +38,6 @@ public class ThreeDots : MonoBehaviour
         text1.GetComponent<Text>().text = "...";
         // Each pass starts a new coroutine instead of looping, and the dots stay at "..." until
         // the next pass writes "." after half a second.
-        StartCoroutine(DotsC2());
+        StartCoroutine(CycleDots());
     }
 }

@@ -231,16 +231,16 @@ namespace QUAREVAN.UI
 				// InverseLerp gives progress 0 to 1 across the current slot, from the left edge of
 				// the slot to the next one; halfway the outgoing item is at 0.85 scale and the
 				// incoming at 0.85 too.
-				float scaleX =
+				float scale =
 					Mathf.Lerp(1, 0.7f, Mathf.InverseLerp(FindLimits(currentPos, false, 1),
 						FindLimits(currentPos, true, 1), -currentPos));
-				float scaleY =
+				float brightness =
 					Mathf.Lerp(1, 0.55f, Mathf.InverseLerp(FindLimits(currentPos, false, 1),
 						FindLimits(currentPos, true, 1), -currentPos));
-				_items[index].transform.localScale = new Vector3(scaleX, scaleX, 0);
+				_items[index].transform.localScale = new Vector3(scale, scale, 0);
 
 				_items[index].transform.GetChild(0).GetComponent<SkeletonGraphic>().color =
-					new Color(scaleY, scaleY, scaleY);
+					new Color(brightness, brightness, brightness);
 
 				// Items with more than two children are tables with a label group at child 1 and a
 				// CanvasGroup at child 2 of child 2; the code relies on that exact child layout.
@@ -248,22 +248,22 @@ namespace QUAREVAN.UI
 				{
 					// Label text fades from the highlight colour to the dim colour as the item
 					// leaves focus; the incoming item uses the same values reversed.
-					float colX = Mathf.Lerp(0.92941177f, 0.59607846f,
+					float red = Mathf.Lerp(0.92941177f, 0.59607846f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, 1), FindLimits(currentPos, true, 1), -currentPos));
-					float colY = Mathf.Lerp(0.81960785f, 0.5254902f,
+					float green = Mathf.Lerp(0.81960785f, 0.5254902f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, 1), FindLimits(currentPos, true, 1), -currentPos));
 					_items[index].transform.GetChild(1)
 								 .GetChild(1).GetComponent<Image>()
-								 .color = new Color(scaleY, scaleY, scaleY);
+								 .color = new Color(brightness, brightness, brightness);
 					_items[index].transform.GetChild(1)
 								 .GetChild(3).GetComponent<Image>()
-								 .color = new Color(scaleY, scaleY, scaleY);
+								 .color = new Color(brightness, brightness, brightness);
 					_items[index].transform.GetChild(1)
 								 .GetChild(0).GetComponent<Text>()
-								 .color = new Color(colX, colY, 0);
+								 .color = new Color(red, green, 0);
 					_items[index].transform.GetChild(1)
 								 .GetChild(2).GetComponent<Text>()
-								 .color = new Color(colX, colY, 0);
+								 .color = new Color(red, green, 0);
 					float difAlpha = Mathf.Lerp(1f, 0.4f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, 1), FindLimits(currentPos, true, 1), -currentPos));
 					_items[index].transform.GetChild(2)
@@ -271,35 +271,35 @@ namespace QUAREVAN.UI
 								 .alpha = difAlpha;
 				}
 
-				scaleX =
+				scale =
 					Mathf.Lerp(0.7f, 1, Mathf.InverseLerp(FindLimits(currentPos, false, 1), FindLimits(currentPos, true, 1),
 						-currentPos));
-				scaleY =
+				brightness =
 					Mathf.Lerp(0.55f, 1, Mathf.InverseLerp(FindLimits(currentPos, false, 1), FindLimits(currentPos, true, 1),
 						-currentPos));
 				nextIndex = Modulo(index + 1, _itemCount);
-				_items[nextIndex].transform.localScale = new Vector3(scaleX, scaleX, 0);
+				_items[nextIndex].transform.localScale = new Vector3(scale, scale, 0);
 				_items[nextIndex].transform.GetChild(0).GetComponent<SkeletonGraphic>().color =
-					new Color(scaleY, scaleY, scaleY);
+					new Color(brightness, brightness, brightness);
 
 				if (_items[nextIndex].transform.childCount > 2)
 				{
-					float colX = Mathf.Lerp(0.59607846f, 0.92941177f,
+					float red = Mathf.Lerp(0.59607846f, 0.92941177f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, 1), FindLimits(currentPos, true, 1), -currentPos));
-					float colY = Mathf.Lerp(0.5254902f, 0.81960785f,
+					float green = Mathf.Lerp(0.5254902f, 0.81960785f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, 1), FindLimits(currentPos, true, 1), -currentPos));
 					_items[nextIndex].transform.GetChild(1)
 									.GetChild(1).GetComponent<Image>()
-									.color = new Color(scaleY, scaleY, scaleY);
+									.color = new Color(brightness, brightness, brightness);
 					_items[nextIndex].transform.GetChild(1)
 									.GetChild(3).GetComponent<Image>()
-									.color = new Color(scaleY, scaleY, scaleY);
+									.color = new Color(brightness, brightness, brightness);
 					_items[nextIndex].transform.GetChild(1)
 									.GetChild(0).GetComponent<Text>()
-									.color = new Color(colX, colY, 0);
+									.color = new Color(red, green, 0);
 					_items[nextIndex].transform.GetChild(1)
 									.GetChild(2).GetComponent<Text>()
-									.color = new Color(colX, colY, 0);
+									.color = new Color(red, green, 0);
 					float difAlpha = Mathf.Lerp(0.4f, 1f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, 1), FindLimits(currentPos, true, 1), -currentPos));
 
@@ -310,35 +310,35 @@ namespace QUAREVAN.UI
 			}
 			else
 			{
-				float scaleX =
+				float scale =
 					Mathf.Lerp(1, 0.7f, Mathf.InverseLerp(FindLimits(currentPos, false, -1),
 						FindLimits(currentPos, true, -1), currentPos));
-				float scaleY =
+				float brightness =
 					Mathf.Lerp(1, 0.55f, Mathf.InverseLerp(FindLimits(currentPos, false, -1),
 						FindLimits(currentPos, true, -1), currentPos));
-				_items[index].transform.localScale = new Vector3(scaleX, scaleX, 0);
+				_items[index].transform.localScale = new Vector3(scale, scale, 0);
 
 				_items[index].transform.GetChild(0).GetComponent<SkeletonGraphic>().color =
-					new Color(scaleY, scaleY, scaleY);
+					new Color(brightness, brightness, brightness);
 
 				if (_items[index].transform.childCount > 2)
 				{
-					float colX = Mathf.Lerp(0.92941177f, 0.59607846f,
+					float red = Mathf.Lerp(0.92941177f, 0.59607846f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, -1), FindLimits(currentPos, true, -1), currentPos));
-					float colY = Mathf.Lerp(0.81960785f, 0.5254902f,
+					float green = Mathf.Lerp(0.81960785f, 0.5254902f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, -1), FindLimits(currentPos, true, -1), currentPos));
 					_items[index].transform.GetChild(1)
 								 .GetChild(1).GetComponent<Image>()
-								 .color = new Color(scaleY, scaleY, scaleY);
+								 .color = new Color(brightness, brightness, brightness);
 					_items[index].transform.GetChild(1)
 								 .GetChild(3).GetComponent<Image>()
-								 .color = new Color(scaleY, scaleY, scaleY);
+								 .color = new Color(brightness, brightness, brightness);
 					_items[index].transform.GetChild(1)
 								 .GetChild(0).GetComponent<Text>()
-								 .color = new Color(colX, colY, 0);
+								 .color = new Color(red, green, 0);
 					_items[index].transform.GetChild(1)
 								 .GetChild(2).GetComponent<Text>()
-								 .color = new Color(colX, colY, 0);
+								 .color = new Color(red, green, 0);
 					float difAlpha = Mathf.Lerp(1f, 0.4f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, -1), FindLimits(currentPos, true, -1), currentPos));
 					_items[index].transform.GetChild(2)
@@ -346,37 +346,37 @@ namespace QUAREVAN.UI
 								 .alpha = difAlpha;
 				}
 
-				scaleX =
+				scale =
 					Mathf.Lerp(0.7f, 1, Mathf.InverseLerp(FindLimits(currentPos, false, -1),
 						FindLimits(currentPos, true, -1), currentPos));
-				scaleY =
+				brightness =
 					Mathf.Lerp(0.55f, 1, Mathf.InverseLerp(FindLimits(currentPos, false, -1),
 						FindLimits(currentPos, true, -1), currentPos));
 				int previndex = Modulo(index - 1, _itemCount);
 				nextIndex = previndex;
-				_items[previndex].transform.localScale = new Vector3(scaleX, scaleX, 0);
+				_items[previndex].transform.localScale = new Vector3(scale, scale, 0);
 
 				_items[previndex].transform.GetChild(0).GetComponent<SkeletonGraphic>().color =
-					new Color(scaleY, scaleY, scaleY);
+					new Color(brightness, brightness, brightness);
 
 				if (_items[previndex].transform.childCount > 2)
 				{
-					float colX = Mathf.Lerp(0.59607846f, 0.92941177f,
+					float red = Mathf.Lerp(0.59607846f, 0.92941177f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, -1), FindLimits(currentPos, true, -1), currentPos));
-					float colY = Mathf.Lerp(0.5254902f, 0.81960785f,
+					float green = Mathf.Lerp(0.5254902f, 0.81960785f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, -1), FindLimits(currentPos, true, -1), currentPos));
 					_items[previndex].transform.GetChild(1)
 									 .GetChild(1).GetComponent<Image>()
-									 .color = new Color(scaleY, scaleY, scaleY);
+									 .color = new Color(brightness, brightness, brightness);
 					_items[previndex].transform.GetChild(1)
 									 .GetChild(3).GetComponent<Image>()
-									 .color = new Color(scaleY, scaleY, scaleY);
+									 .color = new Color(brightness, brightness, brightness);
 					_items[previndex].transform.GetChild(1)
 									 .GetChild(0).GetComponent<Text>()
-									 .color = new Color(colX, colY, 0);
+									 .color = new Color(red, green, 0);
 					_items[previndex].transform.GetChild(1)
 									 .GetChild(2).GetComponent<Text>()
-									 .color = new Color(colX, colY, 0);
+									 .color = new Color(red, green, 0);
 					float difAlpha = Mathf.Lerp(0.4f, 1f,
 						Mathf.InverseLerp(FindLimits(currentPos, false, -1), FindLimits(currentPos, true, -1), currentPos));
 
@@ -562,9 +562,7 @@ namespace QUAREVAN.UI
 			if (!IsInfinity)
 				divided = Mathf.Clamp(divided, -(_itemCount - 1), 0);
 
-			Vector3 result = new Vector3(divided * ItemDistance, 0, 0);
-
-			return result;
+			return new Vector3(divided * ItemDistance, 0, 0);
 		}
 
 		/// <summary>
@@ -717,8 +715,8 @@ namespace QUAREVAN.UI
 		public void TableButtonPressed(int id)
 		{
 			int screenCount = TableItems.Length;
-			int leftIndex = Modulo(_currentScreen, screenCount);
-			if (leftIndex == id)
+			int focusedIndex = Modulo(_currentScreen, screenCount);
+			if (focusedIndex == id)
 			{
 				// Table ids map to room numbers that do not match their order.
 				if (id == 0)
@@ -743,19 +741,19 @@ namespace QUAREVAN.UI
 				}
 			}
 
-			else if (Modulo(id + 1, screenCount) == leftIndex)
+			else if (Modulo(id + 1, screenCount) == focusedIndex)
 			{
 				ArrowPressed(true, false);
 			}
-			else if (Modulo(id + 2, screenCount) == leftIndex)
+			else if (Modulo(id + 2, screenCount) == focusedIndex)
 			{
 				ArrowPressed(true, true);
 			}
-			else if (Modulo(id - 1, screenCount) == leftIndex)
+			else if (Modulo(id - 1, screenCount) == focusedIndex)
 			{
 				ArrowPressed(false, false);
 			}
-			else if (Modulo(id - 2, screenCount) == leftIndex)
+			else if (Modulo(id - 2, screenCount) == focusedIndex)
 			{
 				ArrowPressed(false, true);
 			}
@@ -769,8 +767,8 @@ namespace QUAREVAN.UI
 		{
 			Debug.Log("scroll UnlockTableButtonPressed");
 			int screenCount = TableItems.Length;
-			int leftIndex = Modulo(_currentScreen, screenCount);
-			if (leftIndex == id)
+			int focusedIndex = Modulo(_currentScreen, screenCount);
+			if (focusedIndex == id)
 			{
 				Debug.Log("I am middle element");
 				MainMenuController.UnlockTableButtonPressed(id - 1);
@@ -778,19 +776,19 @@ namespace QUAREVAN.UI
 			else
 			{
 				Debug.Log("I am side element");
-				if (Modulo(id + 1, screenCount) == leftIndex)
+				if (Modulo(id + 1, screenCount) == focusedIndex)
 				{
 					ArrowPressed(true, false);
 				}
-				else if (Modulo(id + 2, screenCount) == leftIndex)
+				else if (Modulo(id + 2, screenCount) == focusedIndex)
 				{
 					ArrowPressed(true, true);
 				}
-				else if (Modulo(id - 1, screenCount) == leftIndex)
+				else if (Modulo(id - 1, screenCount) == focusedIndex)
 				{
 					ArrowPressed(false, false);
 				}
-				else if (Modulo(id - 2, screenCount) == leftIndex)
+				else if (Modulo(id - 2, screenCount) == focusedIndex)
 				{
 					ArrowPressed(false, true);
 				}

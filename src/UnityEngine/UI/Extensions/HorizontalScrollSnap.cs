@@ -98,11 +98,11 @@ namespace UnityEngine.UI.Extensions
             
             _screens = _screensContainer.childCount;
 
-            RectTransform scrct = _screensContainer.GetComponent<RectTransform>();
+            RectTransform contentRect = _screensContainer.GetComponent<RectTransform>();
             // Grows the content by 267 per child beyond five and shifts it by half that. For 8
             // children: width +801 and x +400.5. With fewer than five children both values shrink.
-            scrct.sizeDelta=new Vector2(scrct.sizeDelta.x + (267 * (_screens - 5)), scrct.sizeDelta.y);
-            scrct.localPosition = new Vector3(scrct.localPosition.x+ 133.5f * (_screens-5), scrct.localPosition.y, scrct.localPosition.z);
+            contentRect.sizeDelta=new Vector2(contentRect.sizeDelta.x + (267 * (_screens - 5)), contentRect.sizeDelta.y);
+            contentRect.localPosition = new Vector3(contentRect.localPosition.x+ 133.5f * (_screens-5), contentRect.localPosition.y, contentRect.localPosition.z);
         }
 
         // Use this for initialization

@@ -193,8 +193,8 @@ public class Listener : MonoSingleton<Listener> {
         else if (logEvent.action == "LEVEL_UP") {
             Debug.Log("LEVEL_UP");
 
-            EventManager<LevelUp> data2 = FSerializer.FromJson<EventManager<LevelUp>>(data.JSON);
-            LevelUp myClass = data2.content;
+            EventManager<LevelUp> message = FSerializer.FromJson<EventManager<LevelUp>>(data.JSON);
+            LevelUp myClass = message.content;
             UltimateController.Instance.levelUpClass.level = myClass.level;
             // The previous level is derived, not sent: level 7 gives oldLevel 6.
             UltimateController.Instance.levelUpClass.oldLevel = myClass.level - 1;
@@ -246,8 +246,8 @@ public class Listener : MonoSingleton<Listener> {
         else if (logEvent.action == "GIFT_RECEIVED" && oneSec) {
             Debug.Log("GIFT_RECEIVED");
 
-            EventManager<GiftHelper> data2 = FSerializer.FromJson<EventManager<GiftHelper>>(data.JSON);
-            GiftHelper myClass = data2.content;
+            EventManager<GiftHelper> message = FSerializer.FromJson<EventManager<GiftHelper>>(data.JSON);
+            GiftHelper myClass = message.content;
             // Three exclusive cases: a popup can open now; no popup and not in game, so queue it
             // in the inbox; or in the game scene.
             if (UltimateController.Instance.popUpAvail) {
@@ -291,8 +291,8 @@ public class Listener : MonoSingleton<Listener> {
         else if (logEvent.action == "GOLD_TRANSFER" && oneSec) {
             Debug.Log("GOLD_TRANSFER");
 
-            EventManager<GoldTransferHelper> data2 = FSerializer.FromJson<EventManager<GoldTransferHelper>>(data.JSON);
-            GoldTransferHelper myClass = data2.content;
+            EventManager<GoldTransferHelper> message = FSerializer.FromJson<EventManager<GoldTransferHelper>>(data.JSON);
+            GoldTransferHelper myClass = message.content;
             // Gold is added locally right away. The transaction goes to the front of the cached
             // inbox transactions in every case, popup or not.
             UltimateController.Instance.playerProfileClass.gold += myClass.transaction.receiverGold;
@@ -334,8 +334,8 @@ public class Listener : MonoSingleton<Listener> {
 
             // Friend requests are shown only when the player's setting allows them.
             if (UltimateController.Instance.settingsClass.friendRequest) {
-                EventManager<FriendRequestHelper> data2 = FSerializer.FromJson<EventManager<FriendRequestHelper>>(data.JSON);
-                FriendRequestHelper myClass = data2.content;
+                EventManager<FriendRequestHelper> message = FSerializer.FromJson<EventManager<FriendRequestHelper>>(data.JSON);
+                FriendRequestHelper myClass = message.content;
 
                 if (UltimateController.Instance.popUpAvail) {
                     _mainMenuController.friendRequestPopUp.transform.GetChild(1).GetChild(2).GetComponent<Text>().text = myClass.friendRequestData.senderName + " has sent you a friend request";
@@ -379,8 +379,8 @@ public class Listener : MonoSingleton<Listener> {
             // exists.
             UltimateController.Instance.matchMaking = false;
 
-            EventManager<LobbyInfoHelper> data2 = FSerializer.FromJson<EventManager<LobbyInfoHelper>>(data.JSON);
-            LobbyInfoHelper myClass = data2.content;
+            EventManager<LobbyInfoHelper> message = FSerializer.FromJson<EventManager<LobbyInfoHelper>>(data.JSON);
+            LobbyInfoHelper myClass = message.content;
 
             UltimateController.Instance.lobbyClass = myClass.lobbyInfo;
             UltimateController.Instance.noServerCountinue = false;
@@ -464,8 +464,8 @@ public class Listener : MonoSingleton<Listener> {
             Debug.Log("RESUME_GAME");
             Debug.Log("data " + data.JSON);
             
-            EventManager<LobbyInfoHelper> data2 = FSerializer.FromJson<EventManager<LobbyInfoHelper>>(data.JSON);
-            LobbyInfoHelper receive = data2.content;
+            EventManager<LobbyInfoHelper> message = FSerializer.FromJson<EventManager<LobbyInfoHelper>>(data.JSON);
+            LobbyInfoHelper receive = message.content;
 
             // The lobby is stored before validation, so even an invalid lobby replaces the
             // previous one.
@@ -494,20 +494,20 @@ public class Listener : MonoSingleton<Listener> {
 
             UltimateController.Instance.noServerGame = false;
 
-            List<EventAttribute> reqData5 = new List<EventAttribute>();
-            EventAttribute attr5 = new EventAttribute();
-            attr5.key = "infoKeys";
-            attr5.value = "profile";
+            List<EventAttribute> reqData = new List<EventAttribute>();
+            EventAttribute attr = new EventAttribute();
+            attr.key = "infoKeys";
+            attr.value = "profile";
 
-            reqData5.Add(attr5);
+            reqData.Add(attr);
 
             // The profile is fetched again because the peer id must be taken from the resumed
             // lobby. The response comes later, after the code below has already run.
-            RequestClass.GSRequest("GET_PLAYER_INFO", reqData5, (LogEventResponse response) => {
+            RequestClass.GSRequest("GET_PLAYER_INFO", reqData, (LogEventResponse response) => {
                 if (!response.HasErrors) {
                     string json = response.ScriptData.JSON;
-                    PlayerProfileHelper myClss = FSerializer.FromJson<PlayerProfileHelper>(json);
-                    UltimateController.Instance.playerProfileClass = myClss.profile;
+                    PlayerProfileHelper profileHelper = FSerializer.FromJson<PlayerProfileHelper>(json);
+                    UltimateController.Instance.playerProfileClass = profileHelper.profile;
 
 
                     int useMyPeerId = 1;
@@ -524,9 +524,9 @@ public class Listener : MonoSingleton<Listener> {
                 }
             });
 
-            reqData5 = new List<EventAttribute>();
+            reqData = new List<EventAttribute>();
 
-            RequestClass.GSRequest("GET_META_DATA", reqData5, (LogEventResponse response) => {
+            RequestClass.GSRequest("GET_META_DATA", reqData, (LogEventResponse response) => {
                 if (!response.HasErrors) {
                     string json = response.ScriptData.JSON;
                     MetaDataInfo myDataClass = FSerializer.FromJson<MetaDataInfo>(json);
@@ -567,8 +567,8 @@ public class Listener : MonoSingleton<Listener> {
 
             Debug.Log("SINGLE_PLAYER_FOUND");
 
-            EventManager<SinglePlayerHelper> data2 = FSerializer.FromJson<EventManager<SinglePlayerHelper>>(data.JSON);
-            SinglePlayerHelper myClass = data2.content;
+            EventManager<SinglePlayerHelper> message = FSerializer.FromJson<EventManager<SinglePlayerHelper>>(data.JSON);
+            SinglePlayerHelper myClass = message.content;
 
             UltimateController.Instance.singlePlayerClass = myClass.singlePlayerInfo;
             // A server-less game replaces the local profile with the player record the server
@@ -641,8 +641,8 @@ public class Listener : MonoSingleton<Listener> {
                 // LOBBY_LEAVE and START_RT_SESSION reset it.
                 UltimateController.Instance.lobbyInviteCount++;
 
-                EventManager<FriendChallange> data2 = FSerializer.FromJson<EventManager<FriendChallange>>(data.JSON);
-                FriendChallange myClass = data2.content;
+                EventManager<FriendChallange> message = FSerializer.FromJson<EventManager<FriendChallange>>(data.JSON);
+                FriendChallange myClass = message.content;
                 UltimateController.Instance.challengeForPopUp = myClass;
                 if (UltimateController.Instance.lobbyInviteCount == 1) {
                     if (UltimateController.Instance.popUpAvail) {
@@ -689,8 +689,8 @@ public class Listener : MonoSingleton<Listener> {
 
             UltimateController.Instance.isLobbyAccepted = true;
 
-            EventManager<LobbyInfoHelper> data2 = FSerializer.FromJson<EventManager<LobbyInfoHelper>>(data.JSON);
-            LobbyInfoHelper myClass = data2.content;
+            EventManager<LobbyInfoHelper> message = FSerializer.FromJson<EventManager<LobbyInfoHelper>>(data.JSON);
+            LobbyInfoHelper myClass = message.content;
             UltimateController.Instance.lobbyClass = myClass.lobbyInfo;
 
             // The lobby owner and the invitee get different countdown screens, both using the
@@ -1041,7 +1041,7 @@ public class Listener : MonoSingleton<Listener> {
             }
 
             // Field 7 is compared with 1 below to decide whether the match-found events fire.
-            int useMyPeerId = (int)packet.Data.GetInt(7);
+            int showCards = (int)packet.Data.GetInt(7);
 
             UltimateController.Instance.PlayerFindingState = 3;
             UltimateController.Instance.noServerGame = false;
@@ -1060,7 +1060,7 @@ public class Listener : MonoSingleton<Listener> {
             UltimateController.Instance.waitSec = TurnTimeSecond - 2;
 
             if (UltimateController.Instance.inGameFindPlayer == true) {
-                if (useMyPeerId == 1) //if true, show the cards
+                if (showCards == 1) //if true, show the cards
                 {
                     // Field 8 is divided by 1000 in the same way, for example 3000 gives 3.
                     int isFirstGame = (int)packet.Data.GetInt(8) / 1000;
@@ -1075,7 +1075,7 @@ public class Listener : MonoSingleton<Listener> {
                     _mainMenuController.leaveButton.interactable = false;
                 }
 
-                if (useMyPeerId == 1) //if true, show the cards
+                if (showCards == 1) //if true, show the cards
                 {
                     int isFirstGame = (int)packet.Data.GetInt(8) / 1000;
 
@@ -1170,25 +1170,25 @@ public class Listener : MonoSingleton<Listener> {
             if (peerId == UltimateController.Instance.playerProfileClass.peerId) {
                 CardInfo card = FSerializer.FromJson<CardInfo>(packet.Data.GetString(4));
                 List<CardInfo> opp = FSerializer.FromJson<List<CardInfo>>(packet.Data.GetString(5));
-                CardInfo ddd = FSerializer.FromJson<CardInfo>(packet.Data.GetString(6));
+                CardInfo lastDiscard = FSerializer.FromJson<CardInfo>(packet.Data.GetString(6));
 
 
                 Debug.Log("ben " + (cardPlace)_fromWhere + "'tan kart cektim, atma sırası hala bende: " + card.suit + " - " + card.rank + " cardCount: " + UltimateController.Instance.myCards.Count + " handcardCount: " + opp.Count);
                 // Draw source 2 is passed through as is. Every other source is shown as source 1.
                 // The card is drawn only if the hand still has 10 cards, so a repeated packet
                 // cannot add an 11th.
-                if (_fromWhere == 2) {
+                if (_fromWhere == (int)cardPlace.discard) {
                     if (UltimateController.Instance.myCards.Count == 10) {
                         inGameController.DrawCard(card, _fromWhere);
                     }
                 }
                 else {
                     if (UltimateController.Instance.myCards.Count == 10) {
-                        inGameController.DrawCard(card, 1);
+                        inGameController.DrawCard(card, (int)cardPlace.deck);
                     }
                 }
 
-                inGameController.GameSynch(opp, ddd);
+                inGameController.GameSynch(opp, lastDiscard);
             }
             else {
                 Debug.Log("rakip " + (cardPlace)_fromWhere + "'tan kart cekti, atmasını bekliyorum");
@@ -1214,28 +1214,28 @@ public class Listener : MonoSingleton<Listener> {
                 Debug.Log("timeout is true " + discardedCard.suit + " - " + discardedCard.rank + " cardCount: " + UltimateController.Instance.myCards.Count);
                 UltimateController.Instance.isTimeout = false;
 
-                List<CardInfo> mine = null;
-                CardInfo mine2 = null;
+                List<CardInfo> handCards = null;
+                CardInfo lastDiscard = null;
                 // Hand and last discard are read only when the local player discarded. They stay
                 // null otherwise.
                 if (UltimateController.Instance.playerProfileClass.peerId == _whoDiscarded) {
-                    mine2 = FSerializer.FromJson<CardInfo>(packet.Data.GetString(5));
-                    mine = FSerializer.FromJson<List<CardInfo>>((string)packet.Data.GetString(4));
+                    lastDiscard = FSerializer.FromJson<CardInfo>(packet.Data.GetString(5));
+                    handCards = FSerializer.FromJson<List<CardInfo>>(packet.Data.GetString(4));
                 }
 
-                StartCoroutine(DiscardCoroutine(peerId, _whoDiscarded, discardedCard, mine, mine2));
+                StartCoroutine(DiscardCoroutine(peerId, _whoDiscarded, discardedCard, handCards, lastDiscard));
                 return;
             }
             else {
                 if (UltimateController.Instance.playerProfileClass.peerId == _whoDiscarded) {
-                    List<CardInfo> mine = FSerializer.FromJson<List<CardInfo>>(packet.Data.GetString(4));
-                    CardInfo mine2 = FSerializer.FromJson<CardInfo>(packet.Data.GetString(5));
-                    Debug.Log("ben kart attım, rakibi bekliyorum " + discardedCard.suit + " - " + discardedCard.rank + " cardCount: " + UltimateController.Instance.myCards.Count + " handcardCount: " + mine.Count);
+                    List<CardInfo> handCards = FSerializer.FromJson<List<CardInfo>>(packet.Data.GetString(4));
+                    CardInfo lastDiscard = FSerializer.FromJson<CardInfo>(packet.Data.GetString(5));
+                    Debug.Log("ben kart attım, rakibi bekliyorum " + discardedCard.suit + " - " + discardedCard.rank + " cardCount: " + UltimateController.Instance.myCards.Count + " handcardCount: " + handCards.Count);
                     UltimateController.Instance.waitSec = TurnTimeSecond - 2;
                     UltimateController.Instance.StopCountDownEnemy();
                     UltimateController.Instance.StopCountDown();
                     UltimateController.Instance.WaitServerCountDownEnemy(0);
-                    inGameController.GameSynch(mine, mine2);
+                    inGameController.GameSynch(handCards, lastDiscard);
                     UltimateController.Instance.lastPlayed = null;
                     // After the local discard the client sends its current hand to the server
                     // (209).
@@ -1374,7 +1374,7 @@ public class Listener : MonoSingleton<Listener> {
             // and the opponent's from the packet, both counted as deadwood.
             PacketManager103 packetManager = new PacketManager103();
 
-            List<CardInfo> incOppoHand1 = FSerializer.FromJson<List<CardInfo>>(packet.Data.GetString(1));
+            List<CardInfo> incOppoHand = FSerializer.FromJson<List<CardInfo>>(packet.Data.GetString(1));
             List<Rounds> incRounds = FSerializer.FromJson<List<Rounds>>(packet.Data.GetString(2));
             int incTimeout = (int)packet.Data.GetInt(3);
 
@@ -1387,7 +1387,7 @@ public class Listener : MonoSingleton<Listener> {
             packetManager.me.handBeforeLayoff = new PlayerHand();
             packetManager.me.handBeforeLayoff.deadwoods = ClientCardsToServerCardsList(UltimateController.Instance.myCards);
             packetManager.opponent.handBeforeLayoff = new PlayerHand();
-            packetManager.opponent.handBeforeLayoff.deadwoods = incOppoHand1;
+            packetManager.opponent.handBeforeLayoff.deadwoods = incOppoHand;
 
 
             //image, etc
@@ -1526,7 +1526,7 @@ public class Listener : MonoSingleton<Listener> {
                     PacketManager103 packetManager = new PacketManager103();
 
                     PacketManager103 endGamePacket = FSerializer.FromJson<PacketManager103>(packet.Data.GetString(14));
-                    List<Rounds> incRoundss = FSerializer.FromJson<List<Rounds>>(packet.Data.GetString(15));
+                    List<Rounds> endRounds = FSerializer.FromJson<List<Rounds>>(packet.Data.GetString(15));
                     EndGame4 incEndGamef = FSerializer.FromJson<EndGame4>(packet.Data.GetString(16));
 
                     //gameEND info
@@ -1537,7 +1537,7 @@ public class Listener : MonoSingleton<Listener> {
                     packetManager.endResult = endGamePacket.endResult;
                     packetManager.gameCompleted = incEndGamef.isCompleted;
 
-                    packetManager.rounds = incRoundss;
+                    packetManager.rounds = endRounds;
                     //hand detail
                     if (endGamePacket.knocker.peerId == UltimateController.Instance.playerProfileClass.peerId) {
                         packetManager.me.handBeforeLayoff = endGamePacket.knocker.handBeforeLayoff;
@@ -1552,8 +1552,8 @@ public class Listener : MonoSingleton<Listener> {
                         packetManager.opponent.handBeforeLayoff = endGamePacket.knocker.handBeforeLayoff;
                         packetManager.opponent.handAfterLayoff = endGamePacket.knocker.handAfterLayoff;
                     }
-                    PrintSetList2(packetManager.me.handAfterLayoff.sets);
-                    PrintSetList2(packetManager.opponent.handAfterLayoff.sets);
+                    PrintSetList(packetManager.me.handAfterLayoff.sets);
+                    PrintSetList(packetManager.opponent.handAfterLayoff.sets);
 
                     //image, etc
                     packetManager.me.profile.displayName = UltimateController.Instance.playerProfileClass.displayName;
@@ -1696,7 +1696,7 @@ public class Listener : MonoSingleton<Listener> {
             // Emojis and text dialogs are shown for 3000 ms.
             emoManager.displayMs = 3000;
             emoManager.senderId = (int)packet.Data.GetInt(1);
-            emoManager.emojiPackId = (string)packet.Data.GetString(2);
+            emoManager.emojiPackId = packet.Data.GetString(2);
             emoManager.emojiIndex = (int)packet.Data.GetInt(3);
 
             inGameController.ShowEmoji(emoManager, false, null);
@@ -1911,11 +1911,11 @@ public class Listener : MonoSingleton<Listener> {
     }
 
     void PrintCardList(List<CardInfo> cards) {
-        string path = "myCards:\t";
+        string line = "myCards:\t";
         for (int i = 0; i < cards.Count; i++) {
-            path = path + "rank: " + cards[i].rank + "  suit: " + cards[i].suit + "   ";
+            line = line + "rank: " + cards[i].rank + "  suit: " + cards[i].suit + "   ";
         }
-        Debug.Log(path);
+        Debug.Log(line);
     }
 
     bool noDoubleCardsFlag = true;
@@ -1990,13 +1990,13 @@ public class Listener : MonoSingleton<Listener> {
                 }
             }
             if (n - i >= 3) {
-                bool flag = true;
+                bool isDisjoint = true;
                 for (int j = 0; j < oppoSets.Count; j++) {
                     if (oppoSets[j].Contains(tempCards[i]) || oppoSets[j].Contains(tempCards[n - 1])) {
-                        flag = false;
+                        isDisjoint = false;
                     }
                 }
-                if (flag) {
+                if (isDisjoint) {
                     List<CardInfo> tempList = new List<CardInfo>();
                     for (int k = n - 1; k >= i; k--) {
                         tempList.Add(tempCards[k]);
@@ -2043,13 +2043,13 @@ public class Listener : MonoSingleton<Listener> {
                 }
             }
             if (n - i >= 3) {
-                bool flag = true;
+                bool isDisjoint = true;
                 for (int j = 0; j < oppoSets.Count; j++) {
                     if (oppoSets[j].Contains(tempCards[i]) || oppoSets[j].Contains(tempCards[n - 1])) {
-                        flag = false;
+                        isDisjoint = false;
                     }
                 }
-                if (flag) {
+                if (isDisjoint) {
                     List<CardInfo> tempList = new List<CardInfo>();
                     for (int k = n - 1; k >= i; k--) {
                         tempList.Add(tempCards[k]);
@@ -2071,13 +2071,13 @@ public class Listener : MonoSingleton<Listener> {
                 }
             }
             if (n - i >= 2) {
-                bool flag = true;
+                bool isDisjoint = true;
                 for (int j = 0; j < oppoSets.Count; j++) {
                     if (oppoSets[j].Contains(tempCards[i]) || oppoSets[j].Contains(tempCards[n])) {
-                        flag = false;
+                        isDisjoint = false;
                     }
                 }
-                if (flag) {
+                if (isDisjoint) {
                     List<CardInfo> tempList = new List<CardInfo>();
                     for (int k = n; k >= i; k--) {
                         tempList.Add(tempCards[k]);
@@ -2120,19 +2120,19 @@ public class Listener : MonoSingleton<Listener> {
         List<CardInfo> cardList = new List<CardInfo>();
 
         for (int i = 0; i < hand.Count; i++) {
-            var card2 = new CardInfo();
+            var serverCard = new CardInfo();
 
-            card2.cardId = hand[i].GetComponent<Cards>().cardId;
+            serverCard.cardId = hand[i].GetComponent<Cards>().cardId;
             if (hand[i].GetComponent<Cards>().suit == "karo")
-                card2.suit = 2;
+                serverCard.suit = 2;
             else if (hand[i].GetComponent<Cards>().suit == "maça")
-                card2.suit = 4;
+                serverCard.suit = 4;
             else if (hand[i].GetComponent<Cards>().suit == "kupa")
-                card2.suit = 3;
+                serverCard.suit = 3;
             else if (hand[i].GetComponent<Cards>().suit == "sinek")
-                card2.suit = 1;
-            card2.rank = hand[i].GetComponent<Cards>().value2;
-            cardList.Add(card2);
+                serverCard.suit = 1;
+            serverCard.rank = hand[i].GetComponent<Cards>().value2;
+            cardList.Add(serverCard);
         }
 
         return cardList;
@@ -2149,19 +2149,19 @@ public class Listener : MonoSingleton<Listener> {
             List<CardInfo> cardList = new List<CardInfo>();
 
             for (int i = 0; i < hand[j].Count; i++) {
-                var card2 = new CardInfo();
+                var serverCard = new CardInfo();
 
-                card2.cardId = hand[j][i].GetComponent<Cards>().cardId;
+                serverCard.cardId = hand[j][i].GetComponent<Cards>().cardId;
                 if (hand[j][i].GetComponent<Cards>().suit == "karo")
-                    card2.suit = 2;
+                    serverCard.suit = 2;
                 else if (hand[j][i].GetComponent<Cards>().suit == "maça")
-                    card2.suit = 4;
+                    serverCard.suit = 4;
                 else if (hand[j][i].GetComponent<Cards>().suit == "kupa")
-                    card2.suit = 3;
+                    serverCard.suit = 3;
                 else if (hand[j][i].GetComponent<Cards>().suit == "sinek")
-                    card2.suit = 1;
-                card2.rank = hand[j][i].GetComponent<Cards>().value2;
-                cardList.Add(card2);
+                    serverCard.suit = 1;
+                serverCard.rank = hand[j][i].GetComponent<Cards>().value2;
+                cardList.Add(serverCard);
             }
             outerList.Add(cardList);
         }
@@ -2243,7 +2243,7 @@ public class Listener : MonoSingleton<Listener> {
         }
     }
 
-    void PrintSetList2(List<List<CardInfo>> sets) {
+    void PrintSetList(List<List<CardInfo>> sets) {
         Debug.Log("************");
         for (int i = 0; i < sets.Count; i++) {
             for (int j = 0; j < sets[i].Count; j++) {
@@ -2421,21 +2421,21 @@ public class Listener : MonoSingleton<Listener> {
         // 400.
         reqData.jackpot = UltimateController.Instance.jackpot_rematch - UltimateController.Instance.score_rematch / 10;
 
-        List<EventAttribute> reqData2 = new List<EventAttribute>();
+        List<EventAttribute> eventAttributes = new List<EventAttribute>();
 
         EventAttribute attr = new EventAttribute();
         attr.key = "requestAction";
         attr.value = "CreateGame";
 
-        reqData2.Add(attr);
+        eventAttributes.Add(attr);
 
         attr = new EventAttribute();
         attr.key = "requestData";
         attr.value = FSerializer.ToJson<ReqData>(reqData);
 
-        reqData2.Add(attr);
+        eventAttributes.Add(attr);
 
-        RequestClass.GSRequest("SINGLE_PLAYER_REQUEST_2", reqData2, (LogEventResponse response) => {
+        RequestClass.GSRequest("SINGLE_PLAYER_REQUEST_2", eventAttributes, (LogEventResponse response) => {
         });
     }
 

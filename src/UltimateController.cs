@@ -68,7 +68,7 @@ public class UltimateController : MonoSingleton<UltimateController>{
 	public List<GameObject> enemyCard;
 	public List<GameObject> enemyDeadwoods;
 	public int oppoEndScore;
-	public int cardArrayIndex = 0x15;
+	public int cardArrayIndex = 21;
 	public int whoStarts;
 	public int gameState = -1;
 	public int resumeGameTimeLeft;
@@ -339,17 +339,16 @@ public class UltimateController : MonoSingleton<UltimateController>{
 		File.Delete(URL);
 		ScreenCapture.CaptureScreenshot("Screenshot.png");
 
-		StartCoroutine(Coroutine(URL));
+		StartCoroutine(LoadScreenShot(URL));
 	}
 
-	IEnumerator Coroutine(string url)
+	IEnumerator LoadScreenShot(string url)
 	{
 		// Waits every frame until the capture file exists. If the file never appears, the
 		// coroutine keeps waiting until it is stopped.
 		yield return new WaitUntil(()=>
 		{
-			bool tmp= true;
-			return File.Exists(url) == tmp;
+			return File.Exists(url);
 		});
 
 		var temp = System.IO.File.ReadAllBytes(url);
@@ -372,15 +371,14 @@ public class UltimateController : MonoSingleton<UltimateController>{
 		File.Delete(URL);
 		ScreenCapture.CaptureScreenshot("Screenshot.png");
 
-		StartCoroutine(CoroutineDummy(URL));
+		StartCoroutine(LoadScreenShotDummy(URL));
 	}
 
-	IEnumerator CoroutineDummy(string url)
+	IEnumerator LoadScreenShotDummy(string url)
 	{
 		yield return new WaitUntil(()=>
 		{
-			bool tmp= true;
-			return File.Exists(url) == tmp;
+			return File.Exists(url);
 		});
 
 		var temp = System.IO.File.ReadAllBytes(url);
@@ -605,8 +603,8 @@ public class UltimateController : MonoSingleton<UltimateController>{
 		if(!noServerGame)
 			return;
 		timerPlayer.SetActive(false);
-		if(countdown2 != null)
-			StopCoroutine (countdown2);
+		if(noServerCountdown != null)
+			StopCoroutine (noServerCountdown);
 	}
 
 	/// <summary>
@@ -616,19 +614,19 @@ public class UltimateController : MonoSingleton<UltimateController>{
 	{
 		if(!noServerGame)
 			return;
-		if(countdown2 != null) StopCoroutine (countdown2);
-		countdown2 = CountDown2(sec, isResume);
-		StartCoroutine(countdown2);
+		if(noServerCountdown != null) StopCoroutine (noServerCountdown);
+		noServerCountdown = NoServerCountDown(sec, isResume);
+		StartCoroutine(noServerCountdown);
 	}
 
-	IEnumerator countdown2 = null;
+	IEnumerator noServerCountdown = null;
 
 	/// <summary>
 	/// In the offline timer, a turn is always 20 s when resuming. When isResume is true, sec is the
 	/// number of seconds already used. For example, sec = 8 leaves 12 s and starts the fill at 0.9
 	/// - 0.8*8/20 = 0.58.
 	/// </summary>
-	IEnumerator CountDown2(int sec, bool isResume = false )
+	IEnumerator NoServerCountDown(int sec, bool isResume = false )
 	{
 		if(settingsClass.vibration){
 			Handheld.Vibrate();
@@ -693,8 +691,8 @@ public class UltimateController : MonoSingleton<UltimateController>{
 		if(!noServerGame)
 			return;
 		timerEnemy.SetActive(false);
-		stopEnemcor = true;
-		if(countdown2Enemy != null) StopCoroutine (countdown2Enemy);
+		stopEnemyCountdown = true;
+		if(noServerCountdownEnemy != null) StopCoroutine (noServerCountdownEnemy);
 
 	}
 
@@ -702,19 +700,19 @@ public class UltimateController : MonoSingleton<UltimateController>{
 	{
 		if(!noServerGame)
 			return;
-		if(countdown2Enemy != null) StopCoroutine (countdown2Enemy);
-		countdown2Enemy = CountDown2Enemy(sec, isResume);
-		StartCoroutine(countdown2Enemy);
+		if(noServerCountdownEnemy != null) StopCoroutine (noServerCountdownEnemy);
+		noServerCountdownEnemy = NoServerCountDownEnemy(sec, isResume);
+		StartCoroutine(noServerCountdownEnemy);
 	}
 
 
-	IEnumerator countdown2Enemy = null;
-	bool stopEnemcor = false;
+	IEnumerator noServerCountdownEnemy = null;
+	bool stopEnemyCountdown = false;
 	/// <summary>
 	/// The single frame of delay lets a stop request made in the same frame take effect before the
 	/// bar is shown.
 	/// </summary>
-	IEnumerator CountDown2Enemy(int sec, bool isResume = false)
+	IEnumerator NoServerCountDownEnemy(int sec, bool isResume = false)
 	{
 		yield return null;
 
@@ -913,13 +911,13 @@ public class UltimateController : MonoSingleton<UltimateController>{
 					if(GS.Available){
 						if(!FB.IsLoggedIn)
 						{
-							MonoSingleton<FBHelper>.Instance.FacebookLogin(Login2);
+							MonoSingleton<FBHelper>.Instance.FacebookLogin(OnFBLoginMenu);
 						}
 						else {
-							MonoSingleton<FBHelper>.Instance.FBLoginGameSparks(Login2);
+							MonoSingleton<FBHelper>.Instance.FBLoginGameSparks(OnFBLoginMenu);
 						}
 					}else{
-						Invoke("FBLogin2", 2.0f);
+						Invoke("FBLoginMenu", 2.0f);
 					}
 				}
 
@@ -980,7 +978,7 @@ public class UltimateController : MonoSingleton<UltimateController>{
 
 		else if(!MonoSingleton<UltimateController>.Instance.isFacebookLoggedIn){
 			Debug.Log("is fb login false");
-			DeviceLoginInGame2();
+			DeviceLoginOnConnect();
 		}
 	}
 
@@ -988,20 +986,20 @@ public class UltimateController : MonoSingleton<UltimateController>{
 	/// Device login used by ConnectInGame. Its callback only acts once the connection has been lost
 	/// for 30 s.
 	/// </summary>
-	private void DeviceLoginInGame2()
+	private void DeviceLoginOnConnect()
 	{
 		Debug.Log ("device is not authenticated, device login is called");
 		if(MonoSingleton<GSHelper>.Instance != null){
-			MonoSingleton<GSHelper>.Instance.DeviceLogin(DeviceLoginRT2);
+			MonoSingleton<GSHelper>.Instance.DeviceLogin(DeviceLoginRTOnConnect);
 
 			isDeviceLoggedIn = true;
 			isDeviceLogBefore = true;
 		}else {
-			Invoke("DeviceLoginInGame2", 2.0f);
+			Invoke("DeviceLoginOnConnect", 2.0f);
 		}
 	}
 
-	private void DeviceLoginRT2()
+	private void DeviceLoginRTOnConnect()
 	{
 		// Nothing happens unless at least 30 s have passed since noInternetTime.
 		if(Time.time - noInternetTime >= 30f){
@@ -1051,10 +1049,10 @@ public class UltimateController : MonoSingleton<UltimateController>{
 			Debug.Log("is fb login true");
 			if(!FB.IsLoggedIn)
 			{
-				MonoSingleton<FBHelper>.Instance.FacebookLogin(Login2);
+				MonoSingleton<FBHelper>.Instance.FacebookLogin(OnFBLoginMenu);
 			}
 			else {
-				MonoSingleton<FBHelper>.Instance.FBLoginGameSparks(Login2);
+				MonoSingleton<FBHelper>.Instance.FBLoginGameSparks(OnFBLoginMenu);
 			}
 		}
 
@@ -1317,11 +1315,11 @@ public class UltimateController : MonoSingleton<UltimateController>{
 		}
 	}
 
-	private void FBLogin2(){
+	private void FBLoginMenu(){
 		if(MonoSingleton<FBHelper>.Instance !=null){
-			MonoSingleton<FBHelper>.Instance.FacebookLogin(Login2);
+			MonoSingleton<FBHelper>.Instance.FacebookLogin(OnFBLoginMenu);
 		}else {
-			Invoke ("FBLogin2", 2.0f);
+			Invoke ("FBLoginMenu", 2.0f);
 		}
 	}
 
@@ -1329,7 +1327,7 @@ public class UltimateController : MonoSingleton<UltimateController>{
 	/// Facebook-login callback for the main menu. It reloads the menu on success and goes to scene
 	/// 1 on failure.
 	/// </summary>
-	private void Login2(bool success)
+	private void OnFBLoginMenu(bool success)
 	{
 		if(success){
 			Debug.Log("after authentication, loading main menu");
@@ -1452,7 +1450,7 @@ public class UltimateController : MonoSingleton<UltimateController>{
 			noServerData.cardArrayShuffleString = FSerializer.ToJson<List<CardSaveInfo>>(noServerData.CardArrayShuffle);
 			noServerData.myCardsString = FSerializer.ToJson<List<CardSaveInfo>>(noServerData.myCards);
 			noServerData.discardsString = FSerializer.ToJson<List<CardSaveInfo>>(noServerData.discards);
-			// This stores the seconds already used, which matches what CountDown2 expects when
+			// This stores the seconds already used, which matches what NoServerCountDown expects when
 			// isResume is true.
 			noServerData.resumeWaitSec = 20 - waitSec;
 
@@ -1497,8 +1495,7 @@ public class UltimateController : MonoSingleton<UltimateController>{
 
             if (data.transSaveData != null && data.transSaveData != String.Empty)
             {
-                List<TransactionSaveData> tmpList = FSerializer.FromJson<List<TransactionSaveData>>(data.transSaveData);
-                transSaveData = tmpList;
+                transSaveData = FSerializer.FromJson<List<TransactionSaveData>>(data.transSaveData);
             }
 
 			isFirstSession = data.isFirstSession;

@@ -55,12 +55,12 @@ public class FBHelper : MonoSingleton<FBHelper>
         if (!FB.IsInitialized)
         {
             Debug.Log("Initializing Facebook...");
-            FB.Init(() => ConnectGameSparksToGameSparks(onFacebookLogin));
+            FB.Init(() => ConnectFacebookToGameSparks(onFacebookLogin));
         }
         else
         {
             FB.ActivateApp();
-            ConnectGameSparksToGameSparks(onFacebookLogin);
+            ConnectFacebookToGameSparks(onFacebookLogin);
         }
     }
 
@@ -69,7 +69,7 @@ public class FBHelper : MonoSingleton<FBHelper>
     /// to Facebook, then to the backend. Always returns null. Should the SDK not be initialised,
     /// it calls FacebookLogin again.
     /// </summary>
-    private InitDelegate ConnectGameSparksToGameSparks(FacebookLoginCallBack onFacebookLogin)
+    private InitDelegate ConnectFacebookToGameSparks(FacebookLoginCallBack onFacebookLogin)
     {
         if (FB.IsInitialized)
         {

@@ -39,7 +39,7 @@ public class FullLoginScript : MonoBehaviour {
         }
 
         // Scene index 2 loads in the background from the start, but allowSceneActivation stays
-        // false so it cannot open until login and privacy consent reach LoadScene or LoadScene2.
+        // false so it cannot open until login and privacy consent reach LoadScene or LoadSceneAfterPrivacy.
         async = SceneManager.LoadSceneAsync(2);
         async.allowSceneActivation = false;
     }
@@ -69,10 +69,10 @@ public class FullLoginScript : MonoBehaviour {
     /// </summary>
     public void LoadAfterPrivacy() {
         MonoSingleton<UltimateController>.Instance.isPrivacyShowed = true;
-        StartCoroutine(LoadScene2(2));
+        StartCoroutine(LoadSceneAfterPrivacy(2));
     }
 
-    IEnumerator LoadScene2(int sceneNum) {
+    IEnumerator LoadSceneAfterPrivacy(int sceneNum) {
         while (!async.isDone) {
             if (async.progress >= 0.9f)
                 async.allowSceneActivation = true;

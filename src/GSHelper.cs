@@ -296,10 +296,10 @@ public class GSHelper : MonoSingleton<GSHelper>
                             Debug.Log("single player back");
 
                             List<EventAttribute> evAttList = new List<EventAttribute>();
-                            EventAttribute evAtt_2 = new EventAttribute();
-                            evAtt_2.key = "infoKeys";
-                            evAtt_2.value = "profile";
-                            evAttList.Add(evAtt_2);
+                            EventAttribute evAtt = new EventAttribute();
+                            evAtt.key = "infoKeys";
+                            evAtt.value = "profile";
+                            evAttList.Add(evAtt);
                             
                             //fetching profile data!
                             RequestClass.GSRequest("GET_PLAYER_INFO", evAttList, (response =>

@@ -160,11 +160,11 @@ public class FullLoginScript : MonoBehaviour {
         // The two coroutines race: whichever finishes first stops the other, so only one of them
         // sets the result flags. countdownCor is assigned after this call, which works only
         // because the connection check yields at least one frame before invoking its callback.
-        var connectionCor = StartCoroutine(CheckInternetConnectionCoroutine(__isConnected => {
+        var connectionCor = StartCoroutine(CheckInternetConnectionCoroutine(isConnected => {
             StopCoroutine(countdownCor);
 
             _internetResponse = true;
-            _isConnected = __isConnected;
+            _isConnected = isConnected;
         }));
 
         // Timeout after seven seconds counts as no internet and is logged to analytics.

@@ -101,12 +101,12 @@ public class GSHelper : MonoSingleton<GSHelper>
         // The connection probe and the 7-second countdown race each other; whichever finishes
         // first stops the other and sets _internetResponse, so CheckConnectionCor always gets
         // exactly one verdict per tick.
-        Coroutine connectionCor = StartCoroutine(CheckInternetConnectionCoroutine((__isConnected) =>
+        Coroutine connectionCor = StartCoroutine(CheckInternetConnectionCoroutine((isConnected) =>
         {
             // countdownCor is assigned only after this coroutine starts, which works because the
             // probe yields at least one frame before this callback can run.
             StopCoroutine(countdownCor);
-            _isConnected = __isConnected;
+            _isConnected = isConnected;
             _internetResponse = true;
         }));
 

@@ -34,10 +34,10 @@ public class RequestClass
         // The connectivity check and the 7-second countdown race, and whichever ends first stops
         // the other. The check yields to the end of the frame first, so countdownCor is assigned
         // before this lambda can run.
-        Coroutine connectionCor = StaticCoroutine.StartStaticCoroutine(CheckInternetConnectionCoroutine((__isConnected =>
+        Coroutine connectionCor = StaticCoroutine.StartStaticCoroutine(CheckInternetConnectionCoroutine((isConnected =>
         {
           StaticCoroutine.StopStaticCoroutine(countdownCor);
-            _isConnected[currentIndex] = __isConnected;
+            _isConnected[currentIndex] = isConnected;
             _internetResponse[currentIndex] = true; 
         })));
 

@@ -2465,39 +2465,39 @@ public class Listener : MonoSingleton<Listener> {
     public void LobbyRequest(int roomId, int score, int bet, string playerId, string action) {
 
         Debug.Log("lobby request is called");
-        List<EventAttribute> reqData3 = new List<EventAttribute>();
+        List<EventAttribute> reqData = new List<EventAttribute>();
 
-        EventAttribute attr3 = new EventAttribute();
-        attr3.key = "roomId";
-        attr3.valueLong = roomId;
+        EventAttribute attr = new EventAttribute();
+        attr.key = "roomId";
+        attr.valueLong = roomId;
 
-        reqData3.Add(attr3);
+        reqData.Add(attr);
 
-        attr3 = new EventAttribute();
-        attr3.key = "score";
-        attr3.valueLong = score;
+        attr = new EventAttribute();
+        attr.key = "score";
+        attr.valueLong = score;
 
-        reqData3.Add(attr3);
+        reqData.Add(attr);
 
-        attr3 = new EventAttribute();
-        attr3.key = "bet";
-        attr3.valueLong = bet;
+        attr = new EventAttribute();
+        attr.key = "bet";
+        attr.valueLong = bet;
 
-        reqData3.Add(attr3);
+        reqData.Add(attr);
 
-        attr3 = new EventAttribute();
-        attr3.key = "targetPlayerId";
-        attr3.value = playerId;
+        attr = new EventAttribute();
+        attr.key = "targetPlayerId";
+        attr.value = playerId;
 
-        reqData3.Add(attr3);
+        reqData.Add(attr);
 
-        attr3 = new EventAttribute();
-        attr3.key = "lobbyAction";
-        attr3.value = action;
+        attr = new EventAttribute();
+        attr.key = "lobbyAction";
+        attr.value = action;
 
-        reqData3.Add(attr3);
+        reqData.Add(attr);
 
-        RequestClass.GSRequest("LOBBY_REQUEST", reqData3, (LogEventResponse response) => {
+        RequestClass.GSRequest("LOBBY_REQUEST", reqData, (LogEventResponse response) => {
         });
     }
 }

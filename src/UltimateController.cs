@@ -296,9 +296,9 @@ public class UltimateController : MonoSingleton<UltimateController>{
 	// this function will be triggered right before quitting the app
 	private void OnDisable()
     {
-		PreferenceSaveLoadClass PreferenceSaveLoadClass = new PreferenceSaveLoadClass();
-		PreferenceSaveLoadClass.profile = playerProfileClass;
-		PreferenceSaveLoadClass.settings = settingsClass;
+		PreferenceSaveLoadClass preferences = new PreferenceSaveLoadClass();
+		preferences.profile = playerProfileClass;
+		preferences.settings = settingsClass;
 
 		GameObject mainController = GameObject.FindGameObjectWithTag("MainMenuController");
 		if(mainController!=null)
@@ -306,7 +306,7 @@ public class UltimateController : MonoSingleton<UltimateController>{
 			MainMenuController mainMenuControllerClass = mainController.GetComponent<MainMenuController>();
 			if(mainMenuControllerClass!=null)
 			{
-				mainMenuControllerClass.SaveLoad("Save", PreferenceSaveLoadClass);
+				mainMenuControllerClass.SaveLoad("Save", preferences);
 			}
 		}
 
@@ -351,11 +351,11 @@ public class UltimateController : MonoSingleton<UltimateController>{
 			return File.Exists(url);
 		});
 
-		var temp = System.IO.File.ReadAllBytes(url);
+		var bytes = System.IO.File.ReadAllBytes(url);
 		// The 2x2 size is only a placeholder, because LoadImage resizes the texture to match the
 		// image.
 		var tempPic =new Texture2D (2, 2);
-		tempPic.LoadImage(temp);
+		tempPic.LoadImage(bytes);
 		// The sprite rect covers the full screen size, so it must match the captured image's
 		// dimensions.
 		bug = Sprite.Create (tempPic, new Rect (0, 0, Screen.width, Screen.height), new Vector2 ());
@@ -381,9 +381,9 @@ public class UltimateController : MonoSingleton<UltimateController>{
 			return File.Exists(url);
 		});
 
-		var temp = System.IO.File.ReadAllBytes(url);
+		var bytes = System.IO.File.ReadAllBytes(url);
 		var tempPic =new Texture2D (2, 2);
-		tempPic.LoadImage(temp);
+		tempPic.LoadImage(bytes);
 		bug = Sprite.Create (tempPic, new Rect (0, 0, 256, 256), new Vector2 ());
 	}
 

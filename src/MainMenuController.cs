@@ -813,10 +813,10 @@ public class MainMenuController : MonoBehaviour
 	public void SettingsMenuConnectFacebook()
 	{
 		smallLoading.SetActive(true);
-		MonoSingleton<FBHelper>.Instance.FacebookLogin(OnFacebookLogin2);
+		MonoSingleton<FBHelper>.Instance.FacebookLogin(OnSettingsFacebookLogin);
 	}
 
-	void OnFacebookLogin2(bool success)
+	void OnSettingsFacebookLogin(bool success)
 	{
 		if(success)
 		{
@@ -825,10 +825,10 @@ public class MainMenuController : MonoBehaviour
 			SceneManager.LoadScene(2);
 		}
 
-		Invoke("TMP", 2f);
+		Invoke("HideSmallLoading", 2f);
 	}
 
-	void TMP()
+	void HideSmallLoading()
 	{
 		if(smallLoading != null)
 		{
@@ -1006,7 +1006,7 @@ public class MainMenuController : MonoBehaviour
 						// sendInMillis is rounded up to whole minutes. For example, 61000 ms gives
 						// 2 minutes.
 						float minutes = feedBack.sendInMillis / 60000.0f;
-						minutes = (float)Mathf.Ceil(minutes);
+						minutes = Mathf.Ceil(minutes);
 
 						string stringTime = string.Format("{0:00} minutes", (int)minutes);
 
@@ -1183,7 +1183,7 @@ public class MainMenuController : MonoBehaviour
 						if(feedBack.result == "CANNOT_SEND_FREQUENTLY")
 						{
 							float minutes = feedBack.sendInMillis / 60000.0f;
-							minutes = (float)Mathf.Ceil(minutes);
+							minutes = Mathf.Ceil(minutes);
 
 							string stringTime = string.Format("{0:00} minutes", (int)minutes);
 
@@ -1239,17 +1239,17 @@ public class MainMenuController : MonoBehaviour
 
 				// Seeds the minimum bet from the first room. The loop below then keeps the highest
 				// maxBet among rooms the player's level has unlocked.
-				long tmpBet = MonoSingleton<UltimateController>.Instance.roomClass[0].minBet;
-				long tmpMaxBet = 0;
-				int tmp = 0;
+				long minBet = MonoSingleton<UltimateController>.Instance.roomClass[0].minBet;
+				long maxBet = 0;
+				int bestRoom = 0;
 				for (int i = 0; i < MonoSingleton<UltimateController>.Instance.roomClass.Count; i++)
 				{
 					// The comparison uses <=, so on a tie in maxBet the later room wins. If no
-					// room is unlocked, tmpMaxBet stays 0 and the slider range collapses.
-					if(MonoSingleton<UltimateController>.Instance.roomClass[i].unlockLevel <= MonoSingleton<UltimateController>.Instance.playerProfileClass.level && tmpMaxBet <= MonoSingleton<UltimateController>.Instance.roomClass[i].maxBet)
+					// room is unlocked, maxBet stays 0 and the slider range collapses.
+					if(MonoSingleton<UltimateController>.Instance.roomClass[i].unlockLevel <= MonoSingleton<UltimateController>.Instance.playerProfileClass.level && maxBet <= MonoSingleton<UltimateController>.Instance.roomClass[i].maxBet)
 					{
-						tmpMaxBet = MonoSingleton<UltimateController>.Instance.roomClass[i].maxBet;
-						tmp = i;
+						maxBet = MonoSingleton<UltimateController>.Instance.roomClass[i].maxBet;
+						bestRoom = i;
 						roomIndex = (short)i;
 					}
 				}
@@ -1257,7 +1257,7 @@ public class MainMenuController : MonoBehaviour
 				// InsertCreateRoomInfo runs between the loop and the reassignment. roomIndex is
 				// set again right after, so both end up holding the chosen room.
 				InsertCreateRoomInfo();
-				roomIndex = (short)tmp;
+				roomIndex = (short)bestRoom;
 
 				// Score options come from roomClass[0], not from the chosen room.
 				createRoomItem.MinScore1.text = MonoSingleton<UltimateController>.Instance.roomClass[0].scores[0].ToString();
@@ -1267,15 +1267,15 @@ public class MainMenuController : MonoBehaviour
 				score = MonoSingleton<UltimateController>.Instance.roomClass[0].scores[0];
 
 				// The starting bet is half the chosen room's maxBet. A maxBet of 1000 gives 500.
-				MonoSingleton<UltimateController>.Instance.bet = (int)(tmpMaxBet / 2);
+				MonoSingleton<UltimateController>.Instance.bet = (int)(maxBet / 2);
 
 				Utilities.InsertGold(createRoomItem.CurrentBet.gameObject, MonoSingleton<UltimateController>.Instance.bet);
-				Utilities.InsertGold(createRoomItem.MinBet.gameObject, tmpBet);
-				Utilities.InsertGold(createRoomItem.MaxBet.gameObject, tmpMaxBet);
+				Utilities.InsertGold(createRoomItem.MinBet.gameObject, minBet);
+				Utilities.InsertGold(createRoomItem.MaxBet.gameObject, maxBet);
 
-				createRoomItem.BetSlider.minValue = tmpBet;
-				createRoomItem.BetSlider.maxValue = tmpMaxBet;
-				createRoomItem.BetSlider.value = (int)(tmpMaxBet / 2);
+				createRoomItem.BetSlider.minValue = minBet;
+				createRoomItem.BetSlider.maxValue = maxBet;
+				createRoomItem.BetSlider.value = (int)(maxBet / 2);
 
 				createRoomItem.MyName.text = MonoSingleton<UltimateController>.Instance.displayName;
 				createRoomItem.OppoName.text = string.Empty;
@@ -1784,11 +1784,11 @@ public class MainMenuController : MonoBehaviour
 	void OnMatchFoundMessage(MatchFoundMessage message)
 	{
 		Debug.Log("match found!!");
-		foreach(MatchFoundMessage._Participant val in message.Participants)
+		foreach(MatchFoundMessage._Participant foundParticipant in message.Participants)
 		{
 			ParticipantRealtime participant = new ParticipantRealtime();
-			participant.displayName = val.DisplayName;
-			participant.peerId = (int)val.PeerId.Value;
+			participant.displayName = foundParticipant.DisplayName;
+			participant.peerId = foundParticipant.PeerId.Value;
 			MonoSingleton<UltimateController>.Instance.participantData.Add(participant);
 		}
 	}
@@ -1906,7 +1906,7 @@ public class MainMenuController : MonoBehaviour
         EventAttribute eventAttribute;
         eventAttribute = new EventAttribute();
         eventAttribute.key = "roomId";
-        eventAttribute.valueLong = (long)roomId;
+        eventAttribute.valueLong = roomId;
         eventAttributeData.Add(eventAttribute);
 
         RequestClass.GSRequest("UNLOCK_ROOM", eventAttributeData, (LogEventResponse response) =>
@@ -2008,7 +2008,7 @@ public class MainMenuController : MonoBehaviour
 	}
 
 	#region  Reqs
-	void LeaderboardMultiple(int social = 0, bool fl = true, bool openMenu = true)
+	void LeaderboardMultiple(int social = 0, bool openDaily = true, bool openMenu = true)
 	{
 		List<EventAttribute> eventAttributeData = new List<EventAttribute>();
 		EventAttribute eventAttribute;
@@ -2157,7 +2157,7 @@ public class MainMenuController : MonoBehaviour
 					if(openMenu)
 					{
 						smallLoadingBool = false;
-						if(fl)
+						if(openDaily)
 						{
 							socialController.InsertLeaderboardInfo();
 						}
@@ -2205,7 +2205,7 @@ public class MainMenuController : MonoBehaviour
 				{
 					// The retry asks with the same arguments, so a failed first load still counts
 					// the bank's transactions instead of opening the inbox.
-					StartCoroutine(RetryCoroutine((float)UnityEngine.Random.Range(0, 2), () => GetProfileInfo(isBank, fromButtonAction)));
+					StartCoroutine(RetryCoroutine(UnityEngine.Random.Range(0, 2), () => GetProfileInfo(isBank, fromButtonAction)));
 				}
 				requestLimit++;
             }
@@ -2310,17 +2310,17 @@ public class MainMenuController : MonoBehaviour
 				if(MonoSingleton<UltimateController>.Instance.lobbyClass != null && MonoSingleton<UltimateController>.Instance.lobbyClass.participants != null &&
 				   MonoSingleton<UltimateController>.Instance.lobbyClass.participants.Count == 2)
 				{
-					int g = 1;
+					int peerId = 1;
 					if(MonoSingleton<UltimateController>.Instance.lobbyClass.participants[0].playerId == MonoSingleton<UltimateController>.Instance.playerProfileClass.playerId)
 					{
-						g = MonoSingleton<UltimateController>.Instance.lobbyClass.participants[0].peerId;
+						peerId = MonoSingleton<UltimateController>.Instance.lobbyClass.participants[0].peerId;
 					}
 					else
 					{
-						g = MonoSingleton<UltimateController>.Instance.lobbyClass.participants[1].peerId;
+						peerId = MonoSingleton<UltimateController>.Instance.lobbyClass.participants[1].peerId;
 					}
 
-					MonoSingleton<UltimateController>.Instance.playerProfileClass.peerId = g;
+					MonoSingleton<UltimateController>.Instance.playerProfileClass.peerId = peerId;
 				}
 
 				// The watch-to-earn tip appears only when gold is under 10 and the rate-us button
@@ -2373,7 +2373,7 @@ public class MainMenuController : MonoBehaviour
 
 				if(requestLimit <= 10)
 				{
-					Invoke("AccountDetailsRequest", (float)UnityEngine.Random.Range(0, 2));
+					Invoke("AccountDetailsRequest", UnityEngine.Random.Range(0, 2));
 				}
 				requestLimit++;
             }
@@ -2498,9 +2498,9 @@ public class MainMenuController : MonoBehaviour
 	void StartXpAnim()
 	{
 		float maxXP = MonoSingleton<UltimateController>.Instance.playerProfileClass.xp + MonoSingleton<UltimateController>.Instance.playerProfileClass.xpForNextLevel;
-		float xppp = MonoSingleton<UltimateController>.Instance.playerProfileClass.xp / maxXP;
+		float xpFraction = MonoSingleton<UltimateController>.Instance.playerProfileClass.xp / maxXP;
 
-		StartCoroutine(FillGradually(xpFill, xppp));
+		StartCoroutine(FillGradually(xpFill, xpFraction));
 	}
 
 	public void GetProfileInfoInbox(bool isBank = false)
@@ -2688,7 +2688,7 @@ public class MainMenuController : MonoBehaviour
 
 				if(requestLimit <= 10)
 				{
-					Invoke("GetProfileInfoTime", (float)UnityEngine.Random.Range(0, 2));
+					Invoke("GetProfileInfoTime", UnityEngine.Random.Range(0, 2));
 				}
             }
             else
@@ -2716,7 +2716,7 @@ public class MainMenuController : MonoBehaviour
 
 				if(requestLimit <= 10)
 				{
-					Invoke("GetFriends", (float)UnityEngine.Random.Range(0, 2));
+					Invoke("GetFriends", UnityEngine.Random.Range(0, 2));
 				}
             }
             else
@@ -3139,7 +3139,7 @@ public class MainMenuController : MonoBehaviour
                     googleAnalytics.LogEvent(new EventHitBuilder().SetEventCategory("Error").SetEventAction("RequestLimit"));
 
                     Debug.Log("Request Limit");
-					StartCoroutine(RetryCoroutine((float)UnityEngine.Random.Range(0, 2), () => SendGift(userId)));
+					StartCoroutine(RetryCoroutine(UnityEngine.Random.Range(0, 2), () => SendGift(userId)));
 					requestLimit++;
 					return;
                 }
@@ -3205,10 +3205,10 @@ public class MainMenuController : MonoBehaviour
 				string json = response.ScriptData.JSON;
 				requestLimit = 0;
 
-				GiftReceive itemBuyInfo = new GiftReceive();
-				itemBuyInfo = FSerializer.FromJson<GiftReceive>(json);
+				GiftReceive giftReceive = new GiftReceive();
+				giftReceive = FSerializer.FromJson<GiftReceive>(json);
 
-				MonoSingleton<UltimateController>.Instance.playerProfileClass.gold = itemBuyInfo.newGold;
+				MonoSingleton<UltimateController>.Instance.playerProfileClass.gold = giftReceive.newGold;
             }
         });
 	}
@@ -3223,7 +3223,7 @@ public class MainMenuController : MonoBehaviour
             {
 				if(requestLimit <= 10)
 				{
-					Invoke("GetRemainingTimes", (float)UnityEngine.Random.Range(0, 2));
+					Invoke("GetRemainingTimes", UnityEngine.Random.Range(0, 2));
 				}
 				requestLimit++;
             }
@@ -3417,7 +3417,7 @@ public class MainMenuController : MonoBehaviour
 			{
 				if(requestLimit <= 10)
 				{
-					Invoke("SendBonusRequest", (float)UnityEngine.Random.Range(0, 2));
+					Invoke("SendBonusRequest", UnityEngine.Random.Range(0, 2));
 				}
 				requestLimit++;
 			}
@@ -3448,7 +3448,7 @@ public class MainMenuController : MonoBehaviour
 			{
 				if(requestLimit <= 10)
 				{
-					Invoke("SendWatchEarnRequest", (float)UnityEngine.Random.Range(0, 2));
+					Invoke("SendWatchEarnRequest", UnityEngine.Random.Range(0, 2));
 				}
 				requestLimit++;
 			}
@@ -3516,7 +3516,7 @@ public class MainMenuController : MonoBehaviour
 	}
 
 	#region  Match Listener Start
-	void MatchFound(int isfirstGameMs)
+	void MatchFound(int startsInSeconds)
 	{
 		UnityEngine.Debug.Log("menu match found");
 		leaveButton.interactable = false;
@@ -3526,7 +3526,7 @@ public class MainMenuController : MonoBehaviour
 		leavelobby = false;
 		// The countdown is a new instance that is not stored, so StopCoroutine(_countDown) cannot
 		// stop it.
-		StartCoroutine(CountDown(isfirstGameMs));
+		StartCoroutine(CountDown(startsInSeconds));
 
 		createRoomItem.VsAnim.gameObject.SetActive(true);
 		// Participant order in the lobby is not fixed, so this player is found by id and the other
@@ -3730,16 +3730,16 @@ public class MainMenuController : MonoBehaviour
 		}
 	}
 
-	IEnumerator CountDown(int isfirstGameMs)
+	IEnumerator CountDown(int seconds)
 	{
 		Debug.Log("still countdown");
 		// The label updates after each real-time second and ends on "STARTS IN\n0". The first
 		// whole number is never shown.
-		while(isfirstGameMs > 0)
+		while(seconds > 0)
 		{
 			yield return new WaitForSecondsRealtime(1);
-			isfirstGameMs --;
-			createRoomItem.PlayButtonText.text = "STARTS IN\n" + isfirstGameMs.ToString();
+			seconds --;
+			createRoomItem.PlayButtonText.text = "STARTS IN\n" + seconds.ToString();
 		}
 	}
 
@@ -3949,7 +3949,7 @@ public class MainMenuController : MonoBehaviour
 	}
 
 	#region FILL GRADUALLY
-	public IEnumerator FillGradually(Image go, float fillAmount)
+	public IEnumerator FillGradually(Image image, float fillAmount)
     {
         float fillSlice = fillAmount / 60;
         
@@ -3957,12 +3957,12 @@ public class MainMenuController : MonoBehaviour
         {
 			// The fill moves up by a sixtieth of the target each fixed step until it is within
 			// 0.01. A target of 0.6 takes about 60 steps of 0.01.
-			if(System.Math.Abs(fillAmount - go.fillAmount) < 0.01f)
+			if(System.Math.Abs(fillAmount - image.fillAmount) < 0.01f)
 			{
 				break;
 			}
 			yield return new WaitForFixedUpdate();
-			go.fillAmount += fillSlice;
+			image.fillAmount += fillSlice;
 		}
     }
 	#endregion

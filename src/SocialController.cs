@@ -128,7 +128,7 @@ public class SocialController : MonoBehaviour
     private bool safe3Friend = true;
     private bool safe4Friend = true;
 
-    private bool asd;
+    private bool challengeRoomReady;
 
 
     private Vector3 selectedOriginalPosSocialFriend;
@@ -202,20 +202,20 @@ public class SocialController : MonoBehaviour
     }
 
     /// <summary>
-    /// flag true opens the friends tab and highlights side menu item 3. Otherwise the daily tab
-    /// opens.
+    /// openFriends true opens the friends tab and highlights side menu item 3. Otherwise the daily
+    /// tab opens.
     /// </summary>
-    public void ActivateSocial(bool flag = false)
+    public void ActivateSocial(bool openFriends = false)
     {
         mainMenuController.socialEmptyText.SetActive(false);
-        if (flag)
+        if (openFriends)
         {
             // The delay gives the menu time to become active before the side menu is selected.
-            // Invoke finds the method by name, so renaming SideMenuThing breaks this call without
-            // a compile error.
-            Invoke("SideMenuThing", 0.2f);
+            // Invoke finds the method by name, so renaming SelectFriendsSideMenuItem breaks this call
+            // without a compile error.
+            Invoke("SelectFriendsSideMenuItem", 0.2f);
         }
-        if (flag)
+        if (openFriends)
         {
             SocialMenuButtonPressed(3);
         }
@@ -226,7 +226,7 @@ public class SocialController : MonoBehaviour
         socialMenu.SetActive(true);
     }
 
-    private void SideMenuThing()
+    private void SelectFriendsSideMenuItem()
     {
         SideMenu.SelectItem(3);
     }
@@ -787,18 +787,18 @@ public class SocialController : MonoBehaviour
     /// <summary>
     /// Fills one leaderboard row. When isList is true, a new row is cloned from listBase under
     /// parent and filled in place of item, and listBase and parent must then be non-null. Its y is
-    /// base - 105*(index-3-a). Example: index 6 with a = 1 gives base - 210. isListMe marks the
-    /// player's own pinned row. useWealth shows wealth instead of goldEarned in the GoldEarned
-    /// field. The arrow colour always follows goldEarned: 0 or more is green, below 0 is red and
-    /// turned 180 degrees.
+    /// base - 105*(index-3-rowShift). Example: index 6 with rowShift = 1 gives base - 210. isListMe
+    /// marks the player's own pinned row. useWealth shows wealth instead of goldEarned in the
+    /// GoldEarned field. The arrow colour always follows goldEarned: 0 or more is green, below 0 is
+    /// red and turned 180 degrees.
     /// </summary>
-    private void InsertLeaderboardItemInfo(LeaderboardItem item,List<LeaderboardData> leaderboard, int index, bool isListMe = false, bool isList = false, int a = 0, bool isFriend = false, bool useWealth = false ,GameObject listBase = null, GameObject parent = null)
+    private void InsertLeaderboardItemInfo(LeaderboardItem item,List<LeaderboardData> leaderboard, int index, bool isListMe = false, bool isList = false, int rowShift = 0, bool isFriend = false, bool useWealth = false ,GameObject listBase = null, GameObject parent = null)
     {
         if (isList)
         {
             GameObject go = Instantiate(listBase);
             go.transform.SetParent(parent.transform, false);
-            go.transform.localPosition = new Vector3(go.transform.localPosition.x, go.transform.localPosition.y - 105 * (index - 3 - a), 0) ;
+            go.transform.localPosition = new Vector3(go.transform.localPosition.x, go.transform.localPosition.y - 105 * (index - 3 - rowShift), 0) ;
             go.SetActive(true);
             item = go.GetComponent<LeaderboardItem>();
             item.Rank.GetComponent<Text>().text = "#" + leaderboard[index].rank;
@@ -1121,7 +1121,7 @@ public class SocialController : MonoBehaviour
         // From here on, slider changes handled in SocialFriendChallengeButtonPressed (case 3)
         // update the bet. The value is then set again after the bounds change so the slider shows
         // it.
-        asd = true;
+        challengeRoomReady = true;
         createRoomItem.BetSlider.value = MonoSingleton<UltimateController>.Instance.bet;
 
     }
@@ -1162,17 +1162,17 @@ public class SocialController : MonoBehaviour
 
     /// <summary>
     /// id packs two digits: tens is the setting group, units the option. 11 and 12 set score 50 and
-    /// 100. 21 and 22 set the game type. Any 3x reads the bet slider. Example: 12 gives idScore 1
-    /// and idGametype 2, so score 100. Unknown options are ignored.
+    /// 100. 21 and 22 set the game type. Any 3x reads the bet slider. Example: 12 gives group 1
+    /// and option 2, so score 100. Unknown options are ignored.
     /// </summary>
     public void SocialFriendChallengeButtonPressed(int id)
     {
-        int idScore = id / 10;
-        int idGametype = id % 10;
-        switch (idScore)
+        int group = id / 10;
+        int option = id % 10;
+        switch (group)
         {
             case 1:
-                switch (idGametype)
+                switch (option)
                 {
                     case 1:
                         scoreChallenge = 50;
@@ -1189,7 +1189,7 @@ public class SocialController : MonoBehaviour
                 }
                 break;
             case 2:
-                switch (idGametype)
+                switch (option)
                 {
                     case 1:
                         MonoSingleton<UltimateController>.Instance.gameType = "Knock&\nGin";
@@ -1209,21 +1209,21 @@ public class SocialController : MonoBehaviour
                 // The snap size depends on the bet before this change: below 1000 it snaps to 10,
                 // below 10000 to 50, otherwise to 1000. Example: previous bet 4000 and slider 4321
                 // give 4300.
-                if (asd)
+                if (challengeRoomReady)
                 {
-                    int xx;
+                    int snapStep;
                     if (MonoSingleton<UltimateController>.Instance.bet < 1000)
                     {
-                        xx = 10;
+                        snapStep = 10;
                     }
                     else if (MonoSingleton<UltimateController>.Instance.bet < 10000)
                     {
-                        xx = 50;
+                        snapStep = 50;
 
                     }
                     else
                     {
-                        xx = 1000;
+                        snapStep = 1000;
 
                     }
                     if (MonoSingleton<UltimateController>.Instance.bet == 0)
@@ -1231,7 +1231,7 @@ public class SocialController : MonoBehaviour
                         MonoSingleton<UltimateController>.Instance.bet = 10;
                     }
 
-                    MonoSingleton<UltimateController>.Instance.bet = ((int)createRoomItem.BetSlider.value / xx) * xx;
+                    MonoSingleton<UltimateController>.Instance.bet = ((int)createRoomItem.BetSlider.value / snapStep) * snapStep;
                     Utilities.InsertGold(createRoomItem.CurrentBet.gameObject, MonoSingleton<UltimateController>.Instance.bet);
                 }
                 break;
@@ -1440,13 +1440,13 @@ public class SocialController : MonoBehaviour
         GameObject listBase = null;
         GameObject siblingMy = null;
         int ranks = 0;
-        bool flag = false;
-        GameObject tit = null;
+        bool tracked = false;
+        GameObject tabTitle = null;
 
 
 
         // Each block applies only when the own row was found in that tab's list with rank below
-        // 50. Otherwise flag stays false and the whole update below is skipped.
+        // 50. Otherwise tracked stays false and the whole update below is skipped.
         if (isMeThereDaily && type == 0)
         {
             me = socialDailyMe.gameObject;
@@ -1455,9 +1455,9 @@ public class SocialController : MonoBehaviour
             listBase = socialDailyListBase;
             siblingMy = daily;
             ranks = rankDaily;
-            flag = true;
+            tracked = true;
 
-            tit = title;
+            tabTitle = title;
 
             firstCase = firstCaseDay;
             safe = safeDay;
@@ -1475,9 +1475,9 @@ public class SocialController : MonoBehaviour
             listBase = socialWeeklyListBase;
             siblingMy = weekly;
             ranks = rankWeekly;
-            flag = true;
+            tracked = true;
 
-            tit = title;
+            tabTitle = title;
 
             firstCase = firstCaseWeek;
             safe = safeWeek;
@@ -1494,9 +1494,9 @@ public class SocialController : MonoBehaviour
             listBase = socialAllTimeListBase;
             siblingMy = allTime;
             ranks = rankAlltime;
-            flag = true;
+            tracked = true;
 
-            tit = title;
+            tabTitle = title;
 
             firstCase = firstCaseAll;
             safe = safeAll;
@@ -1513,9 +1513,9 @@ public class SocialController : MonoBehaviour
             listBase = socialFriendListBase;
             siblingMy = friends;
             ranks = rankFriends;
-            flag = true;
+            tracked = true;
 
-            tit = title;
+            tabTitle = title;
 
 
             firstCase = firstCaseFriend;
@@ -1527,7 +1527,7 @@ public class SocialController : MonoBehaviour
 
         // Rank 50 or more, or not being logged in, leaves the pinned row where it is. Index
         // arithmetic such as ranks-5 needs a rank of at least 5 to stay in range.
-        if (flag && ranks < 50 && MonoSingleton<UltimateController>.Instance.isFacebookLoggedIn)
+        if (tracked && ranks < 50 && MonoSingleton<UltimateController>.Instance.isFacebookLoggedIn)
         {
             // These two probes run only for their side effect. They refresh firstCase from the
             // rows just below and above the own slot before the branch choice below.
@@ -1717,7 +1717,7 @@ public class SocialController : MonoBehaviour
                     Debug.Log("21");
                     // 100 reference units at 1080 height are scaled to the real screen. Example:
                     // Screen.height 2160 gives 200 pixels below the title.
-                    var newpos = tit.transform.position - new Vector3(0, 100 * Screen.height / 1080, 0);
+                    var newpos = tabTitle.transform.position - new Vector3(0, 100 * Screen.height / 1080, 0);
                     me.transform.SetParent(siblingMy.transform, false);
                     // Anchors (1, 0.5) are used for the top dock, unlike the (1, 0) bottom dock.
                     me.GetComponent<RectTransform>().anchorMin = new Vector2(1, 0.5f);

@@ -31,7 +31,7 @@ public class SocialController : MonoBehaviour
     public LeaderboardItem socialDailyMe;
     private int rankDaily = 1000;
     private bool isMeThereDaily;
-    private bool isMeThereDaily2;
+    private bool isMeListedDaily;
 
     [Space(30)]
     [Header("Weekly")]
@@ -47,7 +47,7 @@ public class SocialController : MonoBehaviour
     public LeaderboardItem socialWeeklyMe;
     private int rankWeekly = 1000;
     private bool isMeThereWeekly;
-    private bool isMeThereWeekly2;
+    private bool isMeListedWeekly;
 
     [Space(30)]
     [Header("All Time")]
@@ -63,7 +63,7 @@ public class SocialController : MonoBehaviour
     public LeaderboardItem socialAllTimeMe;
     private int rankAlltime = 1000;
     private bool isMeThereAlltime;
-    private bool isMeThereAlltime2;
+    private bool isMeListedAlltime;
 
     [Space(30)]
     [Header("Friends")]
@@ -88,7 +88,7 @@ public class SocialController : MonoBehaviour
     public List<Text> socialMenuFriendsTopStats;
     private int rankFriends = 1000;
     private bool isMeThereFriends;
-    private bool isMeThereFriends2;
+    private bool isMeListedFriends;
     public List<Friends> allFriends;
     public int challengeFriendIndex;
 
@@ -103,30 +103,30 @@ public class SocialController : MonoBehaviour
     private Vector3 initPos = new Vector3(0,0,0);
     private Vector3 upPos = new Vector3(0,0,0);
 
-    private bool safe = true;
-    private bool safe1 = true;
-    private bool safe3 = true;
-    private bool safe4 = true;
+    private bool bottomDocked = true;
+    private bool bottomInList = true;
+    private bool topInList = true;
+    private bool topDocked = true;
 
-    private bool safeDay = true;
-    private bool safe1Day = true;
-    private bool safe3Day = true;
-    private bool safe4Day = true;
+    private bool bottomDockedDay = true;
+    private bool bottomInListDay = true;
+    private bool topInListDay = true;
+    private bool topDockedDay = true;
     
-    private bool safeWeek = true;
-    private bool safe1Week = true;
-    private bool safe3Week = true;
-    private bool safe4Week = true;
+    private bool bottomDockedWeek = true;
+    private bool bottomInListWeek = true;
+    private bool topInListWeek = true;
+    private bool topDockedWeek = true;
     
-    private bool safeAll = true;
-    private bool safe1All = true;
-    private bool safe3All = true;
-    private bool safe4All = true;
+    private bool bottomDockedAll = true;
+    private bool bottomInListAll = true;
+    private bool topInListAll = true;
+    private bool topDockedAll = true;
     
-    private bool safeFriend = true;
-    private bool safe1Friend = true;
-    private bool safe3Friend = true;
-    private bool safe4Friend = true;
+    private bool bottomDockedFriend = true;
+    private bool bottomInListFriend = true;
+    private bool topInListFriend = true;
+    private bool topDockedFriend = true;
 
     private bool challengeRoomReady;
 
@@ -310,11 +310,11 @@ public class SocialController : MonoBehaviour
                         if (leaderboardCount > 3)
                         {
                             //list
-                            int k = 0;
+                            int rowShift = 0;
                             int j = 0;
-                            // k turns to 1 once the player's own entry is passed, so each later
-                            // row moves up one slot to close the gap. j keeps the first added row
-                            // from growing the content, since the initial 105 already covers it.
+                            // rowShift turns to 1 once the player's own entry is passed, so each
+                            // later row moves up one slot to close the gap. j keeps the first added
+                            // row from growing the content, since the initial 105 already covers it.
                             // Example: with 5 other rows, the height is 105*5 = 525.
                             for (int i = 3; i < leaderboardCount; i++)
                             {
@@ -325,25 +325,25 @@ public class SocialController : MonoBehaviour
                                 // inserts the pinned row right away, and the probe is destroyed.
                                 if (MonoSingleton<UltimateController>.Instance.playerProfileClass.playerId == MonoSingleton<UltimateController>.Instance.leaderboardAllTime[i].playerId)
                                 {
-                                    InsertLeaderboardItemInfo(socialAllTimeMe, MonoSingleton<UltimateController>.Instance.leaderboardAllTime, i, true, false, k, false, true);
+                                    InsertLeaderboardItemInfo(socialAllTimeMe, MonoSingleton<UltimateController>.Instance.leaderboardAllTime, i, true, false, rowShift, false, true);
                                     // The limit of 50 matches the one in OnDailyScroll. Only then
                                     // is the row tracked while scrolling.
                                     if (rankAlltime < 50)
                                     {
                                         isMeThereAlltime = true;
                                     }
-                                    isMeThereAlltime2 = true;
-                                    k = 1;
+                                    isMeListedAlltime = true;
+                                    rowShift = 1;
                                     GameObject listItem = Instantiate(socialAllTimeListBase.gameObject);
                                     listItem.transform.SetParent(socialMenuAllTimeContent.transform, false);
-                                    listItem.transform.localPosition = new Vector3(listItem.transform.localPosition.x, listItem.transform.localPosition.y - 105 * (i - 3 - k), 0) ;
+                                    listItem.transform.localPosition = new Vector3(listItem.transform.localPosition.x, listItem.transform.localPosition.y - 105 * (i - 3 - rowShift), 0) ;
                                     if (is_rectTransformsOverlap(Camera.main, listItem.GetComponent<RectTransform>(), socialMenuAllTimeScroll.transform.GetChild(1).GetComponent<RectTransform>(), 2)) { LeaderboardFirstPage(2); }
                                     Destroy(listItem);
                                     ActivateMe(socialAllTimeMe);
                                 }
                                 else
                                 {
-                                    InsertLeaderboardItemInfo(socialAllTimeMe, MonoSingleton<UltimateController>.Instance.leaderboardAllTime, i, false, true, k, false, true, socialAllTimeListBase, socialMenuAllTimeContent);
+                                    InsertLeaderboardItemInfo(socialAllTimeMe, MonoSingleton<UltimateController>.Instance.leaderboardAllTime, i, false, true, rowShift, false, true, socialAllTimeListBase, socialMenuAllTimeContent);
                                     if (j == 1)
                                     {
                                         rt = socialMenuAllTimeContent.GetComponent<RectTransform>();
@@ -360,7 +360,7 @@ public class SocialController : MonoBehaviour
                         // This gives the number of list rows actually created: one less for the
                         // content template, and one more less when the player's own entry was
                         // skipped.
-                        if (!isMeThereAlltime2)
+                        if (!isMeListedAlltime)
                         {
                             leaderboardCount--;
                         }
@@ -440,29 +440,29 @@ public class SocialController : MonoBehaviour
                         {
                             //list
                             int j = 0;
-                            int k = 0;
+                            int rowShift = 0;
                             for (int i = 3; i < leaderboardCount; i++)
                             {
                                 title.SetActive(true);
                                 if (MonoSingleton<UltimateController>.Instance.playerProfileClass.playerId == MonoSingleton<UltimateController>.Instance.leaderboardWeekly[i].playerId)
                                 {
-                                    InsertLeaderboardItemInfo(socialWeeklyMe, MonoSingleton<UltimateController>.Instance.leaderboardWeekly, i, true, false, k);
+                                    InsertLeaderboardItemInfo(socialWeeklyMe, MonoSingleton<UltimateController>.Instance.leaderboardWeekly, i, true, false, rowShift);
                                     if (rankWeekly < 50)
                                     {
                                         isMeThereWeekly = true;
                                     }
-                                    isMeThereWeekly2 = true;
-                                    k = 1;
+                                    isMeListedWeekly = true;
+                                    rowShift = 1;
                                     GameObject listItem = Instantiate(socialWeeklyListBase.gameObject);
                                     listItem.transform.SetParent(socialMenuWeeklyContent.transform, false);
-                                    listItem.transform.localPosition = new Vector3(listItem.transform.localPosition.x, listItem.transform.localPosition.y - 105 * (i - 3 - k), 0) ;
+                                    listItem.transform.localPosition = new Vector3(listItem.transform.localPosition.x, listItem.transform.localPosition.y - 105 * (i - 3 - rowShift), 0) ;
                                     if (is_rectTransformsOverlap(Camera.main, listItem.GetComponent<RectTransform>(), socialMenuWeeklyScroll.transform.GetChild(1).GetComponent<RectTransform>(), 1)) { LeaderboardFirstPage(1); }
                                     Destroy(listItem);
                                     ActivateMe(socialWeeklyMe);
                                 }
                                 else
                                 {
-                                    InsertLeaderboardItemInfo(socialWeeklyMe, MonoSingleton<UltimateController>.Instance.leaderboardWeekly, i, false, true, k, false, false, socialWeeklyListBase, socialMenuWeeklyContent);
+                                    InsertLeaderboardItemInfo(socialWeeklyMe, MonoSingleton<UltimateController>.Instance.leaderboardWeekly, i, false, true, rowShift, false, false, socialWeeklyListBase, socialMenuWeeklyContent);
                                     if (j == 1)
                                     {
                                         rt = socialMenuWeeklyContent.GetComponent<RectTransform>();
@@ -475,7 +475,7 @@ public class SocialController : MonoBehaviour
                                 }
                             }
 
-                            if (!isMeThereWeekly2)
+                            if (!isMeListedWeekly)
                             {
                                 leaderboardCount--;
                             }
@@ -584,7 +584,7 @@ public class SocialController : MonoBehaviour
                         if (leaderboardCount > 3)
                         {
                             //list
-                            int k = 0;
+                            int rowShift = 0;
                             int j = 0;
                             for (int i = 3; i < leaderboardCount; i++)
                             {
@@ -592,14 +592,14 @@ public class SocialController : MonoBehaviour
                                 if (MonoSingleton<UltimateController>.Instance.playerProfileClass.playerId == MonoSingleton<UltimateController>.Instance.leaderboardFriends[i].playerId)
                                 {
                                     title.SetActive(true);
-                                    InsertLeaderboardItemInfo(socialFriendsMe, MonoSingleton<UltimateController>.Instance.leaderboardFriends, i, true, false, k, true, true);
+                                    InsertLeaderboardItemInfo(socialFriendsMe, MonoSingleton<UltimateController>.Instance.leaderboardFriends, i, true, false, rowShift, true, true);
                                     rankFriends = MonoSingleton<UltimateController>.Instance.leaderboardFriends[i].rank;
                                     if (rankFriends < 50)
                                     {
                                         isMeThereFriends = true;
                                     }
-                                    isMeThereFriends2 = true;
-                                    k = 1;
+                                    isMeListedFriends = true;
+                                    rowShift = 1;
                                     GameObject listItem = Instantiate(socialFriendListBase.gameObject);
                                     listItem.transform.SetParent(socialMenuFriendsTopContent.transform, false);
                                     // The probe slot for friends is i-2 rows below the template,
@@ -612,7 +612,7 @@ public class SocialController : MonoBehaviour
                                 else
                                 {
                                     title.SetActive(true);
-                                    InsertLeaderboardItemInfo(socialFriendsMe, MonoSingleton<UltimateController>.Instance.leaderboardFriends, i, false, true, k, true, true, socialFriendListBase, socialMenuFriendsTopContent);
+                                    InsertLeaderboardItemInfo(socialFriendsMe, MonoSingleton<UltimateController>.Instance.leaderboardFriends, i, false, true, rowShift, true, true, socialFriendListBase, socialMenuFriendsTopContent);
                                     if (j == 1)
                                     {
                                         rt = socialMenuFriendsTopContent.GetComponent<RectTransform>();
@@ -624,7 +624,7 @@ public class SocialController : MonoBehaviour
                                     }
                                 }
                             }
-                            if (!isMeThereFriends2)
+                            if (!isMeListedFriends)
                             {
                                 if (rankFriends != 3)
                                 {
@@ -714,14 +714,14 @@ public class SocialController : MonoBehaviour
                         if (leaderboardCount > 3)
                         {
                             //list
-                            int k = 0;
+                            int rowShift = 0;
                             int j = 0;
                             for (int i = 3; i < leaderboardCount; i++)
                             {
                                 title.SetActive(true);
                                 if (MonoSingleton<UltimateController>.Instance.playerProfileClass.playerId == MonoSingleton<UltimateController>.Instance.leaderboardDaily[i].playerId)
                                 {
-                                    InsertLeaderboardItemInfo(socialDailyMe, MonoSingleton<UltimateController>.Instance.leaderboardDaily, i,true,false, k);
+                                    InsertLeaderboardItemInfo(socialDailyMe, MonoSingleton<UltimateController>.Instance.leaderboardDaily, i,true,false, rowShift);
                                     // The daily and friends tabs take the rank from the data here.
                                     // The scroll logic then uses it as a child index.
                                     rankDaily = MonoSingleton<UltimateController>.Instance.leaderboardDaily[i].rank;
@@ -729,8 +729,8 @@ public class SocialController : MonoBehaviour
                                     {
                                         isMeThereDaily = true;
                                     }
-                                    isMeThereDaily2 = true;
-                                    k = 1;
+                                    isMeListedDaily = true;
+                                    rowShift = 1;
                                     GameObject listItem = Instantiate(socialDailyListBase.gameObject);
                                     listItem.transform.SetParent(socialMenuDailyContent.transform, false);
                                     listItem.transform.localPosition = new Vector3(listItem.transform.localPosition.x, listItem.transform.localPosition.y - 105 * (i - 2), 0) ;
@@ -740,7 +740,7 @@ public class SocialController : MonoBehaviour
                                 }
                                 else
                                 {
-                                    InsertLeaderboardItemInfo(socialDailyMe, MonoSingleton<UltimateController>.Instance.leaderboardDaily, i, false, true, k, false, false, socialDailyListBase, socialMenuDailyContent);
+                                    InsertLeaderboardItemInfo(socialDailyMe, MonoSingleton<UltimateController>.Instance.leaderboardDaily, i, false, true, rowShift, false, false, socialDailyListBase, socialMenuDailyContent);
                                     if (j == 1)
                                     {
                                         rt = socialMenuDailyContent.GetComponent<RectTransform>();
@@ -753,7 +753,7 @@ public class SocialController : MonoBehaviour
                                 }
                             }
 
-                            if (!isMeThereDaily2)
+                            if (!isMeListedDaily)
                             {
                                 leaderboardCount--;
                             }
@@ -1417,9 +1417,9 @@ public class SocialController : MonoBehaviour
     /// <summary>
     /// Keeps the player's own row ("me") pinned while its real place in the list is off screen.
     /// When that place scrolls into view, the row is moved into the list. type: 0 daily, 1 weekly,
-    /// 2 all-time, 3 friends. The per-tab fields are first copied into the shared firstCase/safe
-    /// fields. Every change is then written back to both the shared field and the per-tab field, so
-    /// each tab keeps its own state between calls. The child index arithmetic (ranks-2, ranks-3,
+    /// 2 all-time, 3 friends. The per-tab fields are first copied into the shared firstCase,
+    /// bottomDocked, bottomInList, topInList and topDocked fields. Every change is then written back
+    /// to both the shared field and the per-tab field, so each tab keeps its own state between calls. The child index arithmetic (ranks-2, ranks-3,
     /// ranks-4, ranks-5, ranks-1) assumes content children sit in rank order. It also assumes that
     /// child 0 of the content is the template row, so the row for rank r is child r-3 once the own
     /// row is inserted. Example: rank 10 puts "me" at sibling index 7, and rows from index 8 onward
@@ -1460,10 +1460,10 @@ public class SocialController : MonoBehaviour
             tabTitle = title;
 
             firstCase = firstCaseDay;
-            safe = safeDay;
-            safe1 = safe1Day;
-            safe3 = safe3Day;
-            safe4 = safe4Day;
+            bottomDocked = bottomDockedDay;
+            bottomInList = bottomInListDay;
+            topInList = topInListDay;
+            topDocked = topDockedDay;
 
         }
 
@@ -1480,10 +1480,10 @@ public class SocialController : MonoBehaviour
             tabTitle = title;
 
             firstCase = firstCaseWeek;
-            safe = safeWeek;
-            safe1 = safe1Week;
-            safe3 = safe3Week;
-            safe4 = safe4Week;
+            bottomDocked = bottomDockedWeek;
+            bottomInList = bottomInListWeek;
+            topInList = topInListWeek;
+            topDocked = topDockedWeek;
         }
 
         if (isMeThereAlltime && type == 2)
@@ -1499,10 +1499,10 @@ public class SocialController : MonoBehaviour
             tabTitle = title;
 
             firstCase = firstCaseAll;
-            safe = safeAll;
-            safe1 = safe1All;
-            safe3 = safe3All;
-            safe4 = safe4All;
+            bottomDocked = bottomDockedAll;
+            bottomInList = bottomInListAll;
+            topInList = topInListAll;
+            topDocked = topDockedAll;
         }
 
         if (isMeThereFriends && type == 3)
@@ -1519,10 +1519,10 @@ public class SocialController : MonoBehaviour
 
 
             firstCase = firstCaseFriend;
-            safe = safeFriend;
-            safe1 = safe1Friend;
-            safe3 = safe3Friend;
-            safe4 = safe4Friend;
+            bottomDocked = bottomDockedFriend;
+            bottomInList = bottomInListFriend;
+            topInList = topInListFriend;
+            topDocked = topDockedFriend;
         }
 
         // Rank 50 or more, or not being logged in, leaves the pinned row where it is. Index
@@ -1540,15 +1540,15 @@ public class SocialController : MonoBehaviour
                 is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 4).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type);
             }
 
-            // First branch: the own row is docked at the bottom of the scroll view. safe = true
-            // means the row is outside the list. safe1 = true means it has been inserted into the
-            // list.
+            // First branch: the own row is docked at the bottom of the scroll view. bottomDocked =
+            // true means the row is outside the list. bottomInList = true means it has been inserted
+            // into the list.
             if(firstCase)
             {
 
                 // The row is inside the list and the row five places up has scrolled off the top.
                 // Switch to the second branch for later calls.
-                if (safe1 && !safe && 
+                if (bottomInList && !bottomDocked && 
                 !is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 5).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type))
                 {
                     firstCase = false;
@@ -1572,7 +1572,7 @@ public class SocialController : MonoBehaviour
                 // The own slot (child ranks-3) has reached the viewport. Insert "me" into the
                 // content at its rank position and push every row after it down by 105. initPos
                 // stores the docked world position so the row can return there later.
-                if (is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 3).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type) && safe)
+                if (is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 3).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type) && bottomDocked)
                 {
                     initPos = me.transform.position;
                     Debug.Log("11");
@@ -1604,28 +1604,28 @@ public class SocialController : MonoBehaviour
                     // given back to the list.
                     rt = parentScroll.transform.GetChild(1).GetComponent<RectTransform>();
                     rt.sizeDelta = new Vector2(rt.sizeDelta.x, rt.sizeDelta.y + 105f);
-                    safe1 = true;
-                    safe = false;
+                    bottomInList = true;
+                    bottomDocked = false;
 
                     if (type == 0)
                     {
-                        safeDay = false;
-                        safe1Day = true;
+                        bottomDockedDay = false;
+                        bottomInListDay = true;
                     }
                     else if (type == 1)
                     {
-                        safeWeek = false;
-                        safe1Week = true;
+                        bottomDockedWeek = false;
+                        bottomInListWeek = true;
                     }
                     else if (type == 2)
                     {
-                        safeAll = false;
-                        safe1All = true;
+                        bottomDockedAll = false;
+                        bottomInListAll = true;
                     }
                     else if (type == 3)
                     {
-                        safeFriend = false;
-                        safe1Friend = true;
+                        bottomDockedFriend = false;
+                        bottomInListFriend = true;
                     }
                 }
 
@@ -1633,7 +1633,7 @@ public class SocialController : MonoBehaviour
                 // re-parent "me" to the dock holder, restore initPos, and pull later rows and both
                 // sizes back by 105 and 52.5. Together with the insert, this must stay symmetric,
                 // or rows drift by 105 on every round trip.
-                if (!is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 2).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type) && safe1 && !safe)
+                if (!is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 2).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type) && bottomInList && !bottomDocked)
                 {
                     Debug.Log("12");
                     me.transform.SetParent(siblingMy.transform, false);
@@ -1658,37 +1658,37 @@ public class SocialController : MonoBehaviour
                     rt = parentScroll.transform.GetChild(1).GetComponent<RectTransform>();
                     rt.sizeDelta = new Vector2(rt.sizeDelta.x, rt.sizeDelta.y - 105f);
                     
-                    safe1 = false;
-                    safe = true;
+                    bottomInList = false;
+                    bottomDocked = true;
 
                     if (type == 0)
                     {
-                        safeDay = true;
-                        safe1Day = false;
+                        bottomDockedDay = true;
+                        bottomInListDay = false;
                     }
                     else if (type == 1)
                     {
-                        safeWeek = true;
-                        safe1Week = false;
+                        bottomDockedWeek = true;
+                        bottomInListWeek = false;
                     }
                     else if (type == 2)
                     {
-                        safeAll = true;
-                        safe1All = false;
+                        bottomDockedAll = true;
+                        bottomInListAll = false;
                     }
                     else if (type == 3)
                     {
-                        safeFriend = true;
-                        safe1Friend = false;
+                        bottomDockedFriend = true;
+                        bottomInListFriend = false;
                     }
                 }
             }
             else
             {
-                // Second branch: the row docks under the title at the top. safe3 = true means the
-                // row is in the list, and safe4 = true means it is docked at the top. If the row
-                // below the slot is not visible, control goes back to the first branch.
-                if (safe3 && !safe4 && 
+                // Second branch: the row docks under the title at the top. topInList = true means
+                // the row is in the list, and topDocked = true means it is docked at the top. If the
+                // row below the slot is not visible, control goes back to the first branch.
+                if (topInList && !topDocked && 
                 !is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 1).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type)
                 )
                 {
@@ -1712,7 +1712,7 @@ public class SocialController : MonoBehaviour
                 }
                 // The row above the own slot scrolled out at the top. Dock "me" one title-height
                 // below the title and shrink the list by one row.
-                if (!is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 4).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type) && safe3)
+                if (!is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 4).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type) && topInList)
                 {
                     Debug.Log("21");
                     // 100 reference units at 1080 height are scaled to the real screen. Example:
@@ -1745,33 +1745,33 @@ public class SocialController : MonoBehaviour
                     rt.sizeDelta = new Vector2(rt.sizeDelta.x, rt.sizeDelta.y - 105 * Screen.height / 1080);
                     rt.position = new Vector3(rt.position.x, rt.position.y - 105 * Screen.height / 1080, rt.position.z);
 
-                    safe3 = false;
-                    safe4 = true;
+                    topInList = false;
+                    topDocked = true;
 
                     if (type == 0)
                     {
-                        safe3Day = false;
-                        safe4Day = true;
+                        topInListDay = false;
+                        topDockedDay = true;
                     }
                     else if (type == 1)
                     {
-                        safe3Week = false;
-                        safe4Week = true;
+                        topInListWeek = false;
+                        topDockedWeek = true;
                     }
                     else if (type == 2)
                     {
-                        safe3All = false;
-                        safe4All = true;
+                        topInListAll = false;
+                        topDockedAll = true;
                     }
                     else if (type == 3)
                     {
-                        safe3Friend = false;
-                        safe4Friend = true;
+                        topInListFriend = false;
+                        topDockedFriend = true;
                     }
                 }
                 // The row above the slot is visible again. Put "me" back into the list and undo
                 // the top-dock shrink with the same scaled amount.
-                if (is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 4).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type) && safe4 && !safe3)
+                if (is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 4).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type) && topDocked && !topInList)
                 {
 
                     me.transform.SetParent(parent.transform, false);
@@ -1799,28 +1799,28 @@ public class SocialController : MonoBehaviour
                     rt.sizeDelta = new Vector2(rt.sizeDelta.x, rt.sizeDelta.y + 105 * Screen.height / 1080);
                     rt.position = new Vector3(rt.position.x, rt.position.y + 105 * Screen.height / 1080, rt.position.z);
 
-                    safe4 = false;
-                    safe3 = true;
+                    topDocked = false;
+                    topInList = true;
 
                     if (type == 0)
                     {
-                        safe3Day = true;
-                        safe4Day = false;
+                        topInListDay = true;
+                        topDockedDay = false;
                     }
                     else if (type == 1)
                     {
-                        safe3Week = true;
-                        safe4Week = false;
+                        topInListWeek = true;
+                        topDockedWeek = false;
                     }
                     else if (type == 2)
                     {
-                        safe3All = true;
-                        safe4All = false;
+                        topInListAll = true;
+                        topDockedAll = false;
                     }
                     else if (type == 3)
                     {
-                        safe3Friend = true;
-                        safe4Friend = false;
+                        topInListFriend = true;
+                        topDockedFriend = false;
                     }
                 }
             }
@@ -1915,28 +1915,28 @@ public class SocialController : MonoBehaviour
 
         // This writes the shared flags directly, without reading the per-tab values first. The
         // per-tab fields below carry the value into later OnDailyScroll calls.
-        safe1 = true;
-        safe = false;
+        bottomInList = true;
+        bottomDocked = false;
 
         if (type == 0)
         {
-            safeDay = false;
-            safe1Day = true;
+            bottomDockedDay = false;
+            bottomInListDay = true;
         }
         else if (type == 1)
         {
-            safeWeek = false;
-            safe1Week = true;
+            bottomDockedWeek = false;
+            bottomInListWeek = true;
         }
         else if (type == 2)
         {
-            safeAll = false;
-            safe1All = true;
+            bottomDockedAll = false;
+            bottomInListAll = true;
         }
         else if (type == 3)
         {
-            safeFriend = false;
-            safe1Friend = true;
+            bottomDockedFriend = false;
+            bottomInListFriend = true;
         }
     }
 

@@ -564,32 +564,32 @@ public class Purchaser : MonoBehaviour, IStoreListener {
     /// 25,000,000 → "25 M", 1,500 → "1.5 K", 999 → "999". A long argument becomes a float, which holds
     /// integers exactly only up to 16,777,216.
     /// </summary>
-    void InsertGold(Text go, float goldAmount)
+    void InsertGold(Text label, float goldAmount)
     {
         // A missing label is skipped silently.
-        if (go == null || go.text == null)
+        if (label == null || label.text == null)
         {
             return;
         }
         if (goldAmount >= 1000000000000f)
         {
-            go.text = ((float)(goldAmount / 1000000000000f)).ToString("##.###") + " T";
+            label.text = (goldAmount / 1000000000000f).ToString("##.###") + " T";
         }
         else if (goldAmount >= 1000000000f)
         {
-            go.text = ((float)(goldAmount / 1000000000f)).ToString("##.##") + " B";
+            label.text = (goldAmount / 1000000000f).ToString("##.##") + " B";
         }
         else if (goldAmount >= 1000000f)
         {
-            go.text = ((float)(goldAmount / 1000000f)).ToString("##.##") + " M";
+            label.text = (goldAmount / 1000000f).ToString("##.##") + " M";
         }
         else if (goldAmount >= 1000f)
         {
-            go.text = ((float)(goldAmount / 1000f)).ToString("##.##") + " K";
+            label.text = (goldAmount / 1000f).ToString("##.##") + " K";
         }
         else
         {
-            go.text = goldAmount.ToString();
+            label.text = goldAmount.ToString();
         }
     }
 }

@@ -103,7 +103,7 @@ public class BankController : MonoBehaviour
 					// Copying loop values into locals makes each click listener capture its own
 					// friend index rather than the loop's final value.
 					int jPlus = j;
-					InboxFriendItem friendItem = (Instantiate (sendGoldFriendCard) as GameObject).GetComponent<InboxFriendItem> ();
+					InboxFriendItem friendItem = Instantiate (sendGoldFriendCard).GetComponent<InboxFriendItem> ();
 					friendItem.SendGiftObj.SetActive (true);
 					friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + allFriends[plus + jPlus].frameId, typeof(Sprite));
 					friendItem.Charm.sprite = (Sprite)Resources.Load ("Profile/Charms/" + allFriends[plus + jPlus].charmId, typeof(Sprite));
@@ -123,7 +123,7 @@ public class BankController : MonoBehaviour
 			// Places the leftover friends on one extra row below the full rows.
 			for (int i=0; i<elementsRestBank; i++) {
 				int jPlus = i;
-				InboxFriendItem friendItem = (Instantiate (sendGoldFriendCard) as GameObject).GetComponent<InboxFriendItem> ();
+				InboxFriendItem friendItem = Instantiate (sendGoldFriendCard).GetComponent<InboxFriendItem> ();
 				friendItem.gameObject.SetActive (true);
 				friendItem.SendGiftObj.SetActive (true);
 				friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + allFriends[(4 * lineNumberBank) + jPlus].frameId, typeof(Sprite));
@@ -211,9 +211,8 @@ public class BankController : MonoBehaviour
 		bankRect.sizeDelta = new Vector2 (bankRect.sizeDelta.x, 200);
 		int messageAmount = 0;
 		for (int i = 0; i < MonoSingleton<UltimateController>.Instance.inboxClass.transactions.Count; i++) {
-			int itemPlus = i;
-			InboxItem inboxItem = (Instantiate (transactionBase) as GameObject).GetComponent<InboxItem> ();
-			Utilities.InsertGold (inboxItem.Gold, MonoSingleton<UltimateController>.Instance.inboxClass.transactions[itemPlus].receiverGold);
+			InboxItem inboxItem = Instantiate (transactionBase).GetComponent<InboxItem> ();
+			Utilities.InsertGold (inboxItem.Gold, MonoSingleton<UltimateController>.Instance.inboxClass.transactions[i].receiverGold);
 			Utilities.InsertName (MonoSingleton<UltimateController>.Instance.inboxClass.transactions[i].extra.senderName, inboxItem.Name);
 
 			// Empty or null image URLs are skipped, leaving the prefab's default avatar.
@@ -222,10 +221,10 @@ public class BankController : MonoBehaviour
 			}
 			inboxItem.transform.SetParent (transactionsContent.transform, false);
 			Debug.Log ("messageAmount: " + messageAmount);
-			Debug.Log ("go1.transform.localPosition: " + inboxItem.transform.localPosition);
+			Debug.Log ("inboxItem.transform.localPosition: " + inboxItem.transform.localPosition);
 			Debug.Log ("transactionBase.transform.localPosition: " + transactionBase.transform.localPosition);
 			inboxItem.transform.localPosition = new Vector3 (transactionBase.transform.localPosition.x, transactionBase.transform.localPosition.y - messageAmount * 200, transactionBase.transform.localPosition.z);
-			Debug.Log ("go1.transform.localPosition: " + inboxItem.transform.localPosition);
+			Debug.Log ("inboxItem.transform.localPosition: " + inboxItem.transform.localPosition);
 			inboxItem.gameObject.SetActive (true);
 			bankRect.sizeDelta = new Vector2 (bankRect.sizeDelta.x, bankRect.sizeDelta.y + 200);
 			messageAmount = messageAmount + 1;
@@ -234,14 +233,14 @@ public class BankController : MonoBehaviour
 	 
 	public List<Friends> allFriends;
 
-	private bool transaction = false;
+	private bool sendPanelOpen = false;
 
 	/// <summary>
-	/// Called twice per send: first from a friend card to open the panel (transaction false), then
-	/// from SendButton to transfer (transaction true).
+	/// Called twice per send: first from a friend card to open the panel (sendPanelOpen false), then
+	/// from SendButton to transfer (sendPanelOpen true).
 	/// </summary>
 	private void BankTransactionButtonPressed(GameObject go, int id){
-		if (transaction) {
+		if (sendPanelOpen) {
 			// Rounds down to a multiple of 10, e.g. 1237 becomes 1230.
 			int sendGold = (int)Slider.value/10*10;
 			mainMenuController.TransferGold (sendGold, allFriends[id].playerId, go);
@@ -294,7 +293,7 @@ public class BankController : MonoBehaviour
 					x = 120;
 				}
 				MyGoldIcon.transform.localPosition = new Vector3 (-x, MyGoldIcon.transform.localPosition.y, MyGoldIcon.transform.localPosition.z);
-				transaction = true;
+				sendPanelOpen = true;
 			}
 		}
 	}
@@ -305,7 +304,7 @@ public class BankController : MonoBehaviour
 	public void BankTransactionBackButtonPressed(){
 		sendGoldScrollView.GetComponent<ScrollRect> ().enabled = true;
 		SendGoldScreen.GetComponent<Animator> ().Play ("Go");
-		transaction = false;
+		sendPanelOpen = false;
 	}
 
 

@@ -706,13 +706,13 @@ public class ProfileMenuController : MonoBehaviour
         // the pack. For example, 13 previews emoji pack 3 and 24 previews card-front Pack4. Only
         // packs 0 to 9 can be addressed.
         int tens = id / 10;
-        int mods = id % 10;
+        int pack = id % 10;
         if (tens == 1)
         {
-            PreviewEmojiItem1.sprite = (Sprite)Resources.Load("Profile/Emojis/emoticon_pack_" + mods + "/emoji_1", typeof(Sprite));
-            PreviewEmojiItem2.sprite = (Sprite)Resources.Load("Profile/Emojis/emoticon_pack_" + mods + "/emoji_2", typeof(Sprite));
-            PreviewEmojiItem3.sprite = (Sprite)Resources.Load("Profile/Emojis/emoticon_pack_" + mods + "/emoji_3", typeof(Sprite));
-            PreviewEmojiItem4.sprite = (Sprite)Resources.Load("Profile/Emojis/emoticon_pack_" + mods + "/emoji_4", typeof(Sprite));
+            PreviewEmojiItem1.sprite = (Sprite)Resources.Load("Profile/Emojis/emoticon_pack_" + pack + "/emoji_1", typeof(Sprite));
+            PreviewEmojiItem2.sprite = (Sprite)Resources.Load("Profile/Emojis/emoticon_pack_" + pack + "/emoji_2", typeof(Sprite));
+            PreviewEmojiItem3.sprite = (Sprite)Resources.Load("Profile/Emojis/emoticon_pack_" + pack + "/emoji_3", typeof(Sprite));
+            PreviewEmojiItem4.sprite = (Sprite)Resources.Load("Profile/Emojis/emoticon_pack_" + pack + "/emoji_4", typeof(Sprite));
             // Child 1 holds the emoji preview and child 2 holds the card preview. Exactly one of
             // them is shown.
             PreviewPopup.transform.GetChild(1).gameObject.SetActive(true);
@@ -720,10 +720,10 @@ public class ProfileMenuController : MonoBehaviour
         }
         else if (tens == 2)
         {
-            PreviewCardItem1.sprite = (Sprite)Resources.Load("Profile/CardFronts/Pack" + mods + "/1", typeof(Sprite));
-            PreviewCardItem2.sprite = (Sprite)Resources.Load("Profile/CardFronts/Pack" + mods + "/2", typeof(Sprite));
-            PreviewCardItem3.sprite = (Sprite)Resources.Load("Profile/CardFronts/Pack" + mods + "/3", typeof(Sprite));
-            PreviewCardItem4.sprite = (Sprite)Resources.Load("Profile/CardFronts/Pack" + mods + "/4", typeof(Sprite));
+            PreviewCardItem1.sprite = (Sprite)Resources.Load("Profile/CardFronts/Pack" + pack + "/1", typeof(Sprite));
+            PreviewCardItem2.sprite = (Sprite)Resources.Load("Profile/CardFronts/Pack" + pack + "/2", typeof(Sprite));
+            PreviewCardItem3.sprite = (Sprite)Resources.Load("Profile/CardFronts/Pack" + pack + "/3", typeof(Sprite));
+            PreviewCardItem4.sprite = (Sprite)Resources.Load("Profile/CardFronts/Pack" + pack + "/4", typeof(Sprite));
             PreviewPopup.transform.GetChild(1).gameObject.SetActive(false);
             PreviewPopup.transform.GetChild(2).gameObject.SetActive(true);
         }

@@ -1438,7 +1438,7 @@ public class SocialController : MonoBehaviour
         GameObject parent = null;
         GameObject parentScroll = null;
         GameObject listBase = null;
-        GameObject siblingMy = null;
+        GameObject dockHolder = null;
         int ranks = 0;
         bool tracked = false;
         GameObject tabTitle = null;
@@ -1453,7 +1453,7 @@ public class SocialController : MonoBehaviour
             parent = socialMenuDailyContent;
             parentScroll = socialMenuDailyScroll;
             listBase = socialDailyListBase;
-            siblingMy = daily;
+            dockHolder = daily;
             ranks = rankDaily;
             tracked = true;
 
@@ -1473,7 +1473,7 @@ public class SocialController : MonoBehaviour
             parent = socialMenuWeeklyContent;
             parentScroll = socialMenuWeeklyScroll;
             listBase = socialWeeklyListBase;
-            siblingMy = weekly;
+            dockHolder = weekly;
             ranks = rankWeekly;
             tracked = true;
 
@@ -1492,7 +1492,7 @@ public class SocialController : MonoBehaviour
             parent = socialMenuAllTimeContent;
             parentScroll = socialMenuAllTimeScroll;
             listBase = socialAllTimeListBase;
-            siblingMy = allTime;
+            dockHolder = allTime;
             ranks = rankAlltime;
             tracked = true;
 
@@ -1511,7 +1511,7 @@ public class SocialController : MonoBehaviour
             parent = socialMenuFriendsTopContent;
             parentScroll = socialMenuFriendsTopScroll;
             listBase = socialFriendListBase;
-            siblingMy = friends;
+            dockHolder = friends;
             ranks = rankFriends;
             tracked = true;
 
@@ -1636,7 +1636,7 @@ public class SocialController : MonoBehaviour
                 if (!is_rectTransformsOverlap(Camera.main, parent.transform.GetChild(ranks - 2).GetComponent<RectTransform>(), parentScroll.transform.GetChild(1).GetComponent<RectTransform>(), type) && bottomInList && !bottomDocked)
                 {
                     Debug.Log("12");
-                    me.transform.SetParent(siblingMy.transform, false);
+                    me.transform.SetParent(dockHolder.transform, false);
                     // Bottom-right anchors (1,0) are the docked layout at the bottom.
                     me.GetComponent<RectTransform>().anchorMin = new Vector2(1, 0);
                     me.GetComponent<RectTransform>().anchorMax = new Vector2(1, 0);
@@ -1718,7 +1718,7 @@ public class SocialController : MonoBehaviour
                     // 100 reference units at 1080 height are scaled to the real screen. Example:
                     // Screen.height 2160 gives 200 pixels below the title.
                     var newpos = tabTitle.transform.position - new Vector3(0, 100 * Screen.height / 1080, 0);
-                    me.transform.SetParent(siblingMy.transform, false);
+                    me.transform.SetParent(dockHolder.transform, false);
                     // Anchors (1, 0.5) are used for the top dock, unlike the (1, 0) bottom dock.
                     me.GetComponent<RectTransform>().anchorMin = new Vector2(1, 0.5f);
                     me.GetComponent<RectTransform>().anchorMax = new Vector2(1, 0.5f);
@@ -1840,7 +1840,7 @@ public class SocialController : MonoBehaviour
         GameObject parent = null;
         GameObject parentScroll = null;
         GameObject listBase = null;
-        GameObject siblingMy = null;
+        GameObject dockHolder = null;
         int ranks = 0;
 
         if (isMeThereDaily && type == 0)
@@ -1849,7 +1849,7 @@ public class SocialController : MonoBehaviour
             parent = socialMenuDailyContent;
             parentScroll = socialMenuDailyScroll;
             listBase = socialDailyListBase;
-            siblingMy = daily;
+            dockHolder = daily;
             ranks = rankDaily;
         }
 
@@ -1859,7 +1859,7 @@ public class SocialController : MonoBehaviour
             parent = socialMenuWeeklyContent;
             parentScroll = socialMenuWeeklyScroll;
             listBase = socialWeeklyListBase;
-            siblingMy = weekly;
+            dockHolder = weekly;
             ranks = rankWeekly;
         }
 
@@ -1869,7 +1869,7 @@ public class SocialController : MonoBehaviour
             parent = socialMenuAllTimeContent;
             parentScroll = socialMenuAllTimeScroll;
             listBase = socialAllTimeListBase;
-            siblingMy = allTime;
+            dockHolder = allTime;
             ranks = rankAlltime;
         }
 
@@ -1879,7 +1879,7 @@ public class SocialController : MonoBehaviour
             parent = socialMenuFriendsTopContent;
             parentScroll = socialMenuFriendsTopScroll;
             listBase = socialFriendListBase;
-            siblingMy = friends;
+            dockHolder = friends;
             ranks = rankFriends;
         }
 

@@ -1094,15 +1094,15 @@ public class MainMenuController : MonoBehaviour
 
 			for (int i = 0; i < helpMenuFAQContentInside.transform.childCount; i++)
 			{
-				Transform tempTransform = helpMenuFAQContentInside.transform.GetChild(i);
+				Transform entry = helpMenuFAQContentInside.transform.GetChild(i);
 				if(i == index)
 				{
-					Transform tempTransform2 = tempTransform.GetChild(0).GetChild(0);
-					StartCoroutine(MoveRotateFast(tempTransform2.gameObject, new Vector3(tempTransform2.localPosition.x, tempTransform2.localPosition.y - 236f, tempTransform2.localPosition.z)));
+					Transform entryContent = entry.GetChild(0).GetChild(0);
+					StartCoroutine(MoveRotateFast(entryContent.gameObject, new Vector3(entryContent.localPosition.x, entryContent.localPosition.y - 236f, entryContent.localPosition.z)));
 				}
 				else if(i > index)
 				{
-					StartCoroutine(MoveRotateFastFAQ(tempTransform.gameObject, new Vector3(tempTransform.localPosition.x, tempTransform.localPosition.y - 236f, tempTransform.localPosition.z)));
+					StartCoroutine(MoveRotateFastFAQ(entry.gameObject, new Vector3(entry.localPosition.x, entry.localPosition.y - 236f, entry.localPosition.z)));
 				}
 			}
 		}
@@ -1112,15 +1112,15 @@ public class MainMenuController : MonoBehaviour
 
 			for (int i = 0; i < helpMenuFAQContentInside.transform.childCount; i++)
 			{
-				Transform tempTransform = helpMenuFAQContentInside.transform.GetChild(i);
+				Transform entry = helpMenuFAQContentInside.transform.GetChild(i);
 				if(i == index)
 				{
-					Transform tempTransform2 = tempTransform.GetChild(0).GetChild(0);
-					StartCoroutine(MoveRotateFast(tempTransform2.gameObject, new Vector3(tempTransform2.localPosition.x, tempTransform2.localPosition.y + 236f, tempTransform2.localPosition.z)));
+					Transform entryContent = entry.GetChild(0).GetChild(0);
+					StartCoroutine(MoveRotateFast(entryContent.gameObject, new Vector3(entryContent.localPosition.x, entryContent.localPosition.y + 236f, entryContent.localPosition.z)));
 				}
 				if(i > index)
 				{
-					StartCoroutine(MoveRotateFastFAQ(tempTransform.gameObject, new Vector3(tempTransform.localPosition.x, tempTransform.localPosition.y + 236f, tempTransform.localPosition.z)));
+					StartCoroutine(MoveRotateFastFAQ(entry.gameObject, new Vector3(entry.localPosition.x, entry.localPosition.y + 236f, entry.localPosition.z)));
 				}
 			}
 		}

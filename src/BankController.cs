@@ -98,42 +98,42 @@ public class BankController : MonoBehaviour
 			}
 			//insert
 			for (int i=0; i<lineNumberBank; i++) {
-				int plus = 4 * i;
+				int rowStart = 4 * i;
 				for (int j=0; j<4; j++) {
 					// Copying loop values into locals makes each click listener capture its own
 					// friend index rather than the loop's final value.
-					int jPlus = j;
+					int column = j;
 					InboxFriendItem friendItem = Instantiate (sendGoldFriendCard).GetComponent<InboxFriendItem> ();
 					friendItem.SendGiftObj.SetActive (true);
-					friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + allFriends[plus + jPlus].frameId, typeof(Sprite));
-					friendItem.Charm.sprite = (Sprite)Resources.Load ("Profile/Charms/" + allFriends[plus + jPlus].charmId, typeof(Sprite));
-					friendItem.Level.text = allFriends[plus + jPlus].level.ToString ();
-					Utilities.InsertName (allFriends [plus + jPlus].displayName, friendItem.Name);
-					StartCoroutine (Utilities.LoadImage (allFriends [plus + jPlus].imageUrl, friendItem.Avatar));
+					friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + allFriends[rowStart + column].frameId, typeof(Sprite));
+					friendItem.Charm.sprite = (Sprite)Resources.Load ("Profile/Charms/" + allFriends[rowStart + column].charmId, typeof(Sprite));
+					friendItem.Level.text = allFriends[rowStart + column].level.ToString ();
+					Utilities.InsertName (allFriends [rowStart + column].displayName, friendItem.Name);
+					StartCoroutine (Utilities.LoadImage (allFriends [rowStart + column].imageUrl, friendItem.Avatar));
 					// The index refers to allFriends as sorted here, so allFriends must not be
 					// reordered or rebuilt while cards exist.
-					friendItem.Button.onClick.AddListener (() => BankTransactionButtonPressed (friendItem.gameObject, plus + jPlus));
+					friendItem.Button.onClick.AddListener (() => BankTransactionButtonPressed (friendItem.gameObject, rowStart + column));
 					friendItem.transform.SetParent (sendGoldContent.transform, false);
 					// Cards sit 360 apart horizontally and 460 apart vertically, offset from the
 					// template card's position.
-					friendItem.transform.localPosition = new Vector3 (sendGoldFriendCard.transform.localPosition.x + jPlus * 360, sendGoldFriendCard.transform.localPosition.y - i * 460, sendGoldFriendCard.transform.localPosition.z);
+					friendItem.transform.localPosition = new Vector3 (sendGoldFriendCard.transform.localPosition.x + column * 360, sendGoldFriendCard.transform.localPosition.y - i * 460, sendGoldFriendCard.transform.localPosition.z);
 					friendItem.gameObject.SetActive (true);
 				}
 			}
 			// Places the leftover friends on one extra row below the full rows.
 			for (int i=0; i<elementsRestBank; i++) {
-				int jPlus = i;
+				int column = i;
 				InboxFriendItem friendItem = Instantiate (sendGoldFriendCard).GetComponent<InboxFriendItem> ();
 				friendItem.gameObject.SetActive (true);
 				friendItem.SendGiftObj.SetActive (true);
-				friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + allFriends[(4 * lineNumberBank) + jPlus].frameId, typeof(Sprite));
-				friendItem.Charm.sprite = (Sprite)Resources.Load ("Profile/Charms/" + allFriends[(4 * lineNumberBank) + jPlus].charmId, typeof(Sprite));
-				friendItem.Level.text = allFriends[(4 * lineNumberBank) + jPlus].level.ToString ();
-				Utilities.InsertName (allFriends [(4 * lineNumberBank) + jPlus].displayName, friendItem.Name);
-				StartCoroutine (Utilities.LoadImage (allFriends [(4 * lineNumberBank) + jPlus].imageUrl, friendItem.Avatar));
-				friendItem.Button.onClick.AddListener (() => BankTransactionButtonPressed (friendItem.gameObject, (4 * lineNumberBank) + jPlus));
+				friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + allFriends[(4 * lineNumberBank) + column].frameId, typeof(Sprite));
+				friendItem.Charm.sprite = (Sprite)Resources.Load ("Profile/Charms/" + allFriends[(4 * lineNumberBank) + column].charmId, typeof(Sprite));
+				friendItem.Level.text = allFriends[(4 * lineNumberBank) + column].level.ToString ();
+				Utilities.InsertName (allFriends [(4 * lineNumberBank) + column].displayName, friendItem.Name);
+				StartCoroutine (Utilities.LoadImage (allFriends [(4 * lineNumberBank) + column].imageUrl, friendItem.Avatar));
+				friendItem.Button.onClick.AddListener (() => BankTransactionButtonPressed (friendItem.gameObject, (4 * lineNumberBank) + column));
 				friendItem.transform.SetParent (sendGoldContent.transform, false);
-				friendItem.transform.localPosition = new Vector3 (sendGoldFriendCard.transform.localPosition.x + jPlus * 360, sendGoldFriendCard.transform.localPosition.y - lineNumberBank * 460, sendGoldFriendCard.transform.localPosition.z);
+				friendItem.transform.localPosition = new Vector3 (sendGoldFriendCard.transform.localPosition.x + column * 360, sendGoldFriendCard.transform.localPosition.y - lineNumberBank * 460, sendGoldFriendCard.transform.localPosition.z);
 
 			}
 			bankBool = false;

@@ -98,42 +98,42 @@ public class BankController : MonoBehaviour
 			}
 			//insert
 			for (int i=0; i<lineNumberBank; i++) {
-				int plus = 4 * i;
+				int rowStart = 4 * i;
 				for (int j=0; j<4; j++) {
 					// Copying loop values into locals makes each click listener capture its own
 					// friend index rather than the loop's final value.
-					int jPlus = j;
-					InboxFriendItem friendItem = (Instantiate (sendGoldFriendCard) as GameObject).GetComponent<InboxFriendItem> ();
+					int column = j;
+					InboxFriendItem friendItem = Instantiate (sendGoldFriendCard).GetComponent<InboxFriendItem> ();
 					friendItem.SendGiftObj.SetActive (true);
-					friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + allFriends[plus + jPlus].frameId, typeof(Sprite));
-					friendItem.Charm.sprite = (Sprite)Resources.Load ("Profile/Charms/" + allFriends[plus + jPlus].charmId, typeof(Sprite));
-					friendItem.Level.text = allFriends[plus + jPlus].level.ToString ();
-					Utilities.InsertName (allFriends [plus + jPlus].displayName, friendItem.Name);
-					StartCoroutine (Utilities.LoadImage (allFriends [plus + jPlus].imageUrl, friendItem.Avatar));
+					friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + allFriends[rowStart + column].frameId, typeof(Sprite));
+					friendItem.Charm.sprite = (Sprite)Resources.Load ("Profile/Charms/" + allFriends[rowStart + column].charmId, typeof(Sprite));
+					friendItem.Level.text = allFriends[rowStart + column].level.ToString ();
+					Utilities.InsertName (allFriends [rowStart + column].displayName, friendItem.Name);
+					StartCoroutine (Utilities.LoadImage (allFriends [rowStart + column].imageUrl, friendItem.Avatar));
 					// The index refers to allFriends as sorted here, so allFriends must not be
 					// reordered or rebuilt while cards exist.
-					friendItem.Button.onClick.AddListener (() => BankTransactionButtonPressed (friendItem.gameObject, plus + jPlus));
+					friendItem.Button.onClick.AddListener (() => BankTransactionButtonPressed (friendItem.gameObject, rowStart + column));
 					friendItem.transform.SetParent (sendGoldContent.transform, false);
 					// Cards sit 360 apart horizontally and 460 apart vertically, offset from the
 					// template card's position.
-					friendItem.transform.localPosition = new Vector3 (sendGoldFriendCard.transform.localPosition.x + jPlus * 360, sendGoldFriendCard.transform.localPosition.y - i * 460, sendGoldFriendCard.transform.localPosition.z);
+					friendItem.transform.localPosition = new Vector3 (sendGoldFriendCard.transform.localPosition.x + column * 360, sendGoldFriendCard.transform.localPosition.y - i * 460, sendGoldFriendCard.transform.localPosition.z);
 					friendItem.gameObject.SetActive (true);
 				}
 			}
 			// Places the leftover friends on one extra row below the full rows.
 			for (int i=0; i<elementsRestBank; i++) {
-				int jPlus = i;
-				InboxFriendItem friendItem = (Instantiate (sendGoldFriendCard) as GameObject).GetComponent<InboxFriendItem> ();
+				int column = i;
+				InboxFriendItem friendItem = Instantiate (sendGoldFriendCard).GetComponent<InboxFriendItem> ();
 				friendItem.gameObject.SetActive (true);
 				friendItem.SendGiftObj.SetActive (true);
-				friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + allFriends[(4 * lineNumberBank) + jPlus].frameId, typeof(Sprite));
-				friendItem.Charm.sprite = (Sprite)Resources.Load ("Profile/Charms/" + allFriends[(4 * lineNumberBank) + jPlus].charmId, typeof(Sprite));
-				friendItem.Level.text = allFriends[(4 * lineNumberBank) + jPlus].level.ToString ();
-				Utilities.InsertName (allFriends [(4 * lineNumberBank) + jPlus].displayName, friendItem.Name);
-				StartCoroutine (Utilities.LoadImage (allFriends [(4 * lineNumberBank) + jPlus].imageUrl, friendItem.Avatar));
-				friendItem.Button.onClick.AddListener (() => BankTransactionButtonPressed (friendItem.gameObject, (4 * lineNumberBank) + jPlus));
+				friendItem.Frame.sprite = (Sprite)Resources.Load ("Profile/Frames/" + allFriends[(4 * lineNumberBank) + column].frameId, typeof(Sprite));
+				friendItem.Charm.sprite = (Sprite)Resources.Load ("Profile/Charms/" + allFriends[(4 * lineNumberBank) + column].charmId, typeof(Sprite));
+				friendItem.Level.text = allFriends[(4 * lineNumberBank) + column].level.ToString ();
+				Utilities.InsertName (allFriends [(4 * lineNumberBank) + column].displayName, friendItem.Name);
+				StartCoroutine (Utilities.LoadImage (allFriends [(4 * lineNumberBank) + column].imageUrl, friendItem.Avatar));
+				friendItem.Button.onClick.AddListener (() => BankTransactionButtonPressed (friendItem.gameObject, (4 * lineNumberBank) + column));
 				friendItem.transform.SetParent (sendGoldContent.transform, false);
-				friendItem.transform.localPosition = new Vector3 (sendGoldFriendCard.transform.localPosition.x + jPlus * 360, sendGoldFriendCard.transform.localPosition.y - lineNumberBank * 460, sendGoldFriendCard.transform.localPosition.z);
+				friendItem.transform.localPosition = new Vector3 (sendGoldFriendCard.transform.localPosition.x + column * 360, sendGoldFriendCard.transform.localPosition.y - lineNumberBank * 460, sendGoldFriendCard.transform.localPosition.z);
 
 			}
 			bankBool = false;
@@ -211,9 +211,8 @@ public class BankController : MonoBehaviour
 		bankRect.sizeDelta = new Vector2 (bankRect.sizeDelta.x, 200);
 		int messageAmount = 0;
 		for (int i = 0; i < MonoSingleton<UltimateController>.Instance.inboxClass.transactions.Count; i++) {
-			int itemPlus = i;
-			InboxItem inboxItem = (Instantiate (transactionBase) as GameObject).GetComponent<InboxItem> ();
-			Utilities.InsertGold (inboxItem.Gold, MonoSingleton<UltimateController>.Instance.inboxClass.transactions[itemPlus].receiverGold);
+			InboxItem inboxItem = Instantiate (transactionBase).GetComponent<InboxItem> ();
+			Utilities.InsertGold (inboxItem.Gold, MonoSingleton<UltimateController>.Instance.inboxClass.transactions[i].receiverGold);
 			Utilities.InsertName (MonoSingleton<UltimateController>.Instance.inboxClass.transactions[i].extra.senderName, inboxItem.Name);
 
 			// Empty or null image URLs are skipped, leaving the prefab's default avatar.
@@ -222,10 +221,10 @@ public class BankController : MonoBehaviour
 			}
 			inboxItem.transform.SetParent (transactionsContent.transform, false);
 			Debug.Log ("messageAmount: " + messageAmount);
-			Debug.Log ("go1.transform.localPosition: " + inboxItem.transform.localPosition);
+			Debug.Log ("inboxItem.transform.localPosition: " + inboxItem.transform.localPosition);
 			Debug.Log ("transactionBase.transform.localPosition: " + transactionBase.transform.localPosition);
 			inboxItem.transform.localPosition = new Vector3 (transactionBase.transform.localPosition.x, transactionBase.transform.localPosition.y - messageAmount * 200, transactionBase.transform.localPosition.z);
-			Debug.Log ("go1.transform.localPosition: " + inboxItem.transform.localPosition);
+			Debug.Log ("inboxItem.transform.localPosition: " + inboxItem.transform.localPosition);
 			inboxItem.gameObject.SetActive (true);
 			bankRect.sizeDelta = new Vector2 (bankRect.sizeDelta.x, bankRect.sizeDelta.y + 200);
 			messageAmount = messageAmount + 1;
@@ -234,14 +233,14 @@ public class BankController : MonoBehaviour
 	 
 	public List<Friends> allFriends;
 
-	private bool transaction = false;
+	private bool sendPanelOpen = false;
 
 	/// <summary>
-	/// Called twice per send: first from a friend card to open the panel (transaction false), then
-	/// from SendButton to transfer (transaction true).
+	/// Called twice per send: first from a friend card to open the panel (sendPanelOpen false), then
+	/// from SendButton to transfer (sendPanelOpen true).
 	/// </summary>
 	private void BankTransactionButtonPressed(GameObject go, int id){
-		if (transaction) {
+		if (sendPanelOpen) {
 			// Rounds down to a multiple of 10, e.g. 1237 becomes 1230.
 			int sendGold = (int)Slider.value/10*10;
 			mainMenuController.TransferGold (sendGold, allFriends[id].playerId, go);
@@ -294,7 +293,7 @@ public class BankController : MonoBehaviour
 					x = 120;
 				}
 				MyGoldIcon.transform.localPosition = new Vector3 (-x, MyGoldIcon.transform.localPosition.y, MyGoldIcon.transform.localPosition.z);
-				transaction = true;
+				sendPanelOpen = true;
 			}
 		}
 	}
@@ -305,7 +304,7 @@ public class BankController : MonoBehaviour
 	public void BankTransactionBackButtonPressed(){
 		sendGoldScrollView.GetComponent<ScrollRect> ().enabled = true;
 		SendGoldScreen.GetComponent<Animator> ().Play ("Go");
-		transaction = false;
+		sendPanelOpen = false;
 	}
 
 

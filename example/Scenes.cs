@@ -173,7 +173,7 @@ public static class Scenes
 	{
 		InGameController t = Find<InGameController>();
 		t.CardArray = Deck("v1");
-		for (int v = 2; v <= 5; v++) Deck("v" + v);   // the other card faces OhNo may load
+		for (int v = 2; v <= 5; v++) Deck("v" + v);   // the other card faces LoadCardFronts may load
 		EngineHost.Placeholder("deckItem", t.deckBase.transform);
 		t.settingObjects = Objects("setting", 6).ToList();
 		t.oppoStats = Items<Text>("oppoStat", 6);
@@ -193,7 +193,7 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// The 52 card prefabs of a card face, as OhNo loads them from Resources (cards_v1/sinekAce_v1 ...): the Cards values,
+	/// The 52 card prefabs of a card face, as LoadCardFronts loads them from Resources (cards_v1/sinekAce_v1 ...): the Cards values,
 	/// a collider, and seven drawn children, the last three the set marks, hidden.
 	/// </summary>
 	static List<GameObject> Deck(string version)

@@ -80,7 +80,7 @@ public partial class InGameController : MonoBehaviour {
             // sent twice.
             nonDeadWoodsCards.Remove(discardCard);
 
-            CardConverter(cardSet2, nonDeadWoodsCards);
+            ConvertCards(cardSet2, nonDeadWoodsCards);
 
             string handJson = FSerializer.ToJson(cardSet2);
 
@@ -179,7 +179,7 @@ public partial class InGameController : MonoBehaviour {
         if (!passButton.activeSelf)
         {
             CalculateScore();
-            CalculateScore2();
+            CalculateDeadwoodScore();
 
             CheckKnock(currentScore);
         }

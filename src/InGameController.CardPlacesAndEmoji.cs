@@ -452,7 +452,7 @@ public partial class InGameController : MonoBehaviour
     /// Grows x and y scale by (end - begin) over ten equal steps spread across time. The begin and
     /// type values are not used for the result.
     /// </summary>
-    IEnumerator ChangeFloat(GameObject go, float begin, float end, float time, string type)
+    IEnumerator GrowScale(GameObject go, float begin, float end, float time, string type)
     {
 
         float diff = (end - begin) / 10;
@@ -675,7 +675,7 @@ public partial class InGameController : MonoBehaviour
         MiddleButtonAnim.Play("KnockGo");
         if (UltimateController.Instance.noServerGame)
         {
-            UltimateController.Instance.gameState = gameStates.EndGame;
+            UltimateController.Instance.gameState = GameStates.EndGame;
             for (int a = 0; a < UltimateController.Instance.myCards.Count; a++)
             {
                 UltimateController.Instance.myCards[a].GetComponent<BoxCollider2D>().enabled = false;
@@ -687,7 +687,7 @@ public partial class InGameController : MonoBehaviour
         {
             // GinKnockTimeoutFlag is set before the message goes out.
             UltimateController.Instance.GinKnockTimeoutFlag = true;
-            UltimateController.Instance.gameState = gameStates.EndGame;
+            UltimateController.Instance.gameState = GameStates.EndGame;
             List<CardInfoNoServer> lic = new List<CardInfoNoServer>();
             // The card chosen by FindDiscardCard is taken from deadwoods as the knock discard. It
             // goes in key 2, and the rest of the hand goes in key 1 as JSON, under code 205.
@@ -701,7 +701,7 @@ public partial class InGameController : MonoBehaviour
                 tempMyCards.Add(UltimateController.Instance.myCards[a]);
             }
             tempMyCards.Remove(target);
-            CardConverter(lic, tempMyCards);
+            ConvertCards(lic, tempMyCards);
             string knockingDeadCard = FSerializer.ToJson(lic);
             Debug.Log(knockingCard);
             Debug.Log(knockingDeadCard);

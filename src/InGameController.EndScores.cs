@@ -375,7 +375,7 @@ public partial class InGameController : MonoBehaviour
                             // it.
                             float y = mySets[i][0].transform.localPosition.y <= -2.6f ? -2.5f : -2.8f;
                             enemyDeadwoodsEnd[t].GetComponent<Cards>().IncreasesortingOrder(index2);
-                            StartCoroutine(MoveRotate2(enemyDeadwoodsEnd[t],
+                            StartCoroutine(MoveRotateNoLock(enemyDeadwoodsEnd[t],
                                 new Vector3(mySets[i][0].transform.localPosition.x - 0.5f, y, 0),
                                 new Vector3(0, 0, 0), "EndCard", false, 0.1f));
 
@@ -428,7 +428,7 @@ public partial class InGameController : MonoBehaviour
                             float y = mySets[i][aftersize - (count + 1)].transform.localPosition.y <= -2.6f ? -2.5f : -2.8f;
                             enemyDeadwoodsEnd[t].GetComponent<Cards>().IncreasesortingOrder(sortingOrderCount);
 
-                            StartCoroutine(MoveRotate2(enemyDeadwoodsEnd[t],
+                            StartCoroutine(MoveRotateNoLock(enemyDeadwoodsEnd[t],
                                 new Vector3(
                                     mySets[i][aftersize - (count + 1)].transform.localPosition.x + 0.5f, y,
                                     0),
@@ -492,7 +492,7 @@ public partial class InGameController : MonoBehaviour
                             float y = enemySetsEnd[i][0].transform.localPosition.y <= 2.6f ? 2.8f : 2.5f;
                             myDeadwoods[t].GetComponent<Cards>().IncreasesortingOrder(index2);
 
-                            StartCoroutine(MoveRotate2(myDeadwoods[t],
+                            StartCoroutine(MoveRotateNoLock(myDeadwoods[t],
                                 new Vector3(
                                     enemySetsEnd[i][0].transform.localPosition.x - 0.5f, y, 0),
                                 new Vector3(0, 0, 0), "EndCard", false, 0.1f));
@@ -534,7 +534,7 @@ public partial class InGameController : MonoBehaviour
                             float y = enemySetsEnd[i][aftersize - (count + 1)].transform.localPosition.y <= 2.6f ? 2.8f : 2.5f;
                             myDeadwoods[t].GetComponent<Cards>().IncreasesortingOrder(renderCount);
 
-                            StartCoroutine(MoveRotate2(myDeadwoods[t],
+                            StartCoroutine(MoveRotateNoLock(myDeadwoods[t],
                                 new Vector3(
                                     enemySetsEnd[i][aftersize - (count + 1)].transform.localPosition.x + 0.5f, y,
                                     0),
@@ -588,7 +588,7 @@ public partial class InGameController : MonoBehaviour
 
                 // x steps 0.5 per card from -5.1. The start delay grows 1/30 s per card and starts
                 // at -1/30 s for the first card.
-                StartCoroutine(MoveRotate2(x, new Vector3(-5.1f + a * 1f / 2f, dest, 0), new Vector3(0, 0, 0), "EndCard", true, (float) orderInLayer * 2 / 60 - 1f / 30f));
+                StartCoroutine(MoveRotateNoLock(x, new Vector3(-5.1f + a * 1f / 2f, dest, 0), new Vector3(0, 0, 0), "EndCard", true, (float) orderInLayer * 2 / 60 - 1f / 30f));
                 a += 1;
                 b += 1;
                 orderInLayer += 1;
@@ -641,7 +641,7 @@ public partial class InGameController : MonoBehaviour
 
             var dest = upDown * 2.65f + Mathf.Pow(-1, b) * 0.15f;
 
-            StartCoroutine(MoveRotate2(x, new Vector3(-5.1f + a * 1f / 2f, dest, 0), new Vector3(0, 0, 0), "EndCard", true, (float) orderInLayer * 2 / 60 - 1f / 30f));
+            StartCoroutine(MoveRotateNoLock(x, new Vector3(-5.1f + a * 1f / 2f, dest, 0), new Vector3(0, 0, 0), "EndCard", true, (float) orderInLayer * 2 / 60 - 1f / 30f));
             a += 1;
             b += 1;
             orderInLayer += 1;

@@ -314,7 +314,7 @@ public partial class InGameController : MonoBehaviour {
                         onTable = MonoSingleton<UltimateController>.Instance.enemyDeadwoods[i];
                     }
                 }
-                cardToBeDiscarded = CardTemp3 (onTable);
+                cardToBeDiscarded = ToNoServerCard (onTable);
                 Destroy (blank);
                 noServerEndResult = gameEnds.Tie;
                 NoServerGameEnd (-1);
@@ -364,7 +364,7 @@ public partial class InGameController : MonoBehaviour {
                     onTable = MonoSingleton<UltimateController>.Instance.enemyDeadwoods[i];
                 }
             }
-            cardToBeDiscarded = CardTemp3 (onTable);
+            cardToBeDiscarded = ToNoServerCard (onTable);
             Destroy (blank);
             noServerEndResult = gameEnds.Tie;
             NoServerGameEnd (-1);
@@ -562,7 +562,7 @@ public partial class InGameController : MonoBehaviour {
                         onTable = MonoSingleton<UltimateController>.Instance.enemyDeadwoods[i];
                     }
                 }
-                cardToBeDiscarded = CardTemp3 (onTable);
+                cardToBeDiscarded = ToNoServerCard (onTable);
                 Destroy (blank);
                 noServerEndResult = gameEnds.Tie;
                 NoServerGameEnd (-1);

@@ -10,7 +10,7 @@ public partial class InGameController : MonoBehaviour
     /// <summary>
     /// Named game states. A knock ends the hand in state 5, as the computer's knock does.
     /// </summary>
-    static class gameStates
+    static class GameStates
     {
         public const int EndGame = 5;
     }
@@ -46,8 +46,8 @@ public partial class InGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// CardArray index of a server card, in the order OhNo fills it: blocks of 13 per suit, Ace
-    /// first. For example karo 3 (suit 2, rank 3) is 13 + 2 = 15.
+    /// CardArray index of a server card, in the order LoadCardFronts fills it: blocks of 13 per
+    /// suit, Ace first. For example karo 3 (suit 2, rank 3) is 13 + 2 = 15.
     /// </summary>
     public int ServerCardToIndex(CardInfo card)
     {
@@ -71,16 +71,11 @@ public partial class InGameController : MonoBehaviour
         return serverCard;
     }
 
-    void CardConverter(List<CardInfoNoServer> cards, List<GameObject> convert)
-    {
-        CardConverter3(cards, convert);
-    }
-
     /// <summary>
     /// The discard sent with a tie. The tie code passes a blank object when the computer has no
     /// deadwood; that gives an empty card.
     /// </summary>
-    CardInfoNoServer CardTemp3(GameObject card)
+    CardInfoNoServer ToNoServerCard(GameObject card)
     {
         CardInfoNoServer cardInfo = new CardInfoNoServer();
         Cards cards = card.GetComponent<Cards>();
@@ -95,7 +90,7 @@ public partial class InGameController : MonoBehaviour
 
     /// <summary>
     /// Index in deadwoods of the card a knock or gin throws away: the highest one, which the score
-    /// leaves out (the later one on a tie, as CalculateScore2 takes it).
+    /// leaves out (the later one on a tie, as CalculateDeadwoodScore takes it).
     /// </summary>
     int FindDiscardCard()
     {

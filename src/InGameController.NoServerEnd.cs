@@ -26,8 +26,8 @@ public partial class InGameController : MonoBehaviour
 
             List<CardInfoNoServer> myCardsConverted = new List<CardInfoNoServer>();
             List<CardInfoNoServer> oppoCardsConverted = new List<CardInfoNoServer>();
-            CardConverter1(myCardsConverted);
-            CardConverter2(oppoCardsConverted);
+            ConvertMyHand(myCardsConverted);
+            ConvertEnemyHand(oppoCardsConverted);
 
             NoServerPlayer2 player = new NoServerPlayer2();
             NoServerPlayer2 bot = new NoServerPlayer2();
@@ -87,8 +87,8 @@ public partial class InGameController : MonoBehaviour
 
             List<CardInfoNoServer> myCardsConverted = new List<CardInfoNoServer>();
             List<CardInfoNoServer> oppoCardsConverted = new List<CardInfoNoServer>();
-            CardConverter1(myCardsConverted);
-            CardConverter2(oppoCardsConverted);
+            ConvertMyHand(myCardsConverted);
+            ConvertEnemyHand(oppoCardsConverted);
 
             NoServerPlayer2 player = new NoServerPlayer2();
             NoServerPlayer2 bot = new NoServerPlayer2();
@@ -116,7 +116,7 @@ public partial class InGameController : MonoBehaviour
     /// Converts the player's hand objects into request cards, in hand order. Suit strings other
     /// than the four listed leave suit at its default value.
     /// </summary>
-    void CardConverter1(List<CardInfoNoServer> cards)
+    void ConvertMyHand(List<CardInfoNoServer> cards)
     {
         for (int i = 0; i < UltimateController.Instance.myCards.Count; i++)
         {
@@ -144,10 +144,10 @@ public partial class InGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Converts the opponent's hand into request cards. Unlike CardConverter1, it can change the
+    /// Converts the opponent's hand into request cards. Unlike ConvertMyHand, it can change the
     /// game state before converting.
     /// </summary>
-    void CardConverter2(List<CardInfoNoServer> cards)
+    void ConvertEnemyHand(List<CardInfoNoServer> cards)
     {
         // With 9 cards the opponent is mid-turn, having discarded but not yet drawn. The next card
         // of the shuffled array is dealt to it so a 10-card hand is sent. This moves
@@ -187,10 +187,10 @@ public partial class InGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Same conversion as CardConverter1, but for any list of card objects. An empty list adds
+    /// Same conversion as ConvertMyHand, but for any list of card objects. An empty list adds
     /// nothing.
     /// </summary>
-    void CardConverter3(List<CardInfoNoServer> cards, List<GameObject> convert)
+    void ConvertCards(List<CardInfoNoServer> cards, List<GameObject> convert)
     {
         for (int i = 0; i < convert.Count; i++)
         {
@@ -221,7 +221,7 @@ public partial class InGameController : MonoBehaviour
     /// Flattens the list of sets into one card list. The set boundaries are lost, so the logged
     /// sets show only which cards were in some set.
     /// </summary>
-    void CardConverter4(List<CardInfoNoServer> cards, List<List<GameObject>> convert)
+    void ConvertSets(List<CardInfoNoServer> cards, List<List<GameObject>> convert)
     {
         for (int j = 0; j < convert.Count; j++)
         {
@@ -358,10 +358,10 @@ public partial class InGameController : MonoBehaviour
                 List<CardInfoNoServer> myCardsConvert = new List<CardInfoNoServer>();
                 List<CardInfoNoServer> enemyCardsConvert = new List<CardInfoNoServer>();
 
-                CardConverter3(deadwoodsConvert, UltimateController.Instance.deadwoods);
-                CardConverter3(myCardsConvert, UltimateController.Instance.myCards);
-                CardConverter3(enemyCardsConvert, UltimateController.Instance.enemyCard);
-                CardConverter4(setsConvert, UltimateController.Instance.sets);
+                ConvertCards(deadwoodsConvert, UltimateController.Instance.deadwoods);
+                ConvertCards(myCardsConvert, UltimateController.Instance.myCards);
+                ConvertCards(enemyCardsConvert, UltimateController.Instance.enemyCard);
+                ConvertSets(setsConvert, UltimateController.Instance.sets);
 
                 deadwoods.cards = deadwoodsConvert;
                 sets.cards = setsConvert;
@@ -554,10 +554,10 @@ public partial class InGameController : MonoBehaviour
                         List<CardInfoNoServer> myCardsConvert = new List<CardInfoNoServer>();
                         List<CardInfoNoServer> enemyCardsConvert = new List<CardInfoNoServer>();
 
-                        CardConverter3(deadwoodsConvert, UltimateController.Instance.deadwoods);
-                        CardConverter3(myCardsConvert, UltimateController.Instance.myCards);
-                        CardConverter3(enemyCardsConvert, UltimateController.Instance.enemyCard);
-                        CardConverter4(setsConvert, UltimateController.Instance.sets);
+                        ConvertCards(deadwoodsConvert, UltimateController.Instance.deadwoods);
+                        ConvertCards(myCardsConvert, UltimateController.Instance.myCards);
+                        ConvertCards(enemyCardsConvert, UltimateController.Instance.enemyCard);
+                        ConvertSets(setsConvert, UltimateController.Instance.sets);
 
                         deadwoods.cards = deadwoodsConvert;
                         sets.cards = setsConvert;
@@ -619,10 +619,10 @@ public partial class InGameController : MonoBehaviour
                 List<CardInfoNoServer> myCardsConvert2 = new List<CardInfoNoServer>();
                 List<CardInfoNoServer> enemyCardsConvert2 = new List<CardInfoNoServer>();
 
-                CardConverter3(deadwoodsConvert2, UltimateController.Instance.deadwoods);
-                CardConverter3(myCardsConvert2, UltimateController.Instance.myCards);
-                CardConverter3(enemyCardsConvert2, UltimateController.Instance.enemyCard);
-                CardConverter4(setsConvert2, UltimateController.Instance.sets);
+                ConvertCards(deadwoodsConvert2, UltimateController.Instance.deadwoods);
+                ConvertCards(myCardsConvert2, UltimateController.Instance.myCards);
+                ConvertCards(enemyCardsConvert2, UltimateController.Instance.enemyCard);
+                ConvertSets(setsConvert2, UltimateController.Instance.sets);
 
 
 

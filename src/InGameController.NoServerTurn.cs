@@ -84,11 +84,11 @@ public partial class InGameController : MonoBehaviour
 				UltimateController.Instance.myCards[i].GetComponent<Cards>().IncreasesortingOrder(i * 3 +3);
                 if (UltimateController.Instance.myCards.Count == 10)
                 {
-                    StartCoroutine(MoveRotate2(UltimateController.Instance.myCards[i], cardPositions[i], cardRotations[i], "OnHand",false,0.1f));
+                    StartCoroutine(MoveRotateNoLock(UltimateController.Instance.myCards[i], cardPositions[i], cardRotations[i], "OnHand",false,0.1f));
                 }
                 else
                 {
-                    StartCoroutine(MoveRotate2(UltimateController.Instance.myCards[i], cardPositions11[i], cardRotations11[i], "OnHand", false, 0.1f));
+                    StartCoroutine(MoveRotateNoLock(UltimateController.Instance.myCards[i], cardPositions11[i], cardRotations11[i], "OnHand", false, 0.1f));
                 }
 			}
 		}
@@ -244,7 +244,7 @@ public partial class InGameController : MonoBehaviour
             int max = 0;
            
             // If the enemy has no deadwoods, card stays as this new empty GameObject when it is
-            // passed to CardTemp3; the empty object is destroyed once read.
+            // passed to ToNoServerCard; the empty object is destroyed once read.
             GameObject blank = new GameObject();
             GameObject card = blank;
             for (int x = 0; x < UltimateController.Instance.enemyDeadwoods.Count; x++)
@@ -255,7 +255,7 @@ public partial class InGameController : MonoBehaviour
                     card = UltimateController.Instance.enemyDeadwoods[x];
                 }
             }
-            cardToBeDiscarded = CardTemp3(card);
+            cardToBeDiscarded = ToNoServerCard(card);
             Destroy(blank);
             noServerEndResult = gameEnds.Tie;
             NoServerGameEnd(-1);

@@ -455,9 +455,9 @@ public partial class InGameController : MonoBehaviour
                 // A 10-card hand uses the 10-slot layout and any other count uses the 11-slot
                 // arrays. Index j must stay within whichever array is chosen.
                 if (MonoSingleton<UltimateController>.Instance.myCards.Count == 10)
-                    StartCoroutine(MoveRotate2(MonoSingleton<UltimateController>.Instance.myCards[j], cardPositions[j], cardRotations[j], "OnHand", false, 0.1f));
+                    StartCoroutine(MoveRotateNoLock(MonoSingleton<UltimateController>.Instance.myCards[j], cardPositions[j], cardRotations[j], "OnHand", false, 0.1f));
                 else
-                    StartCoroutine(MoveRotate2(MonoSingleton<UltimateController>.Instance.myCards[j], cardPositions11[j], cardRotations11[j], "OnHand", false, 0.1f));
+                    StartCoroutine(MoveRotateNoLock(MonoSingleton<UltimateController>.Instance.myCards[j], cardPositions11[j], cardRotations11[j], "OnHand", false, 0.1f));
             }
         }
     }

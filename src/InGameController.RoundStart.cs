@@ -19,7 +19,7 @@ public partial class InGameController : MonoBehaviour
      /// both the folder and the file suffix, so every prefab must exist under
      /// "cards_&lt;version&gt;/" or that slot is null.
      /// </summary>
-     void OhNo(string version)
+     void LoadCardFronts(string version)
     {
         CardArray[0] = Resources.Load("cards_" + version + "/sinekAce_" + version, typeof(GameObject)) as GameObject;
         CardArray[1] = Resources.Load("cards_" + version + "/sinek2_" + version, typeof(GameObject)) as GameObject;

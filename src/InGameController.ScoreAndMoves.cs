@@ -480,7 +480,7 @@ public partial class InGameController : MonoBehaviour
     /// Deadwood points are the sum of Cards.value over unmatched cards minus the single highest
     /// one. For example, values 2, 5 and 9 give 16 - 9 = 7. An empty deadwood list gives 0.
     /// </summary>
-    private void CalculateScore2()
+    private void CalculateDeadwoodScore()
     {
         int score = 0;
 
@@ -507,7 +507,7 @@ public partial class InGameController : MonoBehaviour
     /// MoveRotate, it takes no DontTouch lock, so it can run on a card that another move is already
     /// handling.
     /// </summary>
-    IEnumerator MoveRotate2(GameObject go, Vector3 pos, Vector3 angle, string newTag, bool delayFlag = false, float delay = .1f)
+    IEnumerator MoveRotateNoLock(GameObject go, Vector3 pos, Vector3 angle, string newTag, bool delayFlag = false, float delay = .1f)
     {
 
         if (delayFlag)

@@ -382,23 +382,23 @@ public partial class InGameController : MonoBehaviour
     {
         if (MonoSingleton<UltimateController>.Instance.playerProfileClass.cardFrontId == "card_front_1")
         {
-            OhNo("v1");
+            LoadCardFronts("v1");
         }
         else if (MonoSingleton<UltimateController>.Instance.playerProfileClass.cardFrontId == "card_front_2")
         {
-            OhNo("v2");
+            LoadCardFronts("v2");
         }
         else if (MonoSingleton<UltimateController>.Instance.playerProfileClass.cardFrontId == "card_front_3")
         {
-            OhNo("v3");
+            LoadCardFronts("v3");
         }
         else if (MonoSingleton<UltimateController>.Instance.playerProfileClass.cardFrontId == "card_front_4")
         {
-            OhNo("v4");
+            LoadCardFronts("v4");
         }
         else if (MonoSingleton<UltimateController>.Instance.playerProfileClass.cardFrontId == "card_front_5")
         {
-            OhNo("v5");
+            LoadCardFronts("v5");
         }
 
         GameObject newCardBack = null;

@@ -121,7 +121,7 @@ public partial class InGameController : MonoBehaviour
 
         // Scores and knock availability are recomputed against the new eleven-card hand.
         CalculateScore();
-        CalculateScore2();
+        CalculateDeadwoodScore();
         CheckKnock(-1);
     }
 
@@ -551,7 +551,7 @@ public partial class InGameController : MonoBehaviour
                         card = UltimateController.Instance.enemyCard[i];
                     }
                 }
-                cardToBeDiscarded = CardTemp3(card);
+                cardToBeDiscarded = ToNoServerCard(card);
                 noServerEndResult = gameEnds.Tie;
                 NoServerGameEnd();
                 noServerTie = false;
@@ -569,7 +569,7 @@ public partial class InGameController : MonoBehaviour
                         card = UltimateController.Instance.myCards[i];
                     }
                 }
-                cardToBeDiscarded = CardTemp3(card);
+                cardToBeDiscarded = ToNoServerCard(card);
                 noServerEndResult = gameEnds.Tie;
                 NoServerGameEnd();
                 noServerTie = false;
@@ -749,7 +749,7 @@ public partial class InGameController : MonoBehaviour
 
         CalculateScore();
 
-        CalculateScore2();
+        CalculateDeadwoodScore();
 
         CheckKnock(oldScore);
     }

@@ -286,10 +286,10 @@ public partial class InGameController : MonoBehaviour {
 
     /// <summary>
     /// Brings the enemy to ten cards before its turn. Extra cards are cut from the end, and a
-    /// missing card is drawn from the deck. s shortens the think delay to 0.1 s. fl makes the
-    /// coroutine keep the top discard whatever the score.
+    /// missing card is drawn from the deck. quick shortens the think delay to 0.1 s. keepDiscard
+    /// makes the coroutine keep the top discard whatever the score.
     /// </summary>
-    public void  MakeEnemyDraw (bool fl = false, bool s = false) {
+    public void  MakeEnemyDraw (bool keepDiscard = false, bool quick = false) {
 
         Debug.Log ("ns enemy draw");
         int cardCount = MonoSingleton<UltimateController>.Instance.enemyCard.Count;
@@ -326,12 +326,12 @@ public partial class InGameController : MonoBehaviour {
             cardLeftText.GetComponent<TextMesh> ().text = MonoSingleton<UltimateController>.Instance.cardLeftNumber.ToString ();
             // cardArrayIndex is the next undealt position in CardArrayShuffle. It moves forward
             // together with cardLeftNumber going down.
-            GameObject obj2 = (GameObject) Instantiate (CardArrayShuffle[MonoSingleton<UltimateController>.Instance.cardArrayIndex], new Vector3 (0, 7, 0), Quaternion.identity);
+            GameObject drawnCard = Instantiate (CardArrayShuffle[MonoSingleton<UltimateController>.Instance.cardArrayIndex], new Vector3 (0, 7, 0), Quaternion.identity);
             MonoSingleton<UltimateController>.Instance.cardArrayIndex++;
-            obj2.tag = "OnEnemy";
+            drawnCard.tag = "OnEnemy";
 
-            MonoSingleton<UltimateController>.Instance.enemyCard.Add (obj2);
-            MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Add (obj2);
+            MonoSingleton<UltimateController>.Instance.enemyCard.Add (drawnCard);
+            MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Add (drawnCard);
         }
         NoMoreWaitServer (true);
         MonoSingleton<UltimateController>.Instance.StopNoServerGameCountDown ();
@@ -339,16 +339,17 @@ public partial class InGameController : MonoBehaviour {
         // The float overload picks a delay between 0.5 and 1.5 seconds so the move does not feel
         // instant.
         float rnd = UnityEngine.Random.Range (0.5f, 1.5f);
-        if (s) {
+        if (quick) {
             rnd = 0.1f;
         }
-        StartCoroutine(EnemyDrawCoroutine(rnd, fl));
+        StartCoroutine(EnemyDrawCoroutine(rnd, keepDiscard));
     }
     /// <summary>
     /// The top discard is tried in the hand first. It is kept only if it lowers the enemy score, or
-    /// if fl forces it. Otherwise it goes back to the pile and a deck card is drawn instead.
+    /// if keepDiscard forces it. Otherwise it goes back to the pile and a deck card is drawn
+    /// instead.
     /// </summary>
-    IEnumerator EnemyDrawCoroutine (float sec, bool fl) {
+    IEnumerator EnemyDrawCoroutine (float sec, bool keepDiscard) {
         yield return new WaitForSeconds(sec);
         SortEnemyHand ();
         CalculateEnemyScore ();
@@ -382,7 +383,7 @@ public partial class InGameController : MonoBehaviour {
             SortEnemyHand ();
             CalculateEnemyScore ();
             // The score must strictly drop, so a card that leaves the score unchanged is declined.
-            if (oldEnemyScore > enemyScore || fl) {
+            if (oldEnemyScore > enemyScore || keepDiscard) {
                 StartCoroutine (MoveRotate (cardToBeDrawed, new Vector3 (0, 7, 0), new Vector3 (0, 0, 0), "OnEnemy", false, false, 0.1f, false));
                 StartCoroutine (Animating.Interpolate (cardToBeDrawed.transform.localScale.x, 0.7f, 0.5f, (float val) => {
                     cardToBeDrawed.transform.localScale = new Vector3 (val, val, 1.0f);
@@ -398,7 +399,7 @@ public partial class InGameController : MonoBehaviour {
                 MonoSingleton<UltimateController>.Instance.discards.Add (cardToBeDrawed);
                 // A face-down card is animated from the deck position only for show. It is
                 // destroyed after 2 seconds, and the real drawn card is instantiated separately.
-                GameObject tmp = Instantiate (cardBack, new Vector3 (-4.65f, 0.7f, 0), Quaternion.identity) as GameObject;
+                GameObject tmp = Instantiate (cardBack, new Vector3 (-4.65f, 0.7f, 0), Quaternion.identity);
                 StartCoroutine (Animating.Interpolate (tmp.transform.localScale.x, 0.5f, 0.5f, (float val) => {
                     tmp.transform.localScale = new Vector3 (val, val, 1.0f);
                     return AnimationState.Play;
@@ -422,17 +423,17 @@ public partial class InGameController : MonoBehaviour {
 
                         // Trial copies are placed far off screen so they are not seen while being
                         // scored.
-                        GameObject obj3 = (GameObject) Instantiate (CardArrayShuffle[i], new Vector3 (100, 107, 100), Quaternion.identity);
-                        MonoSingleton<UltimateController>.Instance.enemyCard.Add (obj3);
+                        GameObject trialCard = Instantiate (CardArrayShuffle[i], new Vector3 (100, 107, 100), Quaternion.identity);
+                        MonoSingleton<UltimateController>.Instance.enemyCard.Add (trialCard);
                         SortEnemyHand ();
                         CalculateEnemyScore ();
 
                         // The comparison is against the score before the discard was tried, so the
                         // card must beat the hand as it stood.
                         if (oldEnemyScore > enemyScore) {
-                            obj3.transform.position = new Vector3 (0, 7, 0);
+                            trialCard.transform.position = new Vector3 (0, 7, 0);
                             MonoSingleton<UltimateController>.Instance.cardArrayIndex++;
-                            obj3.tag = "OnEnemy";
+                            trialCard.tag = "OnEnemy";
 
                             // The chosen card is moved to the front of the shuffle list, which is
                             // behind cardArrayIndex, so it is not dealt again later.
@@ -440,8 +441,8 @@ public partial class InGameController : MonoBehaviour {
                             CardArrayShuffle.Remove (cheatCard);
                             CardArrayShuffle.Insert (0, cheatCard);
                             MonoSingleton<UltimateController>.Instance.gameState = 4;
-                            MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Add (obj3);
-                            MonoSingleton<UltimateController>.Instance.discards.Remove (obj3);
+                            MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Add (trialCard);
+                            MonoSingleton<UltimateController>.Instance.discards.Remove (trialCard);
                             CalculateEnemyScore ();
                             MakeEnemyDiscard(false);
                             isSuccessCheat = true;
@@ -449,8 +450,8 @@ public partial class InGameController : MonoBehaviour {
                         } else {
                             // A rejected trial card is removed and destroyed before the next one
                             // is tried, so the hand holds only one trial card at a time.
-                            MonoSingleton<UltimateController>.Instance.enemyCard.Remove (obj3);
-                            Destroy (obj3);
+                            MonoSingleton<UltimateController>.Instance.enemyCard.Remove (trialCard);
+                            Destroy (trialCard);
                         }
 
                     }
@@ -459,23 +460,23 @@ public partial class InGameController : MonoBehaviour {
                     // If no deck card helps, the enemy falls back to an ordinary draw of the next
                     // card.
                     if (!isSuccessCheat) {
-                        GameObject obj4 = (GameObject) Instantiate (CardArrayShuffle[MonoSingleton<UltimateController>.Instance.cardArrayIndex], new Vector3 (0, 7, 0), Quaternion.identity);
+                        GameObject drawnCard = Instantiate (CardArrayShuffle[MonoSingleton<UltimateController>.Instance.cardArrayIndex], new Vector3 (0, 7, 0), Quaternion.identity);
                         MonoSingleton<UltimateController>.Instance.cardArrayIndex += 1;
-                        obj4.tag = "OnEnemy";
+                        drawnCard.tag = "OnEnemy";
 
-                        MonoSingleton<UltimateController>.Instance.enemyCard.Add (obj4);
-                        MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Add (obj4);
+                        MonoSingleton<UltimateController>.Instance.enemyCard.Add (drawnCard);
+                        MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Add (drawnCard);
                         CalculateEnemyScore ();
                         MakeEnemyDiscard(false);
                     }
 
                 } else {
-                    GameObject obj2 = (GameObject) Instantiate (CardArrayShuffle[MonoSingleton<UltimateController>.Instance.cardArrayIndex], new Vector3 (0, 7, 0), Quaternion.identity);
+                    GameObject drawnCard = Instantiate (CardArrayShuffle[MonoSingleton<UltimateController>.Instance.cardArrayIndex], new Vector3 (0, 7, 0), Quaternion.identity);
                     MonoSingleton<UltimateController>.Instance.cardArrayIndex += 1;
-                    obj2.tag = "OnEnemy";
+                    drawnCard.tag = "OnEnemy";
 
-                    MonoSingleton<UltimateController>.Instance.enemyCard.Add (obj2);
-                    MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Add (obj2);
+                    MonoSingleton<UltimateController>.Instance.enemyCard.Add (drawnCard);
+                    MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Add (drawnCard);
                     CalculateEnemyScore ();
                     MakeEnemyDiscard(false);
                 }
@@ -541,7 +542,7 @@ public partial class InGameController : MonoBehaviour {
     /// Brings the enemy to eleven cards before discarding. Extra cards are cut from the end, and a
     /// missing card is drawn from the deck, which ends the round as a tie if the deck is empty.
     /// </summary>
-    public void MakeEnemyDiscard (bool s = false) {
+    public void MakeEnemyDiscard (bool quick = false) {
         Debug.Log ("MakeEnemyDiscard " + MonoSingleton<UltimateController>.Instance.enemyCard.Count);
         int cardCount = MonoSingleton<UltimateController>.Instance.enemyCard.Count;
         if (cardCount > 11) {
@@ -571,17 +572,17 @@ public partial class InGameController : MonoBehaviour {
             }
             MonoSingleton<UltimateController>.Instance.cardLeftNumber--;
             cardLeftText.GetComponent<TextMesh> ().text = MonoSingleton<UltimateController>.Instance.cardLeftNumber.ToString ();
-            GameObject obj2 = (GameObject) Instantiate (CardArrayShuffle[MonoSingleton<UltimateController>.Instance.cardArrayIndex], new Vector3 (0, 7, 0), Quaternion.identity);
+            GameObject drawnCard = Instantiate (CardArrayShuffle[MonoSingleton<UltimateController>.Instance.cardArrayIndex], new Vector3 (0, 7, 0), Quaternion.identity);
             MonoSingleton<UltimateController>.Instance.cardArrayIndex++;
-            obj2.tag = "OnEnemy";
+            drawnCard.tag = "OnEnemy";
 
-            MonoSingleton<UltimateController>.Instance.enemyCard.Add (obj2);
-            MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Add (obj2);
+            MonoSingleton<UltimateController>.Instance.enemyCard.Add (drawnCard);
+            MonoSingleton<UltimateController>.Instance.enemyDeadwoods.Add (drawnCard);
         }
         // Both arguments are ints, so the int overload with an excluded maximum always returns 1.
-        // The delay is one second, or zero when s is set.
+        // The delay is one second, or zero when quick is set.
         float rnd = UnityEngine.Random.Range (1, 2);
-        if (s) {
+        if (quick) {
             rnd = 0;
         }
         StartCoroutine(EnemyDiscardCoroutine(rnd));
@@ -624,7 +625,7 @@ public partial class InGameController : MonoBehaviour {
 
             } else {
                 isNormalDiscard = false;
-                MonoSingleton<UltimateController>.Instance.gameState = 5;
+                MonoSingleton<UltimateController>.Instance.gameState = GameStates.EndGame;
                 noServerEndResult = gameEnds.Knock;
                 NoServerGameEnd (1);
             }

@@ -104,16 +104,16 @@ public partial class InGameController : MonoBehaviour
             if (UltimateController.Instance.rtPacket1001.discard != null
                 && UltimateController.Instance.rtPacket1001.discard.suit != -1)
             {
-                GameObject temp3 = (GameObject)Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.discard)]);
-                temp3.GetComponent<Cards>().cardId = UltimateController.Instance.rtPacket1001.discard.cardId;
-                temp3.tag = "FirstCard";
-                temp3.transform.localPosition = new Vector3(4.65f, 1.31f, 0f);
-                temp3.transform.localEulerAngles = new Vector3(0, 0, -24);
-                temp3.GetComponent<Cards>().basePos = new Vector3(4.65f, 1.31f, 0f);
-                temp3.GetComponent<Cards>().baseRotation = new Vector3(0, 0, -24);
-                temp3.GetComponent<Cards>().IncreasesortingOrder(UltimateController.Instance.cardSortingOrder);
+                GameObject pileCard = Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.discard)]);
+                pileCard.GetComponent<Cards>().cardId = UltimateController.Instance.rtPacket1001.discard.cardId;
+                pileCard.tag = "FirstCard";
+                pileCard.transform.localPosition = new Vector3(4.65f, 1.31f, 0f);
+                pileCard.transform.localEulerAngles = new Vector3(0, 0, -24);
+                pileCard.GetComponent<Cards>().basePos = new Vector3(4.65f, 1.31f, 0f);
+                pileCard.GetComponent<Cards>().baseRotation = new Vector3(0, 0, -24);
+                pileCard.GetComponent<Cards>().IncreasesortingOrder(UltimateController.Instance.cardSortingOrder);
                 UltimateController.Instance.cardSortingOrder += 3;
-                UltimateController.Instance.discards.Add(temp3);
+                UltimateController.Instance.discards.Add(pileCard);
             }
 
             //Print cards in hands
@@ -123,7 +123,7 @@ public partial class InGameController : MonoBehaviour
                 // ten-card layout, an eleven-card hand uses cardPositions11 for every card.
                 if (UltimateController.Instance.rtPacket1001.handCards.Count <= 10)
                 {
-                    GameObject temp = (GameObject)Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.handCards[i - 1])], new Vector3(cardPositions[i - 1].x, cardPositions[i - 1].y, cardPositions[i - 1].z), Quaternion.identity);
+                    GameObject temp = Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.handCards[i - 1])], new Vector3(cardPositions[i - 1].x, cardPositions[i - 1].y, cardPositions[i - 1].z), Quaternion.identity);
                     temp.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
                     temp.GetComponent<Cards>().cardId = UltimateController.Instance.rtPacket1001.handCards[i - 1].cardId;
                     // Each hand card is drawn above the previous one: orders 3, 6, 9 … up to 30
@@ -137,7 +137,7 @@ public partial class InGameController : MonoBehaviour
                 }
                 else
                 {
-                    GameObject temp = (GameObject)Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.handCards[i - 1])], new Vector3(cardPositions11[i - 1].x, cardPositions11[i - 1].y, cardPositions11[i - 1].z), Quaternion.identity);
+                    GameObject temp = Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.handCards[i - 1])], new Vector3(cardPositions11[i - 1].x, cardPositions11[i - 1].y, cardPositions11[i - 1].z), Quaternion.identity);
                     temp.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
                     temp.GetComponent<Cards>().cardId = UltimateController.Instance.rtPacket1001.handCards[i - 1].cardId;
                     temp.GetComponent<Cards>().IncreasesortingOrder((3 * (i - 1)) + 3);
@@ -267,14 +267,14 @@ public partial class InGameController : MonoBehaviour
             else
             {
                 index = FindIndexNoServer(UltimateController.Instance.noServerDataLoad.discards[UltimateController.Instance.noServerDataLoad.discards.Count - 1]);
-                GameObject temp3 = (GameObject)Instantiate(CardArray[index]);
-                temp3.tag = "OnPile";
-                temp3.transform.localPosition = new Vector3(4.65f, 1.31f, 0f);
-                temp3.GetComponent<Cards>().basePos = new Vector3(4.65f, 1.31f, 0f);
-                temp3.GetComponent<Cards>().baseRotation = new Vector3(0, 0, -24);
-                temp3.GetComponent<Cards>().IncreasesortingOrder(UltimateController.Instance.cardSortingOrder);
+                GameObject pileCard = Instantiate(CardArray[index]);
+                pileCard.tag = "OnPile";
+                pileCard.transform.localPosition = new Vector3(4.65f, 1.31f, 0f);
+                pileCard.GetComponent<Cards>().basePos = new Vector3(4.65f, 1.31f, 0f);
+                pileCard.GetComponent<Cards>().baseRotation = new Vector3(0, 0, -24);
+                pileCard.GetComponent<Cards>().IncreasesortingOrder(UltimateController.Instance.cardSortingOrder);
                 UltimateController.Instance.cardSortingOrder += 3;
-                UltimateController.Instance.discards.Add(temp3);
+                UltimateController.Instance.discards.Add(pileCard);
             }
 
             //print myCards
@@ -295,7 +295,7 @@ public partial class InGameController : MonoBehaviour
                     }
                     // The card comes from the saved order, so the restored hand matches the saved
                     // snapshot slot for slot.
-                    GameObject temp = (GameObject)Instantiate(CardArray[index], cardPositions[i - 1], Quaternion.identity);
+                    GameObject temp = Instantiate(CardArray[index], cardPositions[i - 1], Quaternion.identity);
                     temp.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
                     temp.GetComponent<Cards>().IncreasesortingOrder((3 * (i - 1)) + 3);
                     temp.GetComponent<Cards>().basePos = cardPositions[i - 1];
@@ -314,7 +314,7 @@ public partial class InGameController : MonoBehaviour
                     {
                         index = FindIndexNoServer(UltimateController.Instance.noServerDataLoad.myCards[i - 1]);
                     }
-                    GameObject temp = (GameObject)Instantiate(CardArray[index], cardPositions11[i - 1], Quaternion.identity);
+                    GameObject temp = Instantiate(CardArray[index], cardPositions11[i - 1], Quaternion.identity);
                     temp.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
                     temp.GetComponent<Cards>().IncreasesortingOrder((3 * (i - 1)) + 3);
                     temp.GetComponent<Cards>().basePos = cardPositions11[i - 1];
@@ -331,10 +331,10 @@ public partial class InGameController : MonoBehaviour
                 // Opponent cards are created at (0, 7, 0). They only exist so the bot logic and
                 // the card counts can see them.
                 index = FindIndexNoServer(UltimateController.Instance.noServerDataLoad.enemyCard[z]);
-                GameObject temp5 = (GameObject)Instantiate(CardArray[index], new Vector3(0f, 7f, 0), Quaternion.identity);
-                temp5.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
-                temp5.tag = "OnEnemy";
-                UltimateController.Instance.enemyCard.Add(temp5);
+                GameObject enemyHandCard = Instantiate(CardArray[index], new Vector3(0f, 7f, 0), Quaternion.identity);
+                enemyHandCard.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
+                enemyHandCard.tag = "OnEnemy";
+                UltimateController.Instance.enemyCard.Add(enemyHandCard);
             }
 
             cardLeftText.GetComponent<TextMesh>().text = UltimateController.Instance.cardLeftNumber.ToString();

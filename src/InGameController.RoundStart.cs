@@ -405,7 +405,7 @@ public partial class InGameController : MonoBehaviour
         // The opening discard is placed at the same point the hand cards are dealt from (4.65,
         // 1.31), tilted -24 degrees. Its base values are stored so it returns there after being
         // dragged.
-        GameObject tempDiscard = Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.discard)]) as GameObject;
+        GameObject tempDiscard = Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.discard)]);
         tempDiscard.GetComponent<Cards>().cardId = UltimateController.Instance.rtPacket1001.discard.cardId;
         tempDiscard.tag = "FirstCard";
 
@@ -429,7 +429,7 @@ public partial class InGameController : MonoBehaviour
 
             if (UltimateController.Instance.myCards.Count <= 10)
             {
-                GameObject tempHandCard = Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.handCards[i])], new Vector3(4.65f, 1.31f, 0f), Quaternion.identity) as GameObject;
+                GameObject tempHandCard = Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.handCards[i])], new Vector3(4.65f, 1.31f, 0f), Quaternion.identity);
                 
                 tempHandCard.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
                 tempHandCard.GetComponent<Cards>().cardId = UltimateController.Instance.rtPacket1001.handCards[i].cardId;
@@ -450,7 +450,7 @@ public partial class InGameController : MonoBehaviour
             }
             else
             {
-                GameObject tempHandCard = Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.handCards[i])], new Vector3(4.65f, 1.31f, 0f), Quaternion.identity) as GameObject;
+                GameObject tempHandCard = Instantiate(CardArray[ServerCardToIndex(UltimateController.Instance.rtPacket1001.handCards[i])], new Vector3(4.65f, 1.31f, 0f), Quaternion.identity);
                 tempHandCard.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
                 tempHandCard.GetComponent<Cards>().cardId = UltimateController.Instance.rtPacket1001.handCards[i].cardId;
                 tempHandCard.transform.localPosition = new Vector3(tempHandCard.transform.localPosition.x, tempHandCard.transform.localPosition.y, -(i + 1) * 0.1f);

@@ -219,18 +219,18 @@ public partial class InGameController : MonoBehaviour
         int _index = 0;
         if (UltimateController.Instance.deadwoods.Exists(c => c.tag != "Moving"))
         {
-            int _index2 = UnityEngine.Random.Range(0, UltimateController.Instance.deadwoods.Count);
+            int deadwoodIndex = UnityEngine.Random.Range(0, UltimateController.Instance.deadwoods.Count);
             // Cards tagged Moving are skipped so a card in mid-animation is never picked.
-            while (UltimateController.Instance.deadwoods[_index2].tag == "Moving")
+            while (UltimateController.Instance.deadwoods[deadwoodIndex].tag == "Moving")
             {
-                _index2 = UnityEngine.Random.Range(0, UltimateController.Instance.deadwoods.Count);
+                deadwoodIndex = UnityEngine.Random.Range(0, UltimateController.Instance.deadwoods.Count);
             }
             int _cardCount = UltimateController.Instance.myCards.Count;
             for (int i = 0; i < _cardCount; i++)
             {
                 // Converts the chosen deadwood card into its index in myCards. If it is not found,
                 // _index stays 0 and the first hand card is discarded.
-                if (UltimateController.Instance.myCards[i] == UltimateController.Instance.deadwoods[_index2])
+                if (UltimateController.Instance.myCards[i] == UltimateController.Instance.deadwoods[deadwoodIndex])
                     _index = i;
             }
         }
@@ -318,19 +318,19 @@ public partial class InGameController : MonoBehaviour
 
         if (drawPlace == 2)
         {
-            GameObject card2 = UltimateController.Instance.discards[UltimateController.Instance.discards.Count - 1];
-            StartCoroutine(Animating.Interpolate(card2.transform.localScale.x, .7f, .5f, val =>
+            GameObject pileCard = UltimateController.Instance.discards[UltimateController.Instance.discards.Count - 1];
+            StartCoroutine(Animating.Interpolate(pileCard.transform.localScale.x, .7f, .5f, val =>
             {
-                card2.transform.localScale = new Vector3(val, val, 1f);
+                pileCard.transform.localScale = new Vector3(val, val, 1f);
                 return AnimationState.Play;
             }, EaseType.EaseOutCubic)
             );
             // The card leaves the pile list at once, so the local top-of-pile check moves on
             // before the animation ends.
-            UltimateController.Instance.discards.Remove(card2);
-            StartCoroutine(MoveRotate(card2, new Vector3(0f, 7f, 0f), new Vector3(0f, 0f, 0f), "OnEnemy", network: false, toMouse: false));
+            UltimateController.Instance.discards.Remove(pileCard);
+            StartCoroutine(MoveRotate(pileCard, new Vector3(0f, 7f, 0f), new Vector3(0f, 0f, 0f), "OnEnemy", network: false, toMouse: false));
 
-            Destroy(card2, 2f);
+            Destroy(pileCard, 2f);
         }
         else
         {
@@ -464,16 +464,16 @@ public partial class InGameController : MonoBehaviour
         // created.
         if (lastDiscard != null && lastDiscard.suit != -1 && lastDiscard.rank != -1)
         {
-            GameObject temp2 = Instantiate(CardArray[ServerCardToIndex(lastDiscard)]);
-            temp2.GetComponent<Cards>().cardId = lastDiscard.cardId;
-            temp2.tag = "OnPile";
-            temp2.transform.localPosition = new Vector3(4.65f, 1.31f, 0f);
-            temp2.transform.localEulerAngles = new Vector3(0f, 0f, -24f);
-            temp2.GetComponent<Cards>().basePos = new Vector3(4.65f, 1.31f, 0f);
-            temp2.GetComponent<Cards>().baseRotation = new Vector3(0f, 0f, -24f);
-            temp2.GetComponent<Cards>().IncreasesortingOrder(UltimateController.Instance.cardSortingOrder);
+            GameObject pileCard = Instantiate(CardArray[ServerCardToIndex(lastDiscard)]);
+            pileCard.GetComponent<Cards>().cardId = lastDiscard.cardId;
+            pileCard.tag = "OnPile";
+            pileCard.transform.localPosition = new Vector3(4.65f, 1.31f, 0f);
+            pileCard.transform.localEulerAngles = new Vector3(0f, 0f, -24f);
+            pileCard.GetComponent<Cards>().basePos = new Vector3(4.65f, 1.31f, 0f);
+            pileCard.GetComponent<Cards>().baseRotation = new Vector3(0f, 0f, -24f);
+            pileCard.GetComponent<Cards>().IncreasesortingOrder(UltimateController.Instance.cardSortingOrder);
             UltimateController.Instance.cardSortingOrder += 3;
-            UltimateController.Instance.discards.Add(temp2);
+            UltimateController.Instance.discards.Add(pileCard);
         }
         for (int i = 0; i < handCards.Count; i++)
         {
@@ -522,9 +522,9 @@ public partial class InGameController : MonoBehaviour
         // Shows the match clock as mm:ss from timeOffset. For example, 125 seconds gives minutes 2
         // and seconds 5, shown as "02:05". Minutes are not capped, so 100 minutes shows as
         // "100:00".
-        int allSeconds = (int)(Time.time - timeOffset) % 60;
-        int minutesSeconds = (int)(Time.time - timeOffset) / 60;
-        string textTime = string.Format("{0:00}:{1:00}", minutesSeconds, allSeconds);
+        int seconds = (int)(Time.time - timeOffset) % 60;
+        int minutes = (int)(Time.time - timeOffset) / 60;
+        string textTime = string.Format("{0:00}:{1:00}", minutes, seconds);
         timeText.text = textTime;
     }
 
@@ -593,25 +593,25 @@ public partial class InGameController : MonoBehaviour
                     else
                     {
                         CalculateScore();
-                        int ctemp = 5;
+                        int setMarker = 5;
                         for (int i = 0; i < UltimateController.Instance.sets.Count; i++)
                         {
                             for (int j = 0; j < UltimateController.Instance.sets[i].Count; j++)
                             {
 
-                                if (ctemp == 5)
+                                if (setMarker == 5)
                                 {
                                     UltimateController.Instance.sets[i][j].transform.GetChild(4).gameObject.SetActive(true);
                                     UltimateController.Instance.sets[i][j].transform.GetChild(5).gameObject.SetActive(false);
                                     UltimateController.Instance.sets[i][j].transform.GetChild(6).gameObject.SetActive(false);
                                 }
-                                else if (ctemp == 6)
+                                else if (setMarker == 6)
                                 {
                                     UltimateController.Instance.sets[i][j].transform.GetChild(4).gameObject.SetActive(false);
                                     UltimateController.Instance.sets[i][j].transform.GetChild(5).gameObject.SetActive(true);
                                     UltimateController.Instance.sets[i][j].transform.GetChild(6).gameObject.SetActive(false);
                                 }
-                                else if (ctemp == 7)
+                                else if (setMarker == 7)
                                 {
                                     UltimateController.Instance.sets[i][j].transform.GetChild(4).gameObject.SetActive(false);
                                     UltimateController.Instance.sets[i][j].transform.GetChild(5).gameObject.SetActive(false);
@@ -619,9 +619,9 @@ public partial class InGameController : MonoBehaviour
                                 }
 
                             }
-                            // ctemp moves on once per set, so a fourth set and any later set get
-                            // no marker.
-                            ctemp++;
+                            // setMarker moves on once per set, so a fourth set and any later set
+                            // get no marker.
+                            setMarker++;
                         }
 
                         for (int i = 0; i < UltimateController.Instance.deadwoods.Count; i++)
@@ -720,11 +720,11 @@ public partial class InGameController : MonoBehaviour
         int hiSortingOrder = UltimateController.Instance.discards.Count;
         if (hiSortingOrder > 0)
         {
-            int _sort2 = UltimateController.Instance.cardSortingOrder;
+            int sortingOrder = UltimateController.Instance.cardSortingOrder;
             for (int i = hiSortingOrder - 1; i >= 0; i--)
             {
-                UltimateController.Instance.discards[i].GetComponent<Cards>().IncreasesortingOrder(_sort2);
-                _sort2 -= 3;
+                UltimateController.Instance.discards[i].GetComponent<Cards>().IncreasesortingOrder(sortingOrder);
+                sortingOrder -= 3;
             }
         }
 

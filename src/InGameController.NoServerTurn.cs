@@ -340,7 +340,7 @@ public partial class InGameController : MonoBehaviour
     private int SortSeqEnemy()
     {
         List<GameObject> used = new List<GameObject>();
-        List<List<GameObject>> blbl = new List<List<GameObject>>();
+        List<List<GameObject>> melds = new List<List<GameObject>>();
 
         List<GameObject> pool = new List<GameObject>();
         List<GameObject> kupa = new List<GameObject>();
@@ -400,14 +400,14 @@ public partial class InGameController : MonoBehaviour
             // positions i through j inclusive. For example, 4, 5, 6 gives i = 0, j = 2.
             if (j - i >= 2)
             {
-                List<GameObject> blblblb = new List<GameObject>();
+                List<GameObject> run = new List<GameObject>();
                 for (int k = i; k <= j; k++)
                 {
-                    blblblb.Add(kupa[k]);
+                    run.Add(kupa[k]);
                     used.Add(kupa[k]);
                     pool.Remove(kupa[k]);
                 }
-                blbl.Add(blblblb);
+                melds.Add(run);
                 // The outer loop's i++ then resumes just past the run, so a card never belongs to
                 // two runs of the same suit.
                 i = j;
@@ -436,14 +436,14 @@ public partial class InGameController : MonoBehaviour
             }
             if (j - i >= 2)
             {
-                List<GameObject> blblblb = new List<GameObject>();
+                List<GameObject> run = new List<GameObject>();
                 for (int k = i; k <= j; k++)
                 {
-                    blblblb.Add(maca[k]);
+                    run.Add(maca[k]);
                     used.Add(maca[k]);
                     pool.Remove(maca[k]);
                 }
-                blbl.Add(blblblb);
+                melds.Add(run);
                 i = j;
             }
         }
@@ -470,14 +470,14 @@ public partial class InGameController : MonoBehaviour
             }
             if (j - i >= 2)
             {
-                List<GameObject> blblblb = new List<GameObject>();
+                List<GameObject> run = new List<GameObject>();
                 for (int k = i; k <= j; k++)
                 {
-                    blblblb.Add(karo[k]);
+                    run.Add(karo[k]);
                     used.Add(karo[k]);
                     pool.Remove(karo[k]);
                 }
-                blbl.Add(blblblb);
+                melds.Add(run);
                 i = j;
             }
         }
@@ -504,14 +504,14 @@ public partial class InGameController : MonoBehaviour
             }
             if (j - i >= 2)
             {
-                List<GameObject> blblblb = new List<GameObject>();
+                List<GameObject> run = new List<GameObject>();
                 for (int k = i; k <= j; k++)
                 {
-                    blblblb.Add(sinek[k]);
+                    run.Add(sinek[k]);
                     used.Add(sinek[k]);
                     pool.Remove(sinek[k]);
                 }
-                blbl.Add(blblblb);
+                melds.Add(run);
                 i = j;
             }
         }
@@ -537,38 +537,38 @@ public partial class InGameController : MonoBehaviour
             // example, 5-6-7-8 plus two 5s gives 6-7-8 and 5-5-5.
             if (j - i == 2)
             {
-                int len = blbl.Count;
+                int len = melds.Count;
                 for (int a = 0; a < len; a++)
                 {
-                    int cntttttt = blbl[a].Count;
-                    if (cntttttt >= 4)
+                    int meldSize = melds[a].Count;
+                    if (meldSize >= 4)
                     {
-                        if (blbl[a][0].GetComponent<Cards>().value2 == pool[i].GetComponent<Cards>().value2)
+                        if (melds[a][0].GetComponent<Cards>().value2 == pool[i].GetComponent<Cards>().value2)
                         {
                             List<GameObject> templist = new List<GameObject>();
-                            GameObject newgo = blbl[a][0];
-                            blbl[a].Remove(newgo);
+                            GameObject newgo = melds[a][0];
+                            melds[a].Remove(newgo);
                             templist.Add(newgo);
                             for (int t = i; t < j; t++)
                             {
                                 templist.Add(pool[t]);
                                 used.Add(pool[t]);
                             }
-                            blbl.Add(templist);
+                            melds.Add(templist);
                             break;
                         }
-                        else if (blbl[a][cntttttt - 1].GetComponent<Cards>().value2 == pool[i].GetComponent<Cards>().value2)
+                        else if (melds[a][meldSize - 1].GetComponent<Cards>().value2 == pool[i].GetComponent<Cards>().value2)
                         {
                             List<GameObject> templist = new List<GameObject>();
-                            GameObject newgo = blbl[a][cntttttt - 1];
-                            blbl[a].Remove(newgo);
+                            GameObject newgo = melds[a][meldSize - 1];
+                            melds[a].Remove(newgo);
                             templist.Add(newgo);
                             for (int t = i; t < j; t++)
                             {
                                 templist.Add(pool[t]);
                                 used.Add(pool[t]);
                             }
-                            blbl.Add(templist);
+                            melds.Add(templist);
                             break;
                         }
                     }
@@ -582,7 +582,7 @@ public partial class InGameController : MonoBehaviour
                     readyList.Add(pool[k]);
                     used.Add(pool[k]);
                 }
-                blbl.Add(readyList);
+                melds.Add(readyList);
                 // i is set to the last card of the group so the loop's i++ moves past all of it.
                 // The pair branch above does not skip ahead, so its second card is visited again
                 // on its own.
@@ -612,12 +612,12 @@ public partial class InGameController : MonoBehaviour
 
         // enemySets holds runs first, in kupa, maça, karo, sinek order, and then groups; ordered
         // lists those cards first, followed by the sorted deadwood.
-        enemySets = blbl;
-        for (int i = 0, length = blbl.Count; i < length; i++)
+        enemySets = melds;
+        for (int i = 0, length = melds.Count; i < length; i++)
         {
-            for (int j = 0, length2 = blbl[i].Count; j < length2; j++)
+            for (int j = 0, length2 = melds[i].Count; j < length2; j++)
             {
-                ordered.Add(blbl[i][j]);
+                ordered.Add(melds[i][j]);
             }
         }
         // This counts leftover cards, not their point values; SortEnemyHand compares these counts

@@ -114,22 +114,22 @@ public partial class InGameController : MonoBehaviour
         // Each of these three calls overwrites sets and deadwoods on the singleton, so whichever
         // runs last decides the grouping that stays. The order here leaves the plain
         // sequence-first result in place unless another strategy wins below.
-        int score1 = CalculateScoreSeqReverse();
-        int score2 = CalculateScoreRep();
-        int score3 = CalculateScoreSeq();
+        int reverseScore = CalculateScoreSeqReverse();
+        int repScore = CalculateScoreRep();
+        int seqScore = CalculateScoreSeq();
 
         // The reverse-run strategy must be strictly better than both others to win. On a tie,
-        // rank-first beats sequence-first, e.g. score1=3, score2=3, score3=4 picks rank-first.
-        // With no winner, the sequence-first grouping from the last call stays.
-        if (score1 < score3 && score1 < score2)
+        // rank-first beats sequence-first, e.g. reverseScore=3, repScore=3, seqScore=4 picks
+        // rank-first. With no winner, the sequence-first grouping from the last call stays.
+        if (reverseScore < seqScore && reverseScore < repScore)
         {
             // This second call rebuilds sets and deadwoods for the chosen strategy. The returned
             // count itself is not needed afterwards.
-            score3 = CalculateScoreSeqReverse();
+            CalculateScoreSeqReverse();
         }
-        else if (score2 <= score3)
+        else if (repScore <= seqScore)
         {
-            score3 = CalculateScoreRep();
+            CalculateScoreRep();
         }
     }
 
@@ -211,7 +211,7 @@ public partial class InGameController : MonoBehaviour
             // four.
             if (tempIterator - i >= 3)
             {
-                bool flag = true;
+                bool isFree = true;
                 for (int j = 0; j < MonoSingleton<UltimateController>.Instance.sets.Count; j++)
                 {
                     // Only the first and last card of the candidate are checked against sets
@@ -219,11 +219,11 @@ public partial class InGameController : MonoBehaviour
                     // it.
                     if (MonoSingleton<UltimateController>.Instance.sets[j].Contains(organisedCardsCopy[i]) || MonoSingleton<UltimateController>.Instance.sets[j].Contains(organisedCardsCopy[tempIterator - 1]))
                     {
-                        flag = false;
+                        isFree = false;
                         continue;
                     }
                 }
-                if (flag)
+                if (isFree)
                 {
                     List<GameObject> newObj = new List<GameObject>();
                     for (int j = tempIterator - 1; j >= i; j--)
@@ -319,16 +319,16 @@ public partial class InGameController : MonoBehaviour
             }
             if (tempIterator - i >= 3)
             {
-                bool flag = true;
+                bool isFree = true;
                 for (int j = 0; j < MonoSingleton<UltimateController>.Instance.sets.Count; j++)
                 {
                     if (MonoSingleton<UltimateController>.Instance.sets[j].Contains(organisedCardsCopy[i]) || MonoSingleton<UltimateController>.Instance.sets[j].Contains(organisedCardsCopy[tempIterator - 1]))
                     {
-                        flag = false;
+                        isFree = false;
                         continue;
                     }
                 }
-                if (flag)
+                if (isFree)
                 {
                     List<GameObject> newObj = new List<GameObject>();
                     for (int j = tempIterator - 1; j >= i; j--)
@@ -392,16 +392,16 @@ public partial class InGameController : MonoBehaviour
             }
             if (tempIterator - i >= 3)
             {
-                bool flag = true;
+                bool isFree = true;
                 for (int j = 0; j < MonoSingleton<UltimateController>.Instance.sets.Count; j++)
                 {
                     if (MonoSingleton<UltimateController>.Instance.sets[j].Contains(organisedCardsCopy[i]) || MonoSingleton<UltimateController>.Instance.sets[j].Contains(organisedCardsCopy[tempIterator - 1]))
                     {
-                        flag = false;
+                        isFree = false;
                         continue;
                     }
                 }
-                if (flag)
+                if (isFree)
                 {
                     List<GameObject> newObj = new List<GameObject>();
                     for (int j = tempIterator - 1; j >= i; j--)
@@ -436,18 +436,18 @@ public partial class InGameController : MonoBehaviour
             }
             if (tempIterator - i >= 2)
             {
-                bool flag = true;
+                bool isFree = true;
                 for (int j = 0; j < MonoSingleton<UltimateController>.Instance.sets.Count; j++)
                 {
                     // The run's end card is tempIterator itself, not tempIterator - 1, because the
                     // run walk stops on the last matching card.
                     if (MonoSingleton<UltimateController>.Instance.sets[j].Contains(organisedCardsCopy[i]) || MonoSingleton<UltimateController>.Instance.sets[j].Contains(organisedCardsCopy[tempIterator]))
                     {
-                        flag = false;
+                        isFree = false;
                         continue;
                     }
                 }
-                if (flag)
+                if (isFree)
                 {
                     List<GameObject> newObj = new List<GameObject>();
                     for (int j = tempIterator; j >= i; j--)
@@ -617,7 +617,7 @@ public partial class InGameController : MonoBehaviour
     IEnumerator MoveRotate(GameObject go, Vector3 pos, Vector3 angle, string newTag, bool drawFlag = false , bool delayFlag =false, float delay = .1f, bool makeWaitForAnimfalse = false)
     {
 
-        bool flag = false;
+        bool disabledCollider = false;
 
         if (go.tag != "DontTouch")
         {
@@ -634,7 +634,7 @@ public partial class InGameController : MonoBehaviour
             if (go.GetComponent<BoxCollider2D>() != null && go.GetComponent<BoxCollider2D>().enabled)
             {
                 go.GetComponent<BoxCollider2D>().enabled = false;
-                flag = true;
+                disabledCollider = true;
             }
 
             float zDif = go.transform.localEulerAngles.z - angle.z;
@@ -727,7 +727,7 @@ public partial class InGameController : MonoBehaviour
 
             if (go != null)
                 go.tag = newTag;
-            if (go != null && go.GetComponent<BoxCollider2D>() != null && flag)
+            if (go != null && go.GetComponent<BoxCollider2D>() != null && disabledCollider)
             {
                 go.GetComponent<BoxCollider2D>().enabled = true;
             }
@@ -755,7 +755,7 @@ public partial class InGameController : MonoBehaviour
     IEnumerator MoveRotateEnemyDiscard(GameObject go, Vector3 pos, Vector3 angle, string newTag, bool drawFlag = false)
     {
 
-        bool flag = false;
+        bool disabledCollider = false;
 
         if (go.tag != "DontTouch")
         {
@@ -765,7 +765,7 @@ public partial class InGameController : MonoBehaviour
             if (go.GetComponent<BoxCollider2D>() != null && go.GetComponent<BoxCollider2D>().enabled)
             {
                 go.GetComponent<BoxCollider2D>().enabled = false;
-                flag = true;
+                disabledCollider = true;
             }
 
             float zDif = go.transform.localEulerAngles.z - angle.z;
@@ -852,7 +852,7 @@ public partial class InGameController : MonoBehaviour
 
             }
             go.tag = newTag;
-            if (go.GetComponent<BoxCollider2D>() != null && flag)
+            if (go.GetComponent<BoxCollider2D>() != null && disabledCollider)
             {
                 go.GetComponent<BoxCollider2D>().enabled = true;
             }

@@ -505,16 +505,16 @@ public partial class InGameController : MonoBehaviour
     /// path and animation state both depend on emoticonPackId, so each pack needs a matching folder
     /// and animator state.
     /// </summary>
-    public void EmojiSelect(int num)
+    public void EmojiSelect(int emojiIndex)
     {
-        Debug.Log("emoji select: " + num);
+        Debug.Log("emoji select: " + emojiIndex);
         isNoText = true;
         emojiCardBlocker.SetActive(false);
         // The earlier close timer is cancelled, so a second emoji picked within 3 s stays up for
         // its full 3 s.
         CancelInvoke("CloseEmoji");
         emojiOpen = false;
-        emojiPlayer.transform.GetChild(0).GetComponent<Image>().sprite = (Sprite)Resources.Load("Profile/Emojis/" + UltimateController.Instance.playerProfileClass.emoticonPackId + "/emoji_" + num.ToString(), typeof(Sprite));
+        emojiPlayer.transform.GetChild(0).GetComponent<Image>().sprite = (Sprite)Resources.Load("Profile/Emojis/" + UltimateController.Instance.playerProfileClass.emoticonPackId + "/emoji_" + emojiIndex.ToString(), typeof(Sprite));
         emojiPlayer.GetComponent<Animator>().Play("EmojiFade+_" + UltimateController.Instance.playerProfileClass.emoticonPackId);
         Debug.Log("EmojiFade+_" + UltimateController.Instance.playerProfileClass.emoticonPackId);
         Invoke("CloseEmoji", 3f);
@@ -525,7 +525,7 @@ public partial class InGameController : MonoBehaviour
             using (RTData data = RTData.Get())
             {
                 data.SetString(1, UltimateController.Instance.playerProfileClass.emoticonPackId);
-                data.SetInt(2, num);
+                data.SetInt(2, emojiIndex);
                 GSHelper.Instance.GameSparksRt.SendData(208, GameSparksRT.DeliveryIntent.RELIABLE, data, new int[] { UltimateController.Instance.playerProfileClass.peerId });
                 Debug.Log("emoji sent");
             }
@@ -534,23 +534,23 @@ public partial class InGameController : MonoBehaviour
         googleAnalytics.LogEvent(new EventHitBuilder()
                     .SetEventCategory("InGame")
                     .SetEventAction("Emoji")
-                    .SetEventLabel(UltimateController.Instance.playerProfileClass.emoticonPackId + "_index:" + num.ToString()));
+                    .SetEventLabel(UltimateController.Instance.playerProfileClass.emoticonPackId + "_index:" + emojiIndex.ToString()));
 
         emojiAnim.Play("EmojiClose");
         UltimateController.Instance.holdingCard = false;
     }
 
     /// <summary>
-    /// Text messages take their line from the first dialog set, so num must be a valid index into
-    /// dialogList. They go out as code 212 with the dialog type in key 1.
+    /// Text messages take their line from the first dialog set, so dialogIndex must be a valid
+    /// index into dialogList. They go out as code 212 with the dialog type in key 1.
     /// </summary>
-    public void EmojiTextSelect(int num)
+    public void EmojiTextSelect(int dialogIndex)
     {
         isText = true;
         emojiCardBlocker.SetActive(false);
         CancelInvoke("CloseTextEmoji");
         emojiOpen = false;
-        textEmojiPlayer.transform.GetChild(0).GetComponent<Text>().text = UltimateController.Instance.dialogs[0].dialogList[num];
+        textEmojiPlayer.transform.GetChild(0).GetComponent<Text>().text = UltimateController.Instance.dialogs[0].dialogList[dialogIndex];
         textEmojiPlayer.GetComponent<Animator>().Play("EmojiTextFade+");
         Invoke("CloseTextEmoji", 3f);
         if (!UltimateController.Instance.noServerGame)
@@ -558,14 +558,14 @@ public partial class InGameController : MonoBehaviour
             using (RTData data = RTData.Get())
             {
                 data.SetInt(1, UltimateController.Instance.dialogs[0].dialogType);
-                data.SetInt(2, num);
+                data.SetInt(2, dialogIndex);
                 GSHelper.Instance.GameSparksRt.SendData(212, GameSparksRT.DeliveryIntent.RELIABLE, data, new int[] { UltimateController.Instance.playerProfileClass.peerId });
                 Debug.Log("emoji sent");
             }
         }
         else
         {
-            StartCoroutine(NoServerTextEmojiSend(num, false));
+            StartCoroutine(NoServerTextEmojiSend(dialogIndex, false));
         }
 
         googleAnalytics.LogEvent(new EventHitBuilder()
@@ -589,14 +589,14 @@ public partial class InGameController : MonoBehaviour
     /// End-game version. It shows the emoji on two end-game displays at once and has no card
     /// blocker to clear.
     /// </summary>
-    public void EmojiSelectEndGame(int num)
+    public void EmojiSelectEndGame(int emojiIndex)
     {
         isNoText = true;
         CancelInvoke("CloseEmojiEndGame");
         emojiOpenEndGame = false;
-        emojiPlayerEndGame.transform.GetChild(0).GetComponent<Image>().sprite = (Sprite)Resources.Load("Profile/Emojis/" + UltimateController.Instance.playerProfileClass.emoticonPackId + "/emoji_" + num.ToString(), typeof(Sprite));
+        emojiPlayerEndGame.transform.GetChild(0).GetComponent<Image>().sprite = (Sprite)Resources.Load("Profile/Emojis/" + UltimateController.Instance.playerProfileClass.emoticonPackId + "/emoji_" + emojiIndex.ToString(), typeof(Sprite));
         emojiPlayerEndGame.GetComponent<Animator>().Play("EmojiFade+_" + UltimateController.Instance.playerProfileClass.emoticonPackId);
-        emojiPlayerEndGame2.transform.GetChild(0).GetComponent<Image>().sprite = (Sprite)Resources.Load("Profile/Emojis/" + UltimateController.Instance.playerProfileClass.emoticonPackId + "/emoji_" + num.ToString(), typeof(Sprite));
+        emojiPlayerEndGame2.transform.GetChild(0).GetComponent<Image>().sprite = (Sprite)Resources.Load("Profile/Emojis/" + UltimateController.Instance.playerProfileClass.emoticonPackId + "/emoji_" + emojiIndex.ToString(), typeof(Sprite));
         emojiPlayerEndGame2.GetComponent<Animator>().Play("EmojiFade+_" + UltimateController.Instance.playerProfileClass.emoticonPackId);
         Invoke("CloseEmojiEndGame", 3f);
 
@@ -605,7 +605,7 @@ public partial class InGameController : MonoBehaviour
             using (RTData data = RTData.Get())
             {
                 data.SetString(1, UltimateController.Instance.playerProfileClass.emoticonPackId);
-                data.SetInt(2, num);
+                data.SetInt(2, emojiIndex);
                 GSHelper.Instance.GameSparksRt.SendData(208, GameSparksRT.DeliveryIntent.RELIABLE, data, new int[] { UltimateController.Instance.playerProfileClass.peerId });
                 Debug.Log("emoji sent");
             }
@@ -614,19 +614,19 @@ public partial class InGameController : MonoBehaviour
             googleAnalytics.LogEvent(new EventHitBuilder()
                     .SetEventCategory("InGame")
                     .SetEventAction("Emoji")
-                    .SetEventLabel(UltimateController.Instance.playerProfileClass.emoticonPackId + "_index:" + num.ToString()));
+                    .SetEventLabel(UltimateController.Instance.playerProfileClass.emoticonPackId + "_index:" + emojiIndex.ToString()));
 
         emojiAnimEndGame.Play("EmojiClose");
         UltimateController.Instance.holdingCard = false;
     }
-    public void EmojiTextSelectEndGame(int num)
+    public void EmojiTextSelectEndGame(int dialogIndex)
     {
         isText = true;
         CancelInvoke("CloseTextEmojiEndGame");
         emojiOpenEndGame = false;
-        textEmojiPlayerEndGame.transform.GetChild(0).GetComponent<Text>().text = UltimateController.Instance.dialogs[0].dialogList[num];
+        textEmojiPlayerEndGame.transform.GetChild(0).GetComponent<Text>().text = UltimateController.Instance.dialogs[0].dialogList[dialogIndex];
         textEmojiPlayerEndGame.GetComponent<Animator>().Play("EmojiTextFade+");
-        textEmojiPlayerEndGame2.transform.GetChild(0).GetComponent<Text>().text = UltimateController.Instance.dialogs[0].dialogList[num];
+        textEmojiPlayerEndGame2.transform.GetChild(0).GetComponent<Text>().text = UltimateController.Instance.dialogs[0].dialogList[dialogIndex];
         textEmojiPlayerEndGame2.GetComponent<Animator>().Play("EmojiTextFade+");
         Invoke("CloseTextEmojiEndGame", 3f);
 
@@ -635,14 +635,14 @@ public partial class InGameController : MonoBehaviour
             using (RTData data = RTData.Get())
             {
                 data.SetInt(1, UltimateController.Instance.dialogs[0].dialogType);
-                data.SetInt(2, num);
+                data.SetInt(2, dialogIndex);
                 GSHelper.Instance.GameSparksRt.SendData(212, GameSparksRT.DeliveryIntent.RELIABLE, data, new int[] { UltimateController.Instance.playerProfileClass.peerId });
                 Debug.Log("emoji sent");
             }
         }
         else
         {
-            StartCoroutine(NoServerTextEmojiSend(num, false));
+            StartCoroutine(NoServerTextEmojiSend(dialogIndex, false));
         }
         googleAnalytics.LogEvent(new EventHitBuilder()
                     .SetEventCategory("InGame")
@@ -688,7 +688,7 @@ public partial class InGameController : MonoBehaviour
             // GinKnockTimeoutFlag is set before the message goes out.
             UltimateController.Instance.GinKnockTimeoutFlag = true;
             UltimateController.Instance.gameState = GameStates.EndGame;
-            List<CardInfoNoServer> lic = new List<CardInfoNoServer>();
+            List<CardInfoNoServer> restOfHand = new List<CardInfoNoServer>();
             // The card chosen by FindDiscardCard is taken from deadwoods as the knock discard. It
             // goes in key 2, and the rest of the hand goes in key 1 as JSON, under code 205.
             GameObject target = UltimateController.Instance.deadwoods[FindDiscardCard()];
@@ -701,8 +701,8 @@ public partial class InGameController : MonoBehaviour
                 tempMyCards.Add(UltimateController.Instance.myCards[a]);
             }
             tempMyCards.Remove(target);
-            ConvertCards(lic, tempMyCards);
-            string knockingDeadCard = FSerializer.ToJson(lic);
+            ConvertCards(restOfHand, tempMyCards);
+            string knockingDeadCard = FSerializer.ToJson(restOfHand);
             Debug.Log(knockingCard);
             Debug.Log(knockingDeadCard);
             using (RTData data = RTData.Get())

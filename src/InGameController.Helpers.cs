@@ -335,14 +335,14 @@ public partial class InGameController : MonoBehaviour
     /// In a game against the computer a text reaction goes to no server: a moment later the
     /// computer answers with a line of the same dialog set (the same line with repeat).
     /// </summary>
-    IEnumerator NoServerTextEmojiSend(int num, bool repeat)
+    IEnumerator NoServerTextEmojiSend(int dialogIndex, bool repeat)
     {
         yield return new WaitForSeconds(UnityEngine.Random.Range(1.5f, 3f));
         EmoticonManagerText answer = new EmoticonManagerText();
         answer.displayMs = 3000;
         answer.senderId = UltimateController.Instance.singlePlayerClass.bot.peerId;
         answer.dialogType = UltimateController.Instance.dialogs[0].dialogType;
-        answer.dialogIndex = repeat ? num : UnityEngine.Random.Range(0, UltimateController.Instance.dialogs[0].dialogList.Count);
+        answer.dialogIndex = repeat ? dialogIndex : UnityEngine.Random.Range(0, UltimateController.Instance.dialogs[0].dialogList.Count);
         ShowEmoji(null, true, answer);
     }
 

@@ -22,15 +22,15 @@ public partial class InGameController : MonoBehaviour
         {
             // requestDataEnd is a shared field. The players list is rebuilt on each call, but
             // fields not set here keep their earlier values.
-            requestDataEnd.players = new List<NoServerPlayer2>();
+            requestDataEnd.players = new List<NoServerPlayer>();
 
             List<CardInfoNoServer> myCardsConverted = new List<CardInfoNoServer>();
             List<CardInfoNoServer> oppoCardsConverted = new List<CardInfoNoServer>();
             ConvertMyHand(myCardsConverted);
             ConvertEnemyHand(oppoCardsConverted);
 
-            NoServerPlayer2 player = new NoServerPlayer2();
-            NoServerPlayer2 bot = new NoServerPlayer2();
+            NoServerPlayer player = new NoServerPlayer();
+            NoServerPlayer bot = new NoServerPlayer();
 
             player.handCards = myCardsConverted;
             player.peerId = UltimateController.Instance.singlePlayerClass.player.peerId;
@@ -83,15 +83,15 @@ public partial class InGameController : MonoBehaviour
         }
         else if (noServerEndResult == gameEnds.Tie)
         {
-            requestDataTie.players = new List<NoServerPlayer2>();
+            requestDataTie.players = new List<NoServerPlayer>();
 
             List<CardInfoNoServer> myCardsConverted = new List<CardInfoNoServer>();
             List<CardInfoNoServer> oppoCardsConverted = new List<CardInfoNoServer>();
             ConvertMyHand(myCardsConverted);
             ConvertEnemyHand(oppoCardsConverted);
 
-            NoServerPlayer2 player = new NoServerPlayer2();
-            NoServerPlayer2 bot = new NoServerPlayer2();
+            NoServerPlayer player = new NoServerPlayer();
+            NoServerPlayer bot = new NoServerPlayer();
 
             player.handCards = myCardsConverted;
             player.peerId = UltimateController.Instance.singlePlayerClass.player.peerId;
@@ -318,15 +318,15 @@ public partial class InGameController : MonoBehaviour
                     // Removes cards from the end while the index is above 10, so at most 11 cards
                     // remain. For example, 14 cards become 11, and the player's owed discard is
                     // then forced below.
-                    int _y = UltimateController.Instance.myCards.Count;
-                    for (int y = _y - 1; y > 10; y--)
+                    int cardCount = UltimateController.Instance.myCards.Count;
+                    for (int y = cardCount - 1; y > 10; y--)
                     {
                         Destroy(UltimateController.Instance.myCards[y]);
                         UltimateController.Instance.myCards.RemoveAt(y);
                     }
 
-                    _y = UltimateController.Instance.myCards.Count;
-                    if (_y == 11)
+                    cardCount = UltimateController.Instance.myCards.Count;
+                    if (cardCount == 11)
                     {
                         MakeForcedMove();
                     }
@@ -343,10 +343,10 @@ public partial class InGameController : MonoBehaviour
                 }
                 // Every error path, including authentication and timeout, reaches this snapshot
                 // and logs it as InvalidGameEnd.
-                TestClass deadwoods = new TestClass();
-                TestClass sets = new TestClass();
-                TestClass myCards = new TestClass();
-                TestClass enemyCards = new TestClass();
+                CardList deadwoods = new CardList();
+                CardList sets = new CardList();
+                CardList myCards = new CardList();
+                CardList enemyCards = new CardList();
 
                 deadwoods.cards = new List<CardInfoNoServer>();
                 sets.cards = new List<CardInfoNoServer>();
@@ -405,12 +405,12 @@ public partial class InGameController : MonoBehaviour
                     helper.endState.rounds = new List<Rounds>();   
                 }
 
-                Rounds _rounds = new Rounds();
+                Rounds tieRound = new Rounds();
                 // The appended tie round is fixed at score 0 with winner 1.
-                _rounds.endResult = gameEnds.Tie;
-                _rounds.score = 0;
-                _rounds.winner = 1;
-                helper.endState.rounds.Add(_rounds);
+                tieRound.endResult = gameEnds.Tie;
+                tieRound.score = 0;
+                tieRound.winner = 1;
+                helper.endState.rounds.Add(tieRound);
 
 
                 helper.endState.autoPlayMillis = helper.singlePlayerInfo.autoPlayMillis;
@@ -539,10 +539,10 @@ public partial class InGameController : MonoBehaviour
                     // return skips the turn recovery and the second analytics event below.
                     if (errJson.Contains("SinglePlayer gameCompleted 2"))
                     {
-                        TestClass deadwoods = new TestClass();
-                        TestClass sets = new TestClass();
-                        TestClass myCards = new TestClass();
-                        TestClass enemyCards = new TestClass();
+                        CardList deadwoods = new CardList();
+                        CardList sets = new CardList();
+                        CardList myCards = new CardList();
+                        CardList enemyCards = new CardList();
 
                         deadwoods.cards = new List<CardInfoNoServer>();
                         sets.cards = new List<CardInfoNoServer>();
@@ -581,15 +581,15 @@ public partial class InGameController : MonoBehaviour
 
                     // Same trimming and turn recovery as in the tie path, with the same 11-card
                     // upper bound.
-                    int _y = UltimateController.Instance.myCards.Count;
-                    for (int y = _y - 1; y > 10; y--)
+                    int cardCount = UltimateController.Instance.myCards.Count;
+                    for (int y = cardCount - 1; y > 10; y--)
                     {
                         Destroy(UltimateController.Instance.myCards[y]);
                         UltimateController.Instance.myCards.RemoveAt(y);
                     }
 
-                    _y = UltimateController.Instance.myCards.Count;
-                    if (_y == 11)
+                    cardCount = UltimateController.Instance.myCards.Count;
+                    if (cardCount == 11)
                     {
                         MakeForcedMove();
                     }
@@ -604,10 +604,10 @@ public partial class InGameController : MonoBehaviour
                 }
                 // A second snapshot is taken after any trimming or forced move above, so it can
                 // differ from the hands that were sent.
-                TestClass deadwoods2 = new TestClass();
-                TestClass sets2 = new TestClass();
-                TestClass myCards2 = new TestClass();
-                TestClass enemyCards2 = new TestClass();
+                CardList deadwoods2 = new CardList();
+                CardList sets2 = new CardList();
+                CardList myCards2 = new CardList();
+                CardList enemyCards2 = new CardList();
 
                 deadwoods2.cards = new List<CardInfoNoServer>();
                 sets2.cards = new List<CardInfoNoServer>();

@@ -19,7 +19,7 @@ public partial class InGameController : MonoBehaviour
     [Serializable]
     public class NoServerRequestDataTieGame
     {
-        public List<NoServerPlayer2> players;
+        public List<NoServerPlayer> players;
         public int knockerPeerId;
         public CardInfoNoServer discard;
     }
@@ -31,7 +31,7 @@ public partial class InGameController : MonoBehaviour
     [Serializable]
     public class NoServerRequestDataEndGame
     {
-        public List<NoServerPlayer2> players;
+        public List<NoServerPlayer> players;
         public int knockerPeerId;
         public int gameCounter;
     }
@@ -41,14 +41,14 @@ public partial class InGameController : MonoBehaviour
     /// current hand.
     /// </summary>
     [Serializable]
-    public class NoServerPlayer2
+    public class NoServerPlayer
     {
         public int peerId;
         public string playerId;
         public List<CardInfoNoServer> handCards;     //this player cards
     }
 
-    public class TestClass
+    public class CardList
     {
         public List<CardInfoNoServer> cards;
     }

@@ -58,7 +58,7 @@ public partial class InGameController : MonoBehaviour {
 
             UltimateController.Instance.gameState = 6;
 
-            List<CardInfoNoServer> cardSet2 = new List<CardInfoNoServer>();
+            List<CardInfoNoServer> handCards = new List<CardInfoNoServer>();
 
             // The discard is picked from deadwoods, so deadwoods needs at least one entry before
             // this line.
@@ -80,9 +80,9 @@ public partial class InGameController : MonoBehaviour {
             // sent twice.
             nonDeadWoodsCards.Remove(discardCard);
 
-            ConvertCards(cardSet2, nonDeadWoodsCards);
+            ConvertCards(handCards, nonDeadWoodsCards);
 
-            string handJson = FSerializer.ToJson(cardSet2);
+            string handJson = FSerializer.ToJson(handCards);
 
             Debug.Log("discardCard: " + discardCardJson);
 
@@ -216,10 +216,10 @@ public partial class InGameController : MonoBehaviour {
         List<GameObject> sortedCards = new List<GameObject>();
         List<GameObject> cards = new List<GameObject>();
 
-		List<GameObject> clubs = new List<GameObject>();
+		List<GameObject> hearts = new List<GameObject>();
         List<GameObject> spades = new List<GameObject>();
         List<GameObject> diamonds = new List<GameObject>();
-        List<GameObject> hearts = new List<GameObject>();
+        List<GameObject> clubs = new List<GameObject>();
 
 		for (int i = 0; i < UltimateController.Instance.myCards.Count; i++)
         {
@@ -235,11 +235,11 @@ public partial class InGameController : MonoBehaviour {
             }
             else if (UltimateController.Instance.myCards[i].GetComponent<Cards>().suit == "kupa")
             {
-                clubs.Add(UltimateController.Instance.myCards[i]);
+                hearts.Add(UltimateController.Instance.myCards[i]);
             }
             else if (UltimateController.Instance.myCards[i].GetComponent<Cards>().suit == "sinek")
             {
-                hearts.Add(UltimateController.Instance.myCards[i]);
+                clubs.Add(UltimateController.Instance.myCards[i]);
             }
         }
 
@@ -247,10 +247,10 @@ public partial class InGameController : MonoBehaviour {
         // to each other. That holds when sortValue orders by value2 first.
         cards.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
 
-        clubs.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
+        hearts.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
         spades.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
         diamonds.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
-        hearts.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
+        clubs.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
 
         //find repetitive's
 
@@ -297,7 +297,7 @@ public partial class InGameController : MonoBehaviour {
         {
             if (repetitives[i].GetComponent<Cards>().suit == "kupa")
             {
-                clubs.Remove(repetitives[i]);
+                hearts.Remove(repetitives[i]);
             }
             else if (repetitives[i].GetComponent<Cards>().suit == "maça")
             {
@@ -309,20 +309,20 @@ public partial class InGameController : MonoBehaviour {
             }
             else if (repetitives[i].GetComponent<Cards>().suit == "sinek")
             {
-                hearts.Remove(repetitives[i]);
+                clubs.Remove(repetitives[i]);
             }
         }
 
-        listCount = clubs.Count;
+        listCount = hearts.Count;
 
         for (int i = 0; i < listCount; i++)
         {
             int index;
             // Stops one before the end so index + 1 stays in range. After this loop,
-            // clubs[i..index] is the longest chain of consecutive value2 starting at i.
+            // hearts[i..index] is the longest chain of consecutive value2 starting at i.
             for (index = i; index < listCount - 1; index++)
             {
-                if (clubs[index].GetComponent<Cards>().value2 + 1 == clubs[index + 1].GetComponent<Cards>().value2)
+                if (hearts[index].GetComponent<Cards>().value2 + 1 == hearts[index + 1].GetComponent<Cards>().value2)
                 {
                     continue;
                 }
@@ -340,22 +340,22 @@ public partial class InGameController : MonoBehaviour {
 
                 for (int j = i; j <= index; j++)
                 {
-                    repetitivesTemp.Add(clubs[j]);
-                    repetitives.Add(clubs[j]);
+                    repetitivesTemp.Add(hearts[j]);
+                    repetitives.Add(hearts[j]);
                     // These removals from cards do not affect the result, since sets were already
                     // taken from cards earlier.
-                    cards.Remove(clubs[j]);
+                    cards.Remove(hearts[j]);
                 }
 
                 repetitivesMain.Add(repetitivesTemp);
                 i = index;
             }
         }
-        // repetitives still holds the set cards here as well as the new club runs; removing all of
-        // them leaves only leftover clubs.
+        // repetitives still holds the set cards here as well as the new heart runs; removing all of
+        // them leaves only leftover hearts.
         for (int i = 0; i < repetitives.Count; i++)
         {
-            clubs.Remove(repetitives[i]);
+            hearts.Remove(repetitives[i]);
         }
 
         // Cleared so each suit's clean-up only removes that suit's own run cards.
@@ -436,14 +436,14 @@ public partial class InGameController : MonoBehaviour {
         }
 
         repetitives = new List<GameObject>();
-        listCount = hearts.Count;
+        listCount = clubs.Count;
 
         for (int i = 0; i < listCount; i++)
         {
             int index;
             for (index = i; index < listCount - 1; index++)
             {
-                if (hearts[index].GetComponent<Cards>().value2 + 1 == hearts[index + 1].GetComponent<Cards>().value2)
+                if (clubs[index].GetComponent<Cards>().value2 + 1 == clubs[index + 1].GetComponent<Cards>().value2)
                 {
                     continue;
                 }
@@ -459,9 +459,9 @@ public partial class InGameController : MonoBehaviour {
 
                 for (int j = i; j <= index; j++)
                 {
-                    repetitivesTemp.Add(hearts[j]);
-                    repetitives.Add(hearts[j]);
-                    cards.Remove(hearts[j]);
+                    repetitivesTemp.Add(clubs[j]);
+                    repetitives.Add(clubs[j]);
+                    cards.Remove(clubs[j]);
                 }
 
                 repetitivesMain.Add(repetitivesTemp);
@@ -470,7 +470,7 @@ public partial class InGameController : MonoBehaviour {
         }
         for (int i = 0; i < repetitives.Count; i++)
         {
-            hearts.Remove(repetitives[i]);
+            clubs.Remove(repetitives[i]);
         }
 
         for (int i = repetitivesMain.Count, j = 0; j < i; j++)
@@ -487,11 +487,11 @@ public partial class InGameController : MonoBehaviour {
 
         List<GameObject> remains = new List<GameObject>();
 
-        listCount = clubs.Count;
+        listCount = hearts.Count;
         for (int i = 0; i < listCount; i++)
         {
-            remains.Add(clubs[i]);
-            remainsTotal += clubs[i].GetComponent<Cards>().value2;
+            remains.Add(hearts[i]);
+            remainsTotal += hearts[i].GetComponent<Cards>().value2;
         }
         listCount = spades.Count;
         for (int i = 0; i < listCount; i++)
@@ -505,11 +505,11 @@ public partial class InGameController : MonoBehaviour {
             remains.Add(diamonds[i]);
             remainsTotal += diamonds[i].GetComponent<Cards>().value2;
         }
-        listCount = hearts.Count;
+        listCount = clubs.Count;
         for (int i = 0; i < listCount; i++)
         {
-            remains.Add(hearts[i]);
-            remainsTotal += hearts[i].GetComponent<Cards>().value2;
+            remains.Add(clubs[i]);
+            remainsTotal += clubs[i].GetComponent<Cards>().value2;
         }
 
         // order ascending
@@ -539,10 +539,10 @@ public partial class InGameController : MonoBehaviour {
         List<GameObject> cards = new List<GameObject>();
         List<GameObject> sortedCards = new List<GameObject>();
 
-        List<GameObject> clubs = new List<GameObject>();
+        List<GameObject> hearts = new List<GameObject>();
         List<GameObject> spades = new List<GameObject>();
         List<GameObject> diamonds = new List<GameObject>();
-        List<GameObject> hearts = new List<GameObject>();
+        List<GameObject> clubs = new List<GameObject>();
 
         int myCardsCount = UltimateController.Instance.myCards.Count;
 
@@ -560,31 +560,31 @@ public partial class InGameController : MonoBehaviour {
             }
             else if (UltimateController.Instance.myCards[i].GetComponent<Cards>().suit == "kupa")
             {
-                clubs.Add(UltimateController.Instance.myCards[i]);
+                hearts.Add(UltimateController.Instance.myCards[i]);
             }
             else if (UltimateController.Instance.myCards[i].GetComponent<Cards>().suit == "sinek")
             {
-                hearts.Add(UltimateController.Instance.myCards[i]);
+                clubs.Add(UltimateController.Instance.myCards[i]);
             }
         }
 
         cards.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
 
-        clubs.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
+        hearts.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
         spades.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
         diamonds.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
-        hearts.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
+        clubs.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });
 
         //find sequentials
 
-        int listCount = clubs.Count;
+        int listCount = hearts.Count;
 
         for (int i = 0; i < listCount; i++)
         {
             int index;
             for (index = i; index < listCount - 1; index++)
             {
-                if (clubs[index].GetComponent<Cards>().value2 + 1 == clubs[index + 1].GetComponent<Cards>().value2)
+                if (hearts[index].GetComponent<Cards>().value2 + 1 == hearts[index + 1].GetComponent<Cards>().value2)
                 {
                     continue;
                 }
@@ -600,11 +600,11 @@ public partial class InGameController : MonoBehaviour {
 
                 for (int j = i; j <= index; j++)
                 {
-                    sequentialsTemp.Add(clubs[j]);
-                    sequentials.Add(clubs[j]);
+                    sequentialsTemp.Add(hearts[j]);
+                    sequentials.Add(hearts[j]);
                     // The cards list must lose run cards so the set scan further down only sees
                     // cards that are not already in a run.
-                    cards.Remove(clubs[j]);
+                    cards.Remove(hearts[j]);
                 }
 
                 sequentialsMain.Add(sequentialsTemp);
@@ -613,7 +613,7 @@ public partial class InGameController : MonoBehaviour {
         }
         for (int i = 0; i < sequentials.Count; i++)
         {
-            clubs.Remove(sequentials[i]);
+            hearts.Remove(sequentials[i]);
         }
 
         sequentials = new List<GameObject>();
@@ -693,14 +693,14 @@ public partial class InGameController : MonoBehaviour {
         }
 
         sequentials = new List<GameObject>();
-        listCount = hearts.Count;
+        listCount = clubs.Count;
 
         for (int i = 0; i < listCount; i++)
         {
             int index;
             for (index = i; index < listCount - 1; index++)
             {
-                if (hearts[index].GetComponent<Cards>().value2 + 1 == hearts[index + 1].GetComponent<Cards>().value2)
+                if (clubs[index].GetComponent<Cards>().value2 + 1 == clubs[index + 1].GetComponent<Cards>().value2)
                 {
                     continue;
                 }
@@ -716,9 +716,9 @@ public partial class InGameController : MonoBehaviour {
 
                 for (int j = i; j <= index; j++)
                 {
-                    sequentialsTemp.Add(hearts[j]);
-                    sequentials.Add(hearts[j]);
-                    cards.Remove(hearts[j]);
+                    sequentialsTemp.Add(clubs[j]);
+                    sequentials.Add(clubs[j]);
+                    cards.Remove(clubs[j]);
                 }
 
                 sequentialsMain.Add(sequentialsTemp);
@@ -727,7 +727,7 @@ public partial class InGameController : MonoBehaviour {
         }
         for (int i = 0; i < sequentials.Count; i++)
         {
-            hearts.Remove(sequentials[i]);
+            clubs.Remove(sequentials[i]);
         }
 
         //find repetitives
@@ -828,7 +828,7 @@ public partial class InGameController : MonoBehaviour {
         {
             if (sequentials[i].GetComponent<Cards>().suit == "kupa")
             {
-                clubs.Remove(sequentials[i]);
+                hearts.Remove(sequentials[i]);
             }
             else if (sequentials[i].GetComponent<Cards>().suit == "maça")
             {
@@ -840,7 +840,7 @@ public partial class InGameController : MonoBehaviour {
             }
             else if (sequentials[i].GetComponent<Cards>().suit == "sinek")
             {
-                hearts.Remove(sequentials[i]);
+                clubs.Remove(sequentials[i]);
             }
         }
 
@@ -856,11 +856,11 @@ public partial class InGameController : MonoBehaviour {
 
         List<GameObject> remains = new List<GameObject>();
 
-        listCount = clubs.Count;
+        listCount = hearts.Count;
         for (int i = 0; i < listCount; i++)
         {
-            remains.Add(clubs[i]);
-            remainsTotal += clubs[i].GetComponent<Cards>().value2;
+            remains.Add(hearts[i]);
+            remainsTotal += hearts[i].GetComponent<Cards>().value2;
         }
         listCount = spades.Count;
         for (int i = 0; i < listCount; i++)
@@ -874,11 +874,11 @@ public partial class InGameController : MonoBehaviour {
             remains.Add(diamonds[i]);
             remainsTotal += diamonds[i].GetComponent<Cards>().value2;
         }
-        listCount = hearts.Count;
+        listCount = clubs.Count;
         for (int i = 0; i < listCount; i++)
         {
-            remains.Add(hearts[i]);
-            remainsTotal += hearts[i].GetComponent<Cards>().value2;
+            remains.Add(clubs[i]);
+            remainsTotal += clubs[i].GetComponent<Cards>().value2;
         }
 
         remains.Sort(delegate (GameObject p1, GameObject p2) { return p1.GetComponent<Cards>().sortValue.CompareTo(p2.GetComponent<Cards>().sortValue); });

@@ -267,10 +267,10 @@ public partial class InGameController : MonoBehaviour
     private void AddScores()
     {
         Vector3 dest = new Vector3(0f, 0f, 0f);
-        int s = MonoSingleton<UltimateController>.Instance.packet103.rounds.Count;
-        // Uses rounds[s - 1].winner, not packet103.winner. There must be at least one round, or s
-        // - 1 is -1 and throws.
-        if (MonoSingleton<UltimateController>.Instance.packet103.rounds[s - 1].winner == MonoSingleton<UltimateController>.Instance.playerProfileClass.peerId)
+        int roundCount = MonoSingleton<UltimateController>.Instance.packet103.rounds.Count;
+        // Uses rounds[roundCount - 1].winner, not packet103.winner. There must be at least one
+        // round, or roundCount - 1 is -1 and throws.
+        if (MonoSingleton<UltimateController>.Instance.packet103.rounds[roundCount - 1].winner == MonoSingleton<UltimateController>.Instance.playerProfileClass.peerId)
         {
             dest = endScreenPlayerScoreText.transform.GetChild(0).position;
         }
@@ -362,7 +362,7 @@ public partial class InGameController : MonoBehaviour
                         {
                             // One layer below the current first card (sortingOrder - 3), so the
                             // new card tucks under it.
-                            var index2 = mySets[i][0].transform.GetChild(0).GetComponent<Renderer>().sortingOrder - 3;
+                            var sortingOrderBelow = mySets[i][0].transform.GetChild(0).GetComponent<Renderer>().sortingOrder - 3;
 
                             if (mySets[i] == null)
                                 continue;
@@ -374,7 +374,7 @@ public partial class InGameController : MonoBehaviour
                             // keeping the staggered look of the layout. The card lands 0.5 left of
                             // it.
                             float y = mySets[i][0].transform.localPosition.y <= -2.6f ? -2.5f : -2.8f;
-                            enemyDeadwoodsEnd[t].GetComponent<Cards>().IncreasesortingOrder(index2);
+                            enemyDeadwoodsEnd[t].GetComponent<Cards>().IncreasesortingOrder(sortingOrderBelow);
                             StartCoroutine(MoveRotateNoLock(enemyDeadwoodsEnd[t],
                                 new Vector3(mySets[i][0].transform.localPosition.x - 0.5f, y, 0),
                                 new Vector3(0, 0, 0), "EndCard", false, 0.1f));
@@ -480,7 +480,7 @@ public partial class InGameController : MonoBehaviour
                         if (MonoSingleton<UltimateController>.Instance.packet103.opponent.handAfterLayoff.sets[i][index]
                                 .cardId == myDeadwoods[t].GetComponent<Cards>().cardId)
                         {
-                            var index2 = (enemySetsEnd[i][0]).transform.GetChild(0)
+                            var sortingOrderBelow = (enemySetsEnd[i][0]).transform.GetChild(0)
                                 .GetComponent<Renderer>().sortingOrder - 3;
 
                             if (enemySetsEnd[i] == null)
@@ -490,7 +490,7 @@ public partial class InGameController : MonoBehaviour
                                 continue;
 
                             float y = enemySetsEnd[i][0].transform.localPosition.y <= 2.6f ? 2.8f : 2.5f;
-                            myDeadwoods[t].GetComponent<Cards>().IncreasesortingOrder(index2);
+                            myDeadwoods[t].GetComponent<Cards>().IncreasesortingOrder(sortingOrderBelow);
 
                             StartCoroutine(MoveRotateNoLock(myDeadwoods[t],
                                 new Vector3(
@@ -521,9 +521,9 @@ public partial class InGameController : MonoBehaviour
                         if (MonoSingleton<UltimateController>.Instance.packet103.opponent.handAfterLayoff.sets[i][aftersize - count]
                                 .cardId == myDeadwoods[t].GetComponent<Cards>().cardId)
                         {
-                            int renderCount = (enemySetsEnd[i][aftersize - (count + 1)]).transform.GetChild(0)
+                            int sortingOrderCount = (enemySetsEnd[i][aftersize - (count + 1)]).transform.GetChild(0)
                                 .GetComponent<Renderer>().sortingOrder;
-                            renderCount += 3;
+                            sortingOrderCount += 3;
 
                             if (enemySetsEnd[i] == null)
                                 continue;
@@ -532,7 +532,7 @@ public partial class InGameController : MonoBehaviour
                                 continue;
 
                             float y = enemySetsEnd[i][aftersize - (count + 1)].transform.localPosition.y <= 2.6f ? 2.8f : 2.5f;
-                            myDeadwoods[t].GetComponent<Cards>().IncreasesortingOrder(renderCount);
+                            myDeadwoods[t].GetComponent<Cards>().IncreasesortingOrder(sortingOrderCount);
 
                             StartCoroutine(MoveRotateNoLock(myDeadwoods[t],
                                 new Vector3(
@@ -558,8 +558,8 @@ public partial class InGameController : MonoBehaviour
     /// </summary>
     private void InstantiateEndCards(PlayerEndState player, int upDown)
     {
-        float a = 0;
-        int b = 0;
+        float slot = 0;
+        int zigzag = 0;
         int orderInLayer = 0;
 
         for (var j = 0; j < player.handBeforeLayoff.sets.Count; j++)
@@ -571,29 +571,29 @@ public partial class InGameController : MonoBehaviour
                 // The order-in-layer step is 3 per slot, matching the -3 and +3 offsets used when
                 // laid-off cards are added. The 6000 base keeps end cards above the rest of the
                 // table.
-                var sortingOrder = 3 * a;
-                var x = Instantiate(
+                var sortingOrder = 3 * slot;
+                var card = Instantiate(
                     CardArray[(player.handBeforeLayoff.sets[j][i].suit - 1) * 13 +
                               player.handBeforeLayoff.sets[j][i].rank - 1],
                     new Vector3(0, 7 * upDown, 0), Quaternion.identity);
 
-                x.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-                x.GetComponent<BoxCollider2D>().enabled = false;
-                x.GetComponent<Cards>().IncreasesortingOrder((int)sortingOrder + 6000 + 3);
-                x.GetComponent<Cards>().cardId = player.handBeforeLayoff.sets[j][i].cardId;
+                card.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+                card.GetComponent<BoxCollider2D>().enabled = false;
+                card.GetComponent<Cards>().IncreasesortingOrder((int)sortingOrder + 6000 + 3);
+                card.GetComponent<Cards>().cardId = player.handBeforeLayoff.sets[j][i].cardId;
 
-                // Cards alternate 0.15 above and below the row line: b is even for +0.15 and odd
-                // for -0.15. b resets at each group so every group starts high.
-                var dest = upDown * 2.65f + Mathf.Pow(-1, b) * 0.15f;
+                // Cards alternate 0.15 above and below the row line: zigzag is even for +0.15 and
+                // odd for -0.15. zigzag resets at each group so every group starts high.
+                var dest = upDown * 2.65f + Mathf.Pow(-1, zigzag) * 0.15f;
 
                 // x steps 0.5 per card from -5.1. The start delay grows 1/30 s per card and starts
                 // at -1/30 s for the first card.
-                StartCoroutine(MoveRotateNoLock(x, new Vector3(-5.1f + a * 1f / 2f, dest, 0), new Vector3(0, 0, 0), "EndCard", true, (float) orderInLayer * 2 / 60 - 1f / 30f));
-                a += 1;
-                b += 1;
+                StartCoroutine(MoveRotateNoLock(card, new Vector3(-5.1f + slot * 1f / 2f, dest, 0), new Vector3(0, 0, 0), "EndCard", true, (float) orderInLayer * 2 / 60 - 1f / 30f));
+                slot += 1;
+                zigzag += 1;
                 orderInLayer += 1;
 
-                cardsInSet.Add(x);
+                cardsInSet.Add(card);
             }
             if (upDown == -1)
             {
@@ -605,54 +605,54 @@ public partial class InGameController : MonoBehaviour
             }
 
             // A gap of 3.5 slots, or 1.75 units, between groups.
-            a += 3.5f;
-            b = 0;
+            slot += 3.5f;
+            zigzag = 0;
         }
 
-        a += 0.5f;
+        slot += 0.5f;
         //End Padding
         if (upDown == -1)
         {
             // Places the divider 1.25 units left of where the first leftover card will land.
-            LineMe.transform.localPosition = new Vector3(-5.1f + a * 1f / 2f - 1.25f, LineMe.transform.localPosition.y,
+            LineMe.transform.localPosition = new Vector3(-5.1f + slot * 1f / 2f - 1.25f, LineMe.transform.localPosition.y,
                 LineMe.transform.localPosition.z);
         }
         else
         {
-            LineEnemy.transform.localPosition = new Vector3(-5.1f + a * 1f / 2f - 1.25f, LineEnemy.transform.localPosition.y,
+            LineEnemy.transform.localPosition = new Vector3(-5.1f + slot * 1f / 2f - 1.25f, LineEnemy.transform.localPosition.y,
                 LineEnemy.transform.localPosition.z);
         }
 
-        // Leftover cards continue from the same a and b as the groups, so they follow on after the
-        // divider.
+        // Leftover cards continue from the same slot and zigzag as the groups, so they follow on
+        // after the divider.
         for (var i = 0; i < player.handBeforeLayoff.deadwoods.Count; i++)
         {
-            var sortingOrder = 3 * a;
-            var x = Instantiate(
+            var sortingOrder = 3 * slot;
+            var card = Instantiate(
                 CardArray[(player.handBeforeLayoff.deadwoods[i].suit - 1) * 13 +
                           player.handBeforeLayoff.deadwoods[i].rank - 1],
                 new Vector3(0, upDown * 7, 0), Quaternion.identity);
 
-            x.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
-            x.GetComponent<BoxCollider2D>().enabled = false;
-            x.GetComponent<Cards>().IncreasesortingOrder((int)sortingOrder + 6000 + 3);
-            x.GetComponent<Cards>().cardId = player.handBeforeLayoff.deadwoods[i].cardId;
+            card.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+            card.GetComponent<BoxCollider2D>().enabled = false;
+            card.GetComponent<Cards>().IncreasesortingOrder((int)sortingOrder + 6000 + 3);
+            card.GetComponent<Cards>().cardId = player.handBeforeLayoff.deadwoods[i].cardId;
 
 
-            var dest = upDown * 2.65f + Mathf.Pow(-1, b) * 0.15f;
+            var dest = upDown * 2.65f + Mathf.Pow(-1, zigzag) * 0.15f;
 
-            StartCoroutine(MoveRotateNoLock(x, new Vector3(-5.1f + a * 1f / 2f, dest, 0), new Vector3(0, 0, 0), "EndCard", true, (float) orderInLayer * 2 / 60 - 1f / 30f));
-            a += 1;
-            b += 1;
+            StartCoroutine(MoveRotateNoLock(card, new Vector3(-5.1f + slot * 1f / 2f, dest, 0), new Vector3(0, 0, 0), "EndCard", true, (float) orderInLayer * 2 / 60 - 1f / 30f));
+            slot += 1;
+            zigzag += 1;
             orderInLayer += 1;
 
             if (upDown == -1)
             {
-                myDeadwoods.Add(x);
+                myDeadwoods.Add(card);
             }
             else
             {
-                enemyDeadwoodsEnd.Add(x);
+                enemyDeadwoodsEnd.Add(card);
             }
         }
     }

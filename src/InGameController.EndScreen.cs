@@ -233,29 +233,29 @@ public partial class InGameController : MonoBehaviour
         endScreenCanvas2TextsEnemy.SetActive(true);
         // Lines and labels keep their own RGB, but both colours get the same alpha each step so
         // they stay in step.
-        Color col = LineEnemy.GetComponent<SpriteRenderer>().color;
-        Color col2 = setText.GetComponent<Text>().color;
-        col.a = 0;
-        LineEnemy.GetComponent<SpriteRenderer>().color = col;
-        LineMe.GetComponent<SpriteRenderer>().color = col;
-        col2.a = 0;
-        setText.GetComponent<Text>().color = col2;
-        deadwoodText.GetComponent<Text>().color = col2;
-        deadwoodTextEnemy.GetComponent<Text>().color = col2;
-        setTextEnemy.GetComponent<Text>().color = col2;
+        Color lineColor = LineEnemy.GetComponent<SpriteRenderer>().color;
+        Color textColor = setText.GetComponent<Text>().color;
+        lineColor.a = 0;
+        LineEnemy.GetComponent<SpriteRenderer>().color = lineColor;
+        LineMe.GetComponent<SpriteRenderer>().color = lineColor;
+        textColor.a = 0;
+        setText.GetComponent<Text>().color = textColor;
+        deadwoodText.GetComponent<Text>().color = textColor;
+        deadwoodTextEnemy.GetComponent<Text>().color = textColor;
+        setTextEnemy.GetComponent<Text>().color = textColor;
         yield return new WaitForSeconds(0.3f);
         // Only the enemy line's alpha is tested. It is read back from the renderer each pass, and
         // the loop stops once it goes above 0.98.
         while (LineEnemy.GetComponent<SpriteRenderer>().color.a <= 0.98f)
         {
-            col.a += 0.1f;
-            LineEnemy.GetComponent<SpriteRenderer>().color = col;
-            LineMe.GetComponent<SpriteRenderer>().color = col;
-            col2.a += 0.1f;
-            setText.GetComponent<Text>().color = col2;
-            deadwoodText.GetComponent<Text>().color = col2;
-            deadwoodTextEnemy.GetComponent<Text>().color = col2;
-            setTextEnemy.GetComponent<Text>().color = col2;
+            lineColor.a += 0.1f;
+            LineEnemy.GetComponent<SpriteRenderer>().color = lineColor;
+            LineMe.GetComponent<SpriteRenderer>().color = lineColor;
+            textColor.a += 0.1f;
+            setText.GetComponent<Text>().color = textColor;
+            deadwoodText.GetComponent<Text>().color = textColor;
+            deadwoodTextEnemy.GetComponent<Text>().color = textColor;
+            setTextEnemy.GetComponent<Text>().color = textColor;
             yield return new WaitForSeconds(0.1f);
         }
     }

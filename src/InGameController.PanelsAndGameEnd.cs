@@ -121,11 +121,11 @@ public partial class InGameController : MonoBehaviour
                 Debug.Log("match cancel message is sent");
             }
 
-            var data2 = new List<EventAttribute>();
+            var cancelData = new List<EventAttribute>();
             RequestClass.GSRequest
             (
                 "MATCH_CANCEL",
-                data2,
+                cancelData,
                 (response) =>
                 {
                     if (!response.HasErrors)
@@ -149,11 +149,11 @@ public partial class InGameController : MonoBehaviour
                 Debug.Log("match cancel message is sent");
             }
 
-            var data2 = new List<EventAttribute>();
+            var cancelData = new List<EventAttribute>();
             RequestClass.GSRequest
             (
                 "MATCH_CANCEL",
-                data2,
+                cancelData,
                 (response) =>
                 {
                     if (!response.HasErrors)
@@ -178,11 +178,11 @@ public partial class InGameController : MonoBehaviour
                 Debug.Log("match cancel message is sent");
             }
 
-            var data2 = new List<EventAttribute>();
+            var cancelData = new List<EventAttribute>();
             RequestClass.GSRequest
             (
                 "MATCH_CANCEL",
-                data2,
+                cancelData,
                 (response) =>
                 {
                     if (!response.HasErrors)

@@ -338,11 +338,11 @@ public partial class InGameController : MonoBehaviour
         
         // If the opponent's playerId is in the in-game friends list, the remove button is shown
         // instead of the add button.
-        List<Friends> friendsList1 = new List<Friends>();
-        friendsList1.AddRange(MonoSingleton<UltimateController>.Instance.friendsClass.ingames);
-        for (int a = 0; a < friendsList1.Count; a++)
+        List<Friends> ingameFriends = new List<Friends>();
+        ingameFriends.AddRange(MonoSingleton<UltimateController>.Instance.friendsClass.ingames);
+        for (int a = 0; a < ingameFriends.Count; a++)
         {
-            if (friendsList1[a].playerId == MonoSingleton<UltimateController>.Instance.rtPacket1001.otherProfile.playerId)
+            if (ingameFriends[a].playerId == MonoSingleton<UltimateController>.Instance.rtPacket1001.otherProfile.playerId)
             {
                 oppoStatsRemoveFriend.SetActive(true);
                 oppoStatsAddFriend.SetActive(false);
@@ -353,11 +353,11 @@ public partial class InGameController : MonoBehaviour
         // A match in the social friends list also shows the remove button, but it is made
         // non-interactable, so social friends cannot be removed from here. The inner loop searches
         // the same socials list again and finds the same entry.
-        List<Friends> friendsList2 = new List<Friends>();
-        friendsList2.AddRange(MonoSingleton<UltimateController>.Instance.friendsClass.socials);
-        for (int a = 0; a < friendsList2.Count; a++)
+        List<Friends> socialFriends = new List<Friends>();
+        socialFriends.AddRange(MonoSingleton<UltimateController>.Instance.friendsClass.socials);
+        for (int a = 0; a < socialFriends.Count; a++)
         {
-            if (friendsList2[a].playerId == MonoSingleton<UltimateController>.Instance.rtPacket1001.otherProfile.playerId)
+            if (socialFriends[a].playerId == MonoSingleton<UltimateController>.Instance.rtPacket1001.otherProfile.playerId)
             {
                 oppoStatsRemoveFriend.SetActive(true);
                 oppoStatsAddFriend.SetActive(false);

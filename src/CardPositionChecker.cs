@@ -102,10 +102,10 @@ public class CardPositionChecker : MonoBehaviour
         // overwritten.
         if (!MonoSingleton<UltimateController>.Instance.waitForAnim && MonoSingleton<UltimateController>.Instance.inGameBugflag && MonoSingleton<UltimateController>.Instance.gameState != 5 && MonoSingleton<UltimateController>.Instance.gameState != 6)
         {
-            int x = 10;
+            int handSize = 10;
             if (MonoSingleton<UltimateController>.Instance.myCards.Count == 10)
             {
-                for (var i = 0; i < x; i++)
+                for (var i = 0; i < handSize; i++)
                 {
                     if (MonoSingleton<UltimateController>.Instance.myCards[i].tag != "Moving" && MonoSingleton<UltimateController>.Instance.myCards[i].tag != "DontTouch")
                     {
@@ -117,7 +117,7 @@ public class CardPositionChecker : MonoBehaviour
             }
             if (MonoSingleton<UltimateController>.Instance.myCards.Count == 11 && is11CardInHandFlag)
             {
-                for (var i = 0; i < x + 1; i++)
+                for (var i = 0; i < handSize + 1; i++)
                 {
                     if (MonoSingleton<UltimateController>.Instance.myCards[i].tag != "Moving" && MonoSingleton<UltimateController>.Instance.myCards[i].tag != "DontTouch")
                     {
@@ -132,10 +132,10 @@ public class CardPositionChecker : MonoBehaviour
 
     private void GoCardPlacesFast(bool waitFlag = false)
     {
-        int x = 10;
+        int handSize = 10;
         if (MonoSingleton<UltimateController>.Instance.myCards.Count == 10)
         {
-            for (var i = 0; i < x; i++)
+            for (var i = 0; i < handSize; i++)
             {
                 if (MonoSingleton<UltimateController>.Instance.myCards[i].tag != "Moving" && MonoSingleton<UltimateController>.Instance.myCards[i].tag != "DontTouch")
                 {
@@ -145,7 +145,7 @@ public class CardPositionChecker : MonoBehaviour
         }
         if (MonoSingleton<UltimateController>.Instance.myCards.Count == 11 && is11CardInHandFlag)
         {
-            for (var i = 0; i < x + 1; i++)
+            for (var i = 0; i < handSize + 1; i++)
             {
                 if (MonoSingleton<UltimateController>.Instance.myCards[i].tag != "Moving" && MonoSingleton<UltimateController>.Instance.myCards[i].tag != "DontTouch")
                 {

@@ -29,18 +29,18 @@ public partial class InGameController : MonoBehaviour
 
         StartCoroutine(ActivateLines());
 
-        // j is the number of my melds. It only decides between 1, 2 and "anything else". So zero
-        // melds or three or more melds get the same x as the final else of each branch.
-        var j = mySets.Count;
+        // myMeldCount is the number of my melds. It only decides between 1, 2 and "anything else".
+        // So zero melds or three or more melds get the same x as the final else of each branch.
+        var myMeldCount = mySets.Count;
         // With no loose cards the deadwood label and the divider line are hidden further down.
         // Only the meld label gets moved.
         if (myDeadwoods.Count == 0)
         {
-            if (j == 1)
+            if (myMeldCount == 1)
             {
                 setText.transform.localPosition = new Vector3(-70, setText.transform.localPosition.y, setText.transform.localPosition.z);
             }
-            else if (j == 2)
+            else if (myMeldCount == 2)
             {
                 setText.transform.localPosition = new Vector3(-170, setText.transform.localPosition.y, setText.transform.localPosition.z);
             }
@@ -53,12 +53,12 @@ public partial class InGameController : MonoBehaviour
         }
         else if (myDeadwoods.Count == 1)
         {
-            if (j == 1)
+            if (myMeldCount == 1)
             {
                 setText.transform.localPosition = new Vector3(-320, setText.transform.localPosition.y, setText.transform.localPosition.z);
                 deadwoodText.transform.localPosition = new Vector3(190, deadwoodText.transform.localPosition.y, deadwoodText.transform.localPosition.z);
             }
-            else if (j == 2)
+            else if (myMeldCount == 2)
             {
                 setText.transform.localPosition = new Vector3(-170, setText.transform.localPosition.y, setText.transform.localPosition.z);
                 deadwoodText.transform.localPosition = new Vector3(320, deadwoodText.transform.localPosition.y, deadwoodText.transform.localPosition.z);
@@ -71,7 +71,7 @@ public partial class InGameController : MonoBehaviour
         }
         else if (myDeadwoods.Count == 2)
         {
-            if (j == 1)
+            if (myMeldCount == 1)
             {
                 setText.transform.localPosition = new Vector3(-350, setText.transform.localPosition.y, setText.transform.localPosition.z);
                 deadwoodText.transform.localPosition = new Vector3(120, deadwoodText.transform.localPosition.y, deadwoodText.transform.localPosition.z);
@@ -84,7 +84,7 @@ public partial class InGameController : MonoBehaviour
         }
         else if (myDeadwoods.Count == 3)
         {
-            if (j == 1)
+            if (myMeldCount == 1)
             {
                 setText.transform.localPosition = new Vector3(-360, setText.transform.localPosition.y, setText.transform.localPosition.z);
                 deadwoodText.transform.localPosition = new Vector3(90, deadwoodText.transform.localPosition.y, deadwoodText.transform.localPosition.z);
@@ -97,7 +97,7 @@ public partial class InGameController : MonoBehaviour
         }
         else if (myDeadwoods.Count == 4)
         {
-            if (j == 1)
+            if (myMeldCount == 1)
             {
                 setText.transform.localPosition = new Vector3(-410, setText.transform.localPosition.y, setText.transform.localPosition.z);
                 deadwoodText.transform.localPosition = new Vector3(60, deadwoodText.transform.localPosition.y, deadwoodText.transform.localPosition.z);
@@ -130,14 +130,14 @@ public partial class InGameController : MonoBehaviour
 
         // Same table as above, applied to the opponent's end-of-round melds and deadwood so both
         // halves line up.
-        var v = enemySetsEnd.Count;
+        var enemyMeldCount = enemySetsEnd.Count;
         if (enemyDeadwoodsEnd.Count == 0)
         {
-            if (v == 1)
+            if (enemyMeldCount == 1)
             {
                 setTextEnemy.transform.localPosition = new Vector3(-70, setTextEnemy.transform.localPosition.y, setTextEnemy.transform.localPosition.z);
             }
-            else if (v == 2)
+            else if (enemyMeldCount == 2)
             {
                 setTextEnemy.transform.localPosition = new Vector3(-170, setTextEnemy.transform.localPosition.y, setTextEnemy.transform.localPosition.z);
             }
@@ -150,12 +150,12 @@ public partial class InGameController : MonoBehaviour
         }
         else if (enemyDeadwoodsEnd.Count == 1)
         {
-            if (v == 1)
+            if (enemyMeldCount == 1)
             {
                 setTextEnemy.transform.localPosition = new Vector3(-320, setTextEnemy.transform.localPosition.y, setTextEnemy.transform.localPosition.z);
                 deadwoodTextEnemy.transform.localPosition = new Vector3(190, deadwoodTextEnemy.transform.localPosition.y, deadwoodTextEnemy.transform.localPosition.z);
             }
-            else if (v == 2)
+            else if (enemyMeldCount == 2)
             {
                 setTextEnemy.transform.localPosition = new Vector3(-170, setTextEnemy.transform.localPosition.y, setTextEnemy.transform.localPosition.z);
                 deadwoodTextEnemy.transform.localPosition = new Vector3(320, deadwoodTextEnemy.transform.localPosition.y, deadwoodTextEnemy.transform.localPosition.z);
@@ -168,7 +168,7 @@ public partial class InGameController : MonoBehaviour
         }
         else if (enemyDeadwoodsEnd.Count == 2)
         {
-            if (v == 1)
+            if (enemyMeldCount == 1)
             {
                 setTextEnemy.transform.localPosition = new Vector3(-350, setTextEnemy.transform.localPosition.y, setTextEnemy.transform.localPosition.z);
                 deadwoodTextEnemy.transform.localPosition = new Vector3(120, deadwoodTextEnemy.transform.localPosition.y, deadwoodTextEnemy.transform.localPosition.z);
@@ -181,7 +181,7 @@ public partial class InGameController : MonoBehaviour
         }
         else if (enemyDeadwoodsEnd.Count == 3)
         {
-            if (v == 1)
+            if (enemyMeldCount == 1)
             {
                 setTextEnemy.transform.localPosition = new Vector3(-360, setTextEnemy.transform.localPosition.y, setTextEnemy.transform.localPosition.z);
                 deadwoodTextEnemy.transform.localPosition = new Vector3(90, deadwoodTextEnemy.transform.localPosition.y, deadwoodTextEnemy.transform.localPosition.z);
@@ -194,7 +194,7 @@ public partial class InGameController : MonoBehaviour
         }
         else if (enemyDeadwoodsEnd.Count == 4)
         {
-            if (v == 1)
+            if (enemyMeldCount == 1)
             {
                 setTextEnemy.transform.localPosition = new Vector3(-410, setTextEnemy.transform.localPosition.y, setTextEnemy.transform.localPosition.z);
                 deadwoodTextEnemy.transform.localPosition = new Vector3(60, deadwoodTextEnemy.transform.localPosition.y, deadwoodTextEnemy.transform.localPosition.z);
@@ -272,22 +272,22 @@ public partial class InGameController : MonoBehaviour
         // Cleared here and set again in HandleEndGameCards, so other code can tell that an
         // end-of-round countdown is in progress.
         countdownFinished = false;
-        // secTmp is the remaining-second count at which the panels switch. It is 7 by default and
-        // 5 for a gin that does not end the match. For example, with sec = 10 the text shows 10, 9
-        // and 8, and the switch happens right after 8 is shown. If sec starts at or below secTmp,
-        // the switch never happens.
-        secTmp = 7;
+        // panelSwitchSec is the remaining-second count at which the panels switch. It is 7 by
+        // default and 5 for a gin that does not end the match. For example, with sec = 10 the text
+        // shows 10, 9 and 8, and the switch happens right after 8 is shown. If sec starts at or
+        // below panelSwitchSec, the switch never happens.
+        panelSwitchSec = 7;
         if (!MonoSingleton<UltimateController>.Instance.packet103.gameCompleted && MonoSingleton<UltimateController>.Instance.packet103.endResult == gameEnds.Gin)
         {
-            secTmp = 5;
+            panelSwitchSec = 5;
         }
 
         while (sec != 0)
         {
             endScreenTimeText.text = (sec).ToString();
             sec = sec - 1;
-            // This block runs once, on the tick where the remaining count equals secTmp.
-            if (sec == secTmp)
+            // This block runs once, on the tick where the remaining count equals panelSwitchSec.
+            if (sec == panelSwitchSec)
             {
                 var playerGold = MonoSingleton<UltimateController>.Instance.playerProfileClass.gold;
 

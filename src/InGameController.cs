@@ -393,9 +393,9 @@ public partial class InGameController : MonoBehaviour
     IEnumerator endCoroutine;
 
     /// <summary>
-    /// secTmp starts at 7.
+    /// panelSwitchSec starts at 7.
     /// </summary>
-    int skipCount = 0, secTmp = 7;
+    int skipCount = 0, panelSwitchSec = 7;
     bool countdownFinished = false, onePass = true, leaveLobby = true;
     
     public PileNewCard PileNewCard;

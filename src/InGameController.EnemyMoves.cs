@@ -635,7 +635,7 @@ public partial class InGameController : MonoBehaviour {
         if (isNormalDiscard) {
             Debug.Log ("normal discard");
 
-            int leastMinValue = 0;
+            int discardIndex = 0;
             int sortNumberSelected = 10;
 
             //gin possiblity
@@ -661,7 +661,7 @@ public partial class InGameController : MonoBehaviour {
 
                 // If every later card was kept, index 0 is discarded by default.
                 if (i == 0) {
-                    leastMinValue = 0;
+                    discardIndex = 0;
                     break;
                 }
 
@@ -687,7 +687,7 @@ public partial class InGameController : MonoBehaviour {
                     continue;
                 }
 
-                leastMinValue = i;
+                discardIndex = i;
                 break;
             }
 
@@ -695,8 +695,8 @@ public partial class InGameController : MonoBehaviour {
             // The chosen deadwood card is matched back to its place in the hand by suit and
             // value2. If nothing matches, 10, the last slot of an 11-card hand, is used.
             for (int j = 0; j < MonoSingleton<UltimateController>.Instance.enemyCard.Count; j++) {
-                if (MonoSingleton<UltimateController>.Instance.enemyCard[j].GetComponent<Cards>().suit == MonoSingleton<UltimateController>.Instance.enemyDeadwoods[leastMinValue].GetComponent<Cards>().suit &&
-                  MonoSingleton<UltimateController>.Instance.enemyCard[j].GetComponent<Cards>().value2 == MonoSingleton<UltimateController>.Instance.enemyDeadwoods[leastMinValue].GetComponent<Cards>().value2) {
+                if (MonoSingleton<UltimateController>.Instance.enemyCard[j].GetComponent<Cards>().suit == MonoSingleton<UltimateController>.Instance.enemyDeadwoods[discardIndex].GetComponent<Cards>().suit &&
+                  MonoSingleton<UltimateController>.Instance.enemyCard[j].GetComponent<Cards>().value2 == MonoSingleton<UltimateController>.Instance.enemyDeadwoods[discardIndex].GetComponent<Cards>().value2) {
                     sortNumberSelected = j;
                     break;
                 }

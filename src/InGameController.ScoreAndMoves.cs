@@ -172,14 +172,14 @@ public partial class InGameController : MonoBehaviour
             // A gap of 2 means three cards (i, i+1, i+2), the minimum for a run.
             if (tempIterator - i >= 2)
             {
-                List<GameObject> newObj = new List<GameObject>();
+                List<GameObject> newSet = new List<GameObject>();
                 // Cards are stored from highest index down, so each set lists the hand in reverse
                 // order.
                 for (int j = tempIterator; j >= i; j--)
                 {
-                    newObj.Add(organisedCardsCopy[j]);
+                    newSet.Add(organisedCardsCopy[j]);
                 }
-                MonoSingleton<UltimateController>.Instance.sets.Add(newObj);
+                MonoSingleton<UltimateController>.Instance.sets.Add(newSet);
                 // Together with the loop's i++, scanning resumes at the run's last card. That card
                 // cannot start another run, because the walk already stopped there.
                 i = tempIterator - 1;
@@ -225,12 +225,12 @@ public partial class InGameController : MonoBehaviour
                 }
                 if (isFree)
                 {
-                    List<GameObject> newObj = new List<GameObject>();
+                    List<GameObject> newSet = new List<GameObject>();
                     for (int j = tempIterator - 1; j >= i; j--)
                     {
-                        newObj.Add(organisedCardsCopy[j]);
+                        newSet.Add(organisedCardsCopy[j]);
                     }
-                    MonoSingleton<UltimateController>.Instance.sets.Add(newObj);
+                    MonoSingleton<UltimateController>.Instance.sets.Add(newSet);
                     i = tempIterator - 1;
                     continue;
                 }
@@ -287,12 +287,12 @@ public partial class InGameController : MonoBehaviour
             }
             if (tempIterator - i >= 2)
             {
-                List<GameObject> newObj = new List<GameObject>();
+                List<GameObject> newSet = new List<GameObject>();
                 for (int j = tempIterator; j >= i; j--)
                 {
-                    newObj.Add(organisedCardsCopy[j]);
+                    newSet.Add(organisedCardsCopy[j]);
                 }
-                MonoSingleton<UltimateController>.Instance.sets.Add(newObj);
+                MonoSingleton<UltimateController>.Instance.sets.Add(newSet);
                 i = tempIterator - 1;
                 continue;
             }
@@ -330,12 +330,12 @@ public partial class InGameController : MonoBehaviour
                 }
                 if (isFree)
                 {
-                    List<GameObject> newObj = new List<GameObject>();
+                    List<GameObject> newSet = new List<GameObject>();
                     for (int j = tempIterator - 1; j >= i; j--)
                     {
-                        newObj.Add(organisedCardsCopy[j]);
+                        newSet.Add(organisedCardsCopy[j]);
                     }
-                    MonoSingleton<UltimateController>.Instance.sets.Add(newObj);
+                    MonoSingleton<UltimateController>.Instance.sets.Add(newSet);
                     i = tempIterator - 1;
                     continue;
                 }
@@ -403,12 +403,12 @@ public partial class InGameController : MonoBehaviour
                 }
                 if (isFree)
                 {
-                    List<GameObject> newObj = new List<GameObject>();
+                    List<GameObject> newSet = new List<GameObject>();
                     for (int j = tempIterator - 1; j >= i; j--)
                     {
-                        newObj.Add(organisedCardsCopy[j]);
+                        newSet.Add(organisedCardsCopy[j]);
                     }
-                    MonoSingleton<UltimateController>.Instance.sets.Add(newObj);
+                    MonoSingleton<UltimateController>.Instance.sets.Add(newSet);
                     i = tempIterator - 1;
                     continue;
                 }
@@ -449,12 +449,12 @@ public partial class InGameController : MonoBehaviour
                 }
                 if (isFree)
                 {
-                    List<GameObject> newObj = new List<GameObject>();
+                    List<GameObject> newSet = new List<GameObject>();
                     for (int j = tempIterator; j >= i; j--)
                     {
-                        newObj.Add(organisedCardsCopy[j]);
+                        newSet.Add(organisedCardsCopy[j]);
                     }
-                    MonoSingleton<UltimateController>.Instance.sets.Add(newObj);
+                    MonoSingleton<UltimateController>.Instance.sets.Add(newSet);
                     i = tempIterator - 1;
                     continue;
                 }

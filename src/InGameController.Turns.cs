@@ -15,10 +15,10 @@ public partial class InGameController : MonoBehaviour
     /// value takes the top card of the discard pile. Both branches leave the hand at eleven cards
     /// in slot 10 and set gameState 3, so the player must now discard.
     /// </summary>
-    public void DrawCard(CardInfo lastPlay, int cardDrawPlace = 1)
+    public void DrawCard(CardInfo lastPlay, int cardDrawPlace = (int)cardPlace.deck)
     {
         Debug.Log("draw card in game with drawPlace: " + cardDrawPlace + " and with cardCount: " + UltimateController.Instance.myCards.Count);
-        if(cardDrawPlace == 1)
+        if(cardDrawPlace == (int)cardPlace.deck)
         {
 
             // The cancel animation runs after a short delay, which lets the draw animation start
@@ -316,7 +316,7 @@ public partial class InGameController : MonoBehaviour
     {
         Debug.Log("enemy draw card in game");
 
-        if (drawPlace == 2)
+        if (drawPlace == (int)cardPlace.discard)
         {
             GameObject pileCard = UltimateController.Instance.discards[UltimateController.Instance.discards.Count - 1];
             StartCoroutine(Animating.Interpolate(pileCard.transform.localScale.x, .7f, .5f, val =>

@@ -22,15 +22,15 @@ public partial class InGameController : MonoBehaviour
         {
             // requestDataEnd is a shared field. The players list is rebuilt on each call, but
             // fields not set here keep their earlier values.
-            requestDataEnd.players = new List<NoServerPlayer2>();
+            requestDataEnd.players = new List<NoServerPlayer>();
 
             List<CardInfoNoServer> myCardsConverted = new List<CardInfoNoServer>();
             List<CardInfoNoServer> oppoCardsConverted = new List<CardInfoNoServer>();
-            CardConverter1(myCardsConverted);
-            CardConverter2(oppoCardsConverted);
+            ConvertMyHand(myCardsConverted);
+            ConvertEnemyHand(oppoCardsConverted);
 
-            NoServerPlayer2 player = new NoServerPlayer2();
-            NoServerPlayer2 bot = new NoServerPlayer2();
+            NoServerPlayer player = new NoServerPlayer();
+            NoServerPlayer bot = new NoServerPlayer();
 
             player.handCards = myCardsConverted;
             player.peerId = UltimateController.Instance.singlePlayerClass.player.peerId;
@@ -83,15 +83,15 @@ public partial class InGameController : MonoBehaviour
         }
         else if (noServerEndResult == gameEnds.Tie)
         {
-            requestDataTie.players = new List<NoServerPlayer2>();
+            requestDataTie.players = new List<NoServerPlayer>();
 
             List<CardInfoNoServer> myCardsConverted = new List<CardInfoNoServer>();
             List<CardInfoNoServer> oppoCardsConverted = new List<CardInfoNoServer>();
-            CardConverter1(myCardsConverted);
-            CardConverter2(oppoCardsConverted);
+            ConvertMyHand(myCardsConverted);
+            ConvertEnemyHand(oppoCardsConverted);
 
-            NoServerPlayer2 player = new NoServerPlayer2();
-            NoServerPlayer2 bot = new NoServerPlayer2();
+            NoServerPlayer player = new NoServerPlayer();
+            NoServerPlayer bot = new NoServerPlayer();
 
             player.handCards = myCardsConverted;
             player.peerId = UltimateController.Instance.singlePlayerClass.player.peerId;
@@ -116,7 +116,7 @@ public partial class InGameController : MonoBehaviour
     /// Converts the player's hand objects into request cards, in hand order. Suit strings other
     /// than the four listed leave suit at its default value.
     /// </summary>
-    void CardConverter1(List<CardInfoNoServer> cards)
+    void ConvertMyHand(List<CardInfoNoServer> cards)
     {
         for (int i = 0; i < UltimateController.Instance.myCards.Count; i++)
         {
@@ -144,10 +144,10 @@ public partial class InGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Converts the opponent's hand into request cards. Unlike CardConverter1, it can change the
+    /// Converts the opponent's hand into request cards. Unlike ConvertMyHand, it can change the
     /// game state before converting.
     /// </summary>
-    void CardConverter2(List<CardInfoNoServer> cards)
+    void ConvertEnemyHand(List<CardInfoNoServer> cards)
     {
         // With 9 cards the opponent is mid-turn, having discarded but not yet drawn. The next card
         // of the shuffled array is dealt to it so a 10-card hand is sent. This moves
@@ -187,10 +187,10 @@ public partial class InGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Same conversion as CardConverter1, but for any list of card objects. An empty list adds
+    /// Same conversion as ConvertMyHand, but for any list of card objects. An empty list adds
     /// nothing.
     /// </summary>
-    void CardConverter3(List<CardInfoNoServer> cards, List<GameObject> convert)
+    void ConvertCards(List<CardInfoNoServer> cards, List<GameObject> convert)
     {
         for (int i = 0; i < convert.Count; i++)
         {
@@ -221,7 +221,7 @@ public partial class InGameController : MonoBehaviour
     /// Flattens the list of sets into one card list. The set boundaries are lost, so the logged
     /// sets show only which cards were in some set.
     /// </summary>
-    void CardConverter4(List<CardInfoNoServer> cards, List<List<GameObject>> convert)
+    void ConvertSets(List<CardInfoNoServer> cards, List<List<GameObject>> convert)
     {
         for (int j = 0; j < convert.Count; j++)
         {
@@ -318,15 +318,15 @@ public partial class InGameController : MonoBehaviour
                     // Removes cards from the end while the index is above 10, so at most 11 cards
                     // remain. For example, 14 cards become 11, and the player's owed discard is
                     // then forced below.
-                    int _y = UltimateController.Instance.myCards.Count;
-                    for (int y = _y - 1; y > 10; y--)
+                    int cardCount = UltimateController.Instance.myCards.Count;
+                    for (int y = cardCount - 1; y > 10; y--)
                     {
                         Destroy(UltimateController.Instance.myCards[y]);
                         UltimateController.Instance.myCards.RemoveAt(y);
                     }
 
-                    _y = UltimateController.Instance.myCards.Count;
-                    if (_y == 11)
+                    cardCount = UltimateController.Instance.myCards.Count;
+                    if (cardCount == 11)
                     {
                         MakeForcedMove();
                     }
@@ -343,10 +343,10 @@ public partial class InGameController : MonoBehaviour
                 }
                 // Every error path, including authentication and timeout, reaches this snapshot
                 // and logs it as InvalidGameEnd.
-                TestClass deadwoods = new TestClass();
-                TestClass sets = new TestClass();
-                TestClass myCards = new TestClass();
-                TestClass enemyCards = new TestClass();
+                CardList deadwoods = new CardList();
+                CardList sets = new CardList();
+                CardList myCards = new CardList();
+                CardList enemyCards = new CardList();
 
                 deadwoods.cards = new List<CardInfoNoServer>();
                 sets.cards = new List<CardInfoNoServer>();
@@ -358,10 +358,10 @@ public partial class InGameController : MonoBehaviour
                 List<CardInfoNoServer> myCardsConvert = new List<CardInfoNoServer>();
                 List<CardInfoNoServer> enemyCardsConvert = new List<CardInfoNoServer>();
 
-                CardConverter3(deadwoodsConvert, UltimateController.Instance.deadwoods);
-                CardConverter3(myCardsConvert, UltimateController.Instance.myCards);
-                CardConverter3(enemyCardsConvert, UltimateController.Instance.enemyCard);
-                CardConverter4(setsConvert, UltimateController.Instance.sets);
+                ConvertCards(deadwoodsConvert, UltimateController.Instance.deadwoods);
+                ConvertCards(myCardsConvert, UltimateController.Instance.myCards);
+                ConvertCards(enemyCardsConvert, UltimateController.Instance.enemyCard);
+                ConvertSets(setsConvert, UltimateController.Instance.sets);
 
                 deadwoods.cards = deadwoodsConvert;
                 sets.cards = setsConvert;
@@ -405,12 +405,12 @@ public partial class InGameController : MonoBehaviour
                     helper.endState.rounds = new List<Rounds>();   
                 }
 
-                Rounds _rounds = new Rounds();
+                Rounds tieRound = new Rounds();
                 // The appended tie round is fixed at score 0 with winner 1.
-                _rounds.endResult = gameEnds.Tie;
-                _rounds.score = 0;
-                _rounds.winner = 1;
-                helper.endState.rounds.Add(_rounds);
+                tieRound.endResult = gameEnds.Tie;
+                tieRound.score = 0;
+                tieRound.winner = 1;
+                helper.endState.rounds.Add(tieRound);
 
 
                 helper.endState.autoPlayMillis = helper.singlePlayerInfo.autoPlayMillis;
@@ -539,10 +539,10 @@ public partial class InGameController : MonoBehaviour
                     // return skips the turn recovery and the second analytics event below.
                     if (errJson.Contains("SinglePlayer gameCompleted 2"))
                     {
-                        TestClass deadwoods = new TestClass();
-                        TestClass sets = new TestClass();
-                        TestClass myCards = new TestClass();
-                        TestClass enemyCards = new TestClass();
+                        CardList deadwoods = new CardList();
+                        CardList sets = new CardList();
+                        CardList myCards = new CardList();
+                        CardList enemyCards = new CardList();
 
                         deadwoods.cards = new List<CardInfoNoServer>();
                         sets.cards = new List<CardInfoNoServer>();
@@ -554,10 +554,10 @@ public partial class InGameController : MonoBehaviour
                         List<CardInfoNoServer> myCardsConvert = new List<CardInfoNoServer>();
                         List<CardInfoNoServer> enemyCardsConvert = new List<CardInfoNoServer>();
 
-                        CardConverter3(deadwoodsConvert, UltimateController.Instance.deadwoods);
-                        CardConverter3(myCardsConvert, UltimateController.Instance.myCards);
-                        CardConverter3(enemyCardsConvert, UltimateController.Instance.enemyCard);
-                        CardConverter4(setsConvert, UltimateController.Instance.sets);
+                        ConvertCards(deadwoodsConvert, UltimateController.Instance.deadwoods);
+                        ConvertCards(myCardsConvert, UltimateController.Instance.myCards);
+                        ConvertCards(enemyCardsConvert, UltimateController.Instance.enemyCard);
+                        ConvertSets(setsConvert, UltimateController.Instance.sets);
 
                         deadwoods.cards = deadwoodsConvert;
                         sets.cards = setsConvert;
@@ -581,15 +581,15 @@ public partial class InGameController : MonoBehaviour
 
                     // Same trimming and turn recovery as in the tie path, with the same 11-card
                     // upper bound.
-                    int _y = UltimateController.Instance.myCards.Count;
-                    for (int y = _y - 1; y > 10; y--)
+                    int cardCount = UltimateController.Instance.myCards.Count;
+                    for (int y = cardCount - 1; y > 10; y--)
                     {
                         Destroy(UltimateController.Instance.myCards[y]);
                         UltimateController.Instance.myCards.RemoveAt(y);
                     }
 
-                    _y = UltimateController.Instance.myCards.Count;
-                    if (_y == 11)
+                    cardCount = UltimateController.Instance.myCards.Count;
+                    if (cardCount == 11)
                     {
                         MakeForcedMove();
                     }
@@ -604,10 +604,10 @@ public partial class InGameController : MonoBehaviour
                 }
                 // A second snapshot is taken after any trimming or forced move above, so it can
                 // differ from the hands that were sent.
-                TestClass deadwoods2 = new TestClass();
-                TestClass sets2 = new TestClass();
-                TestClass myCards2 = new TestClass();
-                TestClass enemyCards2 = new TestClass();
+                CardList deadwoods2 = new CardList();
+                CardList sets2 = new CardList();
+                CardList myCards2 = new CardList();
+                CardList enemyCards2 = new CardList();
 
                 deadwoods2.cards = new List<CardInfoNoServer>();
                 sets2.cards = new List<CardInfoNoServer>();
@@ -619,10 +619,10 @@ public partial class InGameController : MonoBehaviour
                 List<CardInfoNoServer> myCardsConvert2 = new List<CardInfoNoServer>();
                 List<CardInfoNoServer> enemyCardsConvert2 = new List<CardInfoNoServer>();
 
-                CardConverter3(deadwoodsConvert2, UltimateController.Instance.deadwoods);
-                CardConverter3(myCardsConvert2, UltimateController.Instance.myCards);
-                CardConverter3(enemyCardsConvert2, UltimateController.Instance.enemyCard);
-                CardConverter4(setsConvert2, UltimateController.Instance.sets);
+                ConvertCards(deadwoodsConvert2, UltimateController.Instance.deadwoods);
+                ConvertCards(myCardsConvert2, UltimateController.Instance.myCards);
+                ConvertCards(enemyCardsConvert2, UltimateController.Instance.enemyCard);
+                ConvertSets(setsConvert2, UltimateController.Instance.sets);
 
 
 

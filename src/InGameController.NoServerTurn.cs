@@ -47,7 +47,7 @@ public partial class InGameController : MonoBehaviour
 			UltimateController.Instance.timeoutError = true;
 			ExitConfirmButtonPressed(false);
 		}
-		else if (UltimateController.Instance.gameState != 5 && UltimateController.Instance.gameState != 6 && UltimateController.Instance.gameState != -1)
+		else if (UltimateController.Instance.gameState != GameStates.EndGame && UltimateController.Instance.gameState != 6 && UltimateController.Instance.gameState != -1)
 		{
 			int timeoutsLeft = 4 - timeoutCount;
 			

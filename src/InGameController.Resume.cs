@@ -207,7 +207,7 @@ public partial class InGameController : MonoBehaviour
         }
         Debug.Log("UltimateController.Instance.noServerDataLoad.gameState: " + UltimateController.Instance.noServerDataLoad.gameState);
         //1 -------------------------- end game if game is over
-        if (UltimateController.Instance.noServerDataLoad.gameState == 5
+        if (UltimateController.Instance.noServerDataLoad.gameState == GameStates.EndGame
         || UltimateController.Instance.noServerDataLoad.gameState == 6)
         {
 

@@ -581,7 +581,7 @@ public partial class InGameController : MonoBehaviour
         // at least seven children.
         if (UltimateController.Instance.myCards.Count >= 10)
         {
-            if (UltimateController.Instance.gameState != 6 && UltimateController.Instance.gameState != 5 && UltimateController.Instance.gameState != 7 && UltimateController.Instance.gameState != 8)
+            if (UltimateController.Instance.gameState != 6 && UltimateController.Instance.gameState != GameStates.EndGame && UltimateController.Instance.gameState != 7 && UltimateController.Instance.gameState != 8)
             {
                 if (UltimateController.Instance.inGameBugflag)
                 {
